@@ -1,0 +1,391 @@
+using System;
+using System.Net;
+using System.Xml;
+using System.IO.Compression;
+using System.IO;
+using System.Collections.Generic;
+using RSS.Structure;
+using System.Windows.Forms;
+
+namespace RSSParser
+{
+	public class RSSParser
+	{
+		/// <summary>
+		/// Shared by SaveRSS and released in the finalizer.
+		/// </summary>
+		HttpWebRequest req;
+		HttpWebResponse res;
+		
+		private string feed;
+        private XNode rootNode;
+		~RSSParser (){
+			if (req != null) {
+				req.Abort ();
+			}
+			if (res != null) {
+				res.Close ();
+			} 
+		}
+
+		/// <summary>
+		/// The feed URL must be absolute. Otherwise uri is null and the next line throws. Network
+		/// or HTTP failures are swallowed, and rootNode stays null.
+		/// </summary>
+		public RSSParser (string f){
+			Uri uri = null;
+            Uri.TryCreate(f, UriKind.Absolute, out uri);
+            feed = uri.AbsoluteUri;
+			
+			HttpWebRequest feedReq = null;
+            HttpWebResponse feedRes = null;
+            string uriString = f;
+
+            try
+            {
+                feedReq = (HttpWebRequest)HttpWebRequest.Create(uriString);
+
+                // Timeout is in milliseconds: 20000 ms is 20 seconds.
+                feedReq.Timeout = 20000;
+                feedReq.KeepAlive = false;
+				feedReq.Referer = uriString;
+                // Because the encoding is requested by hand, the body is decompressed below based
+                // on Content-Encoding.
+                feedReq.Headers.Add("Accept-Encoding", "gzip, deflate");
+
+                feedRes = (HttpWebResponse)feedReq.GetResponse();
+            }
+            catch (Exception)
+            {
+                if (feedReq != null)
+                {
+                    feedReq.Abort();
+                }
+
+                feedRes = null;
+            }
+			
+			Stream stream = null;
+			
+			if (feedRes != null){
+				if (feedRes.ContentEncoding.ToLower().Contains("gzip"))
+				{
+					stream = new GZipStream(feedRes.GetResponseStream(), CompressionMode.Decompress);
+				}
+				else if (feedRes.ContentEncoding.ToLower().Contains("deflate"))
+				{
+					stream = new DeflateStream(feedRes.GetResponseStream(), CompressionMode.Decompress);
+				}
+				else
+				{
+					stream = feedRes.GetResponseStream();
+				}
+			}
+			
+			if (stream != null){
+				// Parsed without GuessEncoding because a response stream cannot seek.
+				// XmlTextReader detects the encoding itself.
+				XmlTextReader rssReader = new XmlTextReader(stream);
+                this.rootNode = XMLParser.Parse(rssReader);
+			}
+		}//eof
+		
+		/// <summary>
+		/// Returns null when the feed could not be loaded or its root is not rss, feed or rdf:rdf.
+		/// </summary>
+		public PhotoCollection RetrieveAndParse (){
+			
+			return GetItemsInfo();
+		}//eof
+		
+		/// <summary>
+		/// Yields one Photo per channel. For Atom the root feed element itself is the only channel.
+		/// The first image found wins in the order image, logo, icon, resolved against the feed
+		/// URL.
+		/// </summary>
+		public PhotoCollection GetChannelsInfo (){
+            if (rootNode == null)
+            {
+                return null;
+            }
+
+            PhotoCollection items = new PhotoCollection();
+
+            List<XNode> channels = new List<XNode>();
+            if (rootNode.Name == "rss")
+            {
+                channels = RSSHelper.FindNodesWithName(rootNode, "channel");
+            }
+            else if(rootNode.Name == "feed")
+            {
+                channels = RSSHelper.FindNodesWithName(rootNode, "feed");
+            }
+            else if (rootNode.Name == "rdf:rdf")
+            {
+                channels = RSSHelper.FindNodesWithName(rootNode, "channel");
+            }
+            else
+            {
+                return null;
+            }
+
+            foreach (XNode channel in channels)
+            {
+                Photo photo = new Photo();
+
+                Dictionary<string, string> items1 = new Dictionary<string, string>();
+                if (rootNode.Name == "rss")
+                {
+                    items1 = RSSHelper.FilterRSSChannelInfo(channel);
+                }
+                else if (rootNode.Name == "feed")
+                {
+                    items1 = RSSHelper.FilterAtomFeedInfo(channel);
+                }
+                else if (rootNode.Name == "rdf:rdf")
+                {
+                    items1 = RSSHelper.FilterRDFChannelInfo(channel);
+                }
+
+                if (items1.ContainsKey("title"))
+                {
+                    photo.Title = items1["title"];
+                }
+                else if (items1.ContainsKey("subtitle"))
+                {
+                    photo.Title = items1["subtitle"];
+                }
+
+                if (items1.ContainsKey("description"))
+                {
+                    photo.Desc.Add(items1["description"]);
+                }
+                else if (items1.ContainsKey("content:encoded"))
+                {
+                    photo.Desc.Add(items1["content:encoded"]);
+                }
+                else if (items1.ContainsKey("content"))
+                {
+                    photo.Desc.Add(items1["content"]);
+                }
+                else if (items1.ContainsKey("summary"))
+                {
+                    photo.Desc.Add(items1["summary"]);
+                }
+
+                if (items1.ContainsKey("link"))
+                {
+                    photo.Link = items1["link"];
+                }
+
+                if (items1.ContainsKey("image"))
+                {
+                    Uri image = RSSHelper.TryCreateAbsoluteURI(items1["image"], this.feed);
+                    if (image != null)
+                    {
+                        photo.WebPath.Add(image.AbsoluteUri);
+                    }
+                }
+                else if (items1.ContainsKey("logo"))
+                {
+                    Uri logo = RSSHelper.TryCreateAbsoluteURI(items1["logo"], this.feed);
+                    if (logo != null)
+                    {
+                        photo.WebPath.Add(logo.AbsoluteUri);
+                    }
+                }
+                else if (items1.ContainsKey("icon"))
+                {
+                    Uri icon = RSSHelper.TryCreateAbsoluteURI(items1["icon"], this.feed);
+                    if (icon != null)
+                    {
+                        photo.WebPath.Add(icon.AbsoluteUri);
+                    }
+                }
+
+                items.Add(photo);
+            }
+
+            return items;
+		}//eof
+		
+		/// <summary>
+		/// Yields one Photo per item or entry, with every image resolved to an absolute URL. Dates
+		/// are taken in the order lastbuilddate, pubdate, updated, modified, dc:date.
+		/// </summary>
+		public PhotoCollection GetItemsInfo(){
+            PhotoCollection items = new PhotoCollection();
+            List<XNode> itemsXNode = new List<XNode>();
+            if (rootNode == null)
+            {
+                return null;
+            }
+            else
+            {
+                if (rootNode.Name == "rss")
+                {
+                    itemsXNode = RSSHelper.FindNodesWithName(rootNode, "item");
+                }
+                else if(rootNode.Name == "feed")
+                {
+                    itemsXNode = RSSHelper.FindNodesWithName(rootNode, "entry");
+                }
+                else if (rootNode.Name == "rdf:rdf")
+                {
+                    itemsXNode = RSSHelper.FindNodesWithName(rootNode, "item");
+                }
+                else
+                {
+                    return null;
+                }
+            }
+
+            foreach (XNode itemXNode in itemsXNode)
+            {
+                Photo photo = new Photo();
+
+                Dictionary<string, object> items1 = new Dictionary<string, object>();
+                if (rootNode.Name == "rss")
+                {
+                    items1 = RSSHelper.FilterRSSItemInfo(itemXNode);
+                }
+                else if (rootNode.Name == "feed")
+                {
+                    items1 = RSSHelper.FilterAtomEntryInfo(itemXNode);
+                }
+                else if (rootNode.Name == "rdf:rdf")
+                {
+                    items1 = RSSHelper.FilterRDFItemInfo(itemXNode);
+                }
+
+
+                if (items1.ContainsKey("title"))
+                {
+                    photo.Title = items1["title"] as string;
+                }
+
+                if (items1.ContainsKey("description"))
+                {
+                    photo.Desc.Add(items1["description"] as string);
+                }
+                else if (items1.ContainsKey("content:encoded"))
+                {
+                    photo.Desc.Add(items1["content:encoded"] as string);
+                }
+                else if (items1.ContainsKey("content"))
+                {
+                    photo.Desc.Add(items1["content"] as string);
+                }
+                else if (items1.ContainsKey("summary"))
+                {
+                    photo.Desc.Add(items1["summary"] as string);
+                }
+
+                if (items1.ContainsKey("lastbuilddate"))
+                {
+                    photo.PubDate = items1["lastbuilddate"] as string;
+                }
+                else if (items1.ContainsKey("pubdate"))
+                {
+                    photo.PubDate = items1["pubdate"] as string;
+                }
+                else if (items1.ContainsKey("updated"))
+                {
+                    photo.PubDate = items1["updated"] as string;
+                }
+                else if (items1.ContainsKey("modified"))
+                {
+                    photo.PubDate = items1["modified"] as string;
+                }
+                else if (items1.ContainsKey("dc:date"))
+                {
+                    photo.PubDate = items1["dc:date"] as string;
+                }
+
+                if (items1.ContainsKey("link"))
+                {
+                    photo.Link = items1["link"] as string;
+                }
+
+                // Safe to cast: every Filter*ItemInfo or EntryInfo method adds "image".
+                if((items1["image"] as List<string>).Count > 0)
+                {
+                    foreach (string pp1 in items1["image"] as List<string>)
+                    {
+                        Uri img = RSSHelper.TryCreateAbsoluteURI(pp1, this.feed);
+                        if (img != null)
+                        {
+                            photo.WebPath.Add(img.AbsoluteUri);
+                        }
+                        else
+                        {
+                            MessageBox.Show("error image:" + pp1);
+                        }
+                    }
+                    
+                }
+
+                items.Add(photo);
+            }
+
+            return items;
+        }//eof
+		
+		/// <summary>
+		/// Returns 1 in every case, so the caller cannot tell success from failure. When filepath
+		/// is null, the response is fetched and then discarded.
+		/// </summary>
+		public int SaveRSS (string url, string filepath){
+			int retVal = 1;
+			
+			// download the channel file
+			try{
+				req = (HttpWebRequest) HttpWebRequest.Create (url);
+				req.Timeout = 30000;
+				req.KeepAlive = false;
+				req.Referer = url;
+				res = (HttpWebResponse) req.GetResponse ();
+			}catch (Exception){
+				if (req != null) {
+					req.Abort ();
+				}
+				return retVal;
+			}
+
+			if (filepath != null) {
+				// Copies in 256-byte chunks. The file is created only when at least one byte
+				// arrives, so an empty response leaves no file.
+				int bufSize = 0x100;
+				byte[] buf = new byte[bufSize];
+				int read = 0;
+
+				FileStream nfs = null;
+				BinaryWriter bw = null;
+				
+				BinaryReader br = new BinaryReader (res.GetResponseStream ());
+				read = br.Read (buf, 0, bufSize);
+
+				if (read > 0){
+					try{
+						nfs = new FileStream (filepath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
+					}catch (Exception){
+						return retVal;
+					}
+					bw = new BinaryWriter (nfs);
+	
+					while (read > 0) {
+						bw.Write (buf, 0, read);
+						read = br.Read (buf, 0, bufSize);
+					}
+					bw.Close ();
+					nfs.Close ();
+				}
+				
+				
+				br.Close ();
+				
+			}
+			return retVal;
+		}//eof
+	}//eof
+}//eof
