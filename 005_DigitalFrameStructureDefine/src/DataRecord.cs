@@ -134,20 +134,23 @@ namespace DigitalFrame.StructureDefine
     {
         MYALBUM = 0,
         GENERALACCOUNT = 1,
-        ALBUMCLASS = 2
+        ALBUMCLASS = 2,
+        HIERARCHY = 3
     }
     public enum ALBUMCLASS
     {
         HOT = 0,
         RECOMMEND = 1,
         PUBLISH = 2,
-        SEARCH = 3
+        SEARCH = 3,
+        Basic = 4
     }
     public enum PLAYSTYLE
     {
         RANDOM = 0,
         SEQUENCE = 1,
-        LATEST = 2
+        LATEST = 2,
+        PLAY_BROWSE = 3
     }
     /// <summary>
     /// Each member names one of the enums in this file, numbered 0 to 3.

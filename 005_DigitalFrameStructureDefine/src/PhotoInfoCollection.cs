@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 
-using System.Windows;
-using System.Windows.Threading;
 
 namespace DigitalFrame.StructureDefine
 {

@@ -2,8 +2,6 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using System.Web;
-using System.Xml.XPath;
 
 namespace DigitalFrame.XMLModule
 {

@@ -1,8 +1,6 @@
 using System;
-using RSS.Structure;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Xml;
 using System.Windows.Forms;
 using System.Text;

@@ -1,8 +1,6 @@
 using System;
-using System.Text;
 using System.IO;
 using System.Net;
-using DORMETRO.UtilityLibrary;
 using DORMETRO.UtilityLibrary.InstantPictureWeb;
 
 namespace DORMETRO.UtilityLibrary.InstantPictureWeb

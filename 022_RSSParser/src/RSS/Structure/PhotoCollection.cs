@@ -1,6 +1,4 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using RSS.Structure;
 
 namespace RSS.Structure
