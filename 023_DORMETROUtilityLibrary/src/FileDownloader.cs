@@ -125,7 +125,7 @@ namespace DORMETRO.UtilityLibrary
             if (closeInputStream)
             {
 
-                if (RemoteURL.IsLoopback)
+                if (RemoteURL.IsFile)
                 {
                     // Local File
                     BufferSize = 16384;
