@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using DigitalFrame.SettingModule;
+using SettingModule;
 using DigitalFrame.StructureDefine;
 using System.Web;
 using System.Text.RegularExpressions;
@@ -145,7 +145,7 @@ namespace DigitalFrame.SettingManager
 
             //add MonacoID
             string renguid = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\My Application", "MonacoID", "null");
-            if (renguid == null || renguid == String.Empty)
+            if (renguid == null || renguid == String.Empty || renguid == "null")
             {
                 renguid = Guid.NewGuid().ToString();
                 Registry.SetValue(@"HKEY_LOCAL_MACHINE\Software\My Application", "MonacoID", renguid);
@@ -248,8 +248,8 @@ namespace DigitalFrame.SettingManager
 
 
             general.Interval = generalsetting.ChannelInterval;
-            general.Info = generalsetting.DisplayChannelInfo;
-            general.Display = generalsetting.DisplayPhotoInfo;
+            general.Display = generalsetting.DisplayChannelInfo;
+            general.Info = generalsetting.DisplayPhotoInfo;
 
             if (generalsetting.AutoRotate != null)
                 general.AutoRotate = generalsetting.AutoRotate;
@@ -353,6 +353,7 @@ namespace DigitalFrame.SettingManager
             ch.DownloadLimit = channel.DownloadLimit;
             ch.IsDelete = (int)ConvertBoolean(true, channel.IsDelete);
             ch.ModeNumber = channel.ModeNumber;
+            ch.CurrentAlbum = channel.CurrentAlbum;
 
             foreach (string acc in channel.AlbumAccount)
             {
@@ -446,6 +447,7 @@ namespace DigitalFrame.SettingManager
                 ch.DownloadLimit = channel.DownloadLimit;
                 ch.IsDelete = (int)ConvertBoolean(true, channel.IsDelete);
                 ch.ModeNumber = channel.ModeNumber;
+                ch.CurrentAlbum = channel.CurrentAlbum;
 
                 foreach (string acc in channel.AlbumAccount)
                 {
@@ -543,6 +545,7 @@ namespace DigitalFrame.SettingManager
             ch.DownloadLimit = channel.DownloadLimit;
             ch.IsDelete = (int)ConvertBoolean(true, channel.IsDelete);
             ch.ModeNumber = channel.ModeNumber;
+            ch.CurrentAlbum = channel.CurrentAlbum;
             
 
             foreach (string acc in channel.AlbumAccount)
@@ -637,6 +640,7 @@ namespace DigitalFrame.SettingManager
                 ch.DownloadLimit = channel.DownloadLimit;
                 ch.IsDelete = (int)ConvertBoolean(true, channel.IsDelete);
                 ch.ModeNumber = channel.ModeNumber;
+                ch.CurrentAlbum = channel.CurrentAlbum;
                 
 
                 foreach (string acc in channel.AlbumAccount)
@@ -732,6 +736,7 @@ namespace DigitalFrame.SettingManager
             ch.DownloadLimit = channel.DownloadLimit;
             ch.IsDelete = (int)ConvertBoolean(true, channel.IsDelete);
             ch.ModeNumber = channel.ModeNumber;
+            ch.CurrentAlbum = channel.CurrentAlbum;
 
 
             foreach (string acc in channel.AlbumAccount)
@@ -966,7 +971,7 @@ namespace DigitalFrame.SettingManager
             channel.Keyword = achannel.Keyword;
             channel.Name = achannel.Name;
             channel.PlayStyle = (PLAYSTYLE)ConvertType(ENUM.PLAYSTYLE, achannel.PlayStyle);
-            channel.Resource = (PhotoResource)ConvertType(ENUM.RESOURCE, achannel.Resource);
+            channel.Resource = (PhotoResource)ConvertType(ENUM.PhotoResource, achannel.Resource);
             channel.Source = achannel.Source;
             channel.Status = (bool)ConvertBoolean(false, achannel.InUse);
             channel.PlayAll = (bool)ConvertBoolean(false, achannel.PlayAll);
@@ -1020,7 +1025,7 @@ namespace DigitalFrame.SettingManager
             channel.OrgId = achannel.Id;
             channel.Name = achannel.Name;
             channel.PlayStyle = (PLAYSTYLE)ConvertType(ENUM.PLAYSTYLE, achannel.PlayStyle);
-            channel.Resource = (PhotoResource)ConvertType(ENUM.RESOURCE, achannel.Resource);
+            channel.Resource = (PhotoResource)ConvertType(ENUM.PhotoResource, achannel.Resource);
             channel.Source = achannel.Source;
             channel.Status = (bool)ConvertBoolean(false, achannel.InUse);
             channel.PluginGUID = achannel.PluginGUID;
@@ -1056,7 +1061,7 @@ namespace DigitalFrame.SettingManager
             channel.OrgId = ch.Id;
             channel.Name = ch.Name;
             channel.PlayStyle = (PLAYSTYLE)ConvertType(ENUM.PLAYSTYLE, ch.PlayStyle);
-            channel.Resource = (PhotoResource)ConvertType(ENUM.RESOURCE, ch.Resource);
+            channel.Resource = (PhotoResource)ConvertType(ENUM.PhotoResource, ch.Resource);
             channel.Source = ch.Source;
             channel.Status = (bool)ConvertBoolean(false, ch.InUse);
             channel.PluginGUID = ch.PluginGUID;
@@ -1694,7 +1699,7 @@ namespace DigitalFrame.SettingManager
 
             switch (type)
             {
-                case ENUM.RESOURCE:
+                case ENUM.PhotoResource:
                     {
                         switch ((string)source)
                         {
@@ -1707,7 +1712,7 @@ namespace DigitalFrame.SettingManager
                             case "ADOBEPHOTOSHOP": { rtnvalue = PhotoResource.ADOBEPHOTOSHOP; break; }
                             case "FACEBOOK": { rtnvalue = PhotoResource.FACEBOOK; break; }
                             case "PHOTOBUCKET": { rtnvalue = PhotoResource.PHOTOBUCKET; break; }
-                            default: { rtnvalue = PhotoResource.DEFAULT; break; }
+                            default: { rtnvalue = source is string && Enum.IsDefined(typeof(PhotoResource), source) ? Enum.Parse(typeof(PhotoResource), (string)source) : PhotoResource.HD; break; }
                         }
 
                         break;
@@ -1720,7 +1725,7 @@ namespace DigitalFrame.SettingManager
                             case "MYALBUM": { rtnvalue = ALBUMMODE.MYALBUM; break; }
                             case "GENERALACCOUNT": { rtnvalue = ALBUMMODE.GENERALACCOUNT; break; }
                             case "ALBUMCLASS": { rtnvalue = ALBUMMODE.ALBUMCLASS; break; }
-                            default: { rtnvalue = ALBUMMODE.ALBUMCLASS; break; }
+                            default: { rtnvalue = source is string && Enum.IsDefined(typeof(ALBUMMODE), source) ? Enum.Parse(typeof(ALBUMMODE), (string)source) : ALBUMMODE.ALBUMCLASS; break; }
 
                         }
                         break;
@@ -1733,7 +1738,7 @@ namespace DigitalFrame.SettingManager
                             case "PUBLISH": { rtnvalue = ALBUMCLASS.PUBLISH; break; }
                             case "RECOMMEND": { rtnvalue = ALBUMCLASS.RECOMMEND; break; }
                             case "SEARCH": { rtnvalue = ALBUMCLASS.SEARCH; break; }
-                            default: { rtnvalue = ALBUMCLASS.SEARCH; break; }
+                            default: { rtnvalue = source is string && Enum.IsDefined(typeof(ALBUMCLASS), source) ? Enum.Parse(typeof(ALBUMCLASS), (string)source) : ALBUMCLASS.SEARCH; break; }
 
                         }
                         break;
@@ -1745,7 +1750,7 @@ namespace DigitalFrame.SettingManager
                             case "RANDOM": { rtnvalue = PLAYSTYLE.RANDOM; break; }
                             case "SEQUENCE": { rtnvalue = PLAYSTYLE.SEQUENCE; break; }
                             case "LATEST": { rtnvalue = PLAYSTYLE.LATEST; break; }
-                            default: { rtnvalue = PLAYSTYLE.SEQUENCE; break; }
+                            default: { rtnvalue = source is string && Enum.IsDefined(typeof(PLAYSTYLE), source) ? Enum.Parse(typeof(PLAYSTYLE), (string)source) : PLAYSTYLE.SEQUENCE; break; }
 
                         }
                         break;
@@ -2227,7 +2232,7 @@ namespace DigitalFrame.SettingManager
             {
                 channel.AlbumUnChecked.Add(albumid);
             }
-            rtnValue=this.SetChannelInfo(channel);
+            rtnValue=this.ModifyChannelInfo(channel);
 
             return rtnValue;
         }
