@@ -135,7 +135,9 @@ namespace DigitalFrame.StructureDefine
         MYALBUM = 0,
         GENERALACCOUNT = 1,
         ALBUMCLASS = 2,
-        HIERARCHY = 3
+        HIERARCHY = 3,
+        ALLPHOTO = 4,
+        NULL = 5
     }
     public enum ALBUMCLASS
     {
@@ -143,14 +145,17 @@ namespace DigitalFrame.StructureDefine
         RECOMMEND = 1,
         PUBLISH = 2,
         SEARCH = 3,
-        Basic = 4
+        Basic = 4,
+        SIMPLEPHOTOSTREAMING = 5,
+        NULL = 6
     }
     public enum PLAYSTYLE
     {
         RANDOM = 0,
         SEQUENCE = 1,
         LATEST = 2,
-        PLAY_BROWSE = 3
+        PLAY_BROWSE = 3,
+        FIXED = 4
     }
     /// <summary>
     /// Each member names one of the enums in this file, numbered 0 to 3.
