@@ -147,7 +147,8 @@ namespace DigitalFrame.StructureDefine
         SEARCH = 3,
         Basic = 4,
         SIMPLEPHOTOSTREAMING = 5,
-        NULL = 6
+        NULL = 6,
+        CLASS_MY_EVENT = 7
     }
     public enum PLAYSTYLE
     {
