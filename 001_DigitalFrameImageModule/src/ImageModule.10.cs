@@ -1,4 +1,3 @@
-using DigitalFrame.TextHelper;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

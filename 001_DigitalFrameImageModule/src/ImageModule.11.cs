@@ -323,7 +323,7 @@ namespace DigitalFrame.ImageModule {
 			TextBlock tb1 = new TextBlock();
 			tb1.TextWrapping = TextWrapping.Wrap;
 			tb1.Margin = ImageMarginSetting;
-			tb1.FontSize = this.StepAngle;
+			tb1.FontSize = 30;
 			tb1.Foreground = Brushes.AntiqueWhite;
 			tb1.VerticalAlignment = VerticalAlignment.Center;
 			tb1.Inlines.Add(new Italic(new Bold(new Run("12345上山打老虎 老虎打不到 打到小松鼠 松鼠有幾隻 讓我數一數 數來又數去TextBlock"))));
@@ -524,7 +524,7 @@ namespace DigitalFrame.ImageModule {
             TextBlock tb1 = new TextBlock();
 			tb1.TextWrapping = TextWrapping.Wrap;
 			tb1.Margin = ImageMarginSetting;
-			tb1.FontSize = this.StepAngle;
+			tb1.FontSize = 30;
 			tb1.Foreground = Brushes.AntiqueWhite;
 			tb1.VerticalAlignment = VerticalAlignment.Center;
 			tb1.Inlines.Add(new Italic(new Bold(new Run("12345上山打老虎 老虎打不到 打到小松鼠 松鼠有幾隻 讓我數一數 數來又數去TextBlock"))));
@@ -534,7 +534,7 @@ namespace DigitalFrame.ImageModule {
 			TextBlock tb2 = new TextBlock();
 			tb2.TextWrapping = TextWrapping.Wrap;
 			tb2.Margin = ImageMarginSetting;
-			tb2.FontSize = this.StepAngle;
+			tb2.FontSize = 30;
 			tb2.Foreground = Brushes.Gray;
 			tb2.VerticalAlignment = VerticalAlignment.Center; 
 			tb2.Inlines.Add(new Italic(new Bold(new Run("12345上山打老虎 老虎打不到 打到小松鼠 松鼠有幾隻"))));
@@ -544,7 +544,7 @@ namespace DigitalFrame.ImageModule {
 			TextBlock tb3 = new TextBlock();
 			tb3.TextWrapping = TextWrapping.Wrap;
 			tb3.Margin = ImageMarginSetting;
-			tb3.FontSize = this.StepAngle;
+			tb3.FontSize = 30;
 			tb3.Foreground = Brushes.Gray;
 			tb3.VerticalAlignment = VerticalAlignment.Center;
 			tb3.Inlines.Add(new Italic(new Bold(new Run("1234567891012345abcdefghijASDASDASDASDASD "))));

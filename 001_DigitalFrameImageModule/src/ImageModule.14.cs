@@ -413,68 +413,68 @@ namespace DigitalFrame.ImageModule
             switch (TransitionEffect)
             {
                 case TransitionEffect.BARN:
-                    effect = this.BeginBarn;
+                    effect = BeginBarn;
                     break;
                 case TransitionEffect.CHESSBOARD:
-                    effect = this.BeginChessboardEnlarge;
+                    effect = BeginChessboardEnlarge;
                     break;
                 case TransitionEffect.EXTENSION:
-                    effect = this.BeginExtension;
+                    effect = BeginExtension;
                     break;
                 case TransitionEffect.FADEIN:
-                    effect = this.BeginFADEIN;
+                    effect = BeginFADEIN;
                     break;
                 case TransitionEffect.FLUSH_HORIZONTALLY:
-                    effect = this.BeginFlushHorizontally;
+                    effect = BeginFlushHorizontally;
                     break;
                 case TransitionEffect.FLUSH_RADALLY:
-                    effect = this.BeginFlushRadially;
+                    effect = BeginFlushRadially;
                     break;
                 case TransitionEffect.MOVEIN:
-                    effect = this.BeginMOVEIN;
+                    effect = BeginMOVEIN;
                     break;
                 case TransitionEffect.RADIATION:
-                    effect = this.BeginRadiation;
+                    effect = BeginRadiation;
                     break;
                 case TransitionEffect.SHUTTERS:
-                    effect = this.BeginShutters;
+                    effect = BeginShutters;
                     break;
                 case TransitionEffect.ZOOMOUT:
-                    effect = this.BeginZoomOut;
+                    effect = BeginZoomOut;
                     break;
                 // 新动画效果  flip
                 case TransitionEffect.FLIP:
-                    effect = this.BeginFlip;
+                    effect = BeginFlip;
                     break;
                 case TransitionEffect.FLIPTILES:
-                    effect = this.BeginFlipTiles;
+                    effect = BeginFlipTiles;
                     break;
                 case TransitionEffect.CUBE:
                     switch (rnd.Next(0, 4))
                     {
                         case 0:
-                            effect = this.BeginCubeHorizontallyCounterClock;
+                            effect = BeginCubeHorizontallyCounterClock;
                             break;
                         case 1:
-                            effect = this.BeginCubeHorizontallyClock;
+                            effect = BeginCubeHorizontallyClock;
                             break;
                         case 2:
-                            effect = this.BeginCubeVerticallyCounterClock;
+                            effect = BeginCubeVerticallyCounterClock;
                             break;
                         default:
-                            effect = this.BeginCubeVerticallyClock;
+                            effect = BeginCubeVerticallyClock;
                             break;
                     }
                     break;
                 case TransitionEffect.CUBETILES:
-                    effect = this.BeginCubes;
+                    effect = BeginCubes;
                     break;
                 case TransitionEffect.ROCHADE:
-                    effect = this.BeginRochade;
+                    effect = BeginRochade;
                     break;
                 // Unlisted effects fall back to no effect.
                 default:
-                    effect = this.BeginNoEffect;
+                    effect = BeginNoEffect;
                     break;
             }
             if (DisplayMode == LayoutStyle.Mode4)

@@ -97,40 +97,40 @@ namespace DigitalFrame.ImageModule
             switch (TransitionEffect2)
             {
                 case TransitionEffect.BARN:
-                    effectDelegate = this.BeginBarn;
+                    effectDelegate = BeginBarn;
                     break;
                 case TransitionEffect.CHESSBOARD:
-                    effectDelegate = this.BeginChessboardEnlarge;
+                    effectDelegate = BeginChessboardEnlarge;
                     break;
                 case TransitionEffect.EXTENSION:
-                    effectDelegate = this.BeginExtension;
+                    effectDelegate = BeginExtension;
                     break;
                 case TransitionEffect.FADEIN:
-                    effectDelegate = this.BeginFADEIN;
+                    effectDelegate = BeginFADEIN;
                     break;
                 case TransitionEffect.FLUSH_HORIZONTALLY:
-                    effectDelegate = this.BeginFlushHorizontally;
+                    effectDelegate = BeginFlushHorizontally;
                     break;
                 case TransitionEffect.FLUSH_RADALLY:
-                    effectDelegate = this.BeginFlushRadially;
+                    effectDelegate = BeginFlushRadially;
                     break;
                 case TransitionEffect.MOVEIN:
-                    effectDelegate = this.BeginMOVEIN;
+                    effectDelegate = BeginMOVEIN;
                     break;
                 case TransitionEffect.RADIATION:
-                    effectDelegate = this.BeginRadiation;
+                    effectDelegate = BeginRadiation;
                     break;
                 case TransitionEffect.SHUTTERS:
-                    effectDelegate = this.BeginShutters;
+                    effectDelegate = BeginShutters;
                     break;
                 case TransitionEffect.ZOOMOUT:
-                    effectDelegate = this.BeginZoomOut;
+                    effectDelegate = BeginZoomOut;
                     break;
                 case TransitionEffect.FLIP:
-                    effectDelegate = this.BeginFlip;
+                    effectDelegate = BeginFlip;
                     break;
                 case TransitionEffect.FLIPTILES:
-                    effectDelegate = this.BeginFlipTiles;
+                    effectDelegate = BeginFlipTiles;
                     break;
                 case TransitionEffect.CUBE:
                     // Each CUBE transition picks one of four directions at random. rnd.Next(0, 4)
@@ -138,27 +138,27 @@ namespace DigitalFrame.ImageModule
                     switch (rnd.Next(0, 4))
                     {
                         case 0:
-                            effectDelegate = this.BeginCubeHorizontallyCounterClock;
+                            effectDelegate = BeginCubeHorizontallyCounterClock;
                             break;
                         case 1:
-                            effectDelegate = this.BeginCubeHorizontallyClock;
+                            effectDelegate = BeginCubeHorizontallyClock;
                             break;
                         case 2:
-                            effectDelegate = this.BeginCubeVerticallyCounterClock;
+                            effectDelegate = BeginCubeVerticallyCounterClock;
                             break;
                         default:
-                            effectDelegate = this.BeginCubeVerticallyClock;
+                            effectDelegate = BeginCubeVerticallyClock;
                             break;
                     }
                     break;
                 case TransitionEffect.CUBETILES:
-                    effectDelegate = this.BeginCubes;
+                    effectDelegate = BeginCubes;
                     break;
                 case TransitionEffect.ROCHADE:
-                    effectDelegate = this.BeginRochade;
+                    effectDelegate = BeginRochade;
                     break;
                 default:
-                    effectDelegate = this.BeginNoEffect;
+                    effectDelegate = BeginNoEffect;
                     break;
             }
             // Every effect gets the container, both images and the controller dictionary, so
@@ -412,16 +412,16 @@ namespace DigitalFrame.ImageModule
                 switch (DescriptionEffect)
                 {
                     case TextTransitionEffect.SCROLL:
-                        textEffectDelegate = this.ScrollText;
+                        textEffectDelegate = ScrollText;
                         break;
                     case TextTransitionEffect.FADEIN:
-                        textEffectDelegate = this.FadeText;
+                        textEffectDelegate = FadeText;
                         break;
                     case TextTransitionEffect.MARQUEE:
-                        textEffectDelegate = this.MarqueeText;
+                        textEffectDelegate = MarqueeText;
                         break;
                     default:
-                        textEffectDelegate = this.NoEffectText;
+                        textEffectDelegate = NoEffectText;
                         break;
                 }
 
@@ -593,16 +593,16 @@ namespace DigitalFrame.ImageModule
                 switch (EXIFTimeEffect)
                 {
                     case TextTransitionEffect.SCROLL:
-                        textEffectDelegate = this.ScrollText;
+                        textEffectDelegate = ScrollText;
                         break;
                     case TextTransitionEffect.FADEIN:
-                        textEffectDelegate = this.FadeText;
+                        textEffectDelegate = FadeText;
                         break;
                     case TextTransitionEffect.MARQUEE:
-                        textEffectDelegate = this.MarqueeText;
+                        textEffectDelegate = MarqueeText;
                         break;
                     default:
-                        textEffectDelegate = this.NoEffectText;
+                        textEffectDelegate = NoEffectText;
                         break;
                 }
                 Label label = new Label();
@@ -728,16 +728,16 @@ namespace DigitalFrame.ImageModule
                 switch (ChannelNameEffect)
                 {
                     case TextTransitionEffect.SCROLL:
-                        textEffectDelegate = this.ScrollText;
+                        textEffectDelegate = ScrollText;
                         break;
                     case TextTransitionEffect.FADEIN:
-                        textEffectDelegate = this.FadeText;
+                        textEffectDelegate = FadeText;
                         break;
                     case TextTransitionEffect.MARQUEE:
-                        textEffectDelegate = this.MarqueeText;
+                        textEffectDelegate = MarqueeText;
                         break;
                     default:
-                        textEffectDelegate = this.NoEffectText;
+                        textEffectDelegate = NoEffectText;
                         break;
                 }
                 Label label = new Label();

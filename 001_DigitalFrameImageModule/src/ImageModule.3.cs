@@ -1,4 +1,3 @@
-using LoggerModule;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -371,19 +371,19 @@ namespace DigitalFrame.ImageModule {
 				switch (PhotoIndicatorEffect)
 				{
 					case TextTransitionEffect.SCROLL:
-						textEffect = this.ScrollText;
+						textEffect = ScrollText;
 						break;
 
 					case TextTransitionEffect.FADEIN:
-						textEffect = this.FadeText;
+						textEffect = FadeText;
 						break;
 
 					case TextTransitionEffect.MARQUEE:
-						textEffect = this.MarqueeText;
+						textEffect = MarqueeText;
 						break;
 
 					default:
-						textEffect = this.NoEffectText;
+						textEffect = NoEffectText;
 						break;
 				}
 
@@ -497,19 +497,19 @@ namespace DigitalFrame.ImageModule {
 				switch (ResourceEffect)
 				{
 					case TextTransitionEffect.SCROLL:
-						textEffect = this.ScrollText;
+						textEffect = ScrollText;
 						break;
 
 					case TextTransitionEffect.FADEIN:
-						textEffect = this.FadeText;
+						textEffect = FadeText;
 						break;
 
 					case TextTransitionEffect.MARQUEE:
-						textEffect = this.MarqueeText;
+						textEffect = MarqueeText;
 						break;
 
 					default:
-						textEffect = this.NoEffectText;
+						textEffect = NoEffectText;
 						break;
 				}
 

@@ -71,7 +71,7 @@ namespace DigitalFrame.ImageModule
             // rotate the outgoing picture a second time.
             this._rotationAngle3 = Rotation.Rotate0;
             //prepare the bitmaps, double check
-            var currentImage = new System.Windows.Controls.Image { Source = ScaleBitmap(_originalBitmap3, this.OutputSize2, this.BgBrush3) };
+            var currentImage = new System.Windows.Controls.Image { Source = ScaleBitmap(_originalBitmap3, this.OutputSize3, this.BgBrush3) };
             currentImage.RenderTransform = new TransformGroup();
             
             try
@@ -222,9 +222,7 @@ namespace DigitalFrame.ImageModule
                         temp = new TransformedBitmap(_originalBitmap3, new RotateTransform(0, .5, .5));
                         break;
                 }
-                // This path scales to _ImageContainer.RenderSize and uses BgBrush, while the
-                // animated path uses _ImageContainer3 and BgBrush3.
-                rotatedImage = new System.Windows.Controls.Image {Source = ScaleBitmap(temp, this._ImageContainer.RenderSize, this.BgBrush)};
+                rotatedImage = new System.Windows.Controls.Image {Source = ScaleBitmap(temp, this._ImageContainer3.RenderSize, this.BgBrush3)};
                 rotatedImage.RenderTransform = new TransformGroup();
                 this._ImageContainer3.Children.Clear();
                 this._ImageContainer3.Children.Add(rotatedImage);
