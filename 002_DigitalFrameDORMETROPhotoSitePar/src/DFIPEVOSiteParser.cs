@@ -3,6 +3,7 @@ using DigitalFrame.StructureDefine;
 using System.Net;
 using System.IO;
 using DORMETRO.UtilityLibrary.InstantPictureWeb;
+using PhotoInfo = DigitalFrame.StructureDefine.PhotoInfo;
 
 namespace DigitalFrame.DORMETRO.PhotoSiteParser
 {

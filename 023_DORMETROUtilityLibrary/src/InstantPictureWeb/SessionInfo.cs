@@ -5,8 +5,8 @@ namespace DORMETRO.UtilityLibrary.InstantPictureWeb
 {
     public class SessionInfo
     {
-        private readonly String loginUrl = SessionInfo.ServerIP + "_rest?action=user.login";
-        private readonly String verifyUrl = SessionInfo.ServerIP + "_rest?action=session.verify";
+        private String loginUrl { get { return SessionInfo.ServerIP + "_rest?action=user.login"; } }
+        private String verifyUrl { get { return SessionInfo.ServerIP + "_rest?action=session.verify"; } }
 
         private String uid = String.Empty;
         private String password = String.Empty;
@@ -15,7 +15,8 @@ namespace DORMETRO.UtilityLibrary.InstantPictureWeb
         private static SessionInfo staticSessionInstance;
         private FileDownloader xmlDownloader;
 
-        public const String ServerIP = "http://192.168.7.11/";
+        // The server address: appSettings "InstantPictureWebServer", else the office server.
+        public static String ServerIP = System.Configuration.ConfigurationManager.AppSettings["InstantPictureWebServer"] ?? "http://192.168.7.11/";
 
         public bool Login()
         {
