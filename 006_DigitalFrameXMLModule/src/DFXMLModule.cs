@@ -64,8 +64,8 @@ namespace DigitalFrame.XMLModule
         /// </summary>
         public string PropertyName = "";
         /// <summary>
-        /// The album, channel, playlist and photo readers replace this before parsing. The card,
-        /// general and device readers overwrite it only when parsing succeeds.
+        /// Every reader replaces this before parsing, so a message that does not parse leaves it
+        /// empty.
         /// </summary>
         public XMLContent XMLContent = new XMLContent();
         /// <summary>
@@ -476,13 +476,13 @@ namespace DigitalFrame.XMLModule
                 }
                 else if ((i == 3))
                 {
-                    if (((this.CardInfo.cardusedsize == null) || (this.CardInfo.cardusedsize == string.Empty)))
+                    if (((this.CardInfo.cardfreesize == null) || (this.CardInfo.cardfreesize == string.Empty)))
                     {
                         continue;
                     }
                     element7 = document.CreateElement("Attribute");
-                    element7.SetAttribute("name", "CardUsedSize");
-                    element7.SetAttribute("value", this.CardInfo.cardusedsize);
+                    element7.SetAttribute("name", "CardTotalFree");
+                    element7.SetAttribute("value", this.CardInfo.cardfreesize);
                 }
                 else if ((i == 4))
                 {
@@ -578,12 +578,12 @@ namespace DigitalFrame.XMLModule
         }
 
         /// <summary>
-        /// Loads the card message into XMLContent without resetting it first and without checking
-        /// for empty text. An empty or invalid message makes Deserialize throw; the error is
-        /// swallowed, and XMLContent keeps whatever the previous read left in it.
+        /// Loads the card message into XMLContent, which is reset first. An empty or invalid
+        /// message makes Deserialize throw; the error is swallowed, and XMLContent stays empty.
         /// </summary>
         private void _ReadCardXML()
         {
+            this.XMLContent = new XMLContent();
             XmlSerializer serializer = new XmlSerializer(typeof(XMLContent));
             string text = string.Empty;
             try
@@ -739,10 +739,9 @@ namespace DigitalFrame.XMLModule
         }
 
         /// <summary>
-        /// Removes every numeric character reference from an element's serialized inner XML, then
-        /// HTML-encodes what is left only if encoding changes it. Worked example: "a&amp;#x1;b"
-        /// loses "&amp;#x1;" and becomes "ab", which has nothing to encode, so "ab" is returned.
-        /// Callers reach this only when the text holds "&amp;#".
+        /// Removes every numeric character reference from an element's serialized inner XML. The
+        /// rest is already escaped, so it is returned as it stands. Worked example: "a&amp;#x1;b"
+        /// loses "&amp;#x1;" and becomes "ab". Callers reach this only when the text holds "&amp;#".
         /// </summary>
         private string ParseXMLIlleageChar(string xmltext)
         {
@@ -760,15 +759,6 @@ namespace DigitalFrame.XMLModule
                 xmltext = xmltext.Replace(match.Groups[1].Value, "");
             }
 
-            string str = xmltext;
-            string str2 = HttpUtility.HtmlEncode(str);
-            // HtmlEncode returns a string of a different length exactly when it escaped something,
-            // so the length test decides which form is returned. Worked example: "x<y" (3
-            // characters) encodes to "x&lt;y" (6 characters), so the encoded form is returned.
-            if ((str.Length != str2.Length))
-            {
-                return str2;
-            }
             return xmltext;
         }
 
@@ -1636,6 +1626,19 @@ namespace DigitalFrame.XMLModule
                 document.DocumentElement.AppendChild(element3);
                 if (!this.IsSET)
                 {
+                    // A GET carries only the ids it asks about, under the names the GET reader uses.
+                    string[,] ids = { { "Card", this.GeneralInfo.cardid }, { "Category", this.GeneralInfo.playlistid }, { "Channel", this.GeneralInfo.channelid }, { "Album", this.GeneralInfo.albumid } };
+                    for (int j = 0; j < 4; j++)
+                    {
+                        if (((ids[j, 1] == null) || (ids[j, 1] == string.Empty)))
+                        {
+                            continue;
+                        }
+                        XmlElement element7 = document.CreateElement("Attribute");
+                        element7.SetAttribute("name", ids[j, 0]);
+                        element7.SetAttribute("value", ids[j, 1]);
+                        element2.AppendChild(element7);
+                    }
                     element3.AppendChild(element2);
                     document.DocumentElement.AppendChild(element3);
                     if (((this.GeneralFileName != null) && (this.GeneralFileName != string.Empty)))
@@ -1920,12 +1923,12 @@ namespace DigitalFrame.XMLModule
         }
 
         /// <summary>
-        /// Loads the general message into XMLContent without resetting it first and without
-        /// checking for empty text. An empty or invalid message makes Deserialize throw; the error
-        /// is swallowed, and XMLContent keeps the previous read's content.
+        /// Loads the general message into XMLContent, which is reset first. An empty or invalid
+        /// message makes Deserialize throw; the error is swallowed, and XMLContent stays empty.
         /// </summary>
         private void _ReadGeneralXML()
         {
+            this.XMLContent = new XMLContent();
             XmlSerializer serializer = new XmlSerializer(typeof(XMLContent));
             string text = string.Empty;
             try
@@ -2050,7 +2053,7 @@ namespace DigitalFrame.XMLModule
         }
 
         /// <summary>
-        /// For GET commands only the Card, Playlist, Channel and Album attributes are read, into
+        /// For GET commands only the Card, Category, Channel and Album attributes are read, into
         /// the id fields. Anything else is ignored.
         /// </summary>
         private XMLGeneralInfo ParseGETAttributeArray(XMLGeneralInfo[] generalinfo)
@@ -2062,7 +2065,7 @@ namespace DigitalFrame.XMLModule
                 {
                     info.cardid = info2.content;
                 }
-                else if ((info2.name == "Playlist"))
+                else if ((info2.name == "Category"))
                 {
                     info.playlistid = info2.content;
                 }
@@ -2175,12 +2178,12 @@ namespace DigitalFrame.XMLModule
                 list.AddRange(this.XMLContent.Albuminfos);
                 return list;
             }
-            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo.Albuminfos.Length > 0)))
+            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo != null) && (this.XMLContent.response.propertyInfo.Albuminfos.Length > 0)))
             {
                 list.AddRange(this.XMLContent.response.propertyInfo.Albuminfos);
                 return list;
             }
-            if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo.Albuminfos.Length > 0)))
+            if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo != null) && (this.XMLContent.command.propertyInfo.Albuminfos.Length > 0)))
             {
                 list.AddRange(this.XMLContent.command.propertyInfo.Albuminfos);
             }
@@ -2209,12 +2212,12 @@ namespace DigitalFrame.XMLModule
                 list.AddRange(this.XMLContent.Photoinfos);
                 return list;
             }
-            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo.Photoinfos.Length > 0)))
+            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo != null) && (this.XMLContent.response.propertyInfo.Photoinfos.Length > 0)))
             {
                 list.AddRange(this.XMLContent.response.propertyInfo.Photoinfos);
                 return list;
             }
-            if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo.Photoinfos.Length > 0)))
+            if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo != null) && (this.XMLContent.command.propertyInfo.Photoinfos.Length > 0)))
             {
                 list.AddRange(this.XMLContent.command.propertyInfo.Photoinfos);
             }
@@ -2257,11 +2260,11 @@ namespace DigitalFrame.XMLModule
         /// </summary>
         public string GetPropertyName()
         {
-            if ((this.XMLContent.response != null))
+            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo != null)))
             {
                 return this.XMLContent.response.propertyInfo.propertyname;
             }
-            if ((this.XMLContent.command != null))
+            if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo != null)))
             {
                 return this.XMLContent.command.propertyInfo.propertyname;
             }
@@ -2310,7 +2313,7 @@ namespace DigitalFrame.XMLModule
 
         public string GetCommandPropertyName()
         {
-            if ((this.XMLContent.command != null))
+            if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo != null)))
             {
                 return this.XMLContent.command.propertyInfo.propertyname;
             }
@@ -2437,11 +2440,11 @@ namespace DigitalFrame.XMLModule
         {
             XMLGeneralInfo info = new XMLGeneralInfo();
             this._ReadGeneralXML();
-            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo.Attribute.Length > 0)))
+            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo != null) && (this.XMLContent.response.propertyInfo.Attribute.Length > 0)))
             {
                 info = this.ParseAttributeArray(this.XMLContent.response.propertyInfo.Attribute);
             }
-            else if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo.Attribute.Length > 0)))
+            else if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo != null) && (this.XMLContent.command.propertyInfo.Attribute.Length > 0)))
             {
                 if ((this.XMLContent.command.cmdtype == "SET"))
                 {
@@ -2468,11 +2471,11 @@ namespace DigitalFrame.XMLModule
         {
             XMLDeviceInfo info = new XMLDeviceInfo();
             this._ReadDeviceXML();
-            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo.Attribute.Length > 0)))
+            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo != null) && (this.XMLContent.response.propertyInfo.Attribute.Length > 0)))
             {
                 info = this.ParseDeviceAttributeArray(this.XMLContent.response.propertyInfo.Attribute);
             }
-            else if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo.Attribute.Length > 0)))
+            else if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo != null) && (this.XMLContent.command.propertyInfo.Attribute.Length > 0)))
             {
                 if ((this.XMLContent.command.cmdtype == "SET"))
                 {
@@ -2499,11 +2502,11 @@ namespace DigitalFrame.XMLModule
         {
             XMLCardInfo info = new XMLCardInfo();
             this._ReadCardXML();
-            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo.Attribute.Length > 0)))
+            if (((this.XMLContent.response != null) && (this.XMLContent.response.propertyInfo != null) && (this.XMLContent.response.propertyInfo.Attribute.Length > 0)))
             {
                 info = this.ParseCardAttributeArray(this.XMLContent.response.propertyInfo.Attribute);
             }
-            else if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo.Attribute.Length > 0)))
+            else if (((this.XMLContent.command != null) && (this.XMLContent.command.propertyInfo != null) && (this.XMLContent.command.propertyInfo.Attribute.Length > 0)))
             {
                 if ((this.XMLContent.command.cmdtype == "SET"))
                 {
@@ -2787,12 +2790,12 @@ namespace DigitalFrame.XMLModule
         }
 
         /// <summary>
-        /// Loads the device message into XMLContent without resetting it first and without checking
-        /// for empty text. An empty or invalid message makes Deserialize throw; the error is
-        /// swallowed, and XMLContent keeps the previous read's content.
+        /// Loads the device message into XMLContent, which is reset first. An empty or invalid
+        /// message makes Deserialize throw; the error is swallowed, and XMLContent stays empty.
         /// </summary>
         private void _ReadDeviceXML()
         {
+            this.XMLContent = new XMLContent();
             XmlSerializer serializer = new XmlSerializer(typeof(XMLContent));
             string text = string.Empty;
             try

@@ -338,7 +338,7 @@ namespace DigitalFrame.XMLModule
             }
         }
 
-        [System.Xml.Serialization.XmlElementAttribute("Playlist", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [System.Xml.Serialization.XmlElementAttribute("Category", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public XMLPlaylistInfo[] Playlistinfos
         {
             get { return this._playlistinfos; }
@@ -566,7 +566,7 @@ namespace DigitalFrame.XMLModule
         }
 
         /// <summary>
-        /// Lowercase &lt;album&gt;, the same as in Response and Property but not the root. Renaming
+        /// Lowercase &lt;album&gt;, the same as in Response but not Property or the root. Renaming
         /// any one of these changes which incoming elements are read.
         /// </summary>
         [System.Xml.Serialization.XmlElementAttribute("album", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
@@ -651,7 +651,7 @@ namespace DigitalFrame.XMLModule
             }
         }
 
-        [System.Xml.Serialization.XmlElementAttribute("Playlist", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [System.Xml.Serialization.XmlElementAttribute("Category", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public XMLPlaylistInfo[] Playlistinfos
         {
             get { return this._playlistinfos; }
@@ -667,8 +667,8 @@ namespace DigitalFrame.XMLModule
         }
 
         /// <summary>
-        /// &lt;Channel&gt; is capitalised here, while &lt;album&gt; and &lt;photo&gt; below are
-        /// lowercase. Each name must match the incoming element exactly.
+        /// &lt;Channel&gt;, &lt;Category&gt;, &lt;Album&gt; and &lt;Photo&gt; are spelled as the writers emit
+        /// them. Each name must match the incoming element exactly.
         /// </summary>
         [System.Xml.Serialization.XmlElementAttribute("Channel", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public XMLChannelInfo[] Channelinfos
@@ -685,7 +685,7 @@ namespace DigitalFrame.XMLModule
             }
         }
 
-        [System.Xml.Serialization.XmlElementAttribute("album", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [System.Xml.Serialization.XmlElementAttribute("Album", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public XMLAlbumInfo[] Albuminfos
         {
             get { return this._albuminfos; }
@@ -700,7 +700,7 @@ namespace DigitalFrame.XMLModule
             }
         }
 
-        [System.Xml.Serialization.XmlElementAttribute("photo", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [System.Xml.Serialization.XmlElementAttribute("Photo", Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public XMLPhotoInfo[] Photoinfos
         {
             get { return this._photoinfos; }
