@@ -137,7 +137,8 @@ namespace DigitalFrame.StructureDefine
         ALBUMCLASS = 2,
         HIERARCHY = 3,
         ALLPHOTO = 4,
-        NULL = 5
+        NULL = 5,
+        INFORMATION = 6
     }
     public enum ALBUMCLASS
     {
@@ -148,7 +149,8 @@ namespace DigitalFrame.StructureDefine
         Basic = 4,
         SIMPLEPHOTOSTREAMING = 5,
         NULL = 6,
-        CLASS_MY_EVENT = 7
+        CLASS_MY_EVENT = 7,
+        DYNAMIC = 8
     }
     public enum PLAYSTYLE
     {
