@@ -129,9 +129,9 @@ namespace NewsRSSPlugin
             // The edited address goes into ImagePath, then is copied to ChannelURL, so both always
             // hold the same value.
             newch.ImagePath = textWebsite.Text;
-            newch.Resource = PhotoResource.NewsRSS;
+            newch.Resource = PhotoResource.RSS;
             newch.Source = "News RSS";
-            newch.PlayStyle = PLAYSTYLE.SEQUENTIAL;
+            newch.PlayStyle = PLAYSTYLE.SEQUENCE;
             newch.AlbumMode = ALBUMMODE.INFORMATION;
             newch.AlbumClass = ALBUMCLASS.DYNAMIC;
             newch.ChannelURL = newch.ImagePath;

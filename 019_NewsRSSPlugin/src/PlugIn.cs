@@ -835,7 +835,7 @@ namespace NewsRSSPlugin
             // order.
             switch (channel.PlayStyle)
             {
-                case PLAYSTYLE.Playstyle_Random:
+                case PLAYSTYLE.RANDOM:
                     PhotoInfoCollection temp = new PhotoInfoCollection();
                     // The items are copied out first, because photos is cleared and refilled using
                     // the shuffled indices into the copy.
@@ -848,9 +848,9 @@ namespace NewsRSSPlugin
                         photos.Add(temp[seed_temp[i]]);
                     }
                     break;
-                case PLAYSTYLE.Playstyle_Since:
+                case PLAYSTYLE.LATEST:
                     break;
-                case PLAYSTYLE.Playstyle_Sort:
+                case PLAYSTYLE.SEQUENCE:
                     break;
             }
             return iresult;

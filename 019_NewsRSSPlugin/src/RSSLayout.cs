@@ -6,9 +6,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using DigitalFrame.PluginInterface;
 using System.IO;
-using DFStructureDefine;
-using DFGeneralFunction;
-using DFGeneralFunction.ImageProcess;
 
 namespace NewsRSSPlugin
 {

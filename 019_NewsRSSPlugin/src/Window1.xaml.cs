@@ -133,9 +133,9 @@ namespace NewsRSSPlugin
                 newch.Name = textChannelName.Text;
                 // The address shown in the second step becomes both ImagePath and ChannelURL.
                 newch.ImagePath = textWebsite2.Text;
-                newch.Resource = PhotoResource.NewsRSS;
+                newch.Resource = PhotoResource.RSS;
                 newch.Source = "News RSS";
-                newch.PlayStyle = PLAYSTYLE.SEQUENTIAL;
+                newch.PlayStyle = PLAYSTYLE.SEQUENCE;
                 newch.AlbumMode = ALBUMMODE.INFORMATION;
                 newch.AlbumClass = ALBUMCLASS.DYNAMIC;
                 newch.ChannelURL = newch.ImagePath;
