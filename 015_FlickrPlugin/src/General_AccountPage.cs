@@ -119,8 +119,8 @@ namespace FlickrPlugin
             // check account on Flickr
             channel = new ChannelInfo();
             channel.Account = userName;
-            channel.AlbumMode = ALBUMMODE.ALBUM;
-            channel.Resource = PhotoResource.LOCALANDINTERNET;
+            channel.AlbumMode = ALBUMMODE.GENERALACCOUNT;
+            channel.Resource = PhotoResource.Flickr;
             channel.Source = "Flickr";
 
 

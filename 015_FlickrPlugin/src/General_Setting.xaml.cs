@@ -425,7 +425,7 @@ namespace FlickrPlugin
 
                 if (rb_PlayRandom_byAlbum.IsChecked == true)
                 {
-                    newChannel.PlayStyle = PLAYSTYLE.RANDOM_BY_ALBUM;
+                    newChannel.PlayStyle = PLAYSTYLE.RANDOM;
                 }
 
                 // The host receives the changed channel before the window closes.

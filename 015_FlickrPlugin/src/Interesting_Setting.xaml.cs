@@ -90,14 +90,14 @@ namespace FlickrPlugin
                 ChannelInfo cInfo = new ChannelInfo();
 
                 // fill basic info
-                cInfo.Resource = PhotoResource.LOCALANDINTERNET;
+                cInfo.Resource = PhotoResource.Flickr;
                 cInfo.Source = "Flickr";
-                // The channel is an RSS subscription to a fixed address, so no account or album is
+                // The channel is the Interestingness list at a fixed address, so no account or album is
                 // asked for on this path.
-                cInfo.AlbumClass = ALBUMCLASS.RSS;
+                cInfo.AlbumClass = ALBUMCLASS.HOT;
 
-                cInfo.AlbumMode = ALBUMMODE.SUBCRIBE;
-                cInfo.PlayStyle = PLAYSTYLE.SUBSCRIBE;
+                cInfo.AlbumMode = ALBUMMODE.ALBUMCLASS;
+                cInfo.PlayStyle = PLAYSTYLE.SEQUENCE;
                 cInfo.Name = textChannelName.Text;
                 cInfo.ChannelURL = "http://www.flickr.com/explore/interesting/7days/";
                 // Marked deletable so the user can later remove the channel.

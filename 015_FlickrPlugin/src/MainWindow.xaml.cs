@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 
-using DigitalFrame;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.PluginInterface;
 

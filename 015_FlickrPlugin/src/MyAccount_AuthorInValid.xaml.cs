@@ -3,11 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 
-using DigitalFrame;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.PluginInterface;
-using FlickrNet;
-using DigitalFrame.GeneralFunction;
 
 namespace FlickrPlugin
 {

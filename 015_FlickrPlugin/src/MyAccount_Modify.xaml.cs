@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
-using DigitalFrame;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.PluginInterface;
 
@@ -176,7 +175,7 @@ namespace FlickrPlugin
 		}
 
 		/// <summary>
-		/// Fetches every album with a temporary channel in ALL mode so the list shows all albums,
+		/// Fetches every album with a temporary my-account channel so the list shows all albums,
 		/// not just the saved selection; the token comes from the shared CustomizedData.
 		/// </summary>
 		private void ListAllOriginalSettings()
@@ -184,8 +183,8 @@ namespace FlickrPlugin
 			ChannelInfo tempCh = new ChannelInfo();
 			tempCh.Account = this.MyChannel.Account;
 			tempCh.Password = this.MyChannel.Password;
-			tempCh.AlbumMode = ALBUMMODE.ALL;
-			tempCh.Resource = PhotoResource.FlickrAlbum;
+			tempCh.AlbumMode = ALBUMMODE.MYALBUM;
+			tempCh.Resource = PhotoResource.Flickr;
 			tempCh.Source = "Flickr";
 			tempCh.CustomizedData = this.MyChannel.CustomizedData;
 
@@ -199,7 +198,7 @@ namespace FlickrPlugin
 				case PLAYSTYLE.SEQUENCE:
 					this.rbSequence.IsChecked = true;
 					break;
-				case PLAYSTYLE.ALBUM_RANDOM:
+				case PLAYSTYLE.RANDOM:
 					this.rbAlbumRandom.IsChecked = true;
 					break;
 			}
@@ -331,7 +330,7 @@ namespace FlickrPlugin
             }
             if (this.rbAlbumRandom.IsChecked == true)
             {
-                ch.PlayStyle = PLAYSTYLE.ALBUM_RANDOM;
+                ch.PlayStyle = PLAYSTYLE.RANDOM;
             }
 
             if (this.checkbox_AllPrivateAlbums.IsChecked == true && this.checkbox_AllPrivateAlbums.IsChecked != null)

@@ -51,6 +51,12 @@ namespace FlickrPlugin
         }
 
 
+        // CheckValid's results under the names keyword_input's switch gives them (the DFPlugin
+        // interface cannot hold constants).
+        public const int DFP_CONTINUE = ERRORCODE.SUCCESS;
+        public const int DFP_KEYWORD_INVALID = ERRORCODE.NOTFOUND_ERROR;
+        public const int DFP_SERVER_NA = ERRORCODE.ERROR_GENERAL;
+
         private int MaxNumberPerPage = 500;
         string m_strName;
         DFPluginHost m_Host;
@@ -108,7 +114,7 @@ namespace FlickrPlugin
                 {
                     switch (ch.AlbumMode)
                     {
-                        case (ALBUMMODE.MYACCOUNT):
+                        case (ALBUMMODE.MYALBUM):
                             {
                                 MyAccount_Modify dlg = new MyAccount_Modify();
                                 dlg.m_plugin = this;
@@ -118,7 +124,7 @@ namespace FlickrPlugin
                                 dlg.Top = startY;
                                 dlg.ShowDialog();
                             }break;
-                        case (ALBUMMODE.GENERAL_ACCOUNT):
+                        case (ALBUMMODE.GENERALACCOUNT):
                             {
                                 General_Modify dlg = new General_Modify();
                                 dlg.m_plugin = this;
@@ -129,11 +135,11 @@ namespace FlickrPlugin
                                 dlg.Top = startY;
                                 dlg.ShowDialog();
                             }break;
-                        case (ALBUMMODE.GENERAL_OTHER):
+                        case (ALBUMMODE.ALBUMCLASS):
                             {
                                 switch (ch.AlbumClass)
                                 {
-                                    case (ALBUMCLASS.INTERSTINGNESS):
+                                    case (ALBUMCLASS.HOT):
                                         {
                                             Interesting_Modify dlg = new Interesting_Modify();
                                             dlg.m_plugin = this;
@@ -143,7 +149,7 @@ namespace FlickrPlugin
                                             dlg.Top = startY;
                                             dlg.ShowDialog();
                                         }break;
-                                    case (ALBUMCLASS.KEYWORD):
+                                    case (ALBUMCLASS.SEARCH):
                                         {
                                             Keyword_Modify dlg = new Keyword_Modify();
                                             dlg.m_plugin = this;
@@ -204,16 +210,16 @@ namespace FlickrPlugin
 
         public int CheckValid(ChannelInfo ch)
         {
-            if (ch.AlbumMode == ALBUMMODE.GENERAL_OTHER)//other
+            if (ch.AlbumMode == ALBUMMODE.ALBUMCLASS)//other
             {
                 int nphotocount = 0;
                 return GetPhotoCount(ch, out nphotocount);
             }
-            else if (ch.AlbumMode == ALBUMMODE.GENERAL_ACCOUNT)//general account
+            else if (ch.AlbumMode == ALBUMMODE.GENERALACCOUNT)//general account
             {
                 return this.CheckAccount(ch);
             }
-            else if (ch.AlbumMode == ALBUMMODE.MYACCOUNT)//my account
+            else if (ch.AlbumMode == ALBUMMODE.MYALBUM)//my account
             {
                 return this.CheckAuthAccount(ch);
             }
@@ -504,11 +510,11 @@ namespace FlickrPlugin
 
         public int getModeNumber()
         {
-            return (int)ALBUMMODE.MYACCOUNT;
+            return (int)ALBUMMODE.MYALBUM;
         }
         public int ChangeModeNumber()
         {
-            return (int)ALBUMMODE.GENERAL_ACCOUNT;
+            return (int)ALBUMMODE.GENERALACCOUNT;
         }
 
         /// <summary>
@@ -629,7 +635,7 @@ namespace FlickrPlugin
 
         /// <summary>
         /// Every call builds a new unauthenticated client first, so a signed-in client left by an
-        /// earlier call is dropped unless the MYACCOUNT branch below replaces it again.
+        /// earlier call is dropped unless the MYALBUM branch below replaces it again.
         /// </summary>
         public int GetAlbumList(ref ChannelInfo channel, ref AlbumInfoCollection albums)
         {
@@ -648,7 +654,7 @@ namespace FlickrPlugin
             flickr = new Flickr(apikey, secret);
             switch (channel.AlbumMode)
             {
-                case (ALBUMMODE.MYACCOUNT):
+                case (ALBUMMODE.MYALBUM):
                     {
                         // Only when private photos are not hidden is the stored token used and
                         // checked; a failed login returns 33030 before any albums are read.
@@ -677,7 +683,7 @@ namespace FlickrPlugin
                         if (CHECKERROR(nresult)) return nresult;
                         break;
                     }
-                case (ALBUMMODE.GENERAL_ACCOUNT):
+                case (ALBUMMODE.GENERALACCOUNT):
                     {
                         nresult = GetAccountAlbumList(channel.Resource, apikey, channel.Account, ref albums);
                         if (CHECKERROR(nresult)) return nresult;
@@ -686,12 +692,12 @@ namespace FlickrPlugin
                         if (CHECKERROR(nresult)) return nresult;
                         break;
                     }
-                case (ALBUMMODE.GENERAL_OTHER):
+                case (ALBUMMODE.ALBUMCLASS):
                     {
                         switch (channel.AlbumClass)
                         {
-                            case (ALBUMCLASS.INTERSTINGNESS):
-                            case (ALBUMCLASS.KEYWORD):
+                            case (ALBUMCLASS.HOT):
+                            case (ALBUMCLASS.SEARCH):
                                 {
                                     allphoto.AlbumURL = channel.ChannelURL;
                                     albums.Add(allphoto);
@@ -795,8 +801,8 @@ namespace FlickrPlugin
             int nresult = ERRORCODE.SUCCESS;
             switch (channel.AlbumMode)
             {
-                case (ALBUMMODE.MYACCOUNT):
-                case (ALBUMMODE.GENERAL_ACCOUNT):
+                case (ALBUMMODE.MYALBUM):
+                case (ALBUMMODE.GENERALACCOUNT):
                     {
                         for (int i = 0; i < channel.AlbumId.Count; i++)
                         {
@@ -812,12 +818,12 @@ namespace FlickrPlugin
                         }
                         break;
                     }
-                case (ALBUMMODE.GENERAL_OTHER):
+                case (ALBUMMODE.ALBUMCLASS):
                     {
                         switch (channel.AlbumClass)
                         {
-                            case (ALBUMCLASS.INTERSTINGNESS):
-                            case (ALBUMCLASS.KEYWORD):
+                            case (ALBUMCLASS.HOT):
+                            case (ALBUMCLASS.SEARCH):
                                 {
                                     nresult = GetPhotoList(channel, ref photos);
                                     break;
@@ -990,7 +996,7 @@ namespace FlickrPlugin
             flickr.HttpTimeout = 20000;
             switch (ch.AlbumClass)
             {
-                case (ALBUMCLASS.INTERSTINGNESS):
+                case (ALBUMCLASS.HOT):
                     {
                         FlickrNet.Photos photos1 = new Photos();
 
@@ -1030,7 +1036,7 @@ namespace FlickrPlugin
 
                         break;
                     }
-                case (ALBUMCLASS.KEYWORD):
+                case (ALBUMCLASS.SEARCH):
                     {
                         int nphotocount = 0;
                         // DownloadLimit caps how many keyword photos are picked; zero means one
@@ -1316,10 +1322,10 @@ namespace FlickrPlugin
         private int ProcessPhoto(ChannelInfo channel, ref PhotoInfoCollection photos)
         {
             int nresult = ERRORCODE.SUCCESS;
-            // Only SHUFFLE changes the order; the other styles keep the service's order.
+            // Only RANDOM changes the order; the other styles keep the service's order.
             switch (channel.PlayStyle)
             {
-                case (PLAYSTYLE.SHUFFLE):
+                case (PLAYSTYLE.RANDOM):
                     {
                         PhotoInfoCollection processphotos = new PhotoInfoCollection();
                         photos.CopyTo(processphotos);
@@ -1337,7 +1343,7 @@ namespace FlickrPlugin
                     {
                         break;
                     }
-                case (PLAYSTYLE.NEWPHOTOSFIRST):
+                case (PLAYSTYLE.LATEST):
                     {
                         break;
                     }

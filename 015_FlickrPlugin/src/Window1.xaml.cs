@@ -68,20 +68,20 @@ namespace FlickrPlugin {
             channelName.Text = myCh.Name;
             // Album modes not listed here leave every album radio button unchecked.
             switch (myCh.AlbumMode) {
-                case ALBUMMODE.FrdGroupAccount:
+                case ALBUMMODE.MYALBUM:
                     rbMyAlbum.IsChecked = true;
                     userAccount.Text = myCh.Account;
                     userPassword.Password = myCh.Password;
                     break;
-                case ALBUMMODE.PublicAccount:
+                case ALBUMMODE.GENERALACCOUNT:
                     rbGeneralAccount.IsChecked = true;
                     generalAccount.Text = myCh.Account;
                     break;
-                case ALBUMMODE.ExtensionMode:                    
+                case ALBUMMODE.ALBUMCLASS:                    
                     rbSearch.IsChecked = true;
-                    // Only a FreeSearch channel restores its keyword; other extension classes
+                    // Only a SEARCH channel restores its keyword; other extension classes
                     // leave the keyword box empty.
-                    if (myCh.AlbumClass == ALBUMCLASS.FreeSearch) {
+                    if (myCh.AlbumClass == ALBUMCLASS.SEARCH) {
                         rbSearch.IsChecked = true;
                         keyword.Text = myCh.Keyword;
                     }
@@ -124,12 +124,12 @@ namespace FlickrPlugin {
             }
             returnData.Name = this.channelName.Text;            
             //資源來源
-            returnData.Resource = PhotoResource.FLICKR;
+            returnData.Resource = PhotoResource.Flickr;
             returnData.Source = "Flickr";
             int nResult;
             // 獨立帳號相簿
             if ((bool)rbMyAlbum.IsChecked) {
-                returnData.AlbumMode = ALBUMMODE.FrdGroupAccount;
+                returnData.AlbumMode = ALBUMMODE.MYALBUM;
                 returnData.Account = userAccount.Text;
                 returnData.Password = userPassword.Password;
                 // The URL is built before the empty check, so GetUserId runs even for an empty
@@ -142,7 +142,7 @@ namespace FlickrPlugin {
             }
             // 公用帳號相簿
             if ((bool)rbGeneralAccount.IsChecked) {
-                returnData.AlbumMode = ALBUMMODE.PublicAccount;
+                returnData.AlbumMode = ALBUMMODE.GENERALACCOUNT;
                 returnData.Account = generalAccount.Text;
                 returnData.ChannelURL = "http://www.flickr.com/photos/" + ((PlugIn)m_plugin).GetUserId(returnData.Account);
                 if (returnData.Account == string.Empty) {
@@ -151,8 +151,8 @@ namespace FlickrPlugin {
             }
             // 關鍵字相簿(擴展模式)
             if ((bool)rbSearch.IsChecked) {
-                returnData.AlbumMode = ALBUMMODE.ExtensionMode;
-                returnData.AlbumClass = ALBUMCLASS.FreeSearch;
+                returnData.AlbumMode = ALBUMMODE.ALBUMCLASS;
+                returnData.AlbumClass = ALBUMCLASS.SEARCH;
                 returnData.Keyword = keyword.Text;
                 // The keyword is URL-encoded, so "red car" becomes q=red+car.
                 returnData.ChannelURL = "http://www.flickr.com/search/?q=" + System.Web.HttpUtility.UrlEncode(returnData.Keyword) + "&w=all";

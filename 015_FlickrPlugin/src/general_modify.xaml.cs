@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.PluginInterface;
-using FlickrNet;
-using DigitalFrame.GeneralFunction;
 using System.Threading;
 using System.Windows.Threading;
 
@@ -118,8 +116,8 @@ namespace FlickrPlugin
             ChannelInfo c = new ChannelInfo();
             c.Account = channel.Account;
             c.Password = channel.Password;
-            c.AlbumMode = ALBUMMODE.NORMAL_ALBUM;
-            c.Resource = PhotoResource.HTTP;
+            c.AlbumMode = ALBUMMODE.GENERALACCOUNT;
+            c.Resource = PhotoResource.Flickr;
             c.Source = "Flickr";
             
 
@@ -146,7 +144,7 @@ namespace FlickrPlugin
                             case PLAYSTYLE.SEQUENCE:
                                 rbSequence.IsChecked = true;
                                 break;
-                            case PLAYSTYLE.ALBUM_RANDOM:
+                            case PLAYSTYLE.RANDOM:
                                 rbAlbumRandom.IsChecked = true;
                                 break;
                         }
@@ -281,7 +279,7 @@ namespace FlickrPlugin
                 }
                 if (rbAlbumRandom.IsChecked == true)
                 {
-                    channel.PlayStyle = PLAYSTYLE.ALBUM_RANDOM;
+                    channel.PlayStyle = PLAYSTYLE.RANDOM;
                 }
                 // IsChecked is a nullable bool, so PlayAll is only overwritten when the radio
                 // button reports a definite state.

@@ -79,10 +79,10 @@ namespace FlickrPlugin
 			// A fresh ChannelInfo is built for each attempt, and the background thread reads this
 			// field, so the keyword checked is the one typed at click time.
 			channel = new ChannelInfo();
-			channel.Resource = PhotoResource.FLICKR;
+			channel.Resource = PhotoResource.Flickr;
 			channel.Source = "Flickr";
-			channel.AlbumClass = ALBUMCLASS.KEYWORD;
-			channel.AlbumMode = ALBUMMODE.BROWSE;
+			channel.AlbumClass = ALBUMCLASS.SEARCH;
+			channel.AlbumMode = ALBUMMODE.ALBUMCLASS;
 			channel.Keyword = this.textKeyword.Text;
 
 			// The check runs on a background thread so the network call does not block the page;
@@ -112,10 +112,10 @@ namespace FlickrPlugin
 			int ret = ((PlugIn)m_plugin).CheckValid(channel);
 			switch (ret)
 			{
-				case DigitalFrame.PluginInterface.DFPlugin.DFP_CONTINUE:
+				case PlugIn.DFP_CONTINUE:
 					this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() => { ((MainWindow)this.Tag).Keyword_NextSetting(channel); })); 
 					break;
-				case DigitalFrame.PluginInterface.DFPlugin.DFP_KEYWORD_INVALID:
+				case PlugIn.DFP_KEYWORD_INVALID:
 					this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
 						{
 							initUI();
@@ -124,7 +124,7 @@ namespace FlickrPlugin
 							MessageBox.Show(msgString, msgCaptionString, MessageBoxButton.OK, MessageBoxImage.Warning);
 						})); 
 					break;
-				case DigitalFrame.PluginInterface.DFPlugin.DFP_SERVER_NA:
+				case PlugIn.DFP_SERVER_NA:
 					this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(() =>
 						{
 							initUI();

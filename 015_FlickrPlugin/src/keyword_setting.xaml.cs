@@ -5,8 +5,6 @@ using DigitalFrame.StructureDefine;
 using DigitalFrame.PluginInterface;
 using System.Collections;
 using System.Web;
-using FlickrNet;
-using DigitalFrame.GeneralFunction;
 
 namespace FlickrPlugin
 {

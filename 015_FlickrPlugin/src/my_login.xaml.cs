@@ -114,9 +114,9 @@ namespace FlickrPlugin
             channel = new ChannelInfo();
             Hashtable hashtable = new Hashtable();
 
-            channel.Resource = PhotoResource.INTERNET;
+            channel.Resource = PhotoResource.Flickr;
             channel.Source = "Flickr";
-            channel.AlbumMode = ALBUMMODE.ADVANCE;
+            channel.AlbumMode = ALBUMMODE.MYALBUM;
             channel.CustomizedData = hashtable;
 
             //Thread - use to check Account that Isn't main thread.
