@@ -592,13 +592,14 @@ namespace DigitalFrame.ImageModule
             anim.Duration = TimeSpan.FromSeconds(duration);
             // When the spin ends, the animated transform is dropped and the duration-0 path
             // redraws from a bitmap already turned to toAngle. The final picture is then a rotated
-            // bitmap, not an image under a transform. The controller entry is removed under the
-            // same key it was added with.
+            // bitmap, not an image under a transform. The controller entry is removed first,
+            // under the same key it was added with, so the duration-0 call does not take the
+            // rotation as still running.
             anim.Completed += delegate
             {
                 (rotatedImage.RenderTransform as TransformGroup).Children.Remove(rt);
-                _rotate(toAngle, true, 0);
                 _rotationAnimControllers.Remove(anim);
+                _rotate(toAngle, true, 0);
                 ProcessFIN(Callbacktrans);
             };
             AnimationClock anim_clock = anim.CreateClock();

@@ -262,12 +262,12 @@ namespace DigitalFrame.ImageModule
 
             // On completion the temporary transform is removed and the final angle is baked by a
             // duration-0 call. That call also sets _rotationAngle2. The order matters: the
-            // controller is removed only after the new image is in place.
+            // controller is removed first, or that call would take the rotation as still running.
             doubleAnimation.Completed += (sender, e) =>
             {
                 ((newImage.RenderTransform as TransformGroup)).Children.Remove(rt);
-                _rotate2(toAngle, true, 0);
                 _rotationAnimControllers2.Remove(doubleAnimation);
+                _rotate2(toAngle, true, 0);
 
                 ProcessFIN(Callbacktrans);
 

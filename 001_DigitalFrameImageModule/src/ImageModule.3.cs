@@ -598,7 +598,7 @@ namespace DigitalFrame.ImageModule
             {
                 w = (int)i.Width * (int)height / (int)i.Height;
             }
-            else if (((int)width) * (int)height / (int)i.Height > width)
+            else if ((int)i.Width * (int)height / (int)i.Height > width)
             {
                 h = (int)i.Height * (int)width / (int)i.Width;
             }

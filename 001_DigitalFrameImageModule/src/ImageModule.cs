@@ -279,8 +279,8 @@ namespace DigitalFrame.ImageModule
             rotationAnimation.Completed += (sender, e) =>
             {
                 (_rotatedImage.RenderTransform as TransformGroup).Children.Remove(rt);
-                _rotate3(toAngle, true, 0);
                 _rotationAnimControllers3.Remove(rotationAnimation);
+                _rotate3(toAngle, true, 0);
                 ProcessFIN(Callbacktrans);
             };
             var anim = rotationAnimation.CreateClock();

@@ -51,10 +51,11 @@ namespace DigitalFrame.ImageModule
         }
 
         /// <summary>
-        /// Fits the picture, aspect kept and centred, into an image of exactly size painted with
-        /// bg. An empty size (a container not laid out yet) keeps the picture's own size.
+        /// Renders the picture, aspect kept and centred, into a bitmap of exactly size painted with
+        /// bg. The result is a BitmapSource, since _LoadImage keeps it as the picture when a load
+        /// fails. An empty size (a container not laid out yet) keeps the picture's own size.
         /// </summary>
-        private static ImageSource ScaleBitmap(BitmapSource bitmap, System.Windows.Size size, System.Windows.Media.Brush bg)
+        private static BitmapSource ScaleBitmap(BitmapSource bitmap, System.Windows.Size size, System.Windows.Media.Brush bg)
         {
             if (size.Width <= 0 || size.Height <= 0)
             {
@@ -63,10 +64,15 @@ namespace DigitalFrame.ImageModule
             double scale = Math.Min(size.Width / bitmap.Width, size.Height / bitmap.Height);
             double w = bitmap.Width * scale;
             double h = bitmap.Height * scale;
-            DrawingGroup group = new DrawingGroup();
-            group.Children.Add(new GeometryDrawing(bg, null, new RectangleGeometry(new System.Windows.Rect(size))));
-            group.Children.Add(new ImageDrawing(bitmap, new System.Windows.Rect((size.Width - w) / 2, (size.Height - h) / 2, w, h)));
-            return new DrawingImage(group);
+            DrawingVisual visual = new DrawingVisual();
+            using (DrawingContext dc = visual.RenderOpen())
+            {
+                dc.DrawRectangle(bg, null, new System.Windows.Rect(size));
+                dc.DrawImage(bitmap, new System.Windows.Rect((size.Width - w) / 2, (size.Height - h) / 2, w, h));
+            }
+            RenderTargetBitmap result = new RenderTargetBitmap((int)Math.Ceiling(size.Width), (int)Math.Ceiling(size.Height), 96, 96, PixelFormats.Pbgra32);
+            result.Render(visual);
+            return result;
         }
 
         /// <summary>
