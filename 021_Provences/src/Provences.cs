@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using System.ComponentModel;
 using System.Net;
-using System.Security.Cryptography;
-using System.Text;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -86,10 +83,10 @@ namespace Provences
 
             ParentHandle = this.Handle;
 
-            // Registry.GetValue returns null only when the key itself is absent. In that case a
+            // Registry.GetValue returns null when the key or the value is absent. In that case a
             // new id is generated and stored, so this host offers the same id to frames on later
             // runs.
-            string val = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\My Application", "MonacoID", "null");
+            string val = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\My Application", "MonacoID", null);
             if (val == null)
             {
                 val = Guid.NewGuid().ToString();
@@ -434,6 +431,7 @@ namespace Provences
                             }
                             info.IsConnect = true;
                             info.TimeoutCounter = 0;
+                            m_deviceactive = true;
                             iRet = 0;
                         }
                         break;
@@ -796,9 +794,8 @@ namespace Provences
                 {
                     foreach (DeviceInfo info in cdevname)
                     {
-                        // Viewer keys match a device whose Id string equals the numeric value of
-                        // the event kind, not the sender's id.
-                        if (info.Id == ((int)e).ToString() && info.IsConnect && info.IsTransmit)
+                        // Viewer keys match the frame that sent them.
+                        if (info.DeviceID.ToString() == threaddeviceid && info.IsConnect && info.IsTransmit)
                         {
                             // mvoe attribute of receving tmsg to UI thread
                             PostMessage(TM_handle, 32794,
@@ -1356,11 +1353,9 @@ namespace Provences
                     else
                     {
                         // CheckAlive fills paired, which decides below whether a dead device is
-                        // reported as removed or queued for reconnection.
-                        m_ControlDeviceInfo[i].Provence_CheckAlive(ref paired, Guid.NewGuid().ToString());
-
-                        // Reset before the test below, which reads this shared field.
-                        m_heartbeat = 0;
+                        // reported as removed or queued for reconnection. Its result, nonzero for
+                        // a frame that did not answer, is the shared field tested below.
+                        m_heartbeat = (int)m_ControlDeviceInfo[i].Provence_CheckAlive(ref paired, Guid.NewGuid().ToString());
 
                         // A beat that counts as answered clears the miss counter.
                         if (m_ControlDeviceInfo[i].TimeoutCounter > 0
