@@ -421,7 +421,7 @@ namespace PhotoRSSPlugin
                 return re;
             }
 
-            rss = new RSSParser.RSSParser(channel.Account);
+            rss = new RSSParser.RSSParser(channel.ImagePath);
             rss.SaveRSS(photo.WebPath, photo.SavePath);
             return re;
         }
@@ -467,7 +467,7 @@ namespace PhotoRSSPlugin
                         photos.Add(temp_photos[cuShuffle[i]]);
                     }
                     break;
-                case PLAYSTYLE.ASORDER:
+                case PLAYSTYLE.SEQUENCE:
                     break;
                 default:
                     break;

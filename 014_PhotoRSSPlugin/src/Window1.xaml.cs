@@ -143,9 +143,9 @@ namespace PhotoRSSPlugin
                 // The feed address is kept both as ImagePath, which GetAllPhotos parses, and as
                 // ChannelURL.
                 ch.ImagePath = this.textWebsite2.Text;
-                ch.Resource = PhotoResource.PhotoRSS;
+                ch.Resource = PhotoResource.RSS;
                 ch.Source = "Photo RSS";
-                ch.PlayStyle = PLAYSTYLE.ASORDER;
+                ch.PlayStyle = PLAYSTYLE.SEQUENCE;
                 ch.AlbumMode = ALBUMMODE.ALLPHOTO;
                 ch.AlbumClass = ALBUMCLASS.SIMPLEPHOTOSTREAMING;
                 ch.ChannelURL = ch.ImagePath;

@@ -258,7 +258,7 @@ namespace HDPlugin
             }
             else
             {
-                fis.AddRange(SearchFile(HttpUtility.UrlDecode(album.Id)).ToArray());
+                fis = SearchFile(HttpUtility.UrlDecode(album.Id));
             }
 
             if (fis == null)

@@ -197,7 +197,7 @@ namespace HDPlugin
             else
                 ht1 = new Hashtable();
 
-            ci.Resource = PhotoResource.LOCALHD;
+            ci.Resource = PhotoResource.HD;
             ci.Source = "Local HD";
             ci.Name = this.textChannelName.Text;
 

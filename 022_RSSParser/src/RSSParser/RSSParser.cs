@@ -86,7 +86,15 @@ namespace RSSParser
 				// Parsed without GuessEncoding because a response stream cannot seek.
 				// XmlTextReader detects the encoding itself.
 				XmlTextReader rssReader = new XmlTextReader(stream);
-                this.rootNode = XMLParser.Parse(rssReader);
+				try
+				{
+					this.rootNode = XMLParser.Parse(rssReader);
+				}
+				finally
+				{
+					// Frees the connection for the next request to the same host.
+					feedRes.Close();
+				}
 			}
 		}//eof
 		
@@ -369,6 +377,7 @@ namespace RSSParser
 					try{
 						nfs = new FileStream (filepath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
 					}catch (Exception){
+						res.Close ();
 						return retVal;
 					}
 					bw = new BinaryWriter (nfs);
@@ -385,6 +394,7 @@ namespace RSSParser
 				br.Close ();
 				
 			}
+			res.Close ();
 			return retVal;
 		}//eof
 	}//eof
