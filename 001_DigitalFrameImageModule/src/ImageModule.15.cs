@@ -38,18 +38,18 @@ namespace DigitalFrame.ImageModule
 
             List<System.Drawing.RectangleF> charSzs;
             Bitmap textBmp = null;
-            TextTransitionEffect effect = TitleEffect;
+            TextTransitionEffect effect = TitleEffect3;
             // The marquee case renders a cascaded bitmap and every other case a plain one. In
             // both, charSzs receives one rectangle per line, and its count and first entry drive
             // all the sizing below.
             switch (effect)
             {
                 case TextTransitionEffect.MARQUEE:
-                    textBmp = Text2CascadedBitmap(TitleText3, _titleSize, TitleFont3,
+                    textBmp = Text2CascadedBitmap(TitleText3, _titleSize3, TitleFont3,
                         TitleFgColor3, Color.Transparent, StringAlignment.Center, out charSzs);
                     break;
                 default:
-                    textBmp = Text2Bitmap(TitleText3, _titleSize, TitleFont3, TitleFgColor3, Color.Transparent, StringAlignment.Center, out charSzs);
+                    textBmp = Text2Bitmap(TitleText3, _titleSize3, TitleFont3, TitleFgColor3, Color.Transparent, StringAlignment.Center, out charSzs);
                     break;
             }
             // Nothing was rendered, so the title content stays as it was. The old animation has
@@ -117,11 +117,11 @@ namespace DigitalFrame.ImageModule
 
                 _title3.Content = container;
 
-                _title3.Width = _titleSize.Width;
+                _title3.Width = _titleSize3.Width;
                 // A 10-unit margin is added to the stacked line height and the result is capped at
                 // the title area height. With 3 lines of 20 that gives 70, but with a title height
                 // of 60 it gives 60.
-                _title3.Height = Math.Min(_titleSize.Height, 10 + linesToBeShown * charSzs[0].Height);
+                _title3.Height = Math.Min(_titleSize3.Height, 10 + linesToBeShown * charSzs[0].Height);
 
                 // dispose used resource
                 textBmp.Dispose();
@@ -149,15 +149,15 @@ namespace DigitalFrame.ImageModule
 
             List<System.Drawing.RectangleF> charSzs;
             Bitmap textBmp = null;
-            TextTransitionEffect effect = TitleEffect;
+            TextTransitionEffect effect = TitleEffect2;
             switch (effect)
             {
                 case TextTransitionEffect.MARQUEE:
-                    textBmp = Text2CascadedBitmap(TitleText2, _titleSize, TitleFont2,
+                    textBmp = Text2CascadedBitmap(TitleText2, _titleSize2, TitleFont2,
                         TitleFgColor2, Color.Transparent, StringAlignment.Center, out charSzs);
                     break;
                 default:
-                    textBmp = Text2Bitmap(TitleText2, _titleSize, TitleFont2, TitleFgColor2, Color.Transparent, StringAlignment.Center, out charSzs);
+                    textBmp = Text2Bitmap(TitleText2, _titleSize2, TitleFont2, TitleFgColor2, Color.Transparent, StringAlignment.Center, out charSzs);
                     break;
             }
             if (textBmp == null) return;
@@ -210,10 +210,10 @@ namespace DigitalFrame.ImageModule
 
                 _title2.Content = container;
 
-                _title2.Width = _titleSize.Width;
+                _title2.Width = _titleSize2.Width;
                 // The title height is the stacked line height plus 10, capped at the title area
                 // height.
-                _title2.Height = Math.Min(_titleSize.Height, 10 + linesToBeShown * charSzs[0].Height);
+                _title2.Height = Math.Min(_titleSize2.Height, 10 + linesToBeShown * charSzs[0].Height);
 
                 // dispose used resource
                 textBmp.Dispose();

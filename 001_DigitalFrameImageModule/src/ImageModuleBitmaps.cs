@@ -53,10 +53,15 @@ namespace DigitalFrame.ImageModule
         /// <summary>
         /// Renders the picture, aspect kept and centred, into a bitmap of exactly size painted with
         /// bg. The result is a BitmapSource, since _LoadImage keeps it as the picture when a load
-        /// fails. An empty size (a container not laid out yet) keeps the picture's own size.
+        /// fails. An empty size (a container not laid out yet) keeps the picture's own size. No
+        /// picture yet (the first load of slots 2 and 3) gives no image.
         /// </summary>
         private static BitmapSource ScaleBitmap(BitmapSource bitmap, System.Windows.Size size, System.Windows.Media.Brush bg)
         {
+            if (bitmap == null)
+            {
+                return null;
+            }
             if (size.Width <= 0 || size.Height <= 0)
             {
                 size = new System.Windows.Size(bitmap.Width, bitmap.Height);

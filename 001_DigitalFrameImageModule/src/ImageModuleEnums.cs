@@ -35,12 +35,11 @@ namespace DigitalFrame.ImageModule
     }
 
     /// <summary>
-    /// Layouts built by _LoadLayout. Bottom and Left are the photo-info layouts, for which no
-    /// layout builder exists.
+    /// Layouts built by _LoadLayout. Left (photo information beside the picture) has no layout
+    /// builder, so it shows no picture.
     /// </summary>
     public enum LayoutStyle
     {
-        None,
         Normal,
         Subtitle,
         Browser,
@@ -48,7 +47,6 @@ namespace DigitalFrame.ImageModule
         Mode2,
         Mode3,
         Mode4,
-        Bottom,
         Left
     }
 
