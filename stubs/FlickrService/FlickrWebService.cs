@@ -37,6 +37,10 @@ namespace FlickrService
         public string BaseUrl { get; private set; }
         public string SignedInUser { get; set; }
         public PhotoLibrary Library { get { return library; } }
+        /// <summary>
+        /// The frobs handed out so far (each is in the sign-in link the application opens).
+        /// </summary>
+        public string[] IssuedFrobs { get { lock (sync) return frobs.Keys.ToArray(); } }
 
         public FlickrWebService(string folder, string apiKey, string sharedSecret)
         {
