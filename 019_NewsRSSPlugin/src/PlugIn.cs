@@ -793,9 +793,9 @@ namespace NewsRSSPlugin
             {
                 return iresult;
             }            
-            // The parser here is built from channel.Account, not ImagePath. It is used only to
-            // write WebPath to SavePath.
-            m_rss = new RSSParser.RSSParser(channel.Account);
+            // The parser is built from the feed (ImagePath) and used only to write WebPath to
+            // SavePath.
+            m_rss = new RSSParser.RSSParser(channel.ImagePath);
             m_rss.SaveRSS(photo.WebPath, photo.SavePath);
             
             
