@@ -1,6 +1,6 @@
 namespace DigitalFrame.MessageDefine
 {
-    public class SettingMsg
+    public partial class SettingMsg
     {
         /// <summary>
         /// WM_APP (0x8000) starts the range Windows leaves to applications, which runs up to
@@ -97,7 +97,7 @@ namespace DigitalFrame.MessageDefine
     /// UIActionMsg uses offsets 101 to 200. Offsets 139 to 150 are not assigned here, so new codes
     /// must still avoid values used by the other classes.
     /// </summary>
-    public class UIActionMsg
+    public partial class UIActionMsg
     {
         const int WM_APP = 0x8000;
         public const int MSG_GOTO = WM_APP + 101;      
@@ -406,6 +406,13 @@ namespace DigitalFrame.MessageDefine
             E_DEVICE_NOT_READY = 6,
             E_DEVICE_NOT_ENOUGH_SIZE = 7,
             E_NO_SPECIFY_CHANNEL = 8,
+            INVALID_XML = 9,
+            NULL_XML = 10,
+            VERSION_ERROR = 11,
+            UNEXPECTED_ERROR = 12,
+            UNSUPPORTED_INTERFACE = 13,
+            UNSUPPORTED_CONTENT = 14,
+            SERVER_BUSY = 15,
         };
     }
     /// <summary>
