@@ -25,6 +25,8 @@ namespace DORMETRO.UtilityLibrary.InstantPictureWeb
 
             XmlDocument doc = new XmlDocument();
             doc.Load(reader);
+            // Closing the reader hands the connection back; open ones block later requests to the server.
+            reader.Close();
 
             XmlElement responseElm = doc.DocumentElement;
             if (responseElm.Name.ToLower() != "response")
