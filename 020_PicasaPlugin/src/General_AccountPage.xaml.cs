@@ -93,8 +93,8 @@ namespace PicasaPlugin
 			gridWaiting.Visibility = Visibility.Visible;
 			channel = new DigitalFrame.StructureDefine.ChannelInfo();
 			channel.Account = account;
-			channel.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.USER_ALBUM;
-			channel.Resource = DigitalFrame.StructureDefine.PhotoResource.USER;
+			channel.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.GENERALACCOUNT;
+			channel.Resource = DigitalFrame.StructureDefine.PhotoResource.Picasa;
 			channel.Source = "Picasa";
 
 			// The check runs on a background thread so the UI stays responsive. IsBackground lets

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Google.GData.Client;
-using Google.GData.Extensions;
-using Google.GData.Photos;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.GeneralFunction;
@@ -59,40 +56,40 @@ namespace PicasaPlugin
 
             #region Language
 
-            this.Title = PicasaPlugin.Properties.Resources.String_Plugin_Name;
-            textSourceDescription.Text = PicasaPlugin.Properties.Resources.String_Modify_Source_Description;
-            textSource.Text = PicasaPlugin.Properties.Resources.String_Modify_Source;
-            textTypeDescription.Text = PicasaPlugin.Properties.Resources.String_Subcribe_Type;
-            textType.Text = PicasaPlugin.Properties.Resources.String_Type_GeneralAccount;
-            textAccountDescription.Text = PicasaPlugin.Properties.Resources.String_Account_Description;
-            textChannelNameDescription.Text = PicasaPlugin.Properties.Resources.String_Fill_Channel_Name;
-            bnCancel.Content = PicasaPlugin.Properties.Resources.Button_Cancel;
-            bnDefault.Content = PicasaPlugin.Properties.Resources.Button_Default;
-            bnDone.Content = PicasaPlugin.Properties.Resources.Button_Confirm;
+            this.Title = Properties.Resources.String_Plugin_Name;
+            textSourceDescription.Text = Properties.Resources.String_Modify_Source_Description;
+            textSource.Text = Properties.Resources.String_Modify_Source;
+            textTypeDescription.Text = Properties.Resources.String_Subcribe_Type;
+            textType.Text = Properties.Resources.String_Type_GeneralAccount;
+            textAccountDescription.Text = Properties.Resources.String_Account_Description;
+            textChannelNameDescription.Text = Properties.Resources.String_Fill_Channel_Name;
+            bnCancel.Content = Properties.Resources.Button_Cancel;
+            bnDefault.Content = Properties.Resources.Button_Default;
+            bnDone.Content = Properties.Resources.Button_Confirm;
 
-            bnLoadingCancel.Content = PicasaPlugin.Properties.Resources.Button_Cancel;
+            bnLoadingCancel.Content = Properties.Resources.Button_Cancel;
 
-            groupboxAlbum.Header = PicasaPlugin.Properties.Resources.GroupBox_Album_Header;
-            groupboxPlayStyle.Header = PicasaPlugin.Properties.Resources.GroupBox_PlayStyle_Header;
+            groupboxAlbum.Header = Properties.Resources.GroupBox_Album_Header;
+            groupboxPlayStyle.Header = Properties.Resources.GroupBox_PlayStyle_Header;
 
-            rb_Play_All.Content = PicasaPlugin.Properties.Resources.RadioButton_MyAccount_TextBlock_Albums_All;
-            rb_Play_Select.Content = PicasaPlugin.Properties.Resources.RadioButton_MyAccount_TextBlock_Albums_Selected;
+            rb_Play_All.Content = Properties.Resources.RadioButton_MyAccount_TextBlock_Albums_All;
+            rb_Play_Select.Content = Properties.Resources.RadioButton_MyAccount_TextBlock_Albums_Selected;
 
-            rb_PlayRandom_byAlbum.Content = PicasaPlugin.Properties.Resources.RadioButton_PlayStyle_RandomByAlbum;
-            rb_PlaySequence.Content = PicasaPlugin.Properties.Resources.RadioButton_PlayStyle_Sequence;
+            rb_PlayRandom_byAlbum.Content = Properties.Resources.RadioButton_PlayStyle_RandomByAlbum;
+            rb_PlaySequence.Content = Properties.Resources.RadioButton_PlayStyle_Sequence;
 
             #endregion
 
             // MyChannel is read here without a null check, so the caller must set it before the
             // window is shown; Loaded is the first point where it is used.
-            textTitle.Text = PicasaPlugin.Properties.Resources.String_Modify_Window_Title + MyChannel.Name;
+            textTitle.Text = Properties.Resources.String_Modify_Window_Title + MyChannel.Name;
             textAccount.Text = MyChannel.Account;
             textChannelName.Text = MyChannel.Name;
 
             // The loading overlay covers the whole form until the album check succeeds, so the
             // user cannot edit albums or play order against an empty list.
             spLoading.Visibility = Visibility.Visible;
-            textLoading.Text = PicasaPlugin.Properties.Resources.String_Modify_Loading;
+            textLoading.Text = Properties.Resources.String_Modify_Loading;
 
 
             #region 検証に入ります
@@ -123,7 +120,7 @@ namespace PicasaPlugin
             // A fresh ChannelInfo carrying only the account, album mode and resource is checked,
             // so the check does not depend on the edited channel's other fields.
             ChannelInfo myChannel = new ChannelInfo();
-            myChannel.AlbumMode = ALBUMMODE.MyAccount;
+            myChannel.AlbumMode = ALBUMMODE.GENERALACCOUNT;
             myChannel.Resource = PhotoResource.Picasa;
             myChannel.Account = ch.Account;
 
@@ -152,10 +149,10 @@ namespace PicasaPlugin
                         // A play style other than these two leaves both radio buttons unchecked.
                         switch (ch.PlayStyle)
                         {
-                            case PLAYSTYLE.Sequence:
+                            case PLAYSTYLE.SEQUENCE:
                                 rb_PlaySequence.IsChecked = true;
                                 break;
-                            case PLAYSTYLE.RandomByAlbum:
+                            case PLAYSTYLE.RANDOM:
                                 rb_PlayRandom_byAlbum.IsChecked = true;
                                 break;
                         }
@@ -191,8 +188,8 @@ namespace PicasaPlugin
                     // through the overlay's Cancel button.
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Threading.ThreadStart(() =>
                     {
-                        String captionStr = PicasaPlugin.Properties.Resources.String_MessageBox_Connect_Fail_Caption;
-                        String messageStr = PicasaPlugin.Properties.Resources.String_MessageBox_Connect_Fail_Message;
+                        String captionStr = Properties.Resources.String_MessageBox_Connect_Fail_Caption;
+                        String messageStr = Properties.Resources.String_MessageBox_Connect_Fail_Message;
                         MessageBox.Show(messageStr, captionStr, MessageBoxButton.OK, MessageBoxImage.Error);
                     }));
                     #endregion
@@ -212,7 +209,7 @@ namespace PicasaPlugin
 
         private void OnDefaultButtonClick(object sender, RoutedEventArgs e)
         {
-            textChannelName.Text = this.MyChannel.Account + PicasaPlugin.Properties.Resources.GeneralAccount_String_Default_ChannelName;
+            textChannelName.Text = this.MyChannel.Account + Properties.Resources.GeneralAccount_String_Default_ChannelName;
         }
 
         private void OnButtonDoneClick(object sender, RoutedEventArgs e)
@@ -220,8 +217,8 @@ namespace PicasaPlugin
 
             if (textChannelName.Text.Length == 0)
             {
-                String captionStr = PicasaPlugin.Properties.Resources.String_MessageBox_ChannelName_Caption;
-                String messageStr = PicasaPlugin.Properties.Resources.String_MessageBox_ChannelName_Message;
+                String captionStr = Properties.Resources.String_MessageBox_ChannelName_Caption;
+                String messageStr = Properties.Resources.String_MessageBox_ChannelName_Message;
 
                 MessageBox.Show(messageStr, captionStr, MessageBoxButton.OK, MessageBoxImage.Information);
                 
@@ -265,7 +262,7 @@ namespace PicasaPlugin
                 // open and the channel is left unchanged.
                 if (tAlbums.Count == 0)
                 {
-                    String messageStr = PicasaPlugin.Properties.Resources.String_MessageBox_Empty_Album;
+                    String messageStr = Properties.Resources.String_MessageBox_Empty_Album;
                     MessageBox.Show(messageStr);
                     return;
                 }
@@ -285,12 +282,12 @@ namespace PicasaPlugin
             // If neither play style is checked, PlayStyle keeps its previous value.
             if ((bool)rb_PlaySequence.IsChecked)
             {
-                tempInfo.PlayStyle = PLAYSTYLE.Sequence;
+                tempInfo.PlayStyle = PLAYSTYLE.SEQUENCE;
             }
 
             if ((bool)rb_PlayRandom_byAlbum.IsChecked)
             {
-                tempInfo.PlayStyle = PLAYSTYLE.RandomByAlbum;
+                tempInfo.PlayStyle = PLAYSTYLE.RANDOM;
             }
 
             // The host is notified before Close, and only on this path; Cancel closes without

@@ -301,7 +301,7 @@ namespace PicasaPlugin
 
             if (rb_PlayRandom_byAlbum.IsChecked.Value == true)
             {
-                data.PlayStyle = PLAYSTYLE.RANDOMBYALBUM;
+                data.PlayStyle = PLAYSTYLE.RANDOM;
             }
 
             // Hands the finished channel to the frame host before the window closes; m_host and

@@ -71,8 +71,8 @@ namespace PicasaPlugin
             channel = new ChannelInfo();
             channel.Resource = PhotoResource.Picasa;
             channel.Source = "Picasa";
-            channel.AlbumClass = ALBUMCLASS.Keyword;
-            channel.AlbumMode = ALBUMMODE.Keyword;
+            channel.AlbumClass = ALBUMCLASS.SEARCH;
+            channel.AlbumMode = ALBUMMODE.ALBUMCLASS;
             channel.Keyword = textKeyword.Text;
             // The service check blocks, so it runs off the UI thread; IsBackground keeps it from
             // holding the process open when the window closes.

@@ -41,15 +41,15 @@ namespace PicasaPlugin
                 // Any other play style leaves both radio buttons unchecked.
                 switch (_channel.PlayStyle)
                 {
-                    case PLAYSTYLE.Sequence:
+                    case PLAYSTYLE.SEQUENCE:
                         rb_PlaySequence.IsChecked = true;
                         break;
-                    case PLAYSTYLE.RandomByAlbum:
+                    case PLAYSTYLE.RANDOM:
                         rb_PlayRandom_byAlbum.IsChecked = true;
                         break;
                 }                
 
-                textTitle.Text = PicasaPlugin.Properties.Resources.String_Modify_Window_Title + _channel.Name;
+                textTitle.Text = Properties.Resources.String_Modify_Window_Title + _channel.Name;
                 textChannelName.Text = _channel.Name;
                 textKeyword.Text = _channel.Keyword;
 
@@ -63,25 +63,25 @@ namespace PicasaPlugin
             InitializeComponent();
 
             #region LanguageTransformer
-            this.Title = PicasaPlugin.Properties.Resources.String_Plugin_Name;
-            textSourceDescription.Text = PicasaPlugin.Properties.Resources.String_Modify_Source_Description;
-            textSource.Text = PicasaPlugin.Properties.Resources.String_Modify_Source;
-            textTypeDescribe.Text = PicasaPlugin.Properties.Resources.String_Subcribe_Type;
-            textType.Text = PicasaPlugin.Properties.Resources.String_Type_Keyword;
+            this.Title = Properties.Resources.String_Plugin_Name;
+            textSourceDescription.Text = Properties.Resources.String_Modify_Source_Description;
+            textSource.Text = Properties.Resources.String_Modify_Source;
+            textTypeDescribe.Text = Properties.Resources.String_Subcribe_Type;
+            textType.Text = Properties.Resources.String_Type_Keyword;
 
-            textKeywordDescribe.Text = PicasaPlugin.Properties.Resources.Keyword_String_Keyword_Description;
+            textKeywordDescribe.Text = Properties.Resources.Keyword_String_Keyword_Description;
 
-            group.Header = PicasaPlugin.Properties.Resources.GroupBox_PlayStyle_Header;
-            rb_PlaySequence.Content = PicasaPlugin.Properties.Resources.RadioButton_PlayStyle_Sequence;
-            rb_PlayRandom_byAlbum.Content = PicasaPlugin.Properties.Resources.RadioButton_PlayStyle_RandomByAlbum;
+            group.Header = Properties.Resources.GroupBox_PlayStyle_Header;
+            rb_PlaySequence.Content = Properties.Resources.RadioButton_PlayStyle_Sequence;
+            rb_PlayRandom_byAlbum.Content = Properties.Resources.RadioButton_PlayStyle_RandomByAlbum;
 
-            text_DownloadLimit.Text = PicasaPlugin.Properties.Resources.Keyword_String_Maximun_Search;
+            text_DownloadLimit.Text = Properties.Resources.Keyword_String_Maximun_Search;
 
-            buttonCancel.Content = PicasaPlugin.Properties.Resources.Button_Cancel;
-            buttonDefault.Content = PicasaPlugin.Properties.Resources.Button_Default;
-            buttonDone.Content = PicasaPlugin.Properties.Resources.Button_Confirm;
+            buttonCancel.Content = Properties.Resources.Button_Cancel;
+            buttonDefault.Content = Properties.Resources.Button_Default;
+            buttonDone.Content = Properties.Resources.Button_Confirm;
 
-            textChannelNameDescription.Text = PicasaPlugin.Properties.Resources.String_Fill_Channel_Name;
+            textChannelNameDescription.Text = Properties.Resources.String_Fill_Channel_Name;
 
             #endregion
         }
@@ -104,8 +104,8 @@ namespace PicasaPlugin
         {
             if (textChannelName.Text.Length == 0)
             {
-                String captionStr = PicasaPlugin.Properties.Resources.String_MessageBox_ChannelName_Caption;
-                String messageStr = PicasaPlugin.Properties.Resources.String_MessageBox_ChannelName_Message;
+                String captionStr = Properties.Resources.String_MessageBox_ChannelName_Caption;
+                String messageStr = Properties.Resources.String_MessageBox_ChannelName_Message;
 
                 MessageBox.Show(messageStr, captionStr, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -124,7 +124,7 @@ namespace PicasaPlugin
             if (!r2 || temp > 1000 || temp < 1)
             {
 
-                String str = PicasaPlugin.Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Caption + "\n" + PicasaPlugin.Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Message;
+                String str = Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Caption + "\n" + Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Message;
 
                 MessageBox.Show(str,"", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
@@ -141,12 +141,12 @@ namespace PicasaPlugin
             // If neither radio button is checked, the stored PlayStyle is left unchanged.
             if ((bool)rb_PlaySequence.IsChecked)
             {
-                tempInfo.PlayStyle = PLAYSTYLE.Sequence;
+                tempInfo.PlayStyle = PLAYSTYLE.SEQUENCE;
             }
 
             if ((bool)rb_PlayRandom_byAlbum.IsChecked)
             {
-                tempInfo.PlayStyle = PLAYSTYLE.RandomByAlbum;
+                tempInfo.PlayStyle = PLAYSTYLE.RANDOM;
             }
 
             tempInfo.DownloadLimit = temp;

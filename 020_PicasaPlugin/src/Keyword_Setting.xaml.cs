@@ -60,15 +60,15 @@ namespace PicasaPlugin
         {
             InitializeComponent();
 
-            textTypeDescribe.Text = PicasaPlugin.Properties.Resources.String_Subcribe_Type;
-            textType.Text = PicasaPlugin.Properties.Resources.String_Type_Keyword;
-            textKeywordDescribe.Text = PicasaPlugin.Properties.Resources.Keyword_String_Keyword_Description;
-            textAdvance.Text = PicasaPlugin.Properties.Resources.String_Advance;
-            textChannelNameDescribe.Text = PicasaPlugin.Properties.Resources.String_Fill_Channel_Name;
-            bnCancel.Content = PicasaPlugin.Properties.Resources.Button_Cancel;
-            bnDefaultChannel.Content = PicasaPlugin.Properties.Resources.Button_Default;
-            bnDone.Content = PicasaPlugin.Properties.Resources.Button_Done;
-            bnPrevious.Content = PicasaPlugin.Properties.Resources.Button_Previous;
+            textTypeDescribe.Text = Properties.Resources.String_Subcribe_Type;
+            textType.Text = Properties.Resources.String_Type_Keyword;
+            textKeywordDescribe.Text = Properties.Resources.Keyword_String_Keyword_Description;
+            textAdvance.Text = Properties.Resources.String_Advance;
+            textChannelNameDescribe.Text = Properties.Resources.String_Fill_Channel_Name;
+            bnCancel.Content = Properties.Resources.Button_Cancel;
+            bnDefaultChannel.Content = Properties.Resources.Button_Default;
+            bnDone.Content = Properties.Resources.Button_Done;
+            bnPrevious.Content = Properties.Resources.Button_Previous;
 
             rb_PlayRandom_byAlbum.FontSize = 12;
             rb_PlaySequence.FontSize = 12;
@@ -92,12 +92,12 @@ namespace PicasaPlugin
         /// </summary>
         void Keyword_Setting_Loaded(object sender, RoutedEventArgs e)
         {
-            group_PlayStyle.Header = PicasaPlugin.Properties.Resources.GroupBox_PlayStyle_Header;
+            group_PlayStyle.Header = Properties.Resources.GroupBox_PlayStyle_Header;
             group_PlayStyle.Margin = new Thickness(0, 14, 0, 0);
             
             stackpanel_PlayStyle.Orientation = Orientation.Vertical;
-            rb_PlaySequence.Content = PicasaPlugin.Properties.Resources.RadioButton_PlayStyle_Sequence;
-            rb_PlayRandom_byAlbum.Content = PicasaPlugin.Properties.Resources.RadioButton_PlayStyle_RandomByAlbum;
+            rb_PlaySequence.Content = Properties.Resources.RadioButton_PlayStyle_Sequence;
+            rb_PlayRandom_byAlbum.Content = Properties.Resources.RadioButton_PlayStyle_RandomByAlbum;
             rb_PlayRandom_byAlbum.FocusVisualStyle = null;
             rb_PlaySequence.FocusVisualStyle = null;
             rb_PlaySequence.GroupName = "PlayStyle";
@@ -117,7 +117,7 @@ namespace PicasaPlugin
 
             TextBlock text1 = new TextBlock();
             text1.VerticalAlignment = VerticalAlignment.Bottom;
-            text1.Text = PicasaPlugin.Properties.Resources.Keyword_String_Maximun_Search + " : ";
+            text1.Text = Properties.Resources.Keyword_String_Maximun_Search + " : ";
             stackpanel_DownloadLimit.Children.Add(text1);
 
             textbox_DownloadLimit.VerticalAlignment = VerticalAlignment.Bottom;
@@ -142,7 +142,7 @@ namespace PicasaPlugin
         {
             if (isAdvance == true)
             {
-                textAdvance.Text = PicasaPlugin.Properties.Resources.String_Advance_BackNormal;
+                textAdvance.Text = Properties.Resources.String_Advance_BackNormal;
                 (Tag as MainWindow).Height = 350;
                 // Indices 4 and 5 land the play-style group and the download-limit row right after
                 // the Advance link, which is child 3 of MainStackPanel, and before the button row.
@@ -152,7 +152,7 @@ namespace PicasaPlugin
             else
             {
                 (Tag as MainWindow).Height = 300;
-                textAdvance.Text = PicasaPlugin.Properties.Resources.String_Advance;
+                textAdvance.Text = Properties.Resources.String_Advance;
                 // Remove index 5 before index 4; removing 4 first would shift the download-limit
                 // row down to 4 and RemoveAt(5) would then hit the button row.
                 MainStackPanel.Children.RemoveAt(5);
@@ -176,8 +176,8 @@ namespace PicasaPlugin
             // Only an empty name is rejected; a name made only of spaces passes.
             if (textChannelName.Text.Length == 0)
             {
-                MessageBoxCaption = PicasaPlugin.Properties.Resources.String_MessageBox_ChannelName_Caption;
-                MessageBoxMessage = PicasaPlugin.Properties.Resources.String_MessageBox_ChannelName_Message;
+                MessageBoxCaption = Properties.Resources.String_MessageBox_ChannelName_Caption;
+                MessageBoxMessage = Properties.Resources.String_MessageBox_ChannelName_Message;
                 MessageBox.Show(MessageBoxMessage, MessageBoxCaption, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
@@ -190,9 +190,9 @@ namespace PicasaPlugin
             if((temp_downloadlimit_flag == false) || (temp_downloadlimit_num > 1000) || (temp_downloadlimit_num < 1))
             {
                 String message;
-                message = PicasaPlugin.Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Caption;
+                message = Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Caption;
 
-                message += "\n" + PicasaPlugin.Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Message;
+                message += "\n" + Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Message;
 
                 MessageBox.Show(message, "", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
@@ -208,7 +208,7 @@ namespace PicasaPlugin
             if (rb_PlaySequence.IsChecked.Value == true)
                 channel.PlayStyle = PLAYSTYLE.SEQUENCE;
             if (rb_PlayRandom_byAlbum.IsChecked.Value == true)
-                channel.PlayStyle = PLAYSTYLE.RANDOM_BYALBUM;
+                channel.PlayStyle = PLAYSTYLE.RANDOM;
 
             // The keyword is appended to the query string as it stands, with no URL encoding.
             channel.ChannelURL =

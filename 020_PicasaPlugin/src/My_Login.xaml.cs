@@ -89,7 +89,7 @@ namespace PicasaPlugin
             channel = new ChannelInfo();
             channel.Resource = PhotoResource.Picasa;
             channel.Source = "Picasa";
-            channel.AlbumMode = ALBUMMODE.MyAccount;
+            channel.AlbumMode = ALBUMMODE.MYALBUM;
             channel.Account = textAccountEmail.Text;
             channel.Password = textAccountPassword.Password;
             // Checking the account and loading albums blocks on the network, so it runs on a

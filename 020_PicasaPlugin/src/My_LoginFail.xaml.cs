@@ -40,15 +40,15 @@ namespace PicasaPlugin
         //xml內顯示的詞(可以做語言切換)
         public void setInformation(DigitalFrame.StructureDefine.ChannelInfo ch)
         {
-            this.textTitle.Text = PicasaPlugin.Properties.Resources.String_Modify_Source;
-            this.textSubTitle.Text = PicasaPlugin.Properties.Resources.MyAccount_LoginFail_Error_Title;
-            this.textGoogle.Text = PicasaPlugin.Properties.Resources.MyAccount_LoginFail_Error_SubTitle;
-            this.textAccountDescription.Text = PicasaPlugin.Properties.Resources.MyAccount_String_Email_Title;
-            this.textPasswordDescription.Text = PicasaPlugin.Properties.Resources.MyAccount_String_Password_Title;
+            this.textTitle.Text = Properties.Resources.String_Modify_Source;
+            this.textSubTitle.Text = Properties.Resources.MyAccount_LoginFail_Error_Title;
+            this.textGoogle.Text = Properties.Resources.MyAccount_LoginFail_Error_SubTitle;
+            this.textAccountDescription.Text = Properties.Resources.MyAccount_String_Email_Title;
+            this.textPasswordDescription.Text = Properties.Resources.MyAccount_String_Password_Title;
 
             this.textAccount.Text = ch.Account;
-            this.bnCancel.Content = PicasaPlugin.Properties.Resources.Button_Cancel;
-            this.bnNext.Content = PicasaPlugin.Properties.Resources.Button_Next;
+            this.bnCancel.Content = Properties.Resources.Button_Cancel;
+            this.bnNext.Content = Properties.Resources.Button_Next;
         }
 
         private void OnButtonNextClick(object sender, RoutedEventArgs e)
@@ -61,8 +61,8 @@ namespace PicasaPlugin
             DigitalFrame.StructureDefine.ChannelInfo channel = new DigitalFrame.StructureDefine.ChannelInfo();
             channel.Account = textAccount.Text;
             channel.Password = textPassword.Password;
-            channel.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.MY_ALBUM;
-            channel.Resource = DigitalFrame.StructureDefine.PhotoResource.PICASA;
+            channel.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.MYALBUM;
+            channel.Resource = DigitalFrame.StructureDefine.PhotoResource.Picasa;
 
             //進行確認
             progressBar.Visibility = Visibility.Visible;
@@ -113,8 +113,8 @@ namespace PicasaPlugin
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (ThreadStart)delegate()
                     {
                         progressBar.Visibility = Visibility.Collapsed;
-                        string msgCaption = PicasaPlugin.Properties.Resources.String_MessageBox_Connect_Fail_Caption;
-                        string msgMessage = PicasaPlugin.Properties.Resources.String_MessageBox_Connect_Fail_Message;
+                        string msgCaption = Properties.Resources.String_MessageBox_Connect_Fail_Caption;
+                        string msgMessage = Properties.Resources.String_MessageBox_Connect_Fail_Message;
                         MessageBox.Show(msgMessage, msgCaption, MessageBoxButton.OK, MessageBoxImage.Error);
                     });
                     break;

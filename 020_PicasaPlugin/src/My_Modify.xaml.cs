@@ -149,8 +149,8 @@ namespace PicasaPlugin
 
             test_ch.Account = ch.Account;
             test_ch.Password = ch.Password;
-            test_ch.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.MYACCOUNT;
-            test_ch.Resource = DigitalFrame.StructureDefine.PhotoResource.LOCAL;
+            test_ch.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.MYALBUM;
+            test_ch.Resource = DigitalFrame.StructureDefine.PhotoResource.Picasa;
             test_ch.Source = "Picasa";
 
             // Runs on the worker thread, so every UI change below is marshalled through
@@ -212,8 +212,8 @@ namespace PicasaPlugin
             DigitalFrame.StructureDefine.ChannelInfo test_ch = new DigitalFrame.StructureDefine.ChannelInfo();
             test_ch.Account = MyChannel.Account;
             test_ch.Password = MyChannel.Password;
-            test_ch.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.MYACCOUNT;
-            test_ch.Resource = DigitalFrame.StructureDefine.PhotoResource.LOCAL;
+            test_ch.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.MYALBUM;
+            test_ch.Resource = DigitalFrame.StructureDefine.PhotoResource.Picasa;
             test_ch.Source = "Picasa";
             // Called on the UI thread (only ever reached through the dispatcher), so the album
             // fetch blocks the window while it runs.
@@ -228,10 +228,10 @@ namespace PicasaPlugin
             //play style
             switch (playstyle)
             {
-                case DigitalFrame.StructureDefine.PLAYSTYLE.PLAYSEQUENCE:
+                case DigitalFrame.StructureDefine.PLAYSTYLE.SEQUENCE:
                     rb_PlaySequence.IsChecked = true;
                     break;
-                case DigitalFrame.StructureDefine.PLAYSTYLE.PLAYRANDOM_byAlbum:
+                case DigitalFrame.StructureDefine.PLAYSTYLE.RANDOM:
                     rb_PlayRandom_byAlbum.IsChecked = true;
                     break;
                 default:
@@ -382,11 +382,11 @@ namespace PicasaPlugin
                 //再設定其他資料
                 if ((bool)rb_PlaySequence.IsChecked)
                 {
-                    ch_info.PlayStyle = DigitalFrame.StructureDefine.PLAYSTYLE.PLAYSEQUENCE;
+                    ch_info.PlayStyle = DigitalFrame.StructureDefine.PLAYSTYLE.SEQUENCE;
                 }
                 else if ((bool)rb_PlayRandom_byAlbum.IsChecked)
                 {
-                    ch_info.PlayStyle = DigitalFrame.StructureDefine.PLAYSTYLE.PLAYRANDOM_byAlbum;
+                    ch_info.PlayStyle = DigitalFrame.StructureDefine.PLAYSTYLE.RANDOM;
                 }
 
                 ch_info.ChannelURL = "http://picasaweb.google.com/" + ch_info.Account;

@@ -3,13 +3,9 @@ using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using DigitalFrame.PluginInterface;
-using DigitalFrame.PluginInterface.Source;
 
 using DigitalFrame.StructureDefine;
 using DigitalFrame.GeneralFunction;
-using Google.GData.Client;
-using Google.GData.Extensions;
-using Google.GData.Photos;
 
 namespace PicasaPlugin
 {
@@ -50,21 +46,21 @@ namespace PicasaPlugin
             channelName.Text = myCh.Name;
             switch( myCh.AlbumMode )
             {
-                case ALBUMMODE.MYACCOUNT:
+                case ALBUMMODE.MYALBUM:
                     rbMyAlbum.IsChecked = true;
                     userAccount.Text = myCh.Account;
                     userPassword.Password = myCh.Password;
                     break;
 
-                case ALBUMMODE.USERACCOUNT:
+                case ALBUMMODE.GENERALACCOUNT:
                     rbGeneralAccount.IsChecked = true;
                     generalAccount.Text = myCh.Account;
                     break;
 
-                case ALBUMMODE.KEYWORD:
+                case ALBUMMODE.ALBUMCLASS:
                     rbSearchKeyword.IsChecked = true;
                     // The keyword is restored only when the album class is also KEYWORD.
-                    if ( myCh.AlbumClass == ALBUMCLASS.KEYWORD )
+                    if ( myCh.AlbumClass == ALBUMCLASS.SEARCH )
                     {
                         txtKeyword.Text = myCh.Keyword;
                     }
@@ -77,7 +73,7 @@ namespace PicasaPlugin
                     rbRandom.IsChecked = true;
                     break;
 
-                case PLAYSTYLE.INORDER:
+                case PLAYSTYLE.SEQUENCE:
                     rbSequence.IsChecked = true;
                     break;
             }
@@ -114,14 +110,14 @@ namespace PicasaPlugin
             }
 
             ch.Name = channelName.Text;
-            ch.Resource = PhotoResource.PICASA;
+            ch.Resource = PhotoResource.Picasa;
             ch.Source = "Picasa";
 
             // IsChecked is bool?, so it is compared with true. GroupName makes the radio buttons
             // exclusive, so only one block runs.
             if ( rbMyAlbum.IsChecked == true )
             {
-                ch.AlbumMode = ALBUMMODE.MYACCOUNT;
+                ch.AlbumMode = ALBUMMODE.MYALBUM;
                 ch.Account = userAccount.Text;
                 ch.Password = userPassword.Password;
                 ch.ChannelURL = "http://picasaweb.google.com/" + ch.Account;
@@ -136,7 +132,7 @@ namespace PicasaPlugin
 
             if ( rbGeneralAccount.IsChecked == true )
             {
-                ch.AlbumMode = ALBUMMODE.USERACCOUNT;
+                ch.AlbumMode = ALBUMMODE.GENERALACCOUNT;
                 ch.Account = generalAccount.Text;
                 ch.ChannelURL = "http://picasaweb.google.com/" + ch.Account;
 
@@ -148,8 +144,8 @@ namespace PicasaPlugin
 
             if ( rbSearchKeyword.IsChecked == true )
             {
-                ch.AlbumMode = ALBUMMODE.KEYWORD;
-                ch.AlbumClass = ALBUMCLASS.KEYWORD;
+                ch.AlbumMode = ALBUMMODE.ALBUMCLASS;
+                ch.AlbumClass = ALBUMCLASS.SEARCH;
 
                 if ( txtKeyword.Text.Length == 0 )
                 {
@@ -168,7 +164,7 @@ namespace PicasaPlugin
 
             if ( rbSequence.IsChecked == true )
             {
-                ch.PlayStyle = PLAYSTYLE.INORDER;
+                ch.PlayStyle = PLAYSTYLE.SEQUENCE;
             }
             ch.CustomizedData = customizedData;
             // m_host and m_plugin must be set before Done is clicked.

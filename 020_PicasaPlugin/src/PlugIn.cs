@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using System.Windows;
-using System.Windows.Media.Effects;
-using System.Windows.Media;
 using DigitalFrame.StructureDefine;
 using System.Net;
 using System.IO;
@@ -16,8 +14,6 @@ using Google.GData.Extensions;
 using Google.GData.Extensions.MediaRss;
 using Google.GData.Photos;
 using System.Drawing.Imaging;
-using System.Runtime.Remoting.Metadata.W3cXsd2001;
-using System.Runtime.Remoting.Metadata;
 using PicasaPlugin.Properties;
 using System.Globalization;
 using System.Text.RegularExpressions;
@@ -123,7 +119,7 @@ namespace PicasaPlugin
             {
                 switch (ch.AlbumMode)
                 {
-                    case ALBUMMODE.MY:
+                    case ALBUMMODE.MYALBUM:
                         My_Modify modify = new My_Modify();
                         modify.MyChannel = ch;
                         modify.m_plugin = this;
@@ -132,7 +128,7 @@ namespace PicasaPlugin
                         modify.Top = startY;
                         modify.ShowDialog();
                         break;
-                    case ALBUMMODE.GENERAL:
+                    case ALBUMMODE.GENERALACCOUNT:
                         General_Modify modify1 = new General_Modify();
                         modify1.MyChannel = ch;
                         modify1.m_plugin = this;
@@ -141,7 +137,7 @@ namespace PicasaPlugin
                         modify1.Top = startY;
                         modify1.ShowDialog();
                         break;
-                    case ALBUMMODE.KEYWORD:
+                    case ALBUMMODE.ALBUMCLASS:
                         Keyword_Modify modify2 = new Keyword_Modify();
                         modify2.MyChannel = ch;
                         modify2.m_plugin = this;
@@ -204,7 +200,7 @@ namespace PicasaPlugin
         {
             // A keyword channel has no account to check, so a successful keyword search counts as
             // valid instead.
-            if (ch.AlbumMode == ALBUMMODE.KEYWORD)
+            if (ch.AlbumMode == ALBUMMODE.ALBUMCLASS)
             {
                 int a;
                 return GetPhotoCount(ch, out a);
@@ -511,7 +507,7 @@ namespace PicasaPlugin
             picasaservice = new PicasaService("2ndWnd");
 			switch(channel.AlbumMode)
                 {
-                    case ALBUMMODE.MY:
+                    case ALBUMMODE.MYALBUM:
                         picasaservice.setUserCredentials(channel.Account, channel.Password);
 						try
 						{
@@ -528,12 +524,12 @@ namespace PicasaPlugin
                         result = GetAccountAlbumList(channel.Resource,null,channel.Account,ref albums);
                         ProcessAlbum(ref channel, ref albums);
                         break;
-                    case ALBUMMODE.GENERAL:
+                    case ALBUMMODE.GENERALACCOUNT:
                         result = GetAccountAlbumList(channel.Resource,null,channel.Account,ref albums);
                         ProcessAlbum(ref channel, ref albums);
                         break;
-                    case ALBUMMODE.KEYWORD:
-                        if (channel.AlbumClass == ALBUMCLASS.KEYWORD)
+                    case ALBUMMODE.ALBUMCLASS:
+                        if (channel.AlbumClass == ALBUMCLASS.SEARCH)
                         {
                             ainfo.AlbumURL =channel.ChannelURL;
                             albums.Add(ainfo);
@@ -605,8 +601,8 @@ namespace PicasaPlugin
             int result = (int)DFPLUGININFOR.NOERROR;
             switch (channel.AlbumMode)
             {
-                case ALBUMMODE.MY:
-                case ALBUMMODE.GENERAL:
+                case ALBUMMODE.MYALBUM:
+                case ALBUMMODE.GENERALACCOUNT:
                     // AlbumAccount[n] is paired with AlbumId[n], so both lists must be the same
                     // length and in the same order.
                     for (int n = 0; n < channel.AlbumId.Count; n++)
@@ -619,8 +615,8 @@ namespace PicasaPlugin
                         converlist.CopyTo(photos);
                     }
                     break;
-                case ALBUMMODE.KEYWORD:
-                    if (channel.AlbumClass == ALBUMCLASS.KEYWORD)
+                case ALBUMMODE.ALBUMCLASS:
+                    if (channel.AlbumClass == ALBUMCLASS.SEARCH)
                     {
                         result = GetPhotoList(channel,ref photos);
                         ProcessPhoto(channel, ref photos);
@@ -722,7 +718,7 @@ namespace PicasaPlugin
             AlbumInfo albuminfo1 = new AlbumInfo();
             albuminfo1.Id = "DORMETRO-Untitled-Album";
             albuminfo1.AlbumGUID = "DORMETRO-Untitled-Album";
-            if (ch.AlbumClass == ALBUMCLASS.KEYWORD)
+            if (ch.AlbumClass == ALBUMCLASS.SEARCH)
             {
                 int From = 1;
                 int count = ch.DownloadLimit;
@@ -871,7 +867,7 @@ namespace PicasaPlugin
             
             picasaservice = new PicasaService("2ndWnd");
             
-            if (ch.AlbumClass == ALBUMCLASS.KEYWORD)
+            if (ch.AlbumClass == ALBUMCLASS.SEARCH)
             {
                 PhotoQuery qPhoto = new PhotoQuery("http://picasaweb.google.com/data/feed/api/all");
                 qPhoto.Query = ch.Keyword;
@@ -965,7 +961,7 @@ namespace PicasaPlugin
             picasaservice = new PicasaService("2ndWnd");
             switch (channel.AlbumMode)
             {
-                case ALBUMMODE.MY:
+                case ALBUMMODE.MYALBUM:
                     // Logs in with a separate service instance so the shared picasaservice stays
                     // unauthenticated.
                     PicasaService tarService = new PicasaService(DateTime.Today.Millisecond.ToString());
@@ -977,7 +973,7 @@ namespace PicasaPlugin
                         result = (int)DFPLUGININFOR.ERROR_LOGIN_FAILED;
                     }
                     break;
-                case ALBUMMODE.GENERAL:
+                case ALBUMMODE.GENERALACCOUNT:
                     AlbumQuery query = new AlbumQuery();
                     PicasaFeed feed = null;
                     try
@@ -1039,10 +1035,6 @@ namespace PicasaPlugin
                     {
                         photos.Add(tmplist[order[i]]);
                     }
-                    break;
-                case PLAYSTYLE.HORIZONTAL:
-                    break;
-                case PLAYSTYLE.VERTICAL:
                     break;
                 default:
                     break;
