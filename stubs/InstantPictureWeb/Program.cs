@@ -1,4 +1,4 @@
-// Stand-in for the InstantPictureWeb photo server: runs Server on 127.0.0.1 from a folder until Enter or the time limit.
+// Stand-in for the InstantPictureWeb photo server: runs Server on 127.0.0.1 from a folder until the time limit (or Enter at a terminal).
 using System;
 using System.Threading;
 
@@ -19,7 +19,7 @@ namespace InstantPictureWeb
             using (Server server = new Server(args[0], port))
             {
                 Console.WriteLine("InstantPictureWebServer=" + server.Address);
-                Thread reader = new Thread(() => Console.ReadLine()) { IsBackground = true };
+                Thread reader = new Thread(() => { if (Console.IsInputRedirected) Thread.Sleep(Timeout.Infinite); else Console.ReadLine(); }) { IsBackground = true };
                 reader.Start();
                 reader.Join(seconds * 1000);
             }
