@@ -59,7 +59,7 @@ namespace PicasaPlugin
 
                 case ALBUMMODE.ALBUMCLASS:
                     rbSearchKeyword.IsChecked = true;
-                    // The keyword is restored only when the album class is also KEYWORD.
+                    // The keyword is restored only when the album class is also SEARCH.
                     if ( myCh.AlbumClass == ALBUMCLASS.SEARCH )
                     {
                         txtKeyword.Text = myCh.Keyword;
