@@ -11,14 +11,12 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Threading;
+using DigitalFrame;
 using DigitalFrame.MessageDefine;
 using DigitalFrame.StructureDefine;
-using DigitalFrame.Utilities;
-using DigitalFrame.Utilities.Drawing;
 using DigitalFrame.XMLModule;
 using DigitalFrameTerminal;
 using Microsoft.Win32;
-using ImageProcessor.Common;
 using DeviceInfo = DigitalFrameTerminal.DeviceInfo;
 namespace DigitalFrameServer
 {
@@ -102,7 +100,7 @@ namespace DigitalFrameServer
                 }
                 else
                 {
-                    SendMsgExToDFTM(0x80C8, m.Msg, (int)SENDER.UI, (int)RECEIVER.DFTM, m.WParam.ToInt32());
+                    SendMsgExToDFTM(0x80C8, m.Msg, (int)SENDER.UI, (int)RECEIVER.DFTM, m.WParam.ToInt32(), null);
                 }
             }
             else if (m.Msg == (int)(SETTING_MSG.GET_CHANNEL_INFO_REQ))
@@ -306,7 +304,7 @@ namespace DigitalFrameServer
                         ll.Add(didi);
                     }
                 }
-                SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_LIST_RES), ll, (int)SENDER.UI, (int)RECEIVER.DFTM);
+                SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_LIST_RES), ll, (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_CONNECT_DEVICE_REQ))
             {
@@ -424,7 +422,7 @@ namespace DigitalFrameServer
 
                             // On authentication failure the UI is told the IP or password is wrong
                             // before the device is disconnected.
-                            SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_IP_PASSWORD_INCORRECT), DFTMStructConvertToDigitalFrameStructureDefine(di), (int)SENDER.UI, (int)RECEIVER.UI);
+                            SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_IP_PASSWORD_INCORRECT), DFTMStructConvertToDigitalFrameStructureDefine(di), (int)SENDER.UI, (int)RECEIVER.UI, null, null);
                             DFTM.DisconnectDevice(deviceid);
                         }
                     }
@@ -479,7 +477,7 @@ namespace DigitalFrameServer
                     }
                     Hashtable conflict = new Hashtable();
                     conflict.Add(deviceid, (int)DEVICE_STATUS.DEVICE_NOT_MATCHING);
-                    SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_CONFLICT), conflict, (int)SENDER.UI, (int)RECEIVER.UI);
+                    SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_CONFLICT), conflict, (int)SENDER.UI, (int)RECEIVER.UI, null, null);
                 }
 
             }
@@ -693,7 +691,7 @@ namespace DigitalFrameServer
                 SimplifyChannelInfoCollection fram3channels = (SimplifyChannelInfoCollection)ServerDataFromDFTM((int)(SETTING_MSG.MSG_GET_UPDATE_RES));
                 // The update notification is sent with a trailing "0" argument, while the Sync
                 // command below carries its own syncsize of "0".
-                SendMsgExToDFTM((int)(DEVICE_MSG.WM_DEVICE_UPDATE_DATA), null, (int)SENDER.UI, deviceid, "0");
+                SendMsgExToDFTM((int)(DEVICE_MSG.WM_DEVICE_UPDATE_DATA), null, (int)SENDER.UI, deviceid, "0", null);
                 // Sync channels are only stored when the update returned any. An empty result
                 // leaves any earlier list for this device in place.
                 if (fram3channels.Count > 0)
@@ -735,7 +733,7 @@ namespace DigitalFrameServer
             {
                 string deviceid = Marshal.PtrToStringAuto(m.WParam);
                 DFTM.SetSyncStatus(deviceid, true);
-                SendMsgExToDFTM((int)SETTING_MSG.MSG_SYNC_STATUS_REQ, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid);
+                SendMsgExToDFTM((int)SETTING_MSG.MSG_SYNC_STATUS_REQ, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, null);
             }
             else if (m.Msg == (int)SETTING_MSG.MSG_GET_SYNC_SIZE_REQ)
             {
@@ -862,11 +860,11 @@ namespace DigitalFrameServer
                         // has just started transmitting.
                         if ((dd.IsConnect != isConnect && dd.IsTransmit == true) || (isTransmit == false && dd.IsTransmit == true))
                         {
-                            SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_CONNECT_REQ, null, (int)SENDER.UI, (int)RECEIVER.DFTM);
+                            SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_CONNECT_REQ, null, (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
                         }
                         else if ((dd.Angle.ToString() != angle && dd.IsTransmit == true) || (m_GetAngleInfo && dd.IsTransmit == true))
                         {
-                            SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_ANGLE_RES, null, (int)SENDER.UI, (int)RECEIVER.DFTM);
+                            SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_ANGLE_RES, null, (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
                         }
                         else
                         {
@@ -902,7 +900,7 @@ namespace DigitalFrameServer
                             m_deviceid_deviceinfo[deviceid] = di;
                         else
                             m_deviceid_deviceinfo.Add(deviceid, di);
-                        SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_STATUS_CHANGED, m_deviceid_deviceinfo[deviceid], (int)SENDER.UI, (int)RECEIVER.DFTM);
+                        SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_STATUS_CHANGED, m_deviceid_deviceinfo[deviceid], (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
                         // A device that is now disconnected but still has a live sync thread gets
                         // that thread removed through a posted message, which is handled after
                         // this one returns.
@@ -942,7 +940,7 @@ namespace DigitalFrameServer
                             m_deviceid_deviceinfo[deviceid] = di;
                         else
                             m_deviceid_deviceinfo.Add(deviceid, di);
-                        SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_STATUS_CHANGED, m_deviceid_deviceinfo[deviceid], (int)SENDER.UI, (int)RECEIVER.DFTM);
+                        SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_STATUS_CHANGED, m_deviceid_deviceinfo[deviceid], (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
                         object del = null;
                         if (m_cardcmd_deviceid.ContainsValue(deviceid))
                         {
@@ -1094,7 +1092,7 @@ namespace DigitalFrameServer
                 // removal is done.
                 if (m_deviceid_thread.Count == 0 || !m_deviceid_thread.ContainsKey(deviceid) || m_deviceid_thread[deviceid] == null)
                 {
-                    SendMsgExToDFTM((int)THREAD_COMMAND.REMOVE_SYNC_THREAD, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid);
+                    SendMsgExToDFTM((int)THREAD_COMMAND.REMOVE_SYNC_THREAD, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, null);
                     return;
                 }
                 // While a delete is in progress, this request only stops the channel delete and
@@ -1127,7 +1125,7 @@ namespace DigitalFrameServer
                     while (!DFTM.ReleaseDeviceLock(deviceid, int.MaxValue))
                         ;
                     deleteres = DFTM.SyncAction(deviceid, (int)THREAD_STATUS.REMOVED);
-                    SendMsgExToDFTM((int)THREAD_COMMAND.REMOVE_SYNC_THREAD, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid);
+                    SendMsgExToDFTM((int)THREAD_COMMAND.REMOVE_SYNC_THREAD, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, null);
                     // Posting PREPARE afterwards queues the next preparation step for this device
                     // through the message loop instead of running it inline on this worker thread.
                     PostMessage(DFTM.ServerHandle, (int)THREAD_COMMAND.PREPARE, Marshal.StringToHGlobalAuto(deviceid), Marshal.StringToHGlobalAuto(""));
@@ -1144,7 +1142,7 @@ namespace DigitalFrameServer
                     m_deviceid_threadstatus.Add(deviceid, (object)(int)THREAD_STATUS.SUSPEND);
                 else
                     m_deviceid_threadstatus[deviceid] = (object)(int)THREAD_STATUS.SUSPEND;
-                SendMsgExToDFTM((int)THREAD_COMMAND.REQUEST_SUSPEND, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid);
+                SendMsgExToDFTM((int)THREAD_COMMAND.REQUEST_SUSPEND, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, null);
             }
             else if (m.Msg == (int)THREAD_COMMAND.SYNC_END)
             {
@@ -1160,7 +1158,7 @@ namespace DigitalFrameServer
                 // throws otherwise.
                 if (m_deviceid_thread.Count > 0 && m_deviceid_thread.ContainsKey(deviceid) && ((((Thread)m_deviceid_thread[deviceid]).ThreadState & ThreadState.Suspended) == (ThreadState.Suspended)))
                     ((Thread)(m_deviceid_thread[deviceid])).Resume();
-                SendMsgExToDFTM((int)THREAD_COMMAND.REQUEST_RESUME, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid);
+                SendMsgExToDFTM((int)THREAD_COMMAND.REQUEST_RESUME, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, null);
             }
             else if (m.Msg == (int)THREAD_COMMAND.REMOVE_SYNC_THREADS)
             {
@@ -1206,7 +1204,7 @@ namespace DigitalFrameServer
                             m_deviceid_syncchannels.Remove(deviceid);
                         if (m_deviceid_thread.Count > 0 && m_deviceid_thread.ContainsKey(deviceid))
                             m_deviceid_thread.Remove(deviceid);
-                        SendMsgExToDFTM((int)THREAD_COMMAND.REMOVE_SYNC_THREADS, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid);
+                        SendMsgExToDFTM((int)THREAD_COMMAND.REMOVE_SYNC_THREADS, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, null);
                         PostMessage(DFTM.ServerHandle, (int)THREAD_COMMAND.PREPARE, Marshal.StringToHGlobalAuto(deviceid), Marshal.StringToHGlobalAuto(""));
                     }))
                 { IsBackground = true }.Start((object)deviceid);
@@ -1538,7 +1536,7 @@ namespace DigitalFrameServer
             }
             else if (m.Msg == (int)DEVICE_MSG.DEVICE_ADD_INTERFACE_INSTALLED)
             {
-                SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_ADD_INTERFACE_INSTALLED, null, (int)SENDER.UI, (int)RECEIVER.DFTM);
+                SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_ADD_INTERFACE_INSTALLED, null, (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_GET_DEVICE_SPACE_REQ))
             {
@@ -1567,7 +1565,7 @@ namespace DigitalFrameServer
                 string Task = Marshal.PtrToStringAuto(m.LParam);
                 Hashtable h = new Hashtable();
                 h.Add(deviceid, Task);
-                SendMsgExToDFTM((int)(SETTING_MSG.MSG_GET_DEVICE_SPACE_RES), h, (int)SENDER.UI, (int)RECEIVER.UI);
+                SendMsgExToDFTM((int)(SETTING_MSG.MSG_GET_DEVICE_SPACE_RES), h, (int)SENDER.UI, (int)RECEIVER.UI, null, null);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_SET_DELETE_SPACE_RES))
             {
@@ -1575,7 +1573,7 @@ namespace DigitalFrameServer
                 string status = Marshal.PtrToStringAuto(m.LParam);
                 Hashtable h = new Hashtable();
                 h.Add(deviceid, status);
-                SendMsgExToDFTM((int)(SETTING_MSG.MSG_SET_DELETE_SPACE_RES), h, (int)SENDER.UI, (int)RECEIVER.UI);
+                SendMsgExToDFTM((int)(SETTING_MSG.MSG_SET_DELETE_SPACE_RES), h, (int)SENDER.UI, (int)RECEIVER.UI, null, null);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_SET_MOVE_SPACE_RES))
             {
@@ -1583,7 +1581,7 @@ namespace DigitalFrameServer
                 string status = Marshal.PtrToStringAuto(m.LParam);
                 Hashtable h = new Hashtable();
                 h.Add(deviceid, status);
-                SendMsgExToDFTM((int)(SETTING_MSG.MSG_SET_MOVE_SPACE_RES), h, (int)SENDER.UI, (int)RECEIVER.UI);
+                SendMsgExToDFTM((int)(SETTING_MSG.MSG_SET_MOVE_SPACE_RES), h, (int)SENDER.UI, (int)RECEIVER.UI, null, null);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_STOP_GET_DEVICE_SPACE_REQ))
             {
@@ -1633,7 +1631,7 @@ namespace DigitalFrameServer
                       DFTM.SendSyncResult(deviceid, (int)SYNC_RESULT.MIGRATION_FAIL);
                       while (!DFTM.ReleaseDeviceLock(deviceid, int.MaxValue))
                           ;
-                      SendMsgExToDFTM((int)(SETTING_MSG.MSG_EMPTY_DEVICE_TASK_RES), o, (int)SENDER.UI, (int)RECEIVER.UI);
+                      SendMsgExToDFTM((int)(SETTING_MSG.MSG_EMPTY_DEVICE_TASK_RES), o, (int)SENDER.UI, (int)RECEIVER.UI, null, null);
                   }))
                 { IsBackground = true }.Start((object)deviceid);
                 // SendMessage is synchronous, so the device settings request is handled through

@@ -1,12 +1,13 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
+using DigitalFrame;
 using DigitalFrame.MessageDefine;  
 using DigitalFrame.StructureDefine;
 using System.Windows.Threading;
 using DigitalFrame.ImageModule;
 using DigitalFrameTerminal;
-using DigitalFrame.ExtendImage;
+using DeviceInfo = DigitalFrameTerminal.DeviceInfo;
 using System.Windows;
 using System.Drawing;
 using System.Collections.Generic;
@@ -140,7 +141,7 @@ namespace DigitalFrameServer
             //返回获取的配置文件
             table.Add(Key.ShowDateInformation, showdate.ToString());
 
-            this.SendMsgExToDFTM((int)DigitalFrame.MessageDefine.Message.getShowDateSetting, table, (int)Result.success, (int)DigitalFrame.MessageDefine.Type.province, province, null);
+            this.SendMsgExToDFTM((int)Messages.getShowDateSetting, table, (int)Result.success, (int)MessageType.province, province, null);
         }
 
         #endregion

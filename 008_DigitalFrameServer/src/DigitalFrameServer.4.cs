@@ -1,8 +1,6 @@
 namespace DigitalFrameServer
 {
-    using DigitalFrame.ImageOP;
     using DigitalFrame.MessageDefine;
-    using DigitalFrame.ServerInterface;
     using DigitalFrame.StructureDefine;
     using DigitalFrame.XMLModule;
     using DigitalFrameTerminal;

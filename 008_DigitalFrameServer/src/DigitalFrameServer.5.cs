@@ -12,6 +12,7 @@ using DigitalFrame.XMLModule;
 using System.Windows;
 using System.Windows.Interop;
 using DigitalFrameTerminal;
+using DeviceInfo = DigitalFrameTerminal.DeviceInfo;
 
 namespace DigitalFrameServer
 {
@@ -272,7 +273,7 @@ namespace DigitalFrameServer
             if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(ShowMode))
             {
                 ImageModule.Instance2.OutputSize = size;
-                ImageModule.Instance2.DisplayMode = LayoutStyle.NORMAL1;
+                ImageModule.Instance2.DisplayMode = LayoutStyle.Normal;
                 ImageModule.Instance2.TitleVisibility = System.Windows.Visibility.Hidden;
                 ImageModule.Instance2.DescriptionVisibility = System.Windows.Visibility.Hidden;
                 ImageModule.Instance2.EXIFTimeVisibility = System.Windows.Visibility.Visible;
@@ -288,7 +289,7 @@ namespace DigitalFrameServer
             else if (ShowInfoStatus.Instance.IS_SHOW_SUBTITLE_LAYOUT(ShowMode))
             {
                 ImageModule.Instance2.OutputSize = size;
-                ImageModule.Instance2.DisplayMode = LayoutStyle.RSS1;
+                ImageModule.Instance2.DisplayMode = LayoutStyle.Subtitle;
                 // In the subtitle layout the title covers the whole output area.
                 ImageModule.Instance2.TitleSize = new System.Drawing.Size((int)size.Width, (int)size.Height);
                 ImageModule.Instance2.TitleVisibility = System.Windows.Visibility.Visible;
@@ -305,7 +306,7 @@ namespace DigitalFrameServer
                 // passed in.
                 ImageModule.Instance2.TitleSize = new System.Drawing.Size((int)(ImageModule.Instance2.OutputSize.Width), (int)(ImageModule.Instance2.OutputSize.Height));
                 ImageModule.Instance2.TitleVisibility = System.Windows.Visibility.Visible;
-                ImageModule.Instance2.DisplayMode = LayoutStyle.NORMAL4;
+                ImageModule.Instance2.DisplayMode = LayoutStyle.Browser;
                 ImageModule.Instance2.BeginTitle();
                 ImageModule.Instance2.BeginLayout();
                 // The second and third slots are filled only when a photo is given. Each slot uses
@@ -362,7 +363,7 @@ namespace DigitalFrameServer
             else if (ShowInfoStatus.Instance.IS_SHOW_RSSSINGLEBROWSE_LAYOUT(ShowMode))
             {
                 ImageModule.Instance2.OutputSize = size;
-                ImageModule.Instance2.DisplayMode = LayoutStyle.NORMAL5;
+                ImageModule.Instance2.DisplayMode = LayoutStyle.RSSSingleBrowser;
                 ImageModule.Instance2.TitleLinesShownOnce = 2;
                 ImageModule.Instance2.TitleEffect = TextTransitionEffect.NONE;
                 // This uses the same three-quarter-width rule as FillPhotoInfo, so title sizes
@@ -389,7 +390,7 @@ namespace DigitalFrameServer
             else if (ShowInfoStatus.Instance.IS_SHOW_MODE2_LAYOUT(ShowMode))
             {
                 ImageModule.Instance2.OutputSize = size;
-                ImageModule.Instance2.DisplayMode = LayoutStyle.RSS5;
+                ImageModule.Instance2.DisplayMode = LayoutStyle.Mode2;
 
                 // The text-area sizes depend on the rotation. "90" uses the narrower rotated
                 // sizes, and any other angle uses the landscape sizes.
@@ -442,7 +443,7 @@ namespace DigitalFrameServer
             else if (ShowInfoStatus.Instance.IS_SHOW_MODE3_LAYOUT(ShowMode))
             {
                 ImageModule.Instance2.OutputSize = size;
-                ImageModule.Instance2.DisplayMode = LayoutStyle.RSS6;
+                ImageModule.Instance2.DisplayMode = LayoutStyle.Mode3;
 
                 ImageModule.Instance2.DescriptionVisibility = System.Windows.Visibility.Visible;
                 ImageModule.Instance2.DescriptionFgColor = System.Drawing.Color.White;
@@ -479,7 +480,7 @@ namespace DigitalFrameServer
                 // This sets the title line count only. The title stays hidden because the reset
                 // above leaves it unchanged.
                 ImageModule.Instance2.TitleLinesShownOnce = 1;
-                ImageModule.Instance2.DisplayMode = LayoutStyle.RSS7;
+                ImageModule.Instance2.DisplayMode = LayoutStyle.Mode4;
 
                 ImageModule.Instance2.ChannelNameVisibility = System.Windows.Visibility.Visible;
                 ImageModule.Instance2.ChannelNameColor = System.Drawing.Color.White;
@@ -561,7 +562,7 @@ namespace DigitalFrameServer
             {
                 // The fallback shows the image with no text overlays.
                 ImageModule.Instance2.OutputSize = size;
-                ImageModule.Instance2.DisplayMode = LayoutStyle.NORMAL1;
+                ImageModule.Instance2.DisplayMode = LayoutStyle.Normal;
                 ImageModule.Instance2.TitleVisibility = System.Windows.Visibility.Hidden;
                 ImageModule.Instance2.DescriptionVisibility = System.Windows.Visibility.Hidden;
                 ImageModule.Instance2.BeginLayout();

@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Text.RegularExpressions;
 using DigitalFrame;
-using DigitalFrame.Utility;
 using DigitalFrame.ImageModule;
-using DigitalFrame.ExceptionModule;
 using System.Windows.Threading;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
@@ -38,7 +36,7 @@ namespace DigitalFrameServer
             //正常顯示
             if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(ShowMode))
             {
-                ImageModule.Instance2.DisplayMode = LayoutStyle.AutoFixed;    //正常顯示模式
+                ImageModule.Instance2.DisplayMode = LayoutStyle.Normal;    //正常顯示模式
                 ImageModule.Instance2.TitleVisibility = System.Windows.Visibility.Hidden;
                 ImageModule.Instance2.DescriptionVisibility = System.Windows.Visibility.Hidden;
                 ImageModule.Instance2.EXIFTimeVisibility = System.Windows.Visibility.Visible;
@@ -195,7 +193,7 @@ namespace DigitalFrameServer
                 }
                 else
                 {
-                    ImageModule.Instance2.DisplayMode = LayoutStyle.AutoFixed;    //正常顯示模式
+                    ImageModule.Instance2.DisplayMode = LayoutStyle.Normal;    //正常顯示模式
                     ImageModule.Instance2.TitleVisibility = System.Windows.Visibility.Hidden;
                     ImageModule.Instance2.DescriptionVisibility = System.Windows.Visibility.Hidden;
                     ImageModule.Instance2.BeginLayout();
@@ -406,7 +404,7 @@ namespace DigitalFrameServer
         /// Parses "angle x width x height". For example, "90x800x480" gives angle 90 and size
         /// 800x480. The regex is not anchored, so it takes the first match anywhere in the string.
         /// </summary>
-        private void Str2AngleResolution(string AR, ref int angle, ref System.Windows.Size size)
+        private static void Str2AngleResolution(string AR, ref int angle, ref System.Windows.Size size)
         {
             Regex re = new Regex(@"(\d+)x(\d+)x(\d+)");
             Match match = re.Match(AR);

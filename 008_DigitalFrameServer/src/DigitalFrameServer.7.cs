@@ -39,7 +39,7 @@ namespace DigitalFrameServer
 		/// returns at once when the device's entry is gone from m_deviceid_threadstatus, so
 		/// removing that entry acts as a hard cancel.
 		/// </summary>
-		private void SyncThread_v69(Object o)
+		private void SyncThread(Object o)
 		{
 			int result = 0;
 			bool isSyncAll = false;

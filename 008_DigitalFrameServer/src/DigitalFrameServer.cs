@@ -16,6 +16,7 @@ using DigitalFrame.StructureDefine;
 using DigitalFrame.ImageModule;
 using DigitalFrame.VirtualWPF;
 using DigitalFrameTerminal;
+using DeviceInfo = DigitalFrameTerminal.DeviceInfo;
 using Microsoft.Win32;
 using MessageBox = System.Windows.MessageBox;
 using Rect = System.Windows.Rect;
