@@ -38,7 +38,7 @@ namespace UsbLibrary
             Broadcast(DBT_DEVICEARRIVAL);
         }
 
-        /// <summary>Pulls the device out: its pending reads end, then the registered windows are told.</summary>
+        /// <summary>Pulls the device out: its unread reports are lost and its pending reads end, then the registered windows are told.</summary>
         public void Unplug()
         {
             lock (present)
@@ -46,6 +46,7 @@ namespace UsbLibrary
             lock (reports)
             {
                 plugged = false;
+                reports.Clear();
                 Monitor.PulseAll(reports);
             }
             Broadcast(DBT_DEVICEREMOVECOMPLETE);
