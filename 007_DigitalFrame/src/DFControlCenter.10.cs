@@ -6,47 +6,21 @@ using System.IO;
 using System.Windows.Forms;
 using System.Threading;
 using System.Timers;
-using DigitalFrame.LogModule;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
-using DigitalFrame.CacheModule;
-using DigitalFrame.ServerUpdateModule;
 using DigitalFrame.XMLModule;
 using DigitalFrame.MessageDefine;
 using DigitalFrame.GeneralFunction;
-using DigitalFrame.HTTPModule;
-using DigitalFrame.FTPModule;
-using DigitalFrame.Device;
-using DigitalFrame.ClockControl;
-using DigitalFrame.DistortModule;
 using DigitalFrame.ImageModule;
-using DigitalFrame.HardwareControl;
-using DigitalFrame.HardwareInfo;
-using DigitalFrame.AutoRotateByGravity;
-using DigitalFrame.RSS;
 using DigitalFrame.SettingManager;
-using DigitalFrame.AdvertiseDownload;
 using DigitalFrame.HostPluginModule;
 using System.Drawing.Imaging;
-using DigitaFrameMonitor;
-using MyMessageBox;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Net.Sockets;
-using DigitalFrame.ServerInfoModule;
-using DigitalFrame.DeleteFileModule;
 using System.Xml.XPath;
 using System.Web;
-using DigitalFrameCleaner;
-using DigitalFrame.WeChatModule;
-using DigitalFrame.UsermeStructureDefine;
-using DigitalFrame.UserMessage;
-using DigitalFrame.ShootingHostModule;
-using DigitalFrame.BusienssInfoModule;
-using DigitalFrame.BDFilmModule;
-using DigitalFrame.DFServer;
-using DigitalFrame.EncodeModule;
 
 namespace DigitalFrame
 {
@@ -95,7 +69,7 @@ namespace DigitalFrame
 
                         if (item == null)
                         {
-                            SendMsgExToDFTM(MessageDefine.InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN, (object)channel, MessageDefine.TAG_NO_ERROR, null, null, null);
+                            SendMsgExToDFTM(MessageDefine.InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN, (object)channel, MessageDefine.InternalMessage.TAG_NO_ERROR, null, null, null);
                             return;
                         }
 
@@ -123,7 +97,7 @@ namespace DigitalFrame
                 {
                     SendMsgExToDFTM(
                         MessageDefine.InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX
-                        ,(object)hashtable, MessageDefine.TAG_DORMETRO_GMS_GET_ALBUMLIST
+                        ,(object)hashtable, MessageDefine.InternalMessage.TAG_DORMETRO_GMS_GET_ALBUMLIST
                         , (string)channel.CustomizedData["IPEVOSERVER-" + channel.CHGUID]
                          , (string)channel.CustomizedData["IPEVOMSGID-" + channel.CHGUID],null);
                 }
@@ -131,7 +105,7 @@ namespace DigitalFrame
                 {
                     SendMsgExToDFTM(
                         MessageDefine.InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX
-                        , (object)hashtable, MessageDefine.TAG_NO_ERROR
+                        , (object)hashtable, MessageDefine.InternalMessage.TAG_NO_ERROR
                         ,null,null,null);
                 }
 
@@ -180,7 +154,7 @@ namespace DigitalFrame
 
                     if (item == null)
                     {
-                        SendMsgExToDFTM(MessageDefine.InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN, (object)channel, MessageDefine.TAG_NO_ERROR, null, null, null);
+                        SendMsgExToDFTM(MessageDefine.InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN, (object)channel, MessageDefine.InternalMessage.TAG_NO_ERROR, null, null, null);
                         return;
                     }
 
@@ -206,7 +180,7 @@ namespace DigitalFrame
             {
                 SendMsgExToDFTM(
                     MessageDefine.InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX
-                    , (object)hashtable, MessageDefine.TAG_DORMETRO_GMS_GET_ALBUMLIST
+                    , (object)hashtable, MessageDefine.InternalMessage.TAG_DORMETRO_GMS_GET_ALBUMLIST
                     , (string)channel.CustomizedData["IPEVOSERVER-" + channel.CHGUID]
                      , (string)channel.CustomizedData["IPEVOMSGID-" + channel.CHGUID], null);
             }
@@ -215,7 +189,7 @@ namespace DigitalFrame
                 SendMsgExToDFTM(
                     MessageDefine.InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX
                     , (object)hashtable
-                    , MessageDefine.TAG_NO_ERROR, null, null, null);
+                    , MessageDefine.InternalMessage.TAG_NO_ERROR, null, null, null);
             }
         }
 

@@ -10,7 +10,6 @@ using System.Windows;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.SettingManager;
 using DigitalFrame.StructureDefine;
-using DigitalFrame.Function;
 using DigitalFrame.MessageDefine;
 using DigitalFrame.ImageModule;
 using DigitalFrame.XMLModule;
@@ -58,7 +57,7 @@ namespace DigitalFrame
                 this.channel.CurrentAlbumId = this.photoinfocollection[now_pic_count].AlbumId;
             }
 
-            // Effect value 12 is not cast to a TransitionEffect; it is replaced with FADE_INOUT.
+            // Effect value 12 is not cast to a TransitionEffect; it is replaced with FADEIN.
             // Any other value is cast directly, so general.Effect has to match the
             // TransitionEffect numbering.
             if (this.general.Effect != 12)
@@ -67,7 +66,7 @@ namespace DigitalFrame
             }
             else
             {
-                DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect = TransitionEffect.FADE_INOUT;
+                DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect = TransitionEffect.FADEIN;
             }
             // Every transition is given a duration of 1.0 regardless of the effect chosen above.
             DigitalFrame.ImageModule.ImageModule.Instance.TransitionDuration = 1.0d;
@@ -83,7 +82,7 @@ namespace DigitalFrame
 
             if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(ShowMode))
             {
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.NORMAL_STYLE;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.Normal;
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleVisibility = Visibility.Hidden;
                 DigitalFrame.ImageModule.ImageModule.Instance.DescriptionVisibility = Visibility.Hidden;
                 DigitalFrame.ImageModule.ImageModule.Instance.EXIFTimeVisibility = Visibility.Visible;
@@ -110,7 +109,7 @@ namespace DigitalFrame
             else if (ShowInfoStatus.Instance.IS_SHOW_SUBTITLE_LAYOUT(ShowMode))
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.OutputSize = general.Size;
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.SUBTITLE_STYLE;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.Subtitle;
                 // The title area covers the whole output size.
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleSize = new System.Drawing.Size((int)DigitalFrame.ImageModule.ImageModule.Instance.OutputSize.Width, (int)DigitalFrame.ImageModule.ImageModule.Instance.OutputSize.Height);
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleVisibility = Visibility.Visible;
@@ -120,13 +119,13 @@ namespace DigitalFrame
             }
             else if (ShowInfoStatus.Instance.IS_SHOW_BROWSE_LAYOUT(ShowMode))
             {
-                // Browse mode always uses FADE_INOUT, overriding the effect chosen from
+                // Browse mode always uses FADEIN, overriding the effect chosen from
                 // general.Effect above.
-                DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect = TransitionEffect.FADE_INOUT;
+                DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect = TransitionEffect.FADEIN;
                 DigitalFrame.ImageModule.ImageModule.Instance.OutputSize = general.Size;
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleSize = new System.Drawing.Size((int)DigitalFrame.ImageModule.ImageModule.Instance.OutputSize.Width, (int)DigitalFrame.ImageModule.ImageModule.Instance.OutputSize.Height);
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleVisibility = Visibility.Visible;
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.BROWSE_STYLE;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.Browser;
                 DigitalFrame.ImageModule.ImageModule.Instance.BeginTitle();
                 DigitalFrame.ImageModule.ImageModule.Instance.BeginLayout();
                 // Browse mode also fills two extra slots with the photos at pic_count + 1 and
@@ -134,7 +133,7 @@ namespace DigitalFrame
                 // based on pic_count, not now_pic_count.
                 if (pic_count + 1 < this.photoinfocollection.Count)
                 {
-                    DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect2 = TransitionEffect.FADE_INOUT;
+                    DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect2 = TransitionEffect.FADEIN;
                     DigitalFrame.ImageModule.ImageModule.Instance.OutputSize2 = general.Size;
                     // A missing or zero-length bitmap gives a null source stream, so the slot
                     // shows its title without an image instead of decoding an empty buffer.
@@ -154,7 +153,7 @@ namespace DigitalFrame
                 }
                 if (pic_count + 2 < this.photoinfocollection.Count)
                 {
-                    DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect3 = TransitionEffect.FADE_INOUT;
+                    DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect3 = TransitionEffect.FADEIN;
                     DigitalFrame.ImageModule.ImageModule.Instance.OutputSize3 = general.Size;
                     if (photoinfocollection[pic_count + 2].Bmp != null && photoinfocollection[pic_count + 2].Bmp.Length > 0)
                     {
@@ -180,11 +179,11 @@ namespace DigitalFrame
             else if (ShowInfoStatus.Instance.IS_SHOW_RSSSINGLEBROWSE_LAYOUT(ShowMode))
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.OutputSize = general.Size;
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.RSS_SINGLE_BROWSE_STYLE;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.RSSSingleBrowser;
                 // The RSS single-browse layout shows the title two lines at a time and the
                 // description six lines at a time, with the description in yellow.
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleLinesShownOnce = 2;
-                DigitalFrame.ImageModule.ImageModule.Instance.TitleEffect = TextTransitionEffect.FadeInOut;
+                DigitalFrame.ImageModule.ImageModule.Instance.TitleEffect = TextTransitionEffect.FADEIN;
                 // When the entry has a bitmap, the title gets three quarters of the width. For
                 // example, an 800-wide output gives a 600-wide title area. Without a bitmap the
                 // title uses the full width.
@@ -202,7 +201,7 @@ namespace DigitalFrame
                 // The description size here is fixed at 800 by 480 and does not follow
                 // general.Size.
                 DigitalFrame.ImageModule.ImageModule.Instance.DescriptionSize = new System.Drawing.Size(800, 480);
-                DigitalFrame.ImageModule.ImageModule.Instance.DescriptionEffect = TextTransitionEffect.FadeInOut;
+                DigitalFrame.ImageModule.ImageModule.Instance.DescriptionEffect = TextTransitionEffect.FADEIN;
                 DigitalFrame.ImageModule.ImageModule.Instance.DescriptionVisibility = Visibility.Visible;
 
                 DigitalFrame.ImageModule.ImageModule.Instance.BeginTitle();
@@ -211,7 +210,7 @@ namespace DigitalFrame
             }
             else if (ShowInfoStatus.Instance.IS_SHOW_MODE2_LAYOUT(ShowMode))
             {
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.MODE2_STYLE;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.Mode2;
                 DigitalFrame.ImageModule.ImageModule.Instance.ChannelNameVisibility = Visibility.Visible;
                 // A LayoutAngle of "90" gets a narrower channel-name box (312 by 27) than the
                 // default angle (634 by 24).
@@ -304,7 +303,7 @@ namespace DigitalFrame
             }
             else if (ShowInfoStatus.Instance.IS_SHOW_MODE3_LAYOUT(ShowMode))
             {
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.MODE3_STYLE;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.Mode3;
                 foreach (AlbumInfo albuminfo in albuminfocollection)
                 {
                     if (albuminfo.Id == photoinfocollection[now_pic_count].AlbumId)
@@ -398,7 +397,7 @@ namespace DigitalFrame
                     }
                 }
 
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.MODE4_STYLE;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.Mode4;
                 DigitalFrame.ImageModule.ImageModule.Instance.ChannelNameVisibility = Visibility.Visible;
                 // The mode-4 boxes swap shapes with the angle. At "90" they are wide and short
                 // (width 424); at the default angle they form a narrow column of width 220.
@@ -513,7 +512,7 @@ namespace DigitalFrame
                 // display mode is left as it is.
                 if (this.channel == null || this.channel.ImageLayout == 0x00000001)
                 {
-                    DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.NORMAL_STYLE;
+                    DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = LayoutStyle.Normal;
                     DigitalFrame.ImageModule.ImageModule.Instance.TitleVisibility = Visibility.Hidden;
                     DigitalFrame.ImageModule.ImageModule.Instance.DescriptionVisibility = Visibility.Hidden;
                     DigitalFrame.ImageModule.ImageModule.Instance.BeginLayout();

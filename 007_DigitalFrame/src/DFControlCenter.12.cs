@@ -9,7 +9,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Drawing.Imaging;
-using DigitalFrame.Plugin;
 using DigitalFrame.XMLModule;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.GeneralFunction;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DigitalFrame.PluginModule;
 using DigitalFrame.StructureDefine;
 using System.Drawing.Imaging;
 using DigitalFrame.MessageDefine;
@@ -347,7 +346,7 @@ namespace DigitalFrame
 
         /// <summary>
         /// Maps a setting word to an enum value for the given ENUM kind. Unknown words fall back to
-        /// a default: MIAROCO, ALBUM_CLASS, SEARCH or SEQUENCE. An unhandled kind returns null, and
+        /// a default: CUSTOMER, ALBUMCLASS, SEARCH or SEQUENCE. An unhandled kind returns null, and
         /// a source that is not a string throws InvalidCastException.
         /// </summary>
         public object ConvertType(ENUM type, object source)
@@ -355,23 +354,23 @@ namespace DigitalFrame
             object ret = null;
             switch (type)
             {
-                case DigitalFrame.StructureDefine.ENUM.WEBSITE:
+                case DigitalFrame.StructureDefine.ENUM.PhotoResource:
                     switch ((string)source)
                     {
                         case "HD":
-                            ret = DigitalFrame.StructureDefine.PhotoResource.HDD;
+                            ret = DigitalFrame.StructureDefine.PhotoResource.HD;
                             break;
                         case "PCHOME":
                             ret = DigitalFrame.StructureDefine.PhotoResource.PCHOME;
                             break;
                         case "Flickr":
-                            ret = DigitalFrame.StructureDefine.PhotoResource.FLICKR;
+                            ret = DigitalFrame.StructureDefine.PhotoResource.Flickr;
                             break;
                         case "DORMETRO":
                             ret = DigitalFrame.StructureDefine.PhotoResource.DORMETRO;
                             break;
                         case "Picasa":
-                            ret = DigitalFrame.StructureDefine.PhotoResource.PICASA;
+                            ret = DigitalFrame.StructureDefine.PhotoResource.Picasa;
                             break;
                         case "RSS":
                             ret = DigitalFrame.StructureDefine.PhotoResource.RSS;
@@ -386,7 +385,7 @@ namespace DigitalFrame
                             ret = DigitalFrame.StructureDefine.PhotoResource.PHOTOBUCKET;
                             break;
                         default:
-                            ret = DigitalFrame.StructureDefine.PhotoResource.MIAROCO;
+                            ret = DigitalFrame.StructureDefine.PhotoResource.CUSTOMER;
                             break;
                     }
                     break;
@@ -394,16 +393,16 @@ namespace DigitalFrame
                     switch ((string)source)
                     {
                         case "MYALBUM":
-                            ret = DigitalFrame.StructureDefine.ALBUMMODE.USER_ALBUM;
+                            ret = DigitalFrame.StructureDefine.ALBUMMODE.MYALBUM;
                             break;
                         case "GENERALACCOUNT":
-                            ret = DigitalFrame.StructureDefine.ALBUMMODE.USER_ACCOUNT;
+                            ret = DigitalFrame.StructureDefine.ALBUMMODE.GENERALACCOUNT;
                             break;
                         case "ALBUMCLASS":
-                            ret = DigitalFrame.StructureDefine.ALBUMMODE.ALBUM_CLASS;
+                            ret = DigitalFrame.StructureDefine.ALBUMMODE.ALBUMCLASS;
                             break;
                         default:
-                            ret = DigitalFrame.StructureDefine.ALBUMMODE.ALBUM_CLASS;
+                            ret = DigitalFrame.StructureDefine.ALBUMMODE.ALBUMCLASS;
                             break;
                     }
                     break;

@@ -594,7 +594,7 @@ namespace DigitalFrame
                     // ImageInterval is in seconds. With a transition, its length is added: 2 + 5
                     // gives 7000 ms.
                     MainTimer.Interval = 1000 * general.ImageInterval;
-                    if (DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.None)
+                    if (DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.NONE)
                         MainTimer.Interval = ((int)DigitalFrame.ImageModule.ImageModule.Instance.TransitionDuration + general.ImageInterval) * 1000;
                     if (general.ChannelInterval > 0)
                         ChannelTimer.Interval = 60000 * general.ChannelInterval;
@@ -1005,7 +1005,7 @@ namespace DigitalFrame
                         RepeatChannel = true;
                     }
 
-                    if (DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.None)
+                    if (DigitalFrame.ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.NONE)
                         MainTimer.Interval = ((int)DigitalFrame.ImageModule.ImageModule.Instance.TransitionDuration + general.ImageInterval) * 1000;
 
                     // A new download path moves the gallery. Otherwise playback resumes if it
@@ -1640,7 +1640,7 @@ namespace DigitalFrame
                     if (showLoadingIcon)
                     {
                         this.SendMsgExToDFTM((int)UIActionMsg.MSG_UPDATE_OSD_ICON, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr,
-                            ((int)OSD_Icon.Wifi).ToString()
+                            ((int)OSD_Icon.ICON_LOADING2).ToString()
                             , null);
                     }
                     break;
@@ -1861,20 +1861,20 @@ namespace DigitalFrame
                     this.DeleteThread();
                     if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(this.PreShowMode))
                     {
-                        general.ShowMode = DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_MODE1_LAYOUT_NORMAL;
+                        general.ShowMode = ShowInfoStatus.SHOW_MODE1_LAYOUT_NORMAL;
                     }
                     else if (ShowInfoStatus.Instance.IS_SHOW_MODE2_LAYOUT(this.PreShowMode))
                     {
-                        general.ShowMode = DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_MODE2_LAYOUT_1X1;
+                        general.ShowMode = ShowInfoStatus.SHOW_MODE2_LAYOUT_1X1;
                     }
                     else if (ShowInfoStatus.Instance.IS_SHOW_MODE3_LAYOUT(this.PreShowMode))
                     {
-                        general.ShowMode = DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_MODE3_LAYOUT_1X2;
+                        general.ShowMode = ShowInfoStatus.SHOW_MODE3_LAYOUT_1X2;
 
                     }
                     else if (ShowInfoStatus.Instance.IS_SHOW_MODE4_LAYOUT(this.PreShowMode))
                     {
-                        general.ShowMode = DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_MODE4_LAYOUT_HORIZONTAL;
+                        general.ShowMode = ShowInfoStatus.SHOW_MODE4_LAYOUT_HORIZONTAL;
                     }
                     DFSM.SetGeneralSetting(general);
 
@@ -2165,8 +2165,8 @@ namespace DigitalFrame
                     // Changing channel while paused resumes playback first.
                     if (ShowInfoStatus.Instance.IS_SHOW_PAUSE(ShowMode))
                     {
-                        this.ShowMode = this.ShowMode | DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_PLAY_PROGRESSBAR;
-                        this.ShowMode = this.ShowMode & ~DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_PAUSE_PROGRESSBAR;
+                        this.ShowMode = this.ShowMode | ShowInfoStatus.SHOW_PLAY_PROGRESSBAR;
+                        this.ShowMode = this.ShowMode & ~ShowInfoStatus.SHOW_PAUSE_PROGRESSBAR;
                         this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
                         this.SendMsg((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
                     }
@@ -2373,7 +2373,7 @@ namespace DigitalFrame
                         {
                             foreach (System.Collections.Hashtable provence in general.ProvenceID)
                             {
-                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_UPDATE_OSD_ICON, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, ((int)OSD_Icon.Network).ToString(), null);
+                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_UPDATE_OSD_ICON, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, ((int)OSD_Icon.ICON_LOADING2).ToString(), null);
                                 SendHideIconTimer.Stop();
                                 SendHideIconTimer.Start();
                             }
@@ -2460,7 +2460,7 @@ namespace DigitalFrame
                         {
                             foreach (System.Collections.Hashtable provence in general.ProvenceID)
                             {
-                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_UPDATE_OSD_ICON, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, ((int)OSD_Icon.Network).ToString(), null);
+                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_UPDATE_OSD_ICON, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, ((int)OSD_Icon.ICON_LOADING2).ToString(), null);
                                 SendHideIconTimer.Stop();
                                 SendHideIconTimer.Start();
                             }
@@ -2534,7 +2534,7 @@ namespace DigitalFrame
                     {
 
                         //Flickr
-                        case PhotoResource.FLICKR_ALBUM:
+                        case PhotoResource.Flickr:
                             change_album = true;
                             double start_index1 = 0;
                             // X1 counts how many times the album list has wrapped. Moving past (X1
@@ -2568,7 +2568,7 @@ namespace DigitalFrame
                             }
                             current_album = channel.CurrentAlbum;
                             break;
-                        case PhotoResource.LOCAL_DIRECTORY:
+                        case PhotoResource.HD:
                             change_album = true;
                             double start_index2 = 0;
                             start_index2 = DFSM.ChangeAlbum(ref channel, albuminfocollection, photoinfocollection[pic_count]);
@@ -2762,7 +2762,7 @@ namespace DigitalFrame
                             int adpcpcpcpc = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
                             if (adpcpcpcpc != -1 && albuminfocollection[adpcpcpcpc].PhotoCount == 0)
                             {
-                                this.ShowMode |= DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_ALL_EMPTY_ALBUM;
+                                this.ShowMode |= ShowInfoStatus.SHOW_ALL_EMPTY_ALBUM;
                                 DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_ERRORCODE, (int)DFWinMsg.SHOW_ALL_EMPTY_ALBUM, 0);
                                 break;
                             }
@@ -3010,7 +3010,7 @@ namespace DigitalFrame
                     stmBitmap.Close();
                     bitmap.Dispose();
                     #endregion // 图片EXIF存储
-                    SetShowMode((uint)DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_SAVE_IMAGE_SUCCESS, 0);
+                    SetShowMode(ShowInfoStatus.SHOW_SAVE_IMAGE_SUCCESS, 0);
                     break;
 
 
@@ -3222,7 +3222,7 @@ namespace DigitalFrame
                     break;
 
                 case (int)UIActionMsg.MGS_CHANGE_LAYOUT:
-                    SetShowMode((uint)DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_CHANGE_LAYOUT, 0);
+                    SetShowMode(ShowInfoStatus.SHOW_CHANGE_LAYOUT, 0);
                     break;
 
                 #region Playlist manager
@@ -3842,8 +3842,8 @@ namespace DigitalFrame
                     // play state.
                     if (ShowInfoStatus.Instance.IS_SHOW_PAUSE(ShowMode))
                     {
-                        this.ShowMode = this.ShowMode | DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_PLAY_PROGRESSBAR;
-                        this.ShowMode = this.ShowMode & ~DigitalFrame.StructureDefine.ShowInfoStatus.SHOW_PAUSE_PROGRESSBAR;
+                        this.ShowMode = this.ShowMode | ShowInfoStatus.SHOW_PLAY_PROGRESSBAR;
+                        this.ShowMode = this.ShowMode & ~ShowInfoStatus.SHOW_PAUSE_PROGRESSBAR;
                         this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
                         this.SendMsg((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
                     }
@@ -4236,7 +4236,7 @@ namespace DigitalFrame
                                 importchannel.Name = xmlitem.name;
                                 importchannel.PlayStyle = (PLAYSTYLE)ConvertType(ENUM.PLAYSTYLE, xmlitem.playstyle);
                                 importchannel.PluginGUID = xmlitem.pluginguid;
-                                importchannel.Resource = (PhotoResource)ConvertType(ENUM.PHOTORESOURCE, xmlitem.resource);
+                                importchannel.Resource = (PhotoResource)ConvertType(ENUM.PhotoResource, xmlitem.resource);
                                 if (xmlitem.albumpwd != null)
                                 {
                                     // Album passwords are read as Base64 UTF-8 text. Album

@@ -10,10 +10,8 @@ using System.Collections.Generic;
 using DigitalFrame.GeneralFunction;
 using DigitalFrame.XMLModule;
 using DigitalFrame.SettingManager;
-using DigitalFrame.Forms;
 using DigitalFrame.ImageModule;
 using DigitalFrame.StructureDefine;
-using DigitalFrame.PluginModule;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.MessageDefine;
 
@@ -103,7 +101,7 @@ namespace DigitalFrame
                 Channel_Info.Name = XMLChannel.name;
                 Channel_Info.Description = XMLChannel.description;
                 Channel_Info.Downloaded = true;
-                Channel_Info.Resource = PhotoResource.LOCAL;
+                Channel_Info.Resource = PhotoResource.HD;
                 Channel_Info.Source = "Local HD";
                 Channel_Info.PluginGUID = XMLChannel.pluginguid.Trim();
                 // An empty, missing or non-numeric modenumber gives mode 0.
@@ -264,7 +262,7 @@ namespace DigitalFrame
                 {
                     this.showLoadingIcon = true;
                     this.SendMsgExToDFTM(32947, null, 33069, 33071, null, null);
-                    this.SendMsgExToDFTM(32955, null, 33069, 33070, ((int)Enum.Parse(typeof(OSD_Icon), OSD_Icon.LOADINGICON.ToString())).ToString(), null);
+                    this.SendMsgExToDFTM(32955, null, 33069, 33070, ((int)Enum.Parse(typeof(OSD_Icon), OSD_Icon.ICON_LOADING.ToString())).ToString(), null);
                 }
             }
 

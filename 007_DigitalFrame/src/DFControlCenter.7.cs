@@ -18,7 +18,6 @@ using DigitalFrame.MessageDefine;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.SettingManager;
 using DigitalFrame.StructureDefine;
-using DigitalFrame.Xml;
 
 namespace DigitalFrame
 {
@@ -782,13 +781,13 @@ namespace DigitalFrame
             // stop retrying, because this returns without restarting the timer.
             try
             {
-                if (channel.Resource == PhotoResource.flickr)
+                if (channel.Resource == PhotoResource.Flickr)
                     IPHost = Dns.GetHostEntry("www.flickr.com");
-                else if (channel.Resource == PhotoResource.pcstore)
+                else if (channel.Resource == PhotoResource.PCHOME)
                     IPHost = Dns.GetHostEntry("publicapi.photo.pchome.com.tw");
-                else if (channel.Resource == PhotoResource.picasa)
+                else if (channel.Resource == PhotoResource.Picasa)
                     IPHost = Dns.GetHostEntry("picasaweb.google.com");
-                else if (channel.Resource == PhotoResource.local)
+                else if (channel.Resource == PhotoResource.HD)
                     IPHost = Dns.GetHostEntry(hostname);
                 else
                     return;

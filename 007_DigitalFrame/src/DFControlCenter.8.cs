@@ -12,7 +12,7 @@ using DigitalFrame.GeneralFunction;
 using DigitalFrame.SettingManager;
 using DigitalFrame.MessageDefine;
 using DigitalFrame.ImageModule;
-using DigitalFrame.GeneralFunction.DFGeneralFunction;
+using static DigitalFrame.GeneralFunction.DFGeneralFunction;
 namespace DigitalFrame
 {
     public partial class DFControlCenter : Form
@@ -30,7 +30,7 @@ namespace DigitalFrame
             if (ShowInfoStatus.Instance.IS_SHOW_PHOTO_INFO_BOTTOM(ShowMode))
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.OutputSize = this.general.Size;
-                DigitalFrame.ImageModule.ImageModule.Instance.Layout = DigitalFrame.ImageModule.DisplayLayout.Footer;
+                DigitalFrame.ImageModule.ImageModule.Instance.Layout = DigitalFrame.ImageModule.DisplayLayout.VERTICAL;
                 // In the bottom layout the title area spans the full output size.
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleSize = new Size((int)DigitalFrame.ImageModule.ImageModule.Instance.OutputSize.Width, (int)DigitalFrame.ImageModule.ImageModule.Instance.OutputSize.Height);
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleVisibility = System.Windows.Visibility.Visible;
@@ -38,12 +38,12 @@ namespace DigitalFrame
                 DigitalFrame.ImageModule.ImageModule.Instance.BeginTitle();
                 DigitalFrame.ImageModule.ImageModule.Instance.BeginDescription();
                 DigitalFrame.ImageModule.ImageModule.Instance.Next();
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = DigitalFrame.ImageModule.LayoutStyle.Bottom;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = DigitalFrame.ImageModule.LayoutStyle.Subtitle;
             }
             else if (ShowInfoStatus.Instance.IS_SHOW_PHOTO_INFO_LEFT(ShowMode))
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.OutputSize = this.general.Size;
-                DigitalFrame.ImageModule.ImageModule.Instance.Layout = DigitalFrame.ImageModule.DisplayLayout.Left;
+                DigitalFrame.ImageModule.ImageModule.Instance.Layout = DigitalFrame.ImageModule.DisplayLayout.PARALLEL;
                 DigitalFrame.ImageModule.ImageModule.Instance.Next();
                 DigitalFrame.ImageModule.ImageModule.Instance.BeginTitle();
                 DigitalFrame.ImageModule.ImageModule.Instance.BeginDescription();
@@ -52,11 +52,11 @@ namespace DigitalFrame
             else
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.OutputSize = this.general.Size;
-                DigitalFrame.ImageModule.ImageModule.Instance.Layout = DigitalFrame.ImageModule.DisplayLayout.Footer;
+                DigitalFrame.ImageModule.ImageModule.Instance.Layout = DigitalFrame.ImageModule.DisplayLayout.VERTICAL;
                 DigitalFrame.ImageModule.ImageModule.Instance.Next();
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleVisibility = System.Windows.Visibility.Hidden;
                 DigitalFrame.ImageModule.ImageModule.Instance.DescriptionVisibility = System.Windows.Visibility.Hidden;
-                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = DigitalFrame.ImageModule.LayoutStyle.None;
+                DigitalFrame.ImageModule.ImageModule.Instance.DisplayMode = DigitalFrame.ImageModule.LayoutStyle.Normal;
             }
         }
 
@@ -80,7 +80,7 @@ namespace DigitalFrame
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.TitleText = "";
             }
-            DigitalFrame.ImageModule.ImageModule.Instance.TitleEffect = DigitalFrame.ImageModule.TextTransitionEffect.Fade;
+            DigitalFrame.ImageModule.ImageModule.Instance.TitleEffect = DigitalFrame.ImageModule.TextTransitionEffect.FADEIN;
             DigitalFrame.ImageModule.ImageModule.Instance.TitleRepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever;
 
 
@@ -126,7 +126,7 @@ namespace DigitalFrame
             // In random album mode the album index is wrapped with a modulo; CurrentAlbum 7 with 5
             // albums shows album 2. Otherwise the index must be in range and the current photo
             // must carry an AlbumId.
-            if (albuminfocollection.Count > 0 && this.channel.AlbumMode == ALBUMMODE.RANDOMLY)
+            if (albuminfocollection.Count > 0 && this.channel.PlayStyle == PLAYSTYLE.RANDOM)
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameText = albuminfocollection[this.channel.CurrentAlbum % albuminfocollection.Count].Title;
             }
@@ -139,7 +139,7 @@ namespace DigitalFrame
                 // A single space, not an empty string, is used when no album name applies.
                 DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameText = " ";
             }
-            DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameEffect = DigitalFrame.ImageModule.TextTransitionEffect.Fade;
+            DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameEffect = DigitalFrame.ImageModule.TextTransitionEffect.FADEIN;
             DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameDurationPerLine = 1.0;
             DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameRepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever;
         }
@@ -185,14 +185,14 @@ namespace DigitalFrame
 
             DigitalFrame.ImageModule.ImageModule.Instance.FogVisibility = System.Windows.Visibility.Visible;
             DigitalFrame.ImageModule.ImageModule.Instance.MessageColor = System.Drawing.Color.White;
-            DigitalFrame.ImageModule.ImageModule.Instance.MessageEffect = DigitalFrame.ImageModule.TextTransitionEffect.Fade;
+            DigitalFrame.ImageModule.ImageModule.Instance.MessageEffect = DigitalFrame.ImageModule.TextTransitionEffect.FADEIN;
 
             // For statuses that interrupt playback the slideshow timer is halted and the info
             // timer started, but only in play mode; the message itself is set in every case.
             switch (status)
             {
                 case 16384:
-                    if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
+                    if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
                     {
                         MainTimer.Stop();
                         ShowInfoTimer.Start();
@@ -200,7 +200,7 @@ namespace DigitalFrame
                     DigitalFrame.ImageModule.ImageModule.Instance.Message = Properties.Resources.SHOW_CONNECTION_TIMEOUT;
                     break;
                 case 256:
-                    if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
+                    if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
                     {
                         MainTimer.Stop();
                         ShowInfoTimer.Start();
@@ -218,7 +218,7 @@ namespace DigitalFrame
                     DigitalFrame.ImageModule.ImageModule.Instance.Message = Properties.Resources.SHOW_NO_CHOOSED_CHANNEL;
                     break;
                 case 8192:
-                    if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
+                    if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
                     {
                         MainTimer.Stop();
                         ShowInfoTimer.Start();
@@ -230,7 +230,7 @@ namespace DigitalFrame
                     break;
                 case 1073741824:
                     DigitalFrame.ImageModule.ImageModule.Instance.Message = Properties.Resources.SHOW_NO_SUCH_CHANNEL;
-                    if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
+                    if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
                     {
                         MainTimer.Stop();
                         ShowInfoTimer.Start();
@@ -301,7 +301,7 @@ namespace DigitalFrame
 
                     break;
                 case 128:
-                    if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
+                    if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
                     {
                         MainTimer.Stop();
                         ShowInfoTimer.Start();
@@ -310,7 +310,7 @@ namespace DigitalFrame
                     DigitalFrame.ImageModule.ImageModule.Instance.Message = Properties.Resources.SHOW_REFREASH;
                     break;
                 case 32:
-                    if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
+                    if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
                     {
                         MainTimer.Stop();
                         ShowInfoTimer.Start();
@@ -319,7 +319,7 @@ namespace DigitalFrame
                     break;
                 // Unlike the other statuses, outside play mode both timers are stopped as well.
                 case 268435456:
-                    if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
+                    if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
                     {
                         MainTimer.Stop();
                         ShowInfoTimer.Start();
@@ -332,7 +332,7 @@ namespace DigitalFrame
                     DigitalFrame.ImageModule.ImageModule.Instance.Message = Properties.Resources.SHOW_NO_ALBUM;
                     break;
                 case 536870912:
-                    if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
+                    if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))// 如果是播放模式
                     {
                         MainTimer.Stop();
                         ShowInfoTimer.Start();
@@ -520,7 +520,7 @@ namespace DigitalFrame
         // 救援最後幾張圖片
         private void OnRescuePhotoTimerTimerEvent(object s, ElapsedEventArgs e)
         {
-            if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))//如果現在是輪撥模式
+            if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))//如果現在是輪撥模式
             {
                 // 需判斷各種情況下
                 if (this.channel != null && !ShowInfoTimer.Enabled && !MainTimer.Enabled && !ResendTimer.Enabled && photoinfocollection.Length > 0 && (GetPhotoList == null || GetPhotoList != null && !GetPhotoList.IsAlive))
@@ -545,7 +545,7 @@ namespace DigitalFrame
             ResendTimer.Stop();
             MainTimer.Stop();
             GetPhotoTimeout.Stop();
-            if (DigitalFrame.StructureDefine.ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))//如果現在是輪撥模式
+            if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))//如果現在是輪撥模式
             {
                 // Error
                 PInvoke.PostMessage(ParentHandle, WMsg.WM_CTRL_SHOW_INFO, 0, 0);
@@ -559,7 +559,7 @@ namespace DigitalFrame
             {
                 // The loading icon is sent on every tick until showLoadingIcon is cleared, then
                 // the timer stops itself.
-                SendMsgExToDFTM(SMsg.HW_DISPALY_EXTERNAL_OSD, null, WMsg.WM_CTRL_MAIN, WMsg.WM_DFTM_LAYOUT_EVENT, Convert.ToInt32(Enum.Parse(typeof(DigitalFrame.StructureDefine.OSD_Icon), DigitalFrame.StructureDefine.OSD_Icon.SHOW_LOADING.ToString())).ToString(), null);
+                SendMsgExToDFTM(SMsg.HW_DISPALY_EXTERNAL_OSD, null, WMsg.WM_CTRL_MAIN, WMsg.WM_DFTM_LAYOUT_EVENT, Convert.ToInt32(Enum.Parse(typeof(DigitalFrame.StructureDefine.OSD_Icon), DigitalFrame.StructureDefine.OSD_Icon.ICON_LOADING.ToString())).ToString(), null);
             }
             else
             {

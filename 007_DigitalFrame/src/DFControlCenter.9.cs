@@ -19,7 +19,6 @@ using DigitalFrame.StructureDefine;
 using DigitalFrame.MessageDefine;
 using DigitalFrame.XMLModule;
 using DigitalFrame.ImageModule;
-using DigitalFrame.SubForm;
 using DigitalFrame.HostPluginModule;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.SettingManager;
@@ -27,10 +26,6 @@ using DigitalFrame.SettingManager;
 //DF server
 using DigitalFrameServer;
 
-using DigitalFrame.Ver2_0;
-using DigitalFrame.Ver2_0.VideoModule;
-using DigitalFrame.Ver2_0.VideoModule.WorkClasses;
-using DigitalFrame.Ver2_0.VideoModule.DSWrapper.QuartzTypeLib;
 
 using WPF=System.Windows.Controls;
 using System.Windows.Threading; 

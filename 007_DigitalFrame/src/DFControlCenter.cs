@@ -17,7 +17,6 @@ using DigitalFrameServer;
 using DigitalFrame.MessageDefine;
 using DigitalFrame.HostPluginModule;
 using DigitalFrame.ImageModule;
-using DigitalFrame.DFImageModule;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.GeneralFunction;
 using DigitalFrame.PluginInterface;
@@ -554,7 +553,7 @@ namespace DigitalFrame
                                 // TransitionDuration is added: ImageInterval 5 and duration 2 give
                                 // (2 + 5) * 1000 = 7000 ms, against 5000 ms without one.
                                 MainTimer.Interval = general.ImageInterval * 1000;
-                                if (ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.None)
+                                if (ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.NONE)
                                 { 
                                   MainTimer.Interval=((int)ImageModule.ImageModule.Instance.TransitionDuration+general.ImageInterval)*1000;
                                 }
@@ -610,7 +609,7 @@ namespace DigitalFrame
 
                                     SendMsgExToDFTM((int)_ControlCenterMessage.SetImageLayoutDispacher, null, (int)_MessageSource.ControlCenter, (int)_MessageSource.Analyzer, null, null);
                                     MainTimer.Interval = general.ImageInterval * 1000;
-                                    if (ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.None)
+                                    if (ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.NONE)
                                     { 
                                       MainTimer.Interval=((int)ImageModule.ImageModule.Instance.TransitionDuration+general.ImageInterval)*1000;
                                     }

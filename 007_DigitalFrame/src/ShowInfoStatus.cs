@@ -34,7 +34,7 @@ namespace DigitalFrame
         public const int SHOW_CONNECTION_TIMEOUT = 16384; // 0x00004000
         /// <summary>
         /// The hint bits jump from bit 14 to bits 28, 29 and 30, above the layout bits 16 to 26.
-        /// Bits 15, 27 and 31 have no constant.
+        /// Bits 27 and 31 have no constant; bit 15 is SHOW_CHANGE_LAYOUT below.
         /// </summary>
         public const int SHOW_NO_ALBUM = 0x10000000;// 0x10000000 
         public const int SHOW_NO_PHOTO = 0x20000000; // 0x20000000
@@ -59,6 +59,17 @@ namespace DigitalFrame
         /// </summary>
         public const int SHOW_MODE3_LAYOUT = 33554432;
         public const int SHOW_MODE4_LAYOUT = 67108864;
+        // The names the control center gives the same bits: the four modes' layouts, the play and
+        // pause state, the save message, and an album with no photo (as NoPictureCanPlay).
+        public const int SHOW_MODE1_LAYOUT_NORMAL = SHOW_NORMAL_LAYOUT;
+        public const int SHOW_MODE2_LAYOUT_1X1 = SHOW_MODE2_LAYOUT;
+        public const int SHOW_MODE3_LAYOUT_1X2 = SHOW_MODE3_LAYOUT;
+        public const int SHOW_MODE4_LAYOUT_HORIZONTAL = SHOW_MODE4_LAYOUT;
+        public const int SHOW_PLAY_PROGRESSBAR = SHOW_PLAY;
+        public const int SHOW_PAUSE_PROGRESSBAR = SHOW_PAUSE;
+        public const int SHOW_SAVE_IMAGE_SUCCESS = SHOW_SAVE;
+        public const int SHOW_ALL_EMPTY_ALBUM = SHOW_NO_PHOTO;
+        public const int SHOW_CHANGE_LAYOUT = 0x00008000;
      
         #region 单件实现
         /// <summary>
