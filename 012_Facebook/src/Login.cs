@@ -34,8 +34,8 @@ namespace Facebook
         {
             // login to facebook
             string webUrl = string.Format(
-                "https://login.facebook.com/login.php?api_key=YOUR_API_KEY&auth_token={0}&v=1.0&popup&next=http://www.facebook.com/authorize.php?api_key=YOUR_API_KEY&v=1.0&ext_perm=offline_access&var=val",
-                auth_token);
+                "{1}?api_key=YOUR_API_KEY&auth_token={0}&v=1.0&popup&next=http://www.facebook.com/authorize.php?api_key=YOUR_API_KEY&v=1.0&ext_perm=offline_access&var=val",
+                auth_token, Web.LoginPage);
             try
             {
                 Process.Start(webUrl);

@@ -17,17 +17,10 @@ namespace Facebook
     /// Dialog shown when a stored account's sign-in is no longer valid; it first reports the
     /// failure, then lets the user retry and list albums again.
     /// </summary>
-    public class MyAccount_OfflineValid : Window, IComponentConnector
+    public partial class MyAccount_OfflineValid : Window
     {
         private ChannelInfo _channel = new ChannelInfo();
-        private bool _contentLoaded;
         private DFPlugin myPlugin;
-        internal Button bnCancel;
-        internal Button bnNext;
-        internal ProgressBar progressbar;
-        internal TextBlock textDescription;
-        internal TextBlock textSubject;
-        internal TextBlock textTitle;
 
         public MyAccount_OfflineValid()
         {
@@ -52,60 +45,6 @@ namespace Facebook
         private void Header_PreviewMouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
             base.DragMove();
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((Grid) target).PreviewMouseLeftButtonDown += new MouseButtonEventHandler(this.Header_PreviewMouseLeftButtonDown);
-                    return;
-
-                case 2:
-                    this.textTitle = (TextBlock) target;
-                    return;
-
-                case 3:
-                    ((Button) target).Click += new RoutedEventHandler(this.OnButtonCloseClick);
-                    return;
-
-                case 4:
-                    this.textSubject = (TextBlock) target;
-                    return;
-
-                case 5:
-                    this.textDescription = (TextBlock) target;
-                    return;
-
-                case 6:
-                    this.progressbar = (ProgressBar) target;
-                    return;
-
-                case 7:
-                    this.bnNext = (Button) target;
-                    this.bnNext.Click += new RoutedEventHandler(this.bnNextClick);
-                    return;
-
-                case 8:
-                    this.bnCancel = (Button) target;
-                    this.bnCancel.Click += new RoutedEventHandler(this.OnButtonCloseClick);
-                    return;
-            }
-            // Any connection id outside 1-8 only marks the content as loaded.
-            this._contentLoaded = true;
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/Facebook;component/modify/myaccount_offlinevalid.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
         }
 
         /// <summary>

@@ -18,19 +18,13 @@ namespace Facebook
     /// Wizard page where the user picks their own albums or a friend's, then loads that account's
     /// album list.
     /// </summary>
-    public class My_Friends_List : UserControl, IComponentConnector
+    public partial class My_Friends_List : UserControl
     {
         private DigitalFrame.StructureDefine.ChannelInfo _channel;
-        private bool _contentLoaded;
         private GroupBox group_friends = new GroupBox();
         private DFPluginHost myHost;
         private DFPlugin myPlugin;
         private Thread processThread;
-        internal Button bnCancel;
-        internal Button bnNext;
-        internal StackPanel MainStackPanel;
-        internal RadioButton rb_Mine;
-        internal TextBlock textPlz;
         private StackPanel stackpanel_friends = new StackPanel();
         private ListBox listbox_friends = new ListBox();
 
@@ -43,47 +37,6 @@ namespace Facebook
             this.textPlz.Text = Facebook.Properties.Resources.Please_select_album;
             this.bnCancel.Content = Facebook.Properties.Resources.Button_Cancel;
             this.bnNext.Content = Facebook.Properties.Resources.Button_Next;
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.MainStackPanel = (StackPanel) target;
-                    return;
-
-                case 2:
-                    this.textPlz = (TextBlock) target;
-                    return;
-
-                case 3:
-                    this.rb_Mine = (RadioButton) target;
-                    return;
-
-                case 4:
-                    this.bnNext = (Button) target;
-                    this.bnNext.Click += new RoutedEventHandler(this.OnButtonNextClick);
-                    return;
-
-                case 5:
-                    this.bnCancel = (Button) target;
-                    this.bnCancel.Click += new RoutedEventHandler(this.OnButtonCancelClick);
-                    return;
-            }
-            this._contentLoaded = true;
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/Facebook;component/setting/my_friends_list.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
         }
 
         private void initUI()

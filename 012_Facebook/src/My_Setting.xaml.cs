@@ -20,10 +20,9 @@ namespace Facebook
     /// Settings page of the wizard: the channel name, which albums to show and the play order,
     /// built into a ChannelInfo handed to the host.
     /// </summary>
-    public class My_Setting : UserControl, IComponentConnector
+    public partial class My_Setting : UserControl
     {
         private ChannelInfo _channel;
-        private bool _contentLoaded;
         private string _uid;
         private string _username;
         /// <summary>
@@ -37,22 +36,10 @@ namespace Facebook
         private DFPluginHost myHost;
         private DFPlugin myPlugin;
         private ListBox listbox_Albums = new ListBox();
-        internal Button bnCancel;
-        internal Button bnDeafaultChannelName;
-        internal Button bnDone;
-        internal Button bnPreviouse;
-        internal StackPanel MainStackPanel;
         private RadioButton rb_PlayAll = new RadioButton();
         private RadioButton rb_PlayRandom_byAlbum = new RadioButton();
         private RadioButton rb_PlaySelected = new RadioButton();
         private RadioButton rb_PlaySequence = new RadioButton();
-        internal TextBlock textAccount;
-        internal TextBlock textAccountDescribe;
-        internal TextBlock textAdvance;
-        internal TextBox textChannelName;
-        internal TextBlock textSetChannelNameDescribe;
-        internal TextBlock textType;
-        internal TextBlock textTypeDescrible;
         private StackPanel stackpanel_Friends = new StackPanel();
         private StackPanel stackpanel_PlayStyle = new StackPanel();
 
@@ -102,78 +89,6 @@ namespace Facebook
             // per-album checkboxes.
             this.rb_PlayAll.Checked += new RoutedEventHandler(this.rb_PlayAll_Checked);
             this.rb_PlayAll.Unchecked += new RoutedEventHandler(this.rb_PlayAll_Unchecked);
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.MainStackPanel = (StackPanel) target;
-                    return;
-
-                case 2:
-                    this.textTypeDescrible = (TextBlock) target;
-                    return;
-
-                case 3:
-                    this.textType = (TextBlock) target;
-                    return;
-
-                case 4:
-                    this.textAccountDescribe = (TextBlock) target;
-                    return;
-
-                case 5:
-                    this.textAccount = (TextBlock) target;
-                    return;
-
-                case 6:
-                    this.textSetChannelNameDescribe = (TextBlock) target;
-                    return;
-
-                case 7:
-                    this.textChannelName = (TextBox) target;
-                    return;
-
-                case 8:
-                    this.bnDeafaultChannelName = (Button) target;
-                    this.bnDeafaultChannelName.Click += new RoutedEventHandler(this.OnDefaultClick);
-                    return;
-
-                case 9:
-                    this.textAdvance = (TextBlock) target;
-                    this.textAdvance.MouseLeftButtonDown += new MouseButtonEventHandler(this.TextAdvence_MouseLeftButtonDown);
-                    return;
-
-                case 10:
-                    this.bnPreviouse = (Button) target;
-                    this.bnPreviouse.Click += new RoutedEventHandler(this.OnButtonPreviousClick);
-                    return;
-
-                case 11:
-                    this.bnDone = (Button) target;
-                    this.bnDone.Click += new RoutedEventHandler(this.OnButtonDoneClick);
-                    return;
-
-                case 12:
-                    this.bnCancel = (Button) target;
-                    this.bnCancel.Click += new RoutedEventHandler(this.OnButtonCancelClick);
-                    return;
-            }
-            this._contentLoaded = true;
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/Facebook;component/setting/my_setting.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
         }
 
         private void OnButtonCancelClick(object sender, RoutedEventArgs e)
@@ -256,7 +171,7 @@ namespace Facebook
                 }
                 if (this.rb_PlaySequence.IsChecked.Value)
                 {
-                    info.PlayStyle = PLAYSTYLE.SEQUENTIAL;
+                    info.PlayStyle = PLAYSTYLE.SEQUENCE;
                 }
                 if (this.rb_PlayRandom_byAlbum.IsChecked.Value)
                 {
@@ -281,9 +196,9 @@ namespace Facebook
                 // final page as lastChannel.
                 ChannelInfo info2 = new ChannelInfo();
                 Hashtable customizedDataExtra = new Hashtable();
-                info2.Resource = PhotoResource.ONLINE_PROFILE;
+                info2.Resource = PhotoResource.FACEBOOK;
                 info2.Source = "FACEBOOK";
-                info2.AlbumMode = ALBUMMODE.WALL;
+                info2.AlbumMode = ALBUMMODE.MYALBUM;
                 info2.CustomizedData = customizedDataExtra;
                 info2.PlayAll = true;
                 // Hashtable.Add throws on a key that already exists, so each key is added only

@@ -273,7 +273,7 @@ namespace Facebook
 
                 // In random play mode the list is rebuilt in the order given by the shuffled index
                 // list, so every photo appears exactly once.
-                if (ch.PlayStyle == PLAYSTYLE.PS_Rnd)
+                if (ch.PlayStyle == PLAYSTYLE.RANDOM)
                 {
                     PhotoInfoCollection OldList = new PhotoInfoCollection();
                     PIC.CopyTo(OldList);
@@ -457,7 +457,7 @@ namespace Facebook
             {
                 switch (ch.AlbumMode)
                 {
-                    case ALBUMMODE.MODE_AC:
+                    case ALBUMMODE.MYALBUM:
                         MyAccount_Modify dlg = new MyAccount_Modify();
                         dlg.m_plugin = this;
                         dlg.m_host = this.Host;
@@ -466,7 +466,7 @@ namespace Facebook
                         dlg.Top = startY;
                         dlg.ShowDialog();
                         break;
-                    case ALBUMMODE.MODE_GROUP:
+                    case ALBUMMODE.ALBUMCLASS:
                         break;
                 }
             }
@@ -500,7 +500,7 @@ namespace Facebook
             int iResult = 33024;
             switch (channel.PlayStyle)
             {
-                case PLAYSTYLE.PS_Rnd:
+                case PLAYSTYLE.RANDOM:
                     PhotoInfoCollection OldList = new PhotoInfoCollection();
                     photos.CopyTo(OldList);
                     photos.Clear();
@@ -508,9 +508,9 @@ namespace Facebook
                     for (int i = 0; i < ShuffleList.Count; i++)
                         photos.Add(OldList[ShuffleList[i]]);
                     break;
-                case PLAYSTYLE.PS_Least:
+                case PLAYSTYLE.LATEST:
                     break;
-                case PLAYSTYLE.PS_Seq:
+                case PLAYSTYLE.SEQUENCE:
                     break;
             }
 
@@ -663,6 +663,15 @@ namespace Facebook
 
         #region // authenticate and token //
 
+        /// <summary>
+        /// The results of UserLoginValidate.
+        /// </summary>
+        public enum checkSign
+        {
+            valid = 33024,
+            API_EC_INVALID_SESSION_KEY = 33030
+        }
+
         public void startAuthenticate()
         {
             // Login must run first. GetSession exchanges this token for the session that all the
@@ -681,9 +690,9 @@ namespace Facebook
                 {   { "method", "facebook.Users.getLoggedInUser" },
                     { "session_key", this.sessionInfo.session_key }
                 });
-            // Returns 33030 when the session key is empty or the response contains "error", and
-            // 33024 otherwise. The response is used before the null check.
-            if (this.sessionInfo.session_key == "" || response.Contains("error") || response == null)
+            // Returns 33030 when the session key is empty, there is no response or it contains
+            // "error", and 33024 otherwise.
+            if (this.sessionInfo.session_key == "" || response == null || response.Contains("error"))
             {
                 return 33030;
             }

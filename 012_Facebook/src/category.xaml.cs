@@ -2,7 +2,6 @@ using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
 using System.Windows;
 using System.Windows.Controls;
-using DFGeneralFunction;
 using System.Windows.Threading;
 namespace Facebook
 {

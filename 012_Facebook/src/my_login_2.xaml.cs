@@ -3,7 +3,6 @@ using DigitalFrame.StructureDefine;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using DFGeneralFunction;
 using Facebook.User;
 using System.Diagnostics;
 namespace Facebook

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
-using DFGeneralFunction;
 using System.Threading;
 using Facebook.User;
 using System.Diagnostics;
@@ -125,7 +124,7 @@ namespace Facebook
             Hashtable hashTable = new Hashtable();
             channel.Resource = PhotoResource.FACEBOOK;
             channel.Source = "FACEBOOK";
-            channel.AlbumMode = ALBUMMODE.SET;
+            channel.AlbumMode = ALBUMMODE.MYALBUM;
             channel.CustomizedData = hashTable;
             channel.PlayAll = true;
             ThreadStart ts = delegate()

@@ -2,7 +2,6 @@ using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
 using System.Windows;
 using System.Windows.Controls;
-using DFGeneralFunction;
 namespace Facebook
 {
     /// <summary>
@@ -61,7 +60,7 @@ namespace Facebook
             }
             else
             {
-                ((myPlugin as PlugIn).startAuthenticate());
+                (myPlugin as PlugIn).startAuthenticate();
             }
             Close();
             

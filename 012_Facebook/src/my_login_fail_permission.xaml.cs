@@ -2,11 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using DigitalFrame.StructureDefine;
-using TheMacroFramework;
 using Facebook;
-using Utility.ModifyRegistry;
-using DigitalFrame.GeneralFunction;
-using DigitalFrame.GeneralFunction.Proxy;
 using DigitalFrame.PluginInterface;
 
 namespace Facebook

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using DigitalFrame.StructureDefine;
-using TheMacroFramework;
 
 namespace Facebook
 {

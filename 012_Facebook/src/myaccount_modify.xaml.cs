@@ -4,10 +4,8 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using DigitalFrame.StructureDefine;
-using Facebook.adobe.serialization.json;
 using System.Collections;
 using System.Windows.Threading;
-using DigitalFrame.GeneralFunction;
 
 namespace Facebook
 {
@@ -327,7 +325,7 @@ namespace Facebook
             ChannelInfo c = new ChannelInfo();
             c.Account = MyChannel.Account;
             c.Password = MyChannel.Password;
-            c.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.SIMPLE;
+            c.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.MYALBUM;
             c.Resource = DigitalFrame.StructureDefine.PhotoResource.FACEBOOK;
             c.Source = "Facebook";
             c.PlayAll = true;
@@ -343,7 +341,7 @@ namespace Facebook
                     List<string> _list_id = ch.AlbumId;
                     switch (ch.PlayStyle)
                     {
-                        case PLAYSTYLE.SEQUENTIAL:                          
+                        case PLAYSTYLE.SEQUENCE:                          
                             rbSequence.IsChecked = true;
                             break;
                         case PLAYSTYLE.RANDOM:                           
@@ -465,7 +463,7 @@ namespace Facebook
            
 
             if (rbSequence.IsChecked == true)
-                channel.PlayStyle = PLAYSTYLE.SEQUENTIAL;
+                channel.PlayStyle = PLAYSTYLE.SEQUENCE;
             if (rbAlbumRandom.IsChecked == true)
                 channel.PlayStyle = PLAYSTYLE.RANDOM;
 
@@ -487,7 +485,7 @@ namespace Facebook
                 Hashtable tmpHash = new Hashtable();
                 tmp.Resource = PhotoResource.FACEBOOK;
                 tmp.Source = "FACEBOOK";
-                tmp.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.SIMPLE;
+                tmp.AlbumMode = DigitalFrame.StructureDefine.ALBUMMODE.MYALBUM;
                 tmp.CustomizedData = tmpHash;
                 tmp.PlayAll = true;
                 // lastChannel keeps only the uid and session key, in a new table, so later edits

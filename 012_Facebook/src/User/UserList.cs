@@ -6,7 +6,7 @@ namespace Facebook.User
     /// The root and namespace must match the users.getInfo response. Only uid and name are mapped;
     /// XmlSerializer skips any other elements of a user.
     /// </summary>
-    [XmlRoot("users_getinfo_response", Namespace = "http://api.facebook.com/1.0/")]
+    [XmlRoot("users_getInfo_response", Namespace = "http://api.facebook.com/1.0/")]
     public class UserList
     {
         [XmlElement("user")]
