@@ -1594,7 +1594,7 @@ namespace DigitalFrameServer
                 string deviceid = Marshal.PtrToStringAuto(m.WParam);
                 DFTM.StopSetDeleteGallery(deviceid);
             }
-            else if (m.Msg == (int)(SETTING_MSG.MSG_SET_STOP_DELETE_SPACE_REQ))
+            else if (m.Msg == SettingMsg.MSG_STOP_MOVE_CARD_GALLERY)
             {
                 string deviceid = Marshal.PtrToStringAuto(m.WParam);
                 DFTM.StopSetMoveGallery(deviceid);

@@ -139,6 +139,8 @@ namespace DigitalFrameServer
 			// Reading Handle here creates the form's window handle, so DFTM gets a real handle
 			// even before the form is shown.
 			this.DFTM.ServerHandle	= this.Handle;
+			// The port the photo programs (018) are given when they ask for it.
+			this._portnumber		= PhotosHost.Start();
 			this.WPF				= new VirtualWPF();
 			// The virtual WPF window is shown once and hidden at once, so it has been through a
 			// show before any layout or snapshot runs, while staying off screen.
