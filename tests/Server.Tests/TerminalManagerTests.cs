@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -8,6 +11,7 @@ using System.Threading;
 using DigitalFrame.MessageDefine;
 using DigitalFrameTerminal;
 using Provences;
+using StandIn.PLDPF;
 using StandIn.User32;
 using Xunit;
 using DeviceInfo = DigitalFrameTerminal.DeviceInfo;
@@ -33,6 +37,7 @@ namespace Server.Tests
         public TerminalManagerTests()
         {
             lock (StandInFrame.All) StandInFrame.All.Clear();
+            PldpfFrame.Reset();
             m_tm.ServerHandle = m_server;
         }
 
@@ -214,6 +219,41 @@ namespace Server.Tests
             Thread.Sleep(200);
             Assert.Equal(new[] { "USB", "SD" }, frame.Calls("Provence_GetGallerySize").Select(c => (string)c.Args[0]));
             Assert.Equal(1, Count((int)SETTING_MSG.MSG_GET_DEVICE_SPACE_RES));
+        }
+    
+        [Fact]
+        public void AUsbFrameIsListedLinkedAndSentItsPicture()
+        {
+            PldpfFrame.Plug('E', 8, 4);
+
+            DeviceInfo entry = Assert.Single(ListDevices());
+            Assert.Equal("Brilanix", entry.Guid);
+            Assert.True(entry.IsConnect && entry.IsTransmit);
+            Assert.Equal(new System.Windows.Size(8, 4), m_tm.MaxSize);
+            byte[] pixels = new byte[8 * 4 * 3];
+            using (Bitmap picture = new Bitmap(8, 4, PixelFormat.Format24bppRgb))
+            using (MemoryStream png = new MemoryStream())
+            {
+                for (int x = 0; x < 8; x++)
+                    for (int y = 0; y < 4; y++)
+                        picture.SetPixel(x, y, Color.FromArgb(x * 30, y * 60, 200));
+                BitmapData data = picture.LockBits(new Rectangle(0, 0, 8, 4), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+                Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+                picture.UnlockBits(data);
+                picture.Save(png, ImageFormat.Png);
+                entry.Bmp = png.ToArray();
+            }
+
+            m_tm.SendBitmap();
+
+            byte[] last;
+            int effect;
+            Assert.Equal(1, PldpfFrame.FramesPosted(out last, out effect));
+            Assert.Equal(pixels, last);
+
+            Assert.Equal(0, m_tm.DisconnectDevice("Brilanix"));
+            Assert.Empty(m_tm.DeviceInfoList);
+            Assert.Equal("Connect E;Disconnect E;CloseDevice;SafetyRemove E;CloseDevicePhysical;", PldpfFrame.Calls);
         }
     }
 }

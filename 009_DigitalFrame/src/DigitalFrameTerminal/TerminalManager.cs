@@ -14,7 +14,8 @@ namespace DigitalFrameTerminal
     /// <summary>
     /// The server's (008) way to the frames: it keeps the frame list the server reads and changes
     /// in place, and hands every call on to the frame part that drives the frame (Provences for
-    /// the network frames). The frame parts post their events to ServerHandle, the server's window.
+    /// the network frames, DPFLite and Brilanix for the USB frames). The frame parts post their
+    /// events to ServerHandle, the server's window.
     /// </summary>
     public class TerminalManager
     {
@@ -22,6 +23,13 @@ namespace DigitalFrameTerminal
         static extern int PostMessage(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam);
 
         private Provences.Provences m_provences = new Provences.Provences();
+        private DPFLite.DPFLite m_dpflite = new DPFLite.DPFLite();
+        private Brilanix.Device m_brilanix = new Brilanix.Device();
+        /// <summary>
+        /// The USB frames linked, by name: they have no id of their own, and show what they are
+        /// sent without asking to play.
+        /// </summary>
+        private List<string> m_usblinked = new List<string>();
         private IntPtr m_serverhandle = IntPtr.Zero;
         private List<DeviceInfo> m_deviceinfolist = new List<DeviceInfo>();
 
@@ -36,6 +44,8 @@ namespace DigitalFrameTerminal
             {
                 m_serverhandle = value;
                 m_provences.TM_handle = value;
+                m_dpflite.TM_handle = value;
+                m_brilanix.TM_handle = value;
             }
         }
 
@@ -74,6 +84,34 @@ namespace DigitalFrameTerminal
                         di.IPAddress = frame._deviceAddr == null ? null : frame._deviceAddr.ToString();
                         di.PhotoLibLocation = frame.PhotoLibraryLocation;
                         di.FirmwareVersion = frame.FirmwareVersion;
+                        known.Add(di);
+                    }
+                    foreach (string name in m_usblinked.ToArray())
+                    {
+                        Size size;
+                        if (name == m_brilanix.GetName())
+                            size = m_brilanix.GetDimension();
+                        else if (name == m_dpflite.GetName())
+                            size = m_dpflite.GetDimension();
+                        else
+                        {
+                            // Unplugged.
+                            m_usblinked.Remove(name);
+                            continue;
+                        }
+                        DeviceInfo di = m_deviceinfolist.Find(d => d.Guid == name);
+                        if (di == null)
+                        {
+                            di = new DeviceInfo();
+                            di.Guid = name;
+                            di.DeviceName = name;
+                            di.DeviceType = name;
+                            di.IsConnect = true;
+                            di.IsTransmit = true;
+                            di.IsFound = true;
+                            m_deviceinfolist.Add(di);
+                        }
+                        di.Resolution = size;
                         known.Add(di);
                     }
                     m_deviceinfolist.RemoveAll(d => !known.Contains(d));
@@ -116,11 +154,37 @@ namespace DigitalFrameTerminal
         }
 
         /// <summary>
-        /// Looks for frames; the server gets WM_LIST_DEVICE_RES when the search ends.
+        /// Looks for frames; the server gets WM_LIST_DEVICE_RES when the network search ends. A USB
+        /// frame that is plugged in is linked on the way, as it can only be found by opening it.
         /// </summary>
         public void GetDeviceListInfo()
         {
+            foreach (string name in new string[] { "Brilanix", "DORMETRO" })
+            {
+                if (!m_usblinked.Contains(name))
+                    LinkUsb(name);
+            }
             m_provences.Connect(true);
+        }
+
+        /// <summary>
+        /// Opens the USB frame of that name: 0 linked, -1 not there; another name gives 1.
+        /// </summary>
+        private int LinkUsb(string name)
+        {
+            bool linked;
+            if (name == "Brilanix")
+                linked = m_brilanix.Connect();
+            else if (name == "DORMETRO")
+                linked = m_dpflite.Connect();
+            else
+                return 1;
+            lock (m_deviceinfolist)
+            {
+                if (linked && !m_usblinked.Contains(name))
+                    m_usblinked.Add(name);
+            }
+            return linked ? 0 : -1;
         }
 
         /// <summary>
@@ -129,7 +193,9 @@ namespace DigitalFrameTerminal
         /// </summary>
         public int LinkDevicebyGUID(string guid)
         {
-            int result = m_provences.LinkDevice(guid, true);
+            int result = LinkUsb(guid);
+            if (result == 1)
+                result = m_provences.LinkDevice(guid, true);
             PostMessage(ServerHandle, (int)SETTING_MSG.MSG_CONNECT_DEVICE_RES,
                 Marshal.StringToHGlobalAuto(guid), Marshal.StringToHGlobalAuto(result.ToString()));
             return result;
@@ -137,6 +203,17 @@ namespace DigitalFrameTerminal
 
         public int DisconnectDevice(string guid)
         {
+            lock (m_deviceinfolist)
+            {
+                if (m_usblinked.Remove(guid))
+                {
+                    if (guid == "Brilanix")
+                        m_brilanix.Disconnect();
+                    else
+                        m_dpflite.Disconnect();
+                    return 0;
+                }
+            }
             return m_provences.DisconnectDevice(guid);
         }
 
@@ -204,10 +281,19 @@ namespace DigitalFrameTerminal
             List<byte[]> posted = new List<byte[]>();
             foreach (DeviceInfo di in DeviceInfoList.ToArray())
             {
-                if (di.IsConnect && di.IsTransmit && di.Bmp != null && di.Bmp.Length > 0 && !posted.Contains(di.Bmp))
+                if (di.IsConnect && di.IsTransmit && di.Bmp != null && di.Bmp.Length > 0)
                 {
-                    posted.Add(di.Bmp);
-                    m_provences.Post(di.Guid, di.Bmp, 0, di.photoid);
+                    if (m_usblinked.Contains(di.Guid))
+                    {
+                        using (MemoryStream ms = new MemoryStream(di.Bmp))
+                        using (Bitmap bmp = new Bitmap(ms))
+                            PostUsb(di.Guid, bmp);
+                    }
+                    else if (!posted.Contains(di.Bmp))
+                    {
+                        posted.Add(di.Bmp);
+                        m_provences.Post(di.Guid, di.Bmp, 0, di.photoid);
+                    }
                 }
             }
         }
@@ -225,11 +311,32 @@ namespace DigitalFrameTerminal
             }
             foreach (DeviceInfo di in DeviceInfoList.ToArray())
             {
-                if (di.IsConnect && di.IsTransmit)
+                if (di.IsConnect && di.IsTransmit && m_usblinked.Contains(di.Guid))
+                    PostUsb(di.Guid, bmp);
+            }
+            foreach (DeviceInfo di in DeviceInfoList.ToArray())
+            {
+                if (di.IsConnect && di.IsTransmit && !m_usblinked.Contains(di.Guid))
                 {
                     m_provences.Post(di.Guid, raw, 0, di.photoid);
                     break;
                 }
+            }
+        }
+
+        /// <summary>
+        /// A USB frame takes the picture's pixels, 24 bits each, at its own size.
+        /// </summary>
+        private void PostUsb(string name, Bitmap picture)
+        {
+            using (Bitmap bmp = picture.Clone(new Rectangle(0, 0, picture.Width, picture.Height), PixelFormat.Format24bppRgb))
+            {
+                BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+                if (name == "Brilanix")
+                    m_brilanix.Post(data, 0);
+                else
+                    m_dpflite.Post(ref data);
+                bmp.UnlockBits(data);
             }
         }
 
