@@ -173,6 +173,33 @@ namespace Server.Tests
         }
 
         [Fact]
+        public void TheFramesOwnDescriptionReachesItsEntry()
+        {
+            StandInFrame frame = Frame();
+            ListDevices();
+            Link(frame);
+
+            // What the server reads from the frame's "Device" answer, on a record of its own.
+            DeviceInfo answer = new DeviceInfo();
+            answer.Guid = frame.Id.ToString();
+            answer.IsConnect = true;
+            answer.DeviceName = "Kitchen";
+            answer.Angle = 90;
+            answer.Resolution = new System.Windows.Size(480, 800);
+            answer.PhotoLibLocation = "SD";
+            answer.CardName = new List<string> { "SD", "USB" };
+            m_tm.SetDeviceInfoFromServer(answer);
+
+            DeviceInfo entry = Entry(frame);
+            Assert.Equal("Kitchen", entry.DeviceName);
+            Assert.Equal(90, entry.Angle);
+            Assert.Equal(new System.Windows.Size(480, 800), entry.Resolution);
+            Assert.Equal("SD", entry.PhotoLibLocation);
+            Assert.Equal(new[] { "SD", "USB" }, entry.CardName);
+            Assert.True(entry.IsConnect);
+        }
+
+        [Fact]
         public void SyncToTheCardHoldsTheFrameLockAndReportsTheFrameResult()
         {
             StandInFrame frame = Frame();

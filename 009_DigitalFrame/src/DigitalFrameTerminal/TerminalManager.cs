@@ -232,11 +232,18 @@ namespace DigitalFrameTerminal
         }
 
         /// <summary>
-        /// Hands what the server changed on an entry (name, angle, size, transmitting, library
-        /// location) to the frame's own record.
+        /// Hands what the server changed on an entry, or read from the frame's own answer (name,
+        /// angle, size, transmitting, library location), to the frame's record; the card names,
+        /// which that record does not hold, go on the entry.
         /// </summary>
         public void SetDeviceInfoFromServer(DeviceInfo di)
         {
+            lock (m_deviceinfolist)
+            {
+                DeviceInfo entry = m_deviceinfolist.Find(d => d.Guid == di.Guid);
+                if (entry != null && di.CardName != null)
+                    entry.CardName = di.CardName;
+            }
             foreach (Provences.DeviceInfo frame in m_provences.GetDeviceInfoList().ToArray())
             {
                 if (frame.DeviceID.ToString() == di.Guid)
