@@ -1,0 +1,151 @@
+using System;
+using System.Collections;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using DigitalFrame.HostPluginModule;
+using DigitalFrame.MessageDefine;
+using DigitalFrame.PluginInterface;
+using DigitalFrame.SettingManager;
+using DigitalFrame.StructureDefine;
+using StandIn.User32;
+using Xunit;
+
+// The plug-in callbacks go through DFPluginModule.Instance, shared by the whole process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ControlCenter.Tests
+{
+    public class ControlCenterTests : IDisposable
+    {
+        const string HDGuid = "{9059739F-3004-4262-9BD0-33BC4B10D1B5}";
+        readonly Hub hub = new Hub();
+        readonly string photos;
+
+        public ControlCenterTests()
+        {
+            photos = Path.Combine(hub.Dir, "photos");
+            Directory.CreateDirectory(Path.Combine(photos, "Trip"));
+            File.WriteAllBytes(Path.Combine(photos, "a.jpg"), Images.Make(400, 300, ImageFormat.Jpeg));
+            File.WriteAllBytes(Path.Combine(photos, "Trip", "b.jpg"), Images.Make(2000, 1000, ImageFormat.Jpeg));
+            File.WriteAllBytes(Path.Combine(photos, "Trip", "c.jpg"), Images.Make(60, 40, ImageFormat.Jpeg));
+        }
+
+        public void Dispose()
+        {
+            hub.Dispose();
+        }
+
+        DFPlugin HD
+        {
+            get { return (DFPlugin)hub.Get<Hashtable>("Plugins")[HDGuid]; }
+        }
+
+        ChannelInfo FolderChannel(string guid)
+        {
+            return new ChannelInfo { Name = "Folder", CHGUID = guid, PluginGUID = HDGuid, ImagePath = photos, ChannelURL = photos,
+                Resource = PhotoResource.HD, PlayStyle = PLAYSTYLE.SEQUENCE };
+        }
+
+        [Fact]
+        public void ChannelFromAPluginWizardIsSavedWithTheNextIdAndAnnounced()
+        {
+            DFPluginModule.Instance.SetChannelData(HD, new ChannelInfo { Name = "First", ImagePath = photos, Resource = PhotoResource.HD });
+            DFPluginModule.Instance.SetChannelData(HD, new ChannelInfo { Name = "Second", ImagePath = photos, Resource = PhotoResource.HD });
+
+            ChannelInfoCollection saved = new ChannelInfoCollection();
+            new DFSettingManager(Path.Combine(hub.Dir, "data")).GetAllChannelInfo(ref saved);
+            ChannelInfo second = saved.Cast<ChannelInfo>().Single(c => c.Name == "Second");
+            Assert.Equal(2, saved.Count);
+            Assert.Equal(2, second.Id);
+            Assert.Equal(HDGuid, second.PluginGUID);
+            Assert.Equal(second.CHGUID, Guid.Parse(second.CHGUID).ToString());
+            // A channel with no album gets one made of itself.
+            Assert.Equal(second.CHGUID, Assert.Single(second.AlbumId));
+            Assert.Equal(2, hub.SentWith(_ControlCenterMessage.ReferenceChannelInfoDispacher).Count);
+        }
+
+        [Fact]
+        public void PluginErrorIsPostedToTheFormWithItsCode()
+        {
+            DFPluginModule.Instance.ReplyChannelError(HD, ERRORCODE.ERROR_GENERAL);
+
+            WindowMessage m = User32Log.WaitFor(hub.Window, PluginMessage.DownLoadException, 5000);
+            Assert.NotNull(m);
+            Assert.Equal(ERRORCODE.ERROR_GENERAL, m.WParam.ToInt32());
+        }
+
+        [Fact]
+        public void AlbumListRefreshRepliesWithThePluginsAlbums()
+        {
+            ChannelInfo ch = FolderChannel("album-list");
+            hub.CC.SyncGetChannelAlbumList(new Hashtable { { "1", ch } });
+
+            object[] reply = Assert.Single(hub.SentWith(InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX));
+            Assert.Equal(InternalMessage.TAG_NO_ERROR, reply[2]);
+            DictionaryEntry entry = ((Hashtable)reply[1]).Cast<DictionaryEntry>().Single();
+            Assert.Equal("album-list", ((ChannelInfo)entry.Key).CHGUID);
+            AlbumInfoCollection albums = (AlbumInfoCollection)entry.Value;
+            Assert.Equal(new[] { "Trip", "photos" }, albums.Cast<AlbumInfo>().Select(a => a.Title).OrderByDescending(t => t));
+        }
+
+        [Fact]
+        public void AlbumListForAServerRequestGoesBackTaggedWithBlankGuids()
+        {
+            ChannelInfo ch = FolderChannel("gms");
+            ch.CustomizedData["IPEVOSERVER-gms"] = "server-7";
+            ch.CustomizedData["IPEVOMSGID-gms"] = "msg-3";
+            hub.CC.SyncGetChannelAlbumList(new Hashtable { { "1", ch } });
+
+            object[] reply = Assert.Single(hub.SentWith(InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX));
+            Assert.Equal(new object[] { InternalMessage.TAG_DORMETRO_GMS_GET_ALBUMLIST, "server-7", "msg-3" }, new[] { reply[2], reply[3], reply[4] });
+            AlbumInfoCollection albums = (AlbumInfoCollection)((Hashtable)reply[1]).Values.Cast<object>().Single();
+            Assert.Equal(2, albums.Count);
+            Assert.All(albums.Cast<AlbumInfo>(), a => Assert.Equal("", a.AlbumGUID));
+        }
+
+        [Fact]
+        public void AlbumListWithoutThePluginRepliesEmptyOrNoPlugin()
+        {
+            ChannelInfo unknown = FolderChannel("unknown");
+            unknown.PluginGUID = "{00000000-0000-0000-0000-000000000000}";
+            hub.CC.SyncGetChannelAlbumList(new Hashtable { { "1", unknown } });
+            AlbumInfoCollection albums = (AlbumInfoCollection)((Hashtable)Assert.Single(hub.SentWith(InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX))[1]).Values.Cast<object>().Single();
+            Assert.Empty(albums);
+
+            // Loaded, but not in the album-list set.
+            hub.Get<Hashtable>("GetAlbumListPlugin").Remove(HDGuid);
+            hub.CC.SyncGetChannelAlbumList(new Hashtable { { "1", FolderChannel("no-plugin") } });
+            Assert.Equal("no-plugin", ((ChannelInfo)Assert.Single(hub.SentWith(InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN))[1]).CHGUID);
+        }
+
+        [Fact]
+        public void PhotoListOfAPluginChannelFillsTheListsAndAsksForPictures()
+        {
+            ChannelInfo ch = FolderChannel("playing");
+            hub.Set("channel", ch);
+            hub.RunThread("GetPhotoListThread", ch.CHGUID, ch);
+
+            Assert.Equal(2, hub.Get<AlbumInfoCollection>("albuminfocollection").Count);
+            PhotoInfoCollection list = hub.Get<PhotoInfoCollection>("photoinfocollection");
+            Assert.Equal(3, list.Count);
+            Assert.All(list.Cast<PhotoInfo>(), p => Assert.False(string.IsNullOrEmpty(p.PhotoURL)));
+            WindowMessage m = User32Log.WaitFor(hub.Window, _ControlCenterMessage.AddDownloadCount, 5000);
+            Assert.Equal("playing", Marshal.PtrToStringAuto(m.WParam));
+        }
+
+        [Fact]
+        public void PhotoListWithoutPluginReportsTimeoutUnlessDownloaded()
+        {
+            ChannelInfo ch = FolderChannel("lost");
+            ch.PluginGUID = "{00000000-0000-0000-0000-000000000000}";
+            hub.Set("channel", ch);
+            hub.RunThread("GetPhotoListThread", ch.CHGUID, ch);
+
+            WindowMessage m = User32Log.WaitFor(hub.Window, _ControlCenterMessage.SendShowMode, 5000);
+            Assert.Equal(DigitalFrame.ShowInfoStatus.SHOW_CONNECTION_TIMEOUT, m.WParam.ToInt32());
+            Assert.Empty(hub.Get<PhotoInfoCollection>("photoinfocollection"));
+        }
+    }
+}
