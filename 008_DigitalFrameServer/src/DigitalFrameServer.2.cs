@@ -36,9 +36,9 @@ namespace DigitalFrameServer
             }
             else if (m.Msg == WM_MSG_HEARTBEAT_ACK)
             {
-                // Handles are appended without a duplicate check, so the same client can appear
-                // more than once.
-                ClientHandle.Add(m.WParam);
+                // A program answers every heartbeat: it is listed once.
+                if (!ClientHandle.Contains(m.WParam))
+                    ClientHandle.Add(m.WParam);
             }
             else if (m.Msg == WM_MSG_CHANGE_PICTURE)
             {

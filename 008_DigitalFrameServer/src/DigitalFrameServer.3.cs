@@ -45,6 +45,17 @@ namespace DigitalFrameServer
         }
 
         /// <summary>
+        /// Tells each photo program that has answered (ClientHandle) that the server is there.
+        /// </summary>
+        private void OnHeartbeat(object o, EventArgs e)
+        {
+            foreach (IntPtr client in ClientHandle.ToArray())
+            {
+                SendMessage(client, WM_MSG_HEARTBEAT_REQ, this.Handle, IntPtr.Zero);
+            }
+        }
+
+        /// <summary>
         /// 发送静态图片
         /// </summary>
         private void OnSendStaticPicture(object o, EventArgs e)

@@ -141,6 +141,10 @@ namespace DigitalFrameServer
 			this.DFTM.ServerHandle	= this.Handle;
 			// The port the photo programs (018) are given when they ask for it.
 			this._portnumber		= PhotosHost.Start();
+			// The photo programs count the server gone after 10 s without "DormetroHeartREQ".
+			this.Heartbeat.Interval					= 1000;
+			this.Heartbeat.Tick						+= this.OnHeartbeat;
+			this.Heartbeat.Start();
 			this.WPF				= new VirtualWPF();
 			// The virtual WPF window is shown once and hidden at once, so it has been through a
 			// show before any layout or snapshot runs, while staying off screen.
