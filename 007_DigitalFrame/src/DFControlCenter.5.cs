@@ -118,7 +118,7 @@ namespace DigitalFrame {
                 }
                 if (del_count == 1) {
                     this.SendMsgExToDFTM((UInt32)DFTM_CmdDefine.UC_CAST_DOWNLOAD_NOTICE, null, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, (UInt32)DF_AppID.AP_ID_DF_MODULE_SETTING, null, null);
-                    this.SendMsg((UInt32)DFTM_CmdDefine.UC_CAST_DOWNLOAD_NOTICE, null, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, null, null);
+                    this.SendMsg((int)DFTM_CmdDefine.UC_CAST_DOWNLOAD_NOTICE, null, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, null, null);
                     this.pic_count = this.now_pic_count = 0;
                     this.start_index = this.end_index = 0;
                 }

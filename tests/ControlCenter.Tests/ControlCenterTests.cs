@@ -136,6 +136,25 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
+        public void PicturesOfTheListAreFetchedThroughThePluginAsJpegs()
+        {
+            ChannelInfo ch = FolderChannel("fetch");
+            hub.Set("channel", ch);
+            hub.RunThread("GetPhotoListThread", ch.CHGUID, ch);
+            hub.Call("FindPluginInuse");
+            hub.RunThread("GetWebImageThread", Guid.NewGuid().ToString(), ch.CHGUID);
+
+            Assert.Equal(3, hub.Get<int>("end_index"));
+            PhotoInfo[] list = hub.Get<PhotoInfoCollection>("photoinfocollection").Cast<PhotoInfo>().ToArray();
+            using (var img = System.Drawing.Image.FromStream(new MemoryStream(list.Single(p => p.Title == "b.jpg").Bmp)))
+            {
+                Assert.Equal(ImageFormat.Jpeg.Guid, img.RawFormat.Guid);
+                Assert.Equal(new System.Drawing.Size(1600, 800), img.Size);
+            }
+            Assert.All(list, p => Assert.NotEmpty(p.Bmp));
+        }
+
+        [Fact]
         public void PhotoListWithoutPluginReportsTimeoutUnlessDownloaded()
         {
             ChannelInfo ch = FolderChannel("lost");

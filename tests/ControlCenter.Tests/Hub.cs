@@ -86,6 +86,11 @@ namespace ControlCenter.Tests
             typeof(DFControlCenter).GetField(name, Fields).SetValue(CC, value);
         }
 
+        public void Call(string method)
+        {
+            typeof(DFControlCenter).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(CC, null);
+        }
+
         /// <summary>Runs a private worker of the form on a thread named as the form names it, and waits for it.</summary>
         public void RunThread(string method, string threadName, object arg)
         {
