@@ -9,6 +9,7 @@ using DigitalFrame.MessageDefine;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.SettingManager;
 using DigitalFrame.StructureDefine;
+using DigitalFrame.XMLModule;
 using StandIn.User32;
 using Xunit;
 
@@ -133,6 +134,33 @@ namespace ControlCenter.Tests
             Assert.All(list.Cast<PhotoInfo>(), p => Assert.False(string.IsNullOrEmpty(p.PhotoURL)));
             WindowMessage m = User32Log.WaitFor(hub.Window, _ControlCenterMessage.AddDownloadCount, 5000);
             Assert.Equal("playing", Marshal.PtrToStringAuto(m.WParam));
+        }
+
+        [Fact]
+        public void PhotoListOfADownloadedChannelComesFromItsFolder()
+        {
+            // What a download leaves: DownloadPath + CHGUID holds albums.xml and a folder per album GUID.
+            // (No photos.xml: SortByPhotosXML matches "\\"-joined paths, which only Windows lists.)
+            string folder = Path.Combine(hub.Dir, "download", "dl");
+            Directory.CreateDirectory(Path.Combine(folder, "g1"));
+            foreach (string name in new[] { "p1", "p2" })
+                File.WriteAllBytes(Path.Combine(folder, "g1", name + ".jpg"), Images.Make(80, 60, ImageFormat.Jpeg));
+            DFXMLModule xml = new DFXMLModule { AlbumFileName = Path.Combine(folder, "albums.xml") };
+            xml.AlbumInfoList.Add(new XMLAlbumInfo { id = "a1", guid = "g1", name = "Trip" });
+            xml.AlbumInfoList.Add(new XMLAlbumInfo { id = "a2", guid = "gone", name = "Gone" });
+            xml.SetAlbumCollection();
+
+            ChannelInfo ch = new ChannelInfo { Name = "Downloaded", CHGUID = "dl", PluginGUID = HDGuid, Downloaded = true };
+            hub.Set("channel", ch);
+            hub.RunThread("GetPhotoListThread", ch.CHGUID, ch);
+
+            Assert.Equal(new[] { "Trip", "Gone" }, hub.Get<AlbumInfoCollection>("albuminfocollection").Cast<AlbumInfo>().Select(a => a.Title));
+            PhotoInfo[] list = hub.Get<PhotoInfoCollection>("photoinfocollection").Cast<PhotoInfo>().ToArray();
+            Assert.Equal(new[] { "p1", "p2" }, list.Select(p => p.Id).OrderBy(id => id));
+            Assert.Equal(new[] { "1/2", "2/2" }, list.Select(p => p.PhotoIndicator));
+            Assert.All(list, p => Assert.Equal("a1", p.AlbumId));
+            Assert.Equal("a1", ch.CurrentAlbumId);
+            Assert.Equal("dl", Marshal.PtrToStringAuto(User32Log.WaitFor(hub.Window, _ControlCenterMessage.AddDownloadCount, 5000).WParam));
         }
 
         [Fact]
