@@ -137,14 +137,14 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
-        public void PhotoListOfADownloadedChannelComesFromItsFolder()
+        public void DownloadedChannelPlaysFromItsFolder()
         {
             // What a download leaves: DownloadPath + CHGUID holds albums.xml and a folder per album GUID.
             // (No photos.xml: SortByPhotosXML matches "\\"-joined paths, which only Windows lists.)
             string folder = Path.Combine(hub.Dir, "download", "dl");
             Directory.CreateDirectory(Path.Combine(folder, "g1"));
-            foreach (string name in new[] { "p1", "p2" })
-                File.WriteAllBytes(Path.Combine(folder, "g1", name + ".jpg"), Images.Make(80, 60, ImageFormat.Jpeg));
+            File.WriteAllBytes(Path.Combine(folder, "g1", "p1.jpg"), Images.Make(80, 60, ImageFormat.Jpeg));
+            File.WriteAllBytes(Path.Combine(folder, "g1", "p2.jpg"), Images.Make(2400, 1200, ImageFormat.Jpeg));
             DFXMLModule xml = new DFXMLModule { AlbumFileName = Path.Combine(folder, "albums.xml") };
             xml.AlbumInfoList.Add(new XMLAlbumInfo { id = "a1", guid = "g1", name = "Trip" });
             xml.AlbumInfoList.Add(new XMLAlbumInfo { id = "a2", guid = "gone", name = "Gone" });
@@ -161,6 +161,14 @@ namespace ControlCenter.Tests
             Assert.All(list, p => Assert.Equal("a1", p.AlbumId));
             Assert.Equal("a1", ch.CurrentAlbumId);
             Assert.Equal("dl", Marshal.PtrToStringAuto(User32Log.WaitFor(hub.Window, _ControlCenterMessage.AddDownloadCount, 5000).WParam));
+
+            // The pictures are read from the files, within 1200 x 1200, captioned with their file name.
+            hub.RunThread("GetWebImageThread", Guid.NewGuid().ToString(), ch.CHGUID);
+            PhotoInfo p2 = list.Single(p => p.Id == "p2");
+            using (var img = System.Drawing.Image.FromStream(new MemoryStream(p2.Bmp)))
+                Assert.Equal(new System.Drawing.Size(1200, 600), img.Size);
+            Assert.StartsWith("p2.jpg\nCamera: N/A\n", p2.ExifData);
+            Assert.All(list, p => Assert.NotEmpty(p.Bmp));
         }
 
         [Fact]
