@@ -191,6 +191,26 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
+        public void TurningAPictureRewritesItOnlyForADownloadedChannel()
+        {
+            string path = Path.Combine(hub.Dir, "turn.jpg");
+            File.WriteAllBytes(path, Images.Make(80, 60, ImageFormat.Jpeg));
+            Func<PhotoInfo> photo = () => new PhotoInfo { Bmp = File.ReadAllBytes(path), Orientation = "90", SavePath = path };
+
+            hub.Set("channel", FolderChannel("online"));
+            hub.RunThread("RoateImageThread", "turn", photo());
+            using (var img = System.Drawing.Image.FromFile(path))
+                Assert.Equal(new System.Drawing.Size(80, 60), img.Size);
+
+            ChannelInfo ch = FolderChannel("downloaded");
+            ch.Downloaded = true;
+            hub.Set("channel", ch);
+            hub.RunThread("RoateImageThread", "turn", photo());
+            using (var img = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(path))))
+                Assert.Equal(new System.Drawing.Size(60, 80), img.Size);
+        }
+
+        [Fact]
         public void PhotoListWithoutPluginReportsTimeoutUnlessDownloaded()
         {
             ChannelInfo ch = FolderChannel("lost");

@@ -17,7 +17,7 @@ namespace ControlCenter.Tests
     /// with a WPF field) and subscribes to ImageModule's event, and SendMsg names ImageModule, so
     /// Mono compiles neither. The form is therefore made without its constructor: its field
     /// initializers are run by type, and the constructor's other steps are done as it does them
-    /// (settings from a data file in a temp folder, the plug-in sets, the plug-in callbacks on
+    /// (the JPEG encoder, settings from a data file in a temp folder, the plug-in sets, the plug-in callbacks on
     /// DFPluginModule.Instance), and the hub's delegates are set as GetServerHandle sets them.
     /// ParentHandle is a number whose posted messages the user32 stand-in records.
     /// </summary>
@@ -44,6 +44,10 @@ namespace ControlCenter.Tests
                 if (f.Name != "ds" && f.GetValue(CC) == null && !f.FieldType.IsAbstract && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(CC, Activator.CreateInstance(f.FieldType));
             }
+            foreach (System.Drawing.Imaging.ImageCodecInfo codec in System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders())
+                if (codec.MimeType == "image/jpeg")
+                    Set("m_imagecodec", codec);
+            Get<System.Drawing.Imaging.EncoderParameters>("m_imagequality").Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 95L);
             Set("pic_count", -1);
             Set("now_pic_count", -1);
             Set("buffer_size", 10);
