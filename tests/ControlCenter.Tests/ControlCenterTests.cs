@@ -50,7 +50,7 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
-        public void ChannelFromAPluginWizardIsSavedWithTheNextIdAndAnnounced()
+        public void WizardChannelIsSavedWithTheNextIdAndAnEditedOneOnlyAnnounced()
         {
             DFPluginModule.Instance.SetChannelData(HD, new ChannelInfo { Name = "First", ImagePath = photos, Resource = PhotoResource.HD });
             DFPluginModule.Instance.SetChannelData(HD, new ChannelInfo { Name = "Second", ImagePath = photos, Resource = PhotoResource.HD });
@@ -65,6 +65,19 @@ namespace ControlCenter.Tests
             // A channel with no album gets one made of itself.
             Assert.Equal(second.CHGUID, Assert.Single(second.AlbumId));
             Assert.Equal(2, hub.SentWith(_ControlCenterMessage.ReferenceChannelInfoDispacher).Count);
+
+            // A wizard that edits a channel (it has a GUID) announces it under the first playlist, unsaved.
+            ChannelInfo edited = new ChannelInfo { Name = "Edited", CHGUID = "edited", Resource = PhotoResource.HD };
+            DFPluginModule.Instance.SetChannelData(HD, edited);
+            object[] told = Assert.Single(hub.Told);
+            Assert.Equal(_ControlCenterMessage.ChangePlaylist, told[0]);
+            DictionaryEntry entry = ((Hashtable)told[1]).Cast<DictionaryEntry>().Single();
+            Assert.Equal(hub.Get<GeneralSetting>("general").PlaylistCollection[0].Id, ((PlaylistInfo)entry.Key).Id);
+            Assert.Same(edited, entry.Value);
+            Assert.Equal("edited", Assert.Single(edited.AlbumId));
+            Assert.Equal(3, hub.SentWith(_ControlCenterMessage.ReferenceChannelInfoDispacher).Count);
+            new DFSettingManager(Path.Combine(hub.Dir, "data")).GetAllChannelInfo(ref saved);
+            Assert.Equal(2, saved.Count);
         }
 
         [Fact]

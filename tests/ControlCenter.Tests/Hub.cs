@@ -31,6 +31,8 @@ namespace ControlCenter.Tests
         public readonly IntPtr Window = new IntPtr(Interlocked.Increment(ref s_window));
         /// <summary>What the control center sent the hub through SendMsgExToDFTM: cmd, target, from, to, p1, p2.</summary>
         public readonly List<object[]> Sent = new List<object[]>();
+        /// <summary>What it sent through SendMsgToDFTM: cmd, target.</summary>
+        public readonly List<object[]> Told = new List<object[]>();
         readonly Delegate setData, replyError;
 
         public Hub()
@@ -72,7 +74,11 @@ namespace ControlCenter.Tests
             DFPluginModule.Instance.SetChannelInfo += (DFPluginModule.PluginSetData)setData;
             DFPluginModule.Instance.ReplyCHError += (DFPluginModule.PluginReplyError)replyError;
 
-            CC.SendMsgToDFTM = (cmd, target) => 0;
+            CC.SendMsgToDFTM = (cmd, target) =>
+            {
+                lock (Told) Told.Add(new object[] { cmd, target });
+                return 0;
+            };
             CC.SendMsgExToDFTM = (cmd, target, from, to, p1, p2) =>
             {
                 lock (Sent) Sent.Add(new object[] { cmd, target, from, to, p1, p2 });
