@@ -139,7 +139,7 @@ namespace ControlCenter.Tests
         {
             ChannelInfo ch = FolderChannel("playing");
             hub.Set("channel", ch);
-            hub.RunThread("GetPhotoListThread", ch.CHGUID, ch);
+            hub.RunThread("GetPhotoListThread", ch);
 
             Assert.Equal(2, hub.Get<AlbumInfoCollection>("albuminfocollection").Count);
             PhotoInfoCollection list = hub.Get<PhotoInfoCollection>("photoinfocollection");
@@ -165,7 +165,7 @@ namespace ControlCenter.Tests
 
             ChannelInfo ch = new ChannelInfo { Name = "Downloaded", CHGUID = "dl", PluginGUID = HDGuid, Downloaded = true };
             hub.Set("channel", ch);
-            hub.RunThread("GetPhotoListThread", ch.CHGUID, ch);
+            hub.RunThread("GetPhotoListThread", ch);
 
             Assert.Equal(new[] { "Trip", "Gone" }, hub.Get<AlbumInfoCollection>("albuminfocollection").Cast<AlbumInfo>().Select(a => a.Title));
             PhotoInfo[] list = hub.Get<PhotoInfoCollection>("photoinfocollection").Cast<PhotoInfo>().ToArray();
@@ -176,7 +176,7 @@ namespace ControlCenter.Tests
             Assert.Equal("dl", Marshal.PtrToStringAuto(User32Log.WaitFor(hub.Window, _ControlCenterMessage.AddDownloadCount, 5000).WParam));
 
             // The pictures are read from the files, within 1200 x 1200, captioned with their file name.
-            hub.RunThread("GetWebImageThread", Guid.NewGuid().ToString(), ch.CHGUID);
+            hub.RunThread("GetWebImageThread", ch.CHGUID);
             PhotoInfo p2 = list.Single(p => p.Id == "p2");
             using (var img = System.Drawing.Image.FromStream(new MemoryStream(p2.Bmp)))
                 Assert.Equal(new System.Drawing.Size(1200, 600), img.Size);
@@ -189,9 +189,9 @@ namespace ControlCenter.Tests
         {
             ChannelInfo ch = FolderChannel("fetch");
             hub.Set("channel", ch);
-            hub.RunThread("GetPhotoListThread", ch.CHGUID, ch);
+            hub.RunThread("GetPhotoListThread", ch);
             hub.Call("FindPluginInuse");
-            hub.RunThread("GetWebImageThread", Guid.NewGuid().ToString(), ch.CHGUID);
+            hub.RunThread("GetWebImageThread", ch.CHGUID);
 
             Assert.Equal(3, hub.Get<int>("end_index"));
             PhotoInfo[] list = hub.Get<PhotoInfoCollection>("photoinfocollection").Cast<PhotoInfo>().ToArray();
@@ -211,28 +211,30 @@ namespace ControlCenter.Tests
             Func<PhotoInfo> photo = () => new PhotoInfo { Bmp = File.ReadAllBytes(path), Orientation = "90", SavePath = path };
 
             hub.Set("channel", FolderChannel("online"));
-            hub.RunThread("RoateImageThread", "turn", photo());
+            hub.RunThread("RoateImageThread", photo());
             using (var img = System.Drawing.Image.FromFile(path))
                 Assert.Equal(new System.Drawing.Size(80, 60), img.Size);
 
             ChannelInfo ch = FolderChannel("downloaded");
             ch.Downloaded = true;
             hub.Set("channel", ch);
-            hub.RunThread("RoateImageThread", "turn", photo());
+            hub.RunThread("RoateImageThread", photo());
             using (var img = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(path))))
                 Assert.Equal(new System.Drawing.Size(60, 80), img.Size);
         }
 
         [Fact]
-        public void PhotoListWithoutPluginReportsTimeoutUnlessDownloaded()
+        public void PhotoListWithoutPluginReportsTheChannelMissing()
         {
             ChannelInfo ch = FolderChannel("lost");
             ch.PluginGUID = "{00000000-0000-0000-0000-000000000000}";
             hub.Set("channel", ch);
-            hub.RunThread("GetPhotoListThread", ch.CHGUID, ch);
+            hub.RunThread("GetPhotoListThread", ch);
 
             WindowMessage m = User32Log.WaitFor(hub.Window, _ControlCenterMessage.SendShowMode, 5000);
-            Assert.Equal(DigitalFrame.ShowInfoStatus.SHOW_CONNECTION_TIMEOUT, m.WParam.ToInt32());
+            // The form names its photo-list thread with a new GUID, so the check against the channel's
+            // GUID fails and the channel is reported as not found.
+            Assert.Equal(DigitalFrame.ShowInfoStatus.SHOW_NO_SPECIFY_CHANNEL, m.WParam.ToInt32());
             Assert.Empty(hub.Get<PhotoInfoCollection>("photoinfocollection"));
         }
     }

@@ -101,8 +101,8 @@ namespace ControlCenter.Tests
             typeof(DFControlCenter).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(CC, null);
         }
 
-        /// <summary>Runs a private worker of the form on a thread named as the form names it, and waits for it.</summary>
-        public void RunThread(string method, string threadName, object arg)
+        /// <summary>Runs a private worker of the form on a thread named, as the form names them, with a new GUID, and waits for it.</summary>
+        public void RunThread(string method, object arg)
         {
             MethodInfo m = typeof(DFControlCenter).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic);
             Exception error = null;
@@ -111,7 +111,7 @@ namespace ControlCenter.Tests
                 try { m.Invoke(CC, new object[] { arg }); }
                 catch (TargetInvocationException e) { error = e.InnerException; }
             });
-            t.Name = threadName;
+            t.Name = Guid.NewGuid().ToString();
             t.IsBackground = true;
             t.Start();
             if (!t.Join(30000))
