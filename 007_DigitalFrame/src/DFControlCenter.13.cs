@@ -345,8 +345,9 @@ namespace DigitalFrame
         }
 
         /// <summary>
-        /// Maps a setting word to an enum value for the given ENUM kind. Unknown words fall back to
-        /// a default: CUSTOMER, ALBUMCLASS, SEARCH or SEQUENCE. An unhandled kind returns null, and
+        /// Maps a setting word to an enum value for the given ENUM kind. Other member names (as
+        /// export writes them) are read as themselves, as the settings manager reads them; unknown
+        /// words fall back to a default: CUSTOMER, ALBUMCLASS, SEARCH or SEQUENCE. An unhandled kind returns null, and
         /// a source that is not a string throws InvalidCastException.
         /// </summary>
         public object ConvertType(ENUM type, object source)
@@ -385,7 +386,7 @@ namespace DigitalFrame
                             ret = DigitalFrame.StructureDefine.PhotoResource.PHOTOBUCKET;
                             break;
                         default:
-                            ret = DigitalFrame.StructureDefine.PhotoResource.CUSTOMER;
+                            ret = source is string && Enum.IsDefined(typeof(DigitalFrame.StructureDefine.PhotoResource), source) ? Enum.Parse(typeof(DigitalFrame.StructureDefine.PhotoResource), (string)source) : DigitalFrame.StructureDefine.PhotoResource.CUSTOMER;
                             break;
                     }
                     break;
@@ -402,7 +403,7 @@ namespace DigitalFrame
                             ret = DigitalFrame.StructureDefine.ALBUMMODE.ALBUMCLASS;
                             break;
                         default:
-                            ret = DigitalFrame.StructureDefine.ALBUMMODE.ALBUMCLASS;
+                            ret = source is string && Enum.IsDefined(typeof(DigitalFrame.StructureDefine.ALBUMMODE), source) ? Enum.Parse(typeof(DigitalFrame.StructureDefine.ALBUMMODE), (string)source) : DigitalFrame.StructureDefine.ALBUMMODE.ALBUMCLASS;
                             break;
                     }
                     break;
@@ -422,7 +423,7 @@ namespace DigitalFrame
                             ret = DigitalFrame.StructureDefine.ALBUMCLASS.SEARCH;
                             break;
                         default:
-                            ret = DigitalFrame.StructureDefine.ALBUMCLASS.SEARCH;
+                            ret = source is string && Enum.IsDefined(typeof(DigitalFrame.StructureDefine.ALBUMCLASS), source) ? Enum.Parse(typeof(DigitalFrame.StructureDefine.ALBUMCLASS), (string)source) : DigitalFrame.StructureDefine.ALBUMCLASS.SEARCH;
                             break;
                     }
                     break;
@@ -439,7 +440,7 @@ namespace DigitalFrame
                             ret = DigitalFrame.StructureDefine.PLAYSTYLE.LATEST;
                             break;
                         default:
-                            ret = DigitalFrame.StructureDefine.PLAYSTYLE.SEQUENCE;
+                            ret = source is string && Enum.IsDefined(typeof(DigitalFrame.StructureDefine.PLAYSTYLE), source) ? Enum.Parse(typeof(DigitalFrame.StructureDefine.PLAYSTYLE), (string)source) : DigitalFrame.StructureDefine.PLAYSTYLE.SEQUENCE;
                             break;
                     }
                     break;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using DigitalFrame.HostPluginModule;
 using DigitalFrame.MessageDefine;
@@ -221,6 +222,24 @@ namespace ControlCenter.Tests
             hub.RunThread("RoateImageThread", photo());
             using (var img = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(path))))
                 Assert.Equal(new System.Drawing.Size(60, 80), img.Size);
+        }
+
+        [Fact]
+        public void ExportedChannelEnumsReadBackOnImport()
+        {
+            ChannelInfo ch = FolderChannel("export");
+            ch.AlbumMode = ALBUMMODE.ALLPHOTO;
+            ch.AlbumClass = ALBUMCLASS.SIMPLEPHOTOSTREAMING;
+            ch.PlayStyle = PLAYSTYLE.FIXED;
+            XMLChannelInfo xml = (XMLChannelInfo)typeof(DigitalFrame.DFControlCenter).GetMethod("ToExportXMLChannelInfo", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(hub.CC, new object[] { ch, "", false });
+
+            Assert.Equal(PhotoResource.HD, hub.CC.ConvertType(ENUM.PhotoResource, xml.resource));
+            Assert.Equal(ALBUMMODE.ALLPHOTO, hub.CC.ConvertType(ENUM.ALBUMMODE, xml.albummode));
+            Assert.Equal(ALBUMCLASS.SIMPLEPHOTOSTREAMING, hub.CC.ConvertType(ENUM.ALBUMCLASS, xml.albumclass));
+            Assert.Equal(PLAYSTYLE.FIXED, hub.CC.ConvertType(ENUM.PLAYSTYLE, xml.playstyle));
+            // A word that names no member takes the default.
+            Assert.Equal(PhotoResource.CUSTOMER, hub.CC.ConvertType(ENUM.PhotoResource, "Elsewhere"));
         }
 
         [Fact]
