@@ -1,0 +1,168 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+using DigitalFrame.MessageDefine;
+
+namespace DigitalFrame.TerminalManager
+{
+    /// <summary>
+    /// The hub between the UI (011), the control center (007) and the server (008). The UI sends
+    /// every command through SendMsg and gets the replies through ipvWPF. The control center gets
+    /// this hub's SendMsg, SendMsgEx and ServerData through GetServerHandle, which hands back the
+    /// window of the server; the server gets the same three.
+    /// </summary>
+    public class DFTM
+    {
+        [DllImport("user32.dll")]
+        private static extern IntPtr SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam);
+
+        private static DFTM _instance;
+
+        /// <summary>
+        /// The UI's receiver (evtaTixMain.SendMsg). It must be set before the first reply comes
+        /// back; replies that come while it is null are dropped.
+        /// </summary>
+        public SendMsgDelegate ipvWPF;
+
+        private DFControlCenter ControlCenter;
+        private IntPtr ServerHandle;
+        /// <summary>The last data sent to the server with each message, read back by ServerData.</summary>
+        private Hashtable ServerDataTable = Hashtable.Synchronized(new Hashtable());
+
+        /// <summary>
+        /// Created on first access, on the thread that will run the UI: the control center's
+        /// window and the server's window live on that thread.
+        /// </summary>
+        public static DFTM Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new DFTM();
+                }
+                return _instance;
+            }
+        }
+
+        private DFTM()
+        {
+            ControlCenter = DFControlCenter.Instance;
+            ServerHandle = ControlCenter.GetServerHandle(SendMsg, SendMsgEx, ServerData);
+        }
+
+        /// <summary>
+        /// A command of the UI, or of the control center about itself. cmd is any number type or
+        /// enum; the receivers take it as int. The device requests go to the server's window, all
+        /// others to the control center, from the UI.
+        /// </summary>
+        public int SendMsg(object cmd, object target = null)
+        {
+            int code = Convert.ToInt32(cmd);
+            switch (code)
+            {
+                case (int)DEVICE_MSG.DEVICE_LIST_REQ:
+                case (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ:
+                case (int)DEVICE_MSG.DEVICE_DISCONNECT_REQ:
+                case (int)DEVICE_MSG.DEVICE_UNPAIR_REQ:
+                case (int)SETTING_MSG.MSG_GET_SYNC_SIZE_REQ:
+                case (int)THREAD_COMMAND.REQUEST_SUSPEND:
+                case (int)THREAD_COMMAND.REQUEST_RESUME:
+                case (int)THREAD_COMMAND.REMOVE_SYNC_THREAD:
+                case (int)SETTING_MSG.MSG_GET_DEVICE_SPACE_REQ:
+                case (int)SETTING_MSG.MSG_DELETE_SPACE_REQ:
+                case (int)SETTING_MSG.MSG_SET_MOVE_SPACE_REQ:
+                case (int)SETTING_MSG.MSG_STOP_GET_DEVICE_SPACE_REQ:
+                case (int)SETTING_MSG.MSG_SET_STOP_DELETE_SPACE_REQ:
+                case SettingMsg.MSG_STOP_MOVE_CARD_GALLERY:
+                case (int)SETTING_MSG.MSG_SET_UPDATE_REQ:
+                case (int)SETTING_MSG.MSG_EMPTY_DEVICE_TASK_REQ:
+                    // The server reads the device id from wParam and the rest through ServerData.
+                    return ToServer(code, target, target as string, null);
+                default:
+                    return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_CC, null, null);
+            }
+        }
+
+        /// <summary>
+        /// A message of the control center or the server, routed by its receiver (to): the control
+        /// center, the server, this hub (the server and the UI both get it and each acts on the
+        /// numbers it knows), or a frame's key. Everything else is for the UI.
+        /// </summary>
+        private int SendMsgEx(object cmd, object target, object from, object to, object param1, object param2)
+        {
+            int code = Convert.ToInt32(cmd);
+            if (to is string)
+            {
+                // A frame's request comes from the server; the control center answers the task
+                // manager, and its answer, addressed to the same frame, goes back to the server.
+                if (Module(from) == ModuleList.DigitalFrame_Server)
+                {
+                    return ControlCenter.SendMsg(code, target, DFWinMsg.DFTaskMgr, to, param1, param2);
+                }
+                return ToServer(code, target, to, param1);
+            }
+            switch (Module(to))
+            {
+                case ModuleList.DigitalFrame_ControlCenter:
+                    return ControlCenter.SendMsg(code, target, Module(from) ?? from, to, param1, param2);
+                case ModuleList.DigitalFrame_Server:
+                    return ToServer(code, target, param1, param2);
+                case DFWinMsg.DFTaskMgr:
+                    ToServer(code, target, param1, param2);
+                    return ToUI(code, target);
+                default:
+                    return ToUI(code, target);
+            }
+        }
+
+        /// <summary>What the server asks for with a message: the data last sent with it.</summary>
+        private object ServerData(int msg)
+        {
+            return ServerDataTable[msg];
+        }
+
+        private int ToUI(int code, object target)
+        {
+            SendMsgDelegate ui = ipvWPF;
+            return ui == null ? 0 : ui(code, target);
+        }
+
+        /// <summary>
+        /// Sends msg to the server's window and waits for it. The data stays for ServerData; text
+        /// parameters travel as native strings in wParam and lParam, numbers as they are.
+        /// </summary>
+        private int ToServer(int msg, object target, object wParam, object lParam)
+        {
+            ServerDataTable[msg] = target;
+            IntPtr w = Param(wParam);
+            IntPtr l = Param(lParam);
+            try
+            {
+                return SendMessage(ServerHandle, msg, w, l).ToInt32();
+            }
+            finally
+            {
+                if (wParam is string) Marshal.FreeHGlobal(w);
+                if (lParam is string) Marshal.FreeHGlobal(l);
+            }
+        }
+
+        private static IntPtr Param(object value)
+        {
+            if (value is string)
+                return Marshal.StringToHGlobalAuto((string)value);
+            if (value is int || value is uint)
+                return new IntPtr(Convert.ToInt64(value));
+            return IntPtr.Zero;
+        }
+
+        /// <summary>A module id given as int or UInt32, or null for anything else.</summary>
+        private static int? Module(object id)
+        {
+            if (id is int || id is uint)
+                return Convert.ToInt32(id);
+            return null;
+        }
+    }
+}
