@@ -9,9 +9,7 @@ using System.Windows.Interop;
 
 using WinForms = System.Windows.Forms;
 
-using Microsoft.VisualBasic.ApplicationServices;
 
-using DigitalFrame.PluginInterface;
 
 
 namespace EvtaTix

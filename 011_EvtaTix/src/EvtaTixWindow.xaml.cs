@@ -21,7 +21,6 @@ using DigitalFrame.MessageDefine;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.TerminalManager;
-using FileBrowser;
 using EvtaTix.Properties;
 using Microsoft.Win32;
 using Application = System.Windows.Application;
@@ -706,7 +705,7 @@ namespace EvtaTix
 				if (di.IsTransmit)
 				{
 					CustomObservableCollection<listviewContent> lvc = new CustomObservableCollection<listviewContent>();
-					lvc.Add(new listviewContent(di.DeviceName, (int)di.DeviceID, null, di.IsConnect, di.IsTransmit, null, msg.IsPlaying));
+					lvc.Add(new listviewContent(di.DeviceName, di.DeviceID, null, di.IsConnect, di.IsTransmit, null, msg.IsPlaying));
 					deviceListPage.AllMsgData = msg;
 					deviceListPage.lvDeviceList.ItemsSource = lvc;
 					if (deviceListPage.lvDeviceList.Items.Count > 0)

@@ -584,7 +584,7 @@ namespace EvtaTix
                         {
                             //看是要直接送待機畫面
                             var channellist = new List<SimplifyChannelInfo>();
-                            foreach (var channel in _liveChannelList)
+                            foreach (SimplifyChannelInfo channel in _liveChannelList)
                             {
                                 channellist.Add(channel);
                             }

@@ -3,7 +3,6 @@ using System.Windows.Documents;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using DigitalFrame.SystemDefine;
 using DigitalFrame.StructureDefine;
 
 namespace EvtaTix

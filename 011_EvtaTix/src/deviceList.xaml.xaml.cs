@@ -6,18 +6,10 @@ using System.Windows.Shapes;
 using System.Diagnostics;
 using System.Timers;
 using System.Windows.Threading;
-using DigitalFrame;
 using DigitalFrame.MessageDefine;
 using DigitalFrame.StructureDefine;
-using DigitalFrame.CustomizeControl;
 using EvtaTix.Properties;
 using System.Threading;
-using DigitalFrame.Data;
-using EvtaTix.Localization;
-using DigitalFrame.CommonKit;
-using DigitalFrame.Network;
-using static EvtaTix.MsgLogSender;
-using EvtaTix.device;
 using DigitalFrame.TerminalManager;
 
 namespace EvtaTix
@@ -99,7 +91,7 @@ namespace EvtaTix
             }
         }
 
-        public void RefreshList(DeviceInfo deviceInfo, string syncGUID)
+        public void RefreshList(DeviceInfo deviceInfo, string syncGUID = null)
         {
             CustomObservableCollection<listviewContent> newMsg = new CustomObservableCollection<listviewContent>();
             if (newMsg == null)

@@ -10,12 +10,8 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using DigitalFrame.DFXMLModule;
-using DigitalFrame.DFMessageDefine;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.TerminalManager;
-using DigitalFrame.PluginInterface;
-using DigitalFrame.DFImageModule;
 using EvtaTix.Properties;
 using EvtaTix;
 
@@ -26,10 +22,6 @@ namespace EvtaTix
 	/// </summary>
 	public partial class evtaTixMain : Window
     {
-        private string _addCHPlaylistID = null;
-
-        private string strRenameGUID = null;
-        private int filecount = 0;
 
         #region TreeView LeftMenu Event
 

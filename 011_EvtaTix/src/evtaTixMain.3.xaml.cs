@@ -13,7 +13,6 @@ using System.IO;
 using System.Windows.Threading;
 using EvtaTix.Properties;
 using System.Windows.Interop;
-using DigitalFrame.XMLHelper;
 using System.Windows.Media.Effects;
 using System.Diagnostics;
 using DigitalFrame.TerminalManager;

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using EyeStage;
 using System.Threading;
 using System.IO;
 using DigitalFrame.StructureDefine;

@@ -11,7 +11,6 @@ using System.Windows.Threading;
 
 using DigitalFrame.StructureDefine;
 using DigitalFrame.MessageDefine;
-using DigitalFrame.TerminalManagement;
 
 #endregion
 

@@ -11,6 +11,7 @@ using System.Threading;
 using System.Windows.Threading;
 
 using DigitalFrame.StructureDefine;
+using DigitalFrame.MessageDefine;
 using DigitalFrame.TerminalManager;
 using EvtaTix.Properties;
 
@@ -768,7 +769,7 @@ namespace EvtaTix
 
             // The playing icon is refreshed only on the page matching the current playing
             // position.
-            if (msg.CurrentPlayingPosition == PlayingPosition.Channels)
+            if (msg.CurrentPlayingPosition == PlayingPosition.Channel)
             {
                 ChannelsPage.DisplayPlayingIcon(msg.ChannelInUse);
             }

@@ -26,15 +26,9 @@ using Microsoft.Win32;
 using System.Diagnostics;
 
 
-using DigitalFrame.DBOperator;
 using DigitalFrame.StructureDefine;
-using DigitalFrame.XMLParser;
-using DigitalFrame.SelfUpdate;
 using DigitalFrame.TerminalManager;
-using DigitalFrame.DataCenter;
-using DigitalFrame.Utility;
 using DigitalFrame.MessageDefine;
-using DigitalFrame.ImageData;
 
 namespace EvtaTix
 {
@@ -43,9 +37,6 @@ namespace EvtaTix
     /// </summary>
     public partial class evtaTixMain : Window
     {
-        [DllImport("user32.dll")]
-        private static extern void SwitchToThisWindow(IntPtr hWnd, bool fAltTab);
-
         #region Menu Event
         private void MenuItem_UnPairDevice(object sender, RoutedEventArgs e)
         {
@@ -172,7 +163,7 @@ namespace EvtaTix
                     }
             }
             // The language choice is saved after the visible pages are refreshed.
-            MessageSourceObject msgSource = DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
         }
         #endregion
 
@@ -234,11 +225,11 @@ namespace EvtaTix
                 PhotoLibraryPage.lvPhotoLibrary.ItemsSource = null;
             }
 
-            MessageSourceObject msgSource = DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
 
             // The folder sort is sent after the new setting is saved, so it runs against the new
             // location.
-            msgSource = DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SORT_DOWNLOAD_FOLDER, null);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SORT_DOWNLOAD_FOLDER, null);
         }
         #endregion
 
@@ -422,7 +413,7 @@ namespace EvtaTix
             {
                 // When playing, playback is stopped on the terminal side and the pause state is
                 // updated before the player window is closed.
-                MessageSourceObject msgSource = DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.STOP_ALL, null);
+                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.STOP_ALL, null);
                 OnButtonPauseClick();
             }
             if (player != null)
@@ -503,7 +494,7 @@ namespace EvtaTix
                         GeneralSetting setting = msg.GeneralSetting;
                         setting.ProvenceID = myProvenceID;
                         msg.GeneralSetting.ProvenceID = myProvenceID;
-                        MessageSourceObject msgSource = DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
+                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
                         break;
                     }
                 }

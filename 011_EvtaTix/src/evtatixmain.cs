@@ -10,16 +10,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using DFMessageDefine;
-using DFStructureDefine;
-using DigitalFrame.ImageProcess;
-using DigitalFrame.Parser;
-using DigitalFrame.Socket;
 using DigitalFrame.TerminalManager;
-using EyeStage.Properties;
-using Microsoft.VisualBasic.MyServices;
 using Microsoft.Win32;
-using QuickZip.WPF;
 using Brush = System.Windows.Media.Brush;
 
 namespace EvtaTix
@@ -59,7 +51,6 @@ namespace EvtaTix
         private delegate void UIActionUpdateToggleButton(object o);
         private delegate void UpdateStatus();
         private delegate void UpdateStatusNew();
-        private delegate void TreeviewDownloadDelegate();
         private delegate Point GetPositionDelegate(IInputElement element);
 
 

@@ -9,8 +9,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
 using System.Windows.Interop;
-using DigitalFrame.Plugin;
-using DigitalFrame.DFTerminalManager;
 using DigitalFrame.StructureDefine;
 using Microsoft.Win32;
 using System.Windows.Media.Effects;

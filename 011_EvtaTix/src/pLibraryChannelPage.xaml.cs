@@ -22,7 +22,6 @@ using System.Xml.Serialization;
 using System.Drawing.Printing;
 
 using Microsoft.Win32;
-using Microsoft.VisualBasic;
 using DigitalFrame.TerminalManager;
 using DigitalFrame.StructureDefine;
 #endregion

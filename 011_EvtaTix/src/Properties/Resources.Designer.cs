@@ -2320,5 +2320,17 @@ namespace EvtaTix.Properties {
                 return ResourceManager.GetString("UnPairDeviceWindow_TextBlock_Tip", resourceCulture);
             }
         }
+        
+        public static string String_OutDate_Kaleido_Firmware_01 {
+            get {
+                return ResourceManager.GetString("String_OutDate_Kaleido_Firmware_01", resourceCulture);
+            }
+        }
+        
+        public static string String_OutDate_Kaleido_Firmware_02 {
+            get {
+                return ResourceManager.GetString("String_OutDate_Kaleido_Firmware_02", resourceCulture);
+            }
+        }
     }
 }
