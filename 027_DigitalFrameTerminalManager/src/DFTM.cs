@@ -54,7 +54,8 @@ namespace DigitalFrame.TerminalManager
         /// <summary>
         /// A command of the UI, or of the control center about itself. cmd is any number type or
         /// enum; the receivers take it as int. The device requests go to the server's window, all
-        /// others to the control center, from the UI.
+        /// others to the control center. The control center answers to the from and to it was
+        /// given, so both name the UI: its answers come back to ipvWPF.
         /// </summary>
         public int SendMsg(object cmd, object target = null)
         {
@@ -80,14 +81,15 @@ namespace DigitalFrame.TerminalManager
                     // The server reads the device id from wParam and the rest through ServerData.
                     return ToServer(code, target, target as string, null);
                 default:
-                    return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_CC, null, null);
+                    return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_UI, null, null);
             }
         }
 
         /// <summary>
         /// A message of the control center or the server, routed by its receiver (to): the control
         /// center, the server, this hub (the server and the UI both get it and each acts on the
-        /// numbers it knows), or a frame's key. Everything else is for the UI.
+        /// numbers it knows), or a frame's key. Everything else is for the UI. The control center
+        /// answers to the from and to of the request, so what it gets names the sender in both.
         /// </summary>
         private int SendMsgEx(object cmd, object target, object from, object to, object param1, object param2)
         {
@@ -105,7 +107,7 @@ namespace DigitalFrame.TerminalManager
             switch (Module(to))
             {
                 case ModuleList.DigitalFrame_ControlCenter:
-                    return ControlCenter.SendMsg(code, target, Module(from) ?? from, to, param1, param2);
+                    return ControlCenter.SendMsg(code, target, Module(from) ?? from, Module(from) ?? from, param1, param2);
                 case ModuleList.DigitalFrame_Server:
                     return ToServer(code, target, param1, param2);
                 case DFWinMsg.DFTaskMgr:

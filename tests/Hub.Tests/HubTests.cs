@@ -1,0 +1,128 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using ControlCenter.Tests;
+using DigitalFrame.MessageDefine;
+using DigitalFrame.StructureDefine;
+using DigitalFrame.TerminalManager;
+using EvtaTix;
+using StandIn.User32;
+using Xunit;
+
+// The plug-in callbacks go through DFPluginModule.Instance, shared by the whole process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Hub.Tests
+{
+    /// <summary>
+    /// The hub between the UI, the control center (007) and the server (008). Its constructor
+    /// creates the control center, which Mono cannot make; the hub is made without it and joined
+    /// to the control center as the constructor joins them (GetServerHandle hands the control
+    /// center the hub's three delegates and gives back the server's window).
+    /// </summary>
+    public class HubTests : IDisposable
+    {
+        const string HDGuid = "{9059739F-3004-4262-9BD0-33BC4B10D1B5}";
+        static int s_server = 0x7100;
+
+        readonly ControlCenter.Tests.Hub cc = new ControlCenter.Tests.Hub();
+        readonly DFTM hub = (DFTM)FormatterServices.GetUninitializedObject(typeof(DFTM));
+        readonly IntPtr server = new IntPtr(++s_server);
+        readonly List<object[]> ui = new List<object[]>();
+        readonly string photos;
+
+        public HubTests()
+        {
+            Set("ControlCenter", cc.CC);
+            Set("ServerHandle", server);
+            Set("ServerDataTable", Hashtable.Synchronized(new Hashtable()));
+            cc.CC.SendMsgToDFTM = hub.SendMsg;
+            cc.CC.SendMsgExToDFTM = (SendMsgDelegateEx)Delegate.CreateDelegate(typeof(SendMsgDelegateEx), hub, "SendMsgEx");
+            cc.CC.ServerDataFromDFTM = ServerData;
+            hub.ipvWPF = (cmd, target) => { lock (ui) ui.Add(new[] { cmd, target }); return 0; };
+
+            photos = Path.Combine(cc.Dir, "photos");
+            Directory.CreateDirectory(Path.Combine(photos, "Trip"));
+        }
+
+        public void Dispose()
+        {
+            cc.Dispose();
+        }
+
+        void Set(string name, object value)
+        {
+            typeof(DFTM).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hub, value);
+        }
+
+        ServerDataDelegate ServerData
+        {
+            get { return (ServerDataDelegate)Delegate.CreateDelegate(typeof(ServerDataDelegate), hub, "ServerData"); }
+        }
+
+        ChannelInfo FolderChannel(string guid)
+        {
+            return new ChannelInfo { Name = "Folder", CHGUID = guid, PluginGUID = HDGuid, ImagePath = photos, ChannelURL = photos,
+                Resource = PhotoResource.HD, PlayStyle = PLAYSTYLE.SEQUENCE };
+        }
+
+        [Fact]
+        public void AlbumListOfTheControlCenterReachesTheUI()
+        {
+            cc.CC.SyncGetChannelAlbumList(new Hashtable { { "1", FolderChannel("album-list") } });
+
+            object[] reply = Assert.Single(ui);
+            Assert.Equal(SettingMsg.MSG_CONTROL_ALBUM_LIST, reply[0]);
+            DictionaryEntry entry = ((Hashtable)reply[1]).Cast<DictionaryEntry>().Single();
+            Assert.Equal("album-list", ((ChannelInfo)entry.Key).CHGUID);
+            Assert.Equal("Trip", Assert.Single(((AlbumInfoCollection)entry.Value).Cast<AlbumInfo>()).Title);
+        }
+
+        [Fact]
+        public void AlbumListForAFrameGoesToTheServerWindowNotTheUI()
+        {
+            ChannelInfo ch = FolderChannel("gms");
+            ch.CustomizedData["IPEVOSERVER-gms"] = "frame-7";
+            ch.CustomizedData["IPEVOMSGID-gms"] = "msg-3";
+            cc.CC.SyncGetChannelAlbumList(new Hashtable { { "1", ch } });
+
+            Assert.Empty(ui);
+            WindowMessage m = Assert.Single(User32Log.To(server));
+            Assert.Equal((int)ALBUM_MSG.MSG_GET_ALBUM_INFO_REQ, m.Msg);
+            Assert.True(m.Sent);
+            Assert.NotEqual(IntPtr.Zero, m.WParam);
+            AlbumInfoCollection albums = (AlbumInfoCollection)((Hashtable)ServerData((int)ALBUM_MSG.MSG_GET_ALBUM_INFO_REQ)).Values.Cast<object>().Single();
+            Assert.Equal("Trip", Assert.Single(albums.Cast<AlbumInfo>()).Title);
+        }
+
+        [Fact]
+        public void DeviceRequestOfTheUIGoesToTheServerWindowWithItsData()
+        {
+            hub.SendMsg(SettingMsg.MSG_HARDWARE_CONNECT_CMD, "frame-1");
+            hub.SendMsg(DFMSG_TYPE.UPDATE_SEARCH_DEVICE);
+
+            Assert.Equal(new[] { (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ, (int)DEVICE_MSG.DEVICE_LIST_REQ }, User32Log.To(server).Select(m => m.Msg));
+            Assert.Equal("frame-1", ServerData((int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ));
+            Assert.Empty(ui);
+        }
+
+        [Fact]
+        public void NewGroupTakesTheFirstFreeNumber()
+        {
+            PlaylistInfoCollection groups = new PlaylistInfoCollection();
+            string name;
+            allMsgCenter.GetPlaylistName("Trip", groups, out name);
+            Assert.Equal("Trip", name);
+
+            foreach (string taken in new[] { "Trip", "Trip (2)", "Trip (4)", "Trip2" })
+                groups.Add(new PlaylistInfo { Name = taken });
+            allMsgCenter.GetPlaylistName("Trip", groups, out name);
+            Assert.Equal("Trip (3)", name);
+            Assert.False(allMsgCenter.IsExistPlaylistName(groups, name));
+        }
+    }
+}
