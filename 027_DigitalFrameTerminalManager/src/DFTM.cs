@@ -18,11 +18,7 @@ namespace DigitalFrame.TerminalManager
 
         private static DFTM _instance;
 
-        /// <summary>
-        /// The UI's receiver (evtaTixMain.SendMsg). It must be set before the first reply comes
-        /// back; replies that come while it is null are dropped.
-        /// </summary>
-        public SendMsgDelegate ipvWPF;
+        private SendMsgDelegate _ipvWPF;
 
         private DFControlCenter ControlCenter;
         private IntPtr ServerHandle;
@@ -49,6 +45,28 @@ namespace DigitalFrame.TerminalManager
         {
             ControlCenter = DFControlCenter.Instance;
             ServerHandle = ControlCenter.GetServerHandle(SendMsg, SendMsgEx, ServerData);
+        }
+
+        /// <summary>
+        /// The UI's receiver (evtaTixMain.SendMsg); replies that come while it is null are
+        /// dropped. Once the UI listens, the control center is started (MGS_INITDATA: first
+        /// channel, timers, the UI told the channel and the paused state) and the UI gets the
+        /// general settings with the groups (MSG_INIT_SETTING from the task manager), which none of
+        /// the UI's own start-up requests brings.
+        /// </summary>
+        public SendMsgDelegate ipvWPF
+        {
+            get { return _ipvWPF; }
+            set
+            {
+                bool first = _ipvWPF == null;
+                _ipvWPF = value;
+                if (first && value != null)
+                {
+                    ControlCenter.SendMsg(UIActionMsg.MGS_INITDATA, null, DFWinMsg.FROM_UI, DFWinMsg.FROM_UI, null, null);
+                    ControlCenter.SendMsg(UIActionMsg.MSG_INIT_SETTING, null, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, null, null);
+                }
+            }
         }
 
         /// <summary>
@@ -89,7 +107,9 @@ namespace DigitalFrame.TerminalManager
         /// A message of the control center or the server, routed by its receiver (to): the control
         /// center, the server, this hub (the server and the UI both get it and each acts on the
         /// numbers it knows), or a frame's key. Everything else is for the UI. The control center
-        /// answers to the from and to of the request, so what it gets names the sender in both.
+        /// answers to the from and to of the request, so what it gets names the sender in both;
+        /// for the server (the frames' requests and settings) that is the task manager, whose
+        /// requests the control center knows by that name.
         /// </summary>
         private int SendMsgEx(object cmd, object target, object from, object to, object param1, object param2)
         {
@@ -107,7 +127,8 @@ namespace DigitalFrame.TerminalManager
             switch (Module(to))
             {
                 case ModuleList.DigitalFrame_ControlCenter:
-                    return ControlCenter.SendMsg(code, target, Module(from) ?? from, Module(from) ?? from, param1, param2);
+                    object sender = Module(from) == ModuleList.DigitalFrame_Server ? DFWinMsg.DFTaskMgr : (Module(from) ?? from);
+                    return ControlCenter.SendMsg(code, target, sender, sender, param1, param2);
                 case ModuleList.DigitalFrame_Server:
                     return ToServer(code, target, param1, param2);
                 case DFWinMsg.DFTaskMgr:

@@ -43,7 +43,8 @@ namespace Hub.Tests
             cc.CC.SendMsgToDFTM = hub.SendMsg;
             cc.CC.SendMsgExToDFTM = (SendMsgDelegateEx)Delegate.CreateDelegate(typeof(SendMsgDelegateEx), hub, "SendMsgEx");
             cc.CC.ServerDataFromDFTM = ServerData;
-            hub.ipvWPF = (cmd, target) => { lock (ui) ui.Add(new[] { cmd, target }); return 0; };
+            // The UI listening: set as the field, since setting ipvWPF starts the control center.
+            Set("_ipvWPF", (SendMsgDelegate)((cmd, target) => { lock (ui) ui.Add(new[] { cmd, target }); return 0; }));
 
             photos = Path.Combine(cc.Dir, "photos");
             Directory.CreateDirectory(Path.Combine(photos, "Trip"));
