@@ -84,20 +84,42 @@ namespace DigitalFrame.TerminalManager
                 case (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ:
                 case (int)DEVICE_MSG.DEVICE_DISCONNECT_REQ:
                 case (int)DEVICE_MSG.DEVICE_UNPAIR_REQ:
-                case (int)SETTING_MSG.MSG_GET_SYNC_SIZE_REQ:
                 case (int)THREAD_COMMAND.REQUEST_SUSPEND:
                 case (int)THREAD_COMMAND.REQUEST_RESUME:
                 case (int)THREAD_COMMAND.REMOVE_SYNC_THREAD:
                 case (int)SETTING_MSG.MSG_GET_DEVICE_SPACE_REQ:
                 case (int)SETTING_MSG.MSG_DELETE_SPACE_REQ:
-                case (int)SETTING_MSG.MSG_SET_MOVE_SPACE_REQ:
                 case (int)SETTING_MSG.MSG_STOP_GET_DEVICE_SPACE_REQ:
                 case (int)SETTING_MSG.MSG_SET_STOP_DELETE_SPACE_REQ:
                 case SettingMsg.MSG_STOP_MOVE_CARD_GALLERY:
                 case (int)SETTING_MSG.MSG_SET_UPDATE_REQ:
                 case (int)SETTING_MSG.MSG_EMPTY_DEVICE_TASK_REQ:
-                    // The server reads the device id from wParam and the rest through ServerData.
+                    // The server reads the frame's id from wParam (a card name from lParam) and
+                    // the rest through ServerData. The UI sends the id, or {id: card name}.
+                    if (target is Hashtable)
+                    {
+                        foreach (DictionaryEntry entry in (Hashtable)target)
+                            return ToServer(code, target, entry.Key, entry.Value);
+                    }
                     return ToServer(code, target, target as string, null);
+                case (int)SETTING_MSG.MSG_SET_MOVE_SPACE_REQ:
+                    Hashtable move = (Hashtable)target;
+                    return ToServer(code, move["DESTINATIONCARDNAME"], move["DEVICEGUID"], move["SOURCECARDNAME"]);
+                case (int)SETTING_MSG.MSG_GET_SYNC_SIZE_REQ:
+                    // The UI sends {frame id: the channels chosen}; the server reads the frame from
+                    // wParam and {channels: general settings}, the settings it was last sent.
+                    foreach (DictionaryEntry entry in (Hashtable)target)
+                    {
+                        Hashtable sync = new Hashtable();
+                        sync.Add(entry.Value, ServerDataTable[(int)SETTING_MSG.MSG_SET_GENERAL_SETTING_REQ]);
+                        ToServer(code, sync, entry.Key, null);
+                    }
+                    return 0;
+                case (int)DEVICE_MSG.DEVICE_INFO_SET:
+                    // A frame renamed: the server renames it on the frame, the control center in
+                    // the settings (and tells the UI).
+                    ToServer(code, target, null, null);
+                    return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_UI, null, null);
                 default:
                     return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_UI, null, null);
             }

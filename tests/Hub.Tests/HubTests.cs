@@ -112,6 +112,24 @@ namespace Hub.Tests
         }
 
         [Fact]
+        public void SyncAndGalleryMoveOfTheUIReachTheServerInTheFormItReads()
+        {
+            // The settings 007 applied, handed to the task manager ("1": the server keeps them).
+            GeneralSetting general = new GeneralSetting();
+            cc.CC.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_GENERAL_SETTING, general, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, "1", null);
+            SimplifyChannelInfoCollection chosen = new SimplifyChannelInfoCollection();
+            hub.SendMsg(32938, new Hashtable { { "frame-1", chosen } });
+            hub.SendMsg(32825, new Hashtable { { "DEVICEGUID", "frame-1" }, { "SOURCECARDNAME", "SD" }, { "DESTINATIONCARDNAME", "USB" } });
+
+            Assert.Equal(new[] { (int)SETTING_MSG.MSG_SET_GENERAL_SETTING_REQ, (int)SETTING_MSG.MSG_GET_SYNC_SIZE_REQ, (int)SETTING_MSG.MSG_SET_MOVE_SPACE_REQ },
+                User32Log.To(server).Select(m => m.Msg));
+            DictionaryEntry sync = ((Hashtable)ServerData((int)SETTING_MSG.MSG_GET_SYNC_SIZE_REQ)).Cast<DictionaryEntry>().Single();
+            Assert.Same(chosen, sync.Key);
+            Assert.Same(general, sync.Value);
+            Assert.Equal("USB", ServerData((int)SETTING_MSG.MSG_SET_MOVE_SPACE_REQ));
+        }
+
+        [Fact]
         public void NewGroupTakesTheFirstFreeNumber()
         {
             PlaylistInfoCollection groups = new PlaylistInfoCollection();
