@@ -21,7 +21,9 @@ namespace EvtaTix
             IsReadOnly = true;
             BorderThickness = new Thickness(0);
             Background = Brushes.Transparent;
-            Cursor = Cursors.Arrow;
+            // Until it is renamed, clicks go through to the row (selection, menus, dragging).
+            IsHitTestVisible = false;
+            Focusable = false;
         }
 
         public bool IsEditing { get; private set; }
@@ -32,6 +34,8 @@ namespace EvtaTix
             Text = text;
             IsEditing = true;
             IsReadOnly = false;
+            IsHitTestVisible = true;
+            Focusable = true;
             Background = Brushes.White;
             Focus();
             SelectAll();
@@ -46,6 +50,8 @@ namespace EvtaTix
                 return;
             IsEditing = false;
             IsReadOnly = true;
+            IsHitTestVisible = false;
+            Focusable = false;
             Background = Brushes.Transparent;
             string newText = Text.Trim();
             if (!keep || newText.Length == 0 || newText == _oldText || !Commit(newText))

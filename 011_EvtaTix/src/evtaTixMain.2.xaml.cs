@@ -545,7 +545,7 @@ namespace EvtaTix
                 strRenameGUID = tc.PlayListInfo.Id;
 
                 Grid cg = System.Windows.Media.VisualTreeHelper.GetChild(tvi, 0) as Grid;
-                ContentPresenter cp = ((cg.Children[1] as StackPanel).Children[2] as ContentPresenter);
+                ContentPresenter cp = ((cg.Children[0] as StackPanel).Children[2] as ContentPresenter);
                 StackPanel sp_text = System.Windows.Media.VisualTreeHelper.GetChild(cp, 0) as StackPanel;
                 Treeview_EditBox tvib = sp_text.Children[0] as Treeview_EditBox;
 
