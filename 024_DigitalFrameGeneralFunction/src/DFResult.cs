@@ -12,7 +12,9 @@ namespace DigitalFrame.GeneralFunction
         public const int DFR_GF_CardNotExist = 1;
         public const int DFR_GF_ReadOnly = 2;
 
-        public const int DFR_CC_OK = 0;
-        public const int DFR_CC_ERROR = 1;
+        // The control center sends these to the UI as MSG_SEND_CHANNEL_XML_RESULT's value, and the UI
+        // takes 33024 (003 ErrorMsg.MSG_OK) as success; so they carry ErrorMsg.MSG_OK and MSG_FALSE.
+        public const int DFR_CC_OK = 0x8000 + 256;
+        public const int DFR_CC_ERROR = 0x8000 + 257;
     }
 }
