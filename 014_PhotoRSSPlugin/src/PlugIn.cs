@@ -1,18 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using System.Web;
 using System.Text.RegularExpressions;
 using System.Net;
 using System.IO;
 using System.Windows;
-using System.Drawing.Drawing2D;
 
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
-using RSSParser;
 using RSS.Structure;
 
 namespace PhotoRSSPlugin

@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using System.Threading;
-using System.Windows.Threading;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.PluginInterface;
 

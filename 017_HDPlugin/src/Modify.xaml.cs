@@ -1,6 +1,4 @@
-using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Collections;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.PluginInterface;

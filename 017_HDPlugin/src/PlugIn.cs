@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.IO;
@@ -15,7 +14,6 @@ using DigitalFrame.GeneralFunction;
 using System.Security.Cryptography;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Windows;
 
 namespace HDPlugin
 {

@@ -1,12 +1,9 @@
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
-using DigitalFrame.GeneralFunction;
 using System.Windows.Threading;
 using System.Collections;
-using RSSParser;
 
 namespace NewsRSSPlugin
 {

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using System.Drawing;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
-using RSS.Structure;
 using System.Web;
 using System.Windows.Media.Imaging;
 using System.Threading;
-using System.Windows;
 using System.Collections;
 using System.Windows.Threading;
 using System.Text.RegularExpressions;

@@ -1,10 +1,8 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
-using DigitalFrame.PluginInterface;
 using System.IO;
 
 namespace NewsRSSPlugin

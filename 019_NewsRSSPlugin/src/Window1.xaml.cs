@@ -1,12 +1,9 @@
-using DigitalFrame.GeneralFunction;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
-using RSSParser;
 using System;
 using System.Collections;
 using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 
