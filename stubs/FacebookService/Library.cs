@@ -22,7 +22,6 @@ namespace FacebookService
     public class Picture
     {
         public string Pid, Caption, Path;
-        public PhotoAlbum Album;
     }
 
     /// <summary>
@@ -63,7 +62,6 @@ namespace FacebookService
                         photo.Pid = album.Aid + "_" + (album.Photos.Count + 1);
                         photo.Caption = System.IO.Path.GetFileNameWithoutExtension(file);
                         photo.Path = file;
-                        photo.Album = album;
                         album.Photos.Add(photo);
                         PhotoById[photo.Pid] = photo;
                     }

@@ -18,9 +18,7 @@ namespace FlickrNet
     /// </summary>
     public class FlickrException : Exception
     {
-        private int code;
-        public int Code { get { return code; } }
-        public FlickrException(int code, string message) : base(message) { this.code = code; }
+        public FlickrException(string message) : base(message) { }
     }
 
     /// <summary>
@@ -179,17 +177,15 @@ namespace FlickrNet
             using (Stream body = response.GetResponseStream())
             {
                 try { doc.Load(body); }
-                catch (XmlException ex) { throw new FlickrException(0, "Unreadable reply: " + ex.Message); }
+                catch (XmlException ex) { throw new FlickrException("Unreadable reply: " + ex.Message); }
             }
 
             XmlElement rsp = doc.DocumentElement;
-            if (rsp == null || rsp.Name != "rsp") throw new FlickrException(0, "Unreadable reply");
+            if (rsp == null || rsp.Name != "rsp") throw new FlickrException("Unreadable reply");
             if (rsp.GetAttribute("stat") != "ok")
             {
                 XmlElement err = rsp["err"];
-                int code = 0;
-                if (err != null) int.TryParse(err.GetAttribute("code"), out code);
-                throw new FlickrException(code, err != null ? err.GetAttribute("msg") : "Call failed");
+                throw new FlickrException(err != null ? err.GetAttribute("msg") : "Call failed");
             }
             foreach (XmlNode node in rsp.ChildNodes)
                 if (node is XmlElement) return (XmlElement)node;

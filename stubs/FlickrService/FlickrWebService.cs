@@ -36,7 +36,6 @@ namespace FlickrService
 
         public string BaseUrl { get; private set; }
         public string SignedInUser { get; set; }
-        public PhotoLibrary Library { get { return library; } }
         /// <summary>
         /// The frobs handed out so far (each is in the sign-in link the application opens).
         /// </summary>

@@ -12,7 +12,7 @@ namespace FlickrService
 {
     public class Account
     {
-        public string Name, Nsid, Folder;
+        public string Name, Nsid;
         public List<Picture> Photos = new List<Picture>();
         public List<PhotoSet> Sets = new List<PhotoSet>();
     }
@@ -73,7 +73,6 @@ namespace FlickrService
             {
                 Account account = new Account();
                 account.Name = System.IO.Path.GetFileName(userFolder);
-                account.Folder = userFolder;
                 account.Nsid = (10000001 + Accounts.Count) + "@N00";
                 Accounts.Add(account);
                 AddPhotos(account, null, userFolder);

@@ -11,7 +11,7 @@ namespace PicasaService
 {
     public class User
     {
-        public string Name, Folder;
+        public string Name;
         /// <summary>
         /// The password ClientLogin accepts, or null when the account cannot sign in.
         /// </summary>
@@ -21,7 +21,7 @@ namespace PicasaService
 
     public class Album
     {
-        public string Id, Name, Folder;
+        public string Id, Name;
         public bool IsPublic;
         public User Owner;
         public List<Picture> Photos = new List<Picture>();
@@ -74,7 +74,6 @@ namespace PicasaService
             {
                 User user = new User();
                 user.Name = System.IO.Path.GetFileName(userFolder);
-                user.Folder = userFolder;
                 string passwordFile = System.IO.Path.Combine(userFolder, ".password");
                 if (File.Exists(passwordFile)) user.Password = File.ReadAllText(passwordFile).Trim();
                 Users.Add(user);
@@ -83,7 +82,6 @@ namespace PicasaService
                     Album album = new Album();
                     album.Id = (5000000000000000001L + albumNumber++).ToString();
                     album.Name = System.IO.Path.GetFileName(albumFolder);
-                    album.Folder = albumFolder;
                     album.IsPublic = !File.Exists(System.IO.Path.Combine(albumFolder, ".private"));
                     album.Owner = user;
                     user.Albums.Add(album);

@@ -71,6 +71,5 @@ namespace Google.GData.Client
         private string content;
         public AtomUri(string content) { this.content = content; }
         public string Content { get { return content; } }
-        public override string ToString() { return content; }
     }
 }
