@@ -900,8 +900,8 @@ namespace HDPlugin
         /// <returns></returns>
         public List<System.IO.FileInfo> SearchFile(string Path)
         {
-            // Returns null for a missing directory. Callers that do .Count or .ToArray on the
-            // result throw in that case.
+            // Returns null for a missing directory. RetrieveAlbumList reads .Count on the result,
+            // so it throws in that case.
             if (!Directory.Exists(Path))
             {
                 return null;
