@@ -1,13 +1,6 @@
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
-using System.Configuration;
-using System.Web;
-using System.Web.Security;
-using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Web.UI.WebControls.WebParts;
-using System.Web.UI.HtmlControls;
 
 namespace SettingModule
 {

@@ -8,7 +8,6 @@ using System.Web;
 using System.Text.RegularExpressions;
 using DigitalFrame.GeneralFunction;
 using Microsoft.Win32;
-using System.Windows;
 using DigitalFrame.XMLModule;
 using System.Globalization;
 
