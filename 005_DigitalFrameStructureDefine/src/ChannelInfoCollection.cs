@@ -353,10 +353,10 @@ namespace DigitalFrame.StructureDefine
                             {
                                 Console.WriteLine("System.Threading.Monitor.Exit Exception", e.Message);
                             }
-                            // Returns the last channel in the list whether or not it is chosen for
-                            // this playlist. An empty list cannot reach this line, because the
-                            // current channel was found.
-                            return (ChannelInfo)List[List.Count - 1];
+                            // Wraps round to the last chosen channel (the current one if it is the only one).
+                            foreach (ChannelInfo last in List)
+                                if ((string)last.Choosed[playlistid] == "1") channelbefore = last;
+                            return channelbefore;
                         }
                         else
                         {
