@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -6,13 +7,14 @@ namespace Libraries.Tests
     public class RSSParserTests
     {
         const string Feed = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>Pics</title>" +
+            "<image><url>logo.png</url></image><image><url>other.png</url></image>" +
             "<item><title>One</title><link>http://example.invalid/1</link>" +
             "<description>&lt;img src=\"http://example.invalid/one.jpg\"/&gt;</description></item>" +
             "<item><title>Two</title><description>&lt;img src=\"img/two.jpg\"/&gt;</description></item>" +
             "</channel></rss>";
 
         [Fact]
-        public void ReadsItemsWithAbsoluteImageUrls()
+        public void ReadsItemsAndChannelWithAbsoluteImageUrls()
         {
             using (var server = new LoopbackHttp(p => p == "/feeds/rss.xml" ? Encoding.UTF8.GetBytes(Feed) : null))
             {
@@ -23,6 +25,11 @@ namespace Libraries.Tests
                 Assert.Equal("One", items[0].Title);
                 Assert.Equal("http://example.invalid/one.jpg", Assert.Single(items[0].WebPath));
                 Assert.Equal(server.Prefix + "feeds/img/two.jpg", Assert.Single(items[1].WebPath));
+
+                // The channel's first image wins.
+                var channel = Assert.Single(parser.GetChannelsInfo().Cast<RSS.Structure.Photo>());
+                Assert.Equal("Pics", channel.Title);
+                Assert.Equal(server.Prefix + "feeds/logo.png", Assert.Single(channel.WebPath));
             }
         }
     }

@@ -424,8 +424,7 @@ namespace RSSParser
         }
 
         /// <summary>
-        /// Unlike the other filters, image is added without a ContainsKey check. A channel with two
-        /// image/url elements therefore throws ArgumentException. Keys are lowercase because
+        /// As for the other keys, the first image/url wins. Keys are lowercase because
         /// XMLParser lowercases names, so pubDate arrives as "pubdate".
         /// </summary>
         public static Dictionary<string, string> FilterRSSChannelInfo(XNode channelNode)
@@ -438,7 +437,7 @@ namespace RSSParser
                 {
                     foreach (XNode imageSubNode in subNode.SubElements)
                     {
-                        if (imageSubNode.Name == "url")
+                        if (imageSubNode.Name == "url" && !channelInfo.ContainsKey("image"))
                         {
                             channelInfo.Add("image", imageSubNode.Value);
                         }
