@@ -334,15 +334,16 @@ namespace DigitalFrameServer
 
                 if (m_channelcmdid_deviceid.ContainsValue(id))
                 {
+                    object cmdid = null;
                     foreach (DictionaryEntry key in m_channelcmdid_deviceid)
                     {
                         if ((string)key.Value == id)
-                            key.Key.ToString();
+                            cmdid = key.Key;
                     }
-                    m_channelcmdid_deviceid.Remove(id);
+                    m_channelcmdid_deviceid.Remove(cmdid);
                 }
 
-                if (m_deviceid_cardchannellist.ContainsValue(id))
+                if (m_deviceid_cardchannellist.ContainsKey(id))
                     m_deviceid_cardchannellist.Remove(id);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_CONNECT_DEVICE_RES))
@@ -364,15 +365,16 @@ namespace DigitalFrameServer
 
                 if (m_channelcmdid_deviceid.ContainsValue(deviceid))
                 {
+                    object cmdid = null;
                     foreach (DictionaryEntry key in m_channelcmdid_deviceid)
                     {
                         if ((string)key.Value == deviceid)
-                            key.Key.ToString();
+                            cmdid = key.Key;
                     }
-                    m_channelcmdid_deviceid.Remove(deviceid);
+                    m_channelcmdid_deviceid.Remove(cmdid);
                 }
 
-                if (m_deviceid_cardchannellist.ContainsValue(deviceid))
+                if (m_deviceid_cardchannellist.ContainsKey(deviceid))
                     m_deviceid_cardchannellist.Remove(deviceid);
 
                 // "0" is the success status. Fetching the general settings runs on a background
@@ -417,7 +419,7 @@ namespace DigitalFrameServer
                                 m_channelcmdid_deviceid.Remove(id);
                             }
 
-                            if (m_deviceid_cardchannellist.ContainsValue(deviceid))
+                            if (m_deviceid_cardchannellist.ContainsKey(deviceid))
                                 m_deviceid_cardchannellist.Remove(deviceid);
 
                             // On authentication failure the UI is told the IP or password is wrong
@@ -463,7 +465,7 @@ namespace DigitalFrameServer
                                 m_channelcmdid_deviceid.Remove(id);
                             }
 
-                            if (m_deviceid_cardchannellist.ContainsValue(deviceid))
+                            if (m_deviceid_cardchannellist.ContainsKey(deviceid))
                                 m_deviceid_cardchannellist.Remove(deviceid);
 
                             Hashtable h = new Hashtable();
@@ -499,15 +501,16 @@ namespace DigitalFrameServer
 
                 if (m_channelcmdid_deviceid.ContainsValue(id))
                 {
+                    object cmdid = null;
                     foreach (DictionaryEntry key in m_channelcmdid_deviceid)
                     {
                         if ((string)key.Value == id)
-                            key.Key.ToString();
+                            cmdid = key.Key;
                     }
-                    m_channelcmdid_deviceid.Remove(id);
+                    m_channelcmdid_deviceid.Remove(cmdid);
                 }
 
-                if (m_deviceid_cardchannellist.ContainsValue(id))
+                if (m_deviceid_cardchannellist.ContainsKey(id))
                     m_deviceid_cardchannellist.Remove(id);
 
                 // The settings are fetched again, the check timer is restarted from zero, and the
@@ -580,15 +583,16 @@ namespace DigitalFrameServer
 
                 if (m_channelcmdid_deviceid.ContainsValue(id))
                 {
+                    object cmdid = null;
                     foreach (DictionaryEntry key in m_channelcmdid_deviceid)
                     {
                         if ((string)key.Value == id)
-                            key.Key.ToString();
+                            cmdid = key.Key;
                     }
-                    m_channelcmdid_deviceid.Remove(id);
+                    m_channelcmdid_deviceid.Remove(cmdid);
                 }
 
-                if (m_deviceid_cardchannellist.ContainsValue(id))
+                if (m_deviceid_cardchannellist.ContainsKey(id))
                     m_deviceid_cardchannellist.Remove(id);
             }
             else if (m.Msg == (int)(DEVICE_MSG.DEVICE_DISCONNECT_ALL_RES))
@@ -615,15 +619,16 @@ namespace DigitalFrameServer
 
                 if (m_channelcmdid_deviceid.ContainsValue(id))
                 {
+                    object cmdid = null;
                     foreach (DictionaryEntry key in m_channelcmdid_deviceid)
                     {
                         if ((string)key.Value == id)
-                            key.Key.ToString();
+                            cmdid = key.Key;
                     }
-                    m_channelcmdid_deviceid.Remove(id);
+                    m_channelcmdid_deviceid.Remove(cmdid);
                 }
 
-                if (m_deviceid_cardchannellist.ContainsValue(id))
+                if (m_deviceid_cardchannellist.ContainsKey(id))
                     m_deviceid_cardchannellist.Remove(id);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_GET_FIRMWARE_VERSION_RES))
