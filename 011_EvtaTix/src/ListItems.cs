@@ -38,7 +38,6 @@ namespace EvtaTix
         public DeviceStatus DeviceCurrentStatus { get; private set; }
         public bool IsPlaying { get; private set; }
         public long DirSize { get; private set; }
-        public int FileCount { get; private set; }
 
         /// <summary>The text of the row: the device, album or channel name.</summary>
         public string Name
@@ -71,7 +70,6 @@ namespace EvtaTix
         {
             SChInfo = sChInfo;
             DirSize = dirSize;
-            FileCount = fileCount;
         }
 
         public listviewContent(SimplifyChannelInfo sChInfo)
