@@ -120,35 +120,12 @@ namespace DigitalFrame.HostPluginModule
         }
 
         /// <summary>
-        /// The class PlugIn in the assembly's root namespace (internal), else any class implementing
-        /// DFPlugin among the types that load: the plug-ins' windows need WPF, which is not
-        /// everywhere, so GetTypes may fail for some of them.
+        /// The class PlugIn in the assembly's root namespace (internal), as every plug-in names it.
         /// </summary>
         private static Type FindPlugInType(Assembly assembly)
         {
             Type type = assembly.GetType(assembly.GetName().Name + ".PlugIn");
-            if (type != null && typeof(DFPlugin).IsAssignableFrom(type))
-            {
-                return type;
-            }
-
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException ex)
-            {
-                types = ex.Types;
-            }
-            foreach (Type t in types)
-            {
-                if (t != null && t.IsClass && !t.IsAbstract && typeof(DFPlugin).IsAssignableFrom(t))
-                {
-                    return t;
-                }
-            }
-            return null;
+            return type != null && typeof(DFPlugin).IsAssignableFrom(type) ? type : null;
         }
     }
 }
