@@ -227,21 +227,10 @@ namespace DigitalFrame.GeneralFunction
         }
 
         /// <summary>
-        /// toString true: RotateFlipType to "0"/"90"/"180"/"270";
-        /// false: such a string (degrees) to RotateFlipType.
+        /// An angle in degrees ("90", "180", "270") to RotateFlipType (the only direction called: toString false).
         /// </summary>
         public static object ConvertAngle2String(bool toString, object angle)
         {
-            if (toString)
-            {
-                switch ((RotateFlipType)angle)
-                {
-                    case RotateFlipType.Rotate90FlipNone: return "90";
-                    case RotateFlipType.Rotate180FlipNone: return "180";
-                    case RotateFlipType.Rotate270FlipNone: return "270";
-                    default: return "0";
-                }
-            }
             switch (Convert.ToString(angle))
             {
                 case "90": return RotateFlipType.Rotate90FlipNone;
