@@ -7,23 +7,9 @@ namespace Provences
 {
     public class DeviceInfo
     {
+        /// <summary>The icon number Provences casts; no member is named.</summary>
         public enum OSD_Icon
         {
-            ICON_PLAY,
-            ICON_PAUSE,
-            ICON_PREVIOUS,
-            ICON_NEXT,
-            ICON_CH_UP,
-            ICON_CH_DOWN,
-            ICON_MODE_SWITCH,
-            ICON_REFRESH,
-            ICON_ROTATE,
-            ICON_GOTO,
-            ICON_REPEAT_ALL,
-            ICON_REPEAT_CHANNEL,
-            ICON_LOADING,
-            ICON_LOADING2,
-            ICON_DISABLE
         }
 
         public System.Guid DeviceID;
