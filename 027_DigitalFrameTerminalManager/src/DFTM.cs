@@ -127,8 +127,8 @@ namespace DigitalFrame.TerminalManager
 
         /// <summary>
         /// A message of the control center or the server, routed by its receiver (to): the control
-        /// center, the server, this hub (the server and the UI both get it and each acts on the
-        /// numbers it knows), or a frame's key. Everything else is for the UI. The control center
+        /// center, the server, this hub (the UI gets it, the server too when the control center
+        /// sends it), or a frame's key. Everything else is for the UI. The control center
         /// answers to the from and to of the request, so what it gets names the sender in both;
         /// for the server (the frames' requests and settings) that is the task manager, whose
         /// requests the control center knows by that name.
@@ -154,7 +154,10 @@ namespace DigitalFrame.TerminalManager
                 case ModuleList.DigitalFrame_Server:
                     return ToServer(code, target, param1, param2);
                 case DFWinMsg.DFTaskMgr:
-                    ToServer(code, target, param1, param2);
+                    // The server's own news (it names the UI as sender) is not sent back to it:
+                    // several of its handlers pass on the number they handle.
+                    if (Module(from) == ModuleList.DigitalFrame_ControlCenter)
+                        ToServer(code, target, param1, param2);
                     return ToUI(code, target);
                 default:
                     return ToUI(code, target);

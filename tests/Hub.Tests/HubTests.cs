@@ -130,6 +130,17 @@ namespace Hub.Tests
         }
 
         [Fact]
+        public void TheServersNewsForTheTaskManagerReachesTheUIAndNotTheServerAgain()
+        {
+            // As the server ends a sync cancel with no sync thread left: its handler of the same
+            // number would run again, and again.
+            cc.CC.SendMsgExToDFTM((int)THREAD_COMMAND.REMOVE_SYNC_THREAD, null, (int)SENDER.UI, (int)RECEIVER.DFTM, "frame-1", null);
+
+            Assert.Empty(User32Log.To(server));
+            Assert.Equal((int)THREAD_COMMAND.REMOVE_SYNC_THREAD, Assert.Single(ui)[0]);
+        }
+
+        [Fact]
         public void NewGroupTakesTheFirstFreeNumber()
         {
             PlaylistInfoCollection groups = new PlaylistInfoCollection();
