@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Common;
 using DigitalFrame.HostPluginModule;
 using DigitalFrame.MessageDefine;
 using DigitalFrame.PluginInterface;
@@ -179,8 +180,7 @@ namespace ControlCenter.Tests
             // The pictures are read from the files, within 1200 x 1200, captioned with their file name.
             hub.RunThread("GetWebImageThread", ch.CHGUID);
             PhotoInfo p2 = list.Single(p => p.Id == "p2");
-            using (var img = System.Drawing.Image.FromStream(new MemoryStream(p2.Bmp)))
-                Assert.Equal(new System.Drawing.Size(1200, 600), img.Size);
+            Assert.Equal(new System.Drawing.Size(1200, 600), Images.JpegSize(p2.Bmp));
             Assert.StartsWith("p2.jpg\nCamera: N/A\n", p2.ExifData);
             Assert.All(list, p => Assert.NotEmpty(p.Bmp));
         }
@@ -196,11 +196,7 @@ namespace ControlCenter.Tests
 
             Assert.Equal(3, hub.Get<int>("end_index"));
             PhotoInfo[] list = hub.Get<PhotoInfoCollection>("photoinfocollection").Cast<PhotoInfo>().ToArray();
-            using (var img = System.Drawing.Image.FromStream(new MemoryStream(list.Single(p => p.Title == "b.jpg").Bmp)))
-            {
-                Assert.Equal(ImageFormat.Jpeg.Guid, img.RawFormat.Guid);
-                Assert.Equal(new System.Drawing.Size(1600, 800), img.Size);
-            }
+            Assert.Equal(new System.Drawing.Size(1600, 800), Images.JpegSize(list.Single(p => p.Title == "b.jpg").Bmp));
             Assert.All(list, p => Assert.NotEmpty(p.Bmp));
         }
 
@@ -220,8 +216,7 @@ namespace ControlCenter.Tests
             ch.Downloaded = true;
             hub.Set("channel", ch);
             hub.RunThread("RoateImageThread", photo());
-            using (var img = System.Drawing.Image.FromStream(new MemoryStream(File.ReadAllBytes(path))))
-                Assert.Equal(new System.Drawing.Size(60, 80), img.Size);
+            Assert.Equal(new System.Drawing.Size(60, 80), Images.JpegSize(File.ReadAllBytes(path)));
         }
 
         [Fact]

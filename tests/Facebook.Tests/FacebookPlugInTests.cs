@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
+using Common;
 using DigitalFrame.HostPluginModule;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
@@ -105,10 +103,8 @@ namespace Facebook.Tests
             Assert.Equal(@"C:\DORMETRO_DigitalFrame\" + photos[0].Id, photos[0].SavePath);
 
             PhotoInfo photo = plugin.RetrievePhoto(ch, photos[0]);
-            using (Image image = Image.FromStream(new MemoryStream(photo.Bmp)))
-                Assert.Equal(new Size(640, 480), image.Size);
-            using (Image turned = Image.FromStream(new MemoryStream(plugin.ProcessPhoto(ch, 90, 240, 320, photo))))
-                Assert.Equal(new Size(240, 320), turned.Size);
+            Assert.Equal(new Size(640, 480), Images.JpegSize(photo.Bmp));
+            Assert.Equal(new Size(240, 320), Images.JpegSize(plugin.ProcessPhoto(ch, 90, 240, 320, photo)));
             Assert.Equal("Facebook", plugin.GetPluginName("en-US"));
         }
 
@@ -154,10 +150,7 @@ namespace Facebook.Tests
             party.Id = fixture.Service.Library.FindAccount("Carol").Albums[0].Aid;
             Assert.Empty(plugin.RetrievePhotoList(stale, party));
 
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string closed = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            string closed = "http://127.0.0.1:" + LoopbackHttp.FreePort() + "/";
             Environment.SetEnvironmentVariable("FACEBOOK_SERVICE_URL", closed);
             try
             {

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using Common;
 using FacebookService;
 
 namespace Facebook.Tests
@@ -39,11 +40,7 @@ namespace Facebook.Tests
         {
             string path = Path.Combine(Root, name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (Bitmap bitmap = new Bitmap(1600, 1200))
-            {
-                using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(color);
-                bitmap.Save(path, ImageFormat.Jpeg);
-            }
+            File.WriteAllBytes(path, Images.Make(1600, 1200, ImageFormat.Jpeg, color));
         }
 
         public void Dispose()

@@ -1,10 +1,9 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using Common;
 using DigitalFrame.HostPluginModule;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
@@ -81,12 +80,10 @@ namespace Flickr.Tests
             Assert.Equal(new[] { "beach", "sunset sea" }, Titles(photos));
 
             PhotoInfo photo = plugin.RetrievePhoto(ch, photos[0]);
-            using (Image image = Image.FromStream(new MemoryStream(photo.Bmp)))
-                Assert.Equal(new Size(640, 480), image.Size);
+            Assert.Equal(new Size(640, 480), Images.JpegSize(photo.Bmp));
             // The service has no description for it, so the title stands in.
             Assert.Equal("beach", photo.Description);
-            using (Image turned = Image.FromStream(new MemoryStream(plugin.ProcessPhoto(ch, 90, 240, 320, photo))))
-                Assert.Equal(new Size(240, 320), turned.Size);
+            Assert.Equal(new Size(240, 320), Images.JpegSize(plugin.ProcessPhoto(ch, 90, 240, 320, photo)));
             Assert.Equal("Flickr", plugin.GetPluginName("en-US"));
         }
 
@@ -138,10 +135,7 @@ namespace Flickr.Tests
             keyword.Keyword = "zebra";
             Assert.Equal(ERRORCODE.NOTFOUND_ERROR, (int)Call("CheckValid", keyword));
 
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string closed = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            string closed = "http://127.0.0.1:" + LoopbackHttp.FreePort() + "/";
             Environment.SetEnvironmentVariable("FLICKR_SERVICE_URL", closed);
             try
             {

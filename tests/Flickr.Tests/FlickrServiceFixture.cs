@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using Common;
 using FlickrService;
 
 namespace Flickr.Tests
@@ -38,11 +39,7 @@ namespace Flickr.Tests
         {
             string path = Path.Combine(Root, name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (Bitmap bitmap = new Bitmap(640, 480))
-            {
-                using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(color);
-                bitmap.Save(path, ImageFormat.Jpeg);
-            }
+            File.WriteAllBytes(path, Images.Make(640, 480, ImageFormat.Jpeg, color));
             File.SetLastWriteTime(path, DateTime.Now.AddDays(-daysOld));
         }
 

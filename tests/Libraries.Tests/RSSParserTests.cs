@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text;
+using Common;
 using Xunit;
 
 namespace Libraries.Tests

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Linq;
+using Common;
 using DigitalFrame.HostPluginModule;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
@@ -85,10 +85,8 @@ namespace Picasa.Tests
 
             // The feed asks for copies at most 800 pixels wide (imgmax=800u).
             PhotoInfo photo = plugin.RetrievePhoto(ch, photos[0]);
-            using (Image image = Image.FromStream(new MemoryStream(photo.Bmp)))
-                Assert.Equal(new Size(800, 600), image.Size);
-            using (Image turned = Image.FromStream(new MemoryStream(plugin.ProcessPhoto(ch, 90, 240, 320, photo))))
-                Assert.Equal(new Size(240, 320), turned.Size);
+            Assert.Equal(new Size(800, 600), Images.JpegSize(photo.Bmp));
+            Assert.Equal(new Size(240, 320), Images.JpegSize(plugin.ProcessPhoto(ch, 90, 240, 320, photo)));
             Assert.Equal("Picasa", plugin.GetPluginName("en-US"));
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using Common;
 using PicasaService;
 
 namespace Picasa.Tests
@@ -38,11 +39,7 @@ namespace Picasa.Tests
         {
             string path = Path.Combine(Root, name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (Bitmap bitmap = new Bitmap(width, height))
-            {
-                using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(color);
-                bitmap.Save(path, ImageFormat.Jpeg);
-            }
+            File.WriteAllBytes(path, Images.Make(width, height, ImageFormat.Jpeg, color));
         }
 
         public void Dispose()

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Drawing.Imaging;
+using Common;
 using DigitalFrame.HostPluginModule;
 using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;

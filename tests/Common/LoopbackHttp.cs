@@ -3,9 +3,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
-namespace Libraries.Tests
+namespace Common
 {
-    /// <summary>Serves fixed bodies by path on 127.0.0.1 until disposed.</summary>
+    /// <summary>Serves bodies by path on 127.0.0.1 until disposed (404 for null).</summary>
     sealed class LoopbackHttp : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
@@ -15,14 +15,20 @@ namespace Libraries.Tests
         public LoopbackHttp(Func<string, byte[]> body)
         {
             this.body = body;
+            Prefix = "http://127.0.0.1:" + FreePort() + "/";
+            listener.Prefixes.Add(Prefix);
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        /// <summary>A loopback port nothing listens on once this returns.</summary>
+        public static int FreePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Prefix = "http://127.0.0.1:" + port + "/";
-            listener.Prefixes.Add(Prefix);
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            return port;
         }
 
         void Serve()

@@ -3,17 +3,17 @@ using System.Drawing.Imaging;
 using System.IO;
 using Xunit;
 
-namespace Plugins.Tests
+namespace Common
 {
     static class Images
     {
-        public static byte[] Make(int width, int height, ImageFormat format)
+        public static byte[] Make(int width, int height, ImageFormat format, Color? background = null)
         {
             using (var bmp = new Bitmap(width, height))
             using (var g = Graphics.FromImage(bmp))
             using (var ms = new MemoryStream())
             {
-                g.Clear(Color.SteelBlue);
+                g.Clear(background ?? Color.SteelBlue);
                 g.FillRectangle(Brushes.Orange, 0, 0, width / 2, height / 3);
                 bmp.Save(ms, format);
                 return ms.ToArray();
