@@ -73,19 +73,33 @@ namespace XMLModule.Tests
             AssertSameFields(photo, Assert.Single(r.GetPhotoCollection()));
         }
 
-        // Channel and album files are covered in Libraries.Tests.
         [Fact]
-        public void PlaylistAndPhotoFilesReadBack()
+        public void ListFilesReadBack()
         {
+            var channels = new List<XMLChannelInfo> {
+                new XMLChannelInfo { id = "1", name = "Holiday", resource = "HD", playstyle = "RANDOM" },
+                new XMLChannelInfo { id = "2", name = "News", resource = "RSS", playstyle = "SEQUENCE" } };
+            var album = new XMLAlbumInfo { id = "7", guid = "g7", name = "Beach" };
             var playlist = new XMLPlaylistInfo { id = "3", name = "Travel", description = "trips" };
             var photo = new XMLPhotoInfo { id = "p2", name = "b.jpg", description = "second" };
-            var w = new DFXMLModule { PlaylistFileName = TempFile("playlists.xml"), PhotoFileName = TempFile("photos.xml") };
+            var w = new DFXMLModule { ChannelFileName = TempFile("channels.xml"), AlbumFileName = TempFile("albums.xml"),
+                PlaylistFileName = TempFile("playlists.xml"), PhotoFileName = TempFile("photos.xml") };
+            w.ChannelInfoList.AddRange(channels);
+            w.SetChannelCollection();
+            w.AlbumInfoList.Add(album);
+            w.SetAlbumCollection();
             w.PlaylistInfoList.Add(playlist);
             w.SetPlaylistCollection();
             w.PhotoInfoList.Add(photo);
             w.SetPhotoCollection();
 
-            var r = new DFXMLModule { PlaylistFileName = w.PlaylistFileName, PhotoFileName = w.PhotoFileName };
+            var r = new DFXMLModule { ChannelFileName = w.ChannelFileName, AlbumFileName = w.AlbumFileName,
+                PlaylistFileName = w.PlaylistFileName, PhotoFileName = w.PhotoFileName };
+            var gotChannels = r.GetChannelCollection();
+            Assert.Equal(2, gotChannels.Count);
+            AssertSameFields(channels[0], gotChannels[0]);
+            AssertSameFields(channels[1], gotChannels[1]);
+            AssertSameFields(album, Assert.Single(r.GetAlbumCollection()));
             AssertSameFields(playlist, Assert.Single(r.GetPlaylistCollection()));
             AssertSameFields(photo, Assert.Single(r.GetPhotoCollection()));
         }
