@@ -4,7 +4,6 @@ namespace DigitalFrame.XMLModule
     using System.Collections.Generic;
     using System.IO;
     using System.Text;
-    using System.Web;
     using System.Xml;
     using System.Xml.Serialization;
 
