@@ -12,8 +12,9 @@ namespace Plugins.Tests
 {
     public class HDPluginTests : IDisposable
     {
+        const string HDGuid = "{9059739F-3004-4262-9BD0-33BC4B10D1B5}";
         readonly string root = Path.Combine(Path.GetTempPath(), "hdplugin-" + Guid.NewGuid().ToString("N"));
-        readonly DFPlugin plugin = (DFPlugin)DFPluginModule.Instance.GetAllPlugIn()[PluginModuleTests.HDGuid];
+        readonly DFPlugin plugin = (DFPlugin)DFPluginModule.Instance.GetAllPlugIn()[HDGuid];
 
         public HDPluginTests()
         {

@@ -13,6 +13,7 @@ namespace Plugins.Tests
 {
     public class PhotoRSSPluginTests
     {
+        const string PhotoRSSGuid = "{C26045D0-4767-401a-A40A-5CB7DC414AE9}";
         // {0} is the server's address.
         const string Feed = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>Test Photos</title>" +
             "<item><title>One &amp;#233;t&#233;</title><link>http://127.0.0.1/one</link>" +
@@ -39,7 +40,7 @@ namespace Plugins.Tests
         [Fact]
         public void FeedChannelListsPhotosDownloadsAndProcessesThem()
         {
-            DFPlugin plugin = (DFPlugin)DFPluginModule.Instance.GetAllPlugIn()[PluginModuleTests.PhotoRSSGuid];
+            DFPlugin plugin = (DFPlugin)DFPluginModule.Instance.GetAllPlugIn()[PhotoRSSGuid];
             using (var server = new LoopbackHttp(p => files.ContainsKey(p) ? files[p] : null))
             {
                 files["/feeds/photos.xml"] = Encoding.UTF8.GetBytes(string.Format(Feed, server.Prefix));
@@ -73,7 +74,7 @@ namespace Plugins.Tests
         {
             // A plug-in of another module (as the control center's download sets are) reports to
             // the Instance the control center listens to.
-            DFPlugin plugin = (DFPlugin)new DFPluginModule().GetAllPlugIn()[PluginModuleTests.PhotoRSSGuid];
+            DFPlugin plugin = (DFPlugin)new DFPluginModule().GetAllPlugIn()[PhotoRSSGuid];
             var errors = new List<KeyValuePair<DFPlugin, int>>();
             DFPluginModule.PluginReplyError handler = (pl, error) => errors.Add(new KeyValuePair<DFPlugin, int>(pl, error));
             DFPluginModule.Instance.ReplyCHError += handler;
