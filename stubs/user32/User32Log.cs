@@ -8,7 +8,6 @@ namespace StandIn.User32
 {
     public class WindowMessage
     {
-        public IntPtr HWnd;
         public int Msg;
         public IntPtr WParam;
         public IntPtr LParam;
@@ -40,7 +39,7 @@ namespace StandIn.User32
                 IntPtr h, w, l;
                 int msg, sent;
                 if (User32Stub_Get(i, out h, out msg, out w, out l, out sent) != 0 && h == hwnd)
-                    list.Add(new WindowMessage { HWnd = h, Msg = msg, WParam = w, LParam = l, Sent = sent != 0 });
+                    list.Add(new WindowMessage { Msg = msg, WParam = w, LParam = l, Sent = sent != 0 });
             }
             return list;
         }
