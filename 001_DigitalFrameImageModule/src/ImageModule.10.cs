@@ -251,6 +251,7 @@ namespace DigitalFrame.ImageModule
             // The comment starts empty, so nothing shows until content is assigned.
             _browserMenuComment.Content = string.Empty;
 
+            _InitMenu();
             _LoadLayout();
         }
 

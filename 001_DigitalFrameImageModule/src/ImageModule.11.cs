@@ -165,6 +165,8 @@ namespace DigitalFrame.ImageModule {
 				this._main.Children.Add(_SetMode4Layout());
             }
             
+            // The menu grid goes last so that it covers the layout when a menu is shown.
+            this._main.Children.Add(this._menuGrid);
             // _main is attached to the root even when no branch matched.
             this._rootDisplay.Child = this._main;
 		}

@@ -705,6 +705,7 @@ namespace DigitalFrame.ImageModule
             get { return _originalMenuHints; }
             set
             {
+                _originalMenuHints = _originalMenuHints ?? new object[_AddMenuLabels(_menuHintPanel, value.Length)];
                 for (int i = 0; i < _menuHintPanel.Children.Count; i++)
                 {
                     _originalMenuHints[i] = value[i];
@@ -743,6 +744,19 @@ namespace DigitalFrame.ImageModule
             get { return _originalMainMenuItems; }
             set
             {
+                // The first set builds one DockPanel of labels per row of value, with a spacer
+                // label between rows.
+                if (_originalMainMenuItems == null)
+                {
+                    _originalMainMenuItems = new object[value.Length][];
+                    for (int i = 0; i < value.Length; i++)
+                    {
+                        if (i > 0) { _mainMenuItemsPanel.Children.Add(new Label()); }
+                        DockPanel itemPanel = new DockPanel();
+                        _originalMainMenuItems[i] = new object[_AddMenuLabels(itemPanel, value[i].Length)];
+                        _mainMenuItemsPanel.Children.Add(itemPanel);
+                    }
+                }
                 // Only the even children of the main menu panel are item DockPanels. Child i maps
                 // to row i / 2, so child 4 fills row 2, and odd children are skipped.
                 for (int i = 0; i < _mainMenuItemsPanel.Children.Count; i++)
@@ -775,6 +789,7 @@ namespace DigitalFrame.ImageModule
             get { return _originalSubMenuItems; }
             set
             {
+                _originalSubMenuItems = _originalSubMenuItems ?? new object[_AddMenuLabels(_subMenuItemsPanel, value.Length)];
                 for (int i = 0; i < _subMenuItemsPanel.Children.Count; i++)
                 {
                     _originalSubMenuItems[i] = value[i];
@@ -794,6 +809,7 @@ namespace DigitalFrame.ImageModule
             get { return _originalBrowserMenuItems; }
             set
             {
+                _originalBrowserMenuItems = _originalBrowserMenuItems ?? new object[_AddMenuLabels(_browserMenuItemsPanel, value.Length)];
                 for (int i = 0; i < _browserMenuItemsPanel.Children.Count; i++)
                 {
                     // Browser items are loaded as thumbnails, while every other menu array goes
@@ -815,6 +831,7 @@ namespace DigitalFrame.ImageModule
             get { return _originalMenuNavigations; }
             set
             {
+                _originalMenuNavigations = _originalMenuNavigations ?? new object[_AddMenuLabels(_menuNavPanel, value.Length)];
                 for (int i = 0; i < _menuNavPanel.Children.Count; i++)
                 {
                     _originalMenuNavigations[i] = value[i];

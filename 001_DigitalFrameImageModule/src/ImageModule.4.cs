@@ -275,6 +275,38 @@ namespace DigitalFrame.ImageModule
         }
 
         /// <summary>
+        /// Sets up the menu parts that _UpdateMenu places: the menu sits in the middle cell of
+        /// _menuGrid, and the state panel holds the two labels it indexes. The item, hint and
+        /// navigation labels are made by the setters from the first entries they are given.
+        /// </summary>
+        private void _InitMenu()
+        {
+            Grid.SetRow(_currentMenu, 1);
+            Grid.SetColumn(_currentMenu, 1);
+            _originalMenuStates = new object[_AddMenuLabels(_menuStatePanel, 2)];
+        }
+
+        /// <summary>
+        /// Adds labels until the panel holds count children and returns the child count. In a
+        /// Grid each label gets a column of its own, so the labels stand side by side.
+        /// </summary>
+        private static int _AddMenuLabels(Panel panel, int count)
+        {
+            for (int i = panel.Children.Count; i < count; i++)
+            {
+                Label label = new Label();
+                Grid grid = panel as Grid;
+                if (grid != null)
+                {
+                    grid.ColumnDefinitions.Add(new ColumnDefinition());
+                    Grid.SetColumn(label, i);
+                }
+                panel.Children.Add(label);
+            }
+            return panel.Children.Count;
+        }
+
+        /// <summary>
         /// Draw the menu.
         /// </summary>
         private void _UpdateMenu()
