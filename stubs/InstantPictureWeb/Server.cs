@@ -22,7 +22,6 @@ namespace InstantPictureWeb
         private readonly string folder;
         private readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
         private readonly Dictionary<string, int> views = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-        private readonly Thread thread;
 
         /// <summary>The server address with a closing "/", e.g. http://127.0.0.1:port/</summary>
         public readonly string Address;
@@ -40,8 +39,7 @@ namespace InstantPictureWeb
             Address = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(Address);
             listener.Start();
-            thread = new Thread(Serve) { IsBackground = true };
-            thread.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
         }
 
         public void Dispose()
