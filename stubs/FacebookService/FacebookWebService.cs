@@ -5,10 +5,8 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 
 namespace FacebookService
@@ -21,7 +19,7 @@ namespace FacebookService
     /// session once the user approved it: through Approve, or by opening the sign-in page while
     /// SignedInUser is set. Stops on Dispose or after its lifetime.
     /// </summary>
-    public class FacebookWebService : IDisposable
+    public class FacebookWebService : StandIn.LoopbackWebService
     {
         private static readonly XNamespace Api = "http://api.facebook.com/1.0/";
 
@@ -32,10 +30,6 @@ namespace FacebookService
         private readonly Dictionary<string, Account> sessions = new Dictionary<string, Account>();
         private readonly HashSet<string> offlineAccess = new HashSet<string>();
         private readonly object sync = new object();
-        private HttpListener listener;
-        private Timer lifetimeTimer;
-
-        public string BaseUrl { get; private set; }
         /// <summary>
         /// The account the browser is signed in as: opening the sign-in page approves for it.
         /// </summary>
@@ -54,35 +48,6 @@ namespace FacebookService
         }
 
         /// <summary>
-        /// Listens on 127.0.0.1 (port 0: a free one) and stops by itself after lifetime.
-        /// </summary>
-        public void Start(int port, TimeSpan lifetime)
-        {
-            if (port == 0)
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            listener = new HttpListener();
-            listener.Prefixes.Add(BaseUrl);
-            listener.Start();
-            lifetimeTimer = new Timer(delegate { Dispose(); }, null, lifetime, Timeout.InfiniteTimeSpan);
-            Thread loop = new Thread(Listen);
-            loop.IsBackground = true;
-            loop.Start();
-        }
-
-        public void Dispose()
-        {
-            HttpListener l = Interlocked.Exchange(ref listener, null);
-            if (l != null) l.Close();
-            if (lifetimeTimer != null) lifetimeTimer.Dispose();
-        }
-
-        /// <summary>
         /// The user signed in as userName approves the token; with offline access the
         /// application may use the user's sessions for good.
         /// </summary>
@@ -97,19 +62,7 @@ namespace FacebookService
             }
         }
 
-        private void Listen()
-        {
-            HttpListener l = listener;
-            while (l != null && l.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = l.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(delegate { Serve(context); });
-            }
-        }
-
-        private void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath;
             int status = 200;
@@ -133,15 +86,7 @@ namespace FacebookService
                 type = "text/plain; charset=utf-8";
                 body = Encoding.UTF8.GetBytes(ex.Message);
             }
-            try
-            {
-                context.Response.StatusCode = status;
-                context.Response.ContentType = type;
-                context.Response.ContentLength64 = body.Length;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
-            catch (Exception) { }
+            Reply(context.Response, status, type, body);
         }
 
         private static NameValueCollection ParseForm(string form)

@@ -5,10 +5,8 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 
 namespace FlickrService
@@ -19,7 +17,7 @@ namespace FlickrService
     /// followed by the sorted names and values). Opening the sign-in page for a frob grants it to
     /// SignedInUser, the account the browser is signed in as. Stops on Dispose or after its lifetime.
     /// </summary>
-    public class FlickrWebService : IDisposable
+    public class FlickrWebService : StandIn.LoopbackWebService
     {
         private static readonly string[] Labels = { "Square", "Thumbnail", "Small", "Medium", "Large", "Original" };
         private static readonly string[] Suffixes = { "_s", "_t", "_m", "", "_b", "_o" };
@@ -31,10 +29,6 @@ namespace FlickrService
         private readonly Dictionary<string, string> frobTokens = new Dictionary<string, string>();
         private readonly Dictionary<string, Account> tokens = new Dictionary<string, Account>();
         private readonly object sync = new object();
-        private HttpListener listener;
-        private Timer lifetimeTimer;
-
-        public string BaseUrl { get; private set; }
         public string SignedInUser { get; set; }
         /// <summary>
         /// The frobs handed out so far (each is in the sign-in link the application opens).
@@ -49,48 +43,7 @@ namespace FlickrService
             if (library.Accounts.Count > 0) SignedInUser = library.Accounts[0].Name;
         }
 
-        /// <summary>
-        /// Listens on 127.0.0.1 (port 0: a free one) and stops by itself after lifetime.
-        /// </summary>
-        public void Start(int port, TimeSpan lifetime)
-        {
-            if (port == 0)
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            listener = new HttpListener();
-            listener.Prefixes.Add(BaseUrl);
-            listener.Start();
-            lifetimeTimer = new Timer(delegate { Dispose(); }, null, lifetime, Timeout.InfiniteTimeSpan);
-            Thread loop = new Thread(Listen);
-            loop.IsBackground = true;
-            loop.Start();
-        }
-
-        public void Dispose()
-        {
-            HttpListener l = Interlocked.Exchange(ref listener, null);
-            if (l != null) l.Close();
-            if (lifetimeTimer != null) lifetimeTimer.Dispose();
-        }
-
-        private void Listen()
-        {
-            HttpListener l = listener;
-            while (l != null && l.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = l.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(delegate { Serve(context); });
-            }
-        }
-
-        private void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath;
             int status = 200;
@@ -109,15 +62,7 @@ namespace FlickrService
                 type = "text/plain; charset=utf-8";
                 body = Encoding.UTF8.GetBytes(ex.Message);
             }
-            try
-            {
-                context.Response.StatusCode = status;
-                context.Response.ContentType = type;
-                context.Response.ContentLength64 = body.Length;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
-            catch (Exception) { }
+            Reply(context.Response, status, type, body);
         }
 
         private class FlickrError : Exception

@@ -7,9 +7,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Web;
 using System.Xml.Linq;
 
@@ -23,7 +21,7 @@ namespace PicasaService
     /// within size pixels; s0 the file itself). Feeds take start-index, max-results and imgmax, and
     /// come gzip-compressed when asked. Stops on Dispose or after its lifetime.
     /// </summary>
-    public class PicasaWebService : IDisposable
+    public class PicasaWebService : StandIn.LoopbackWebService
     {
         private static readonly XNamespace Atom = "http://www.w3.org/2005/Atom";
         private static readonly XNamespace GPhoto = "http://schemas.google.com/photos/2007";
@@ -33,10 +31,6 @@ namespace PicasaService
         private readonly PhotoLibrary library;
         private readonly Dictionary<string, User> tokens = new Dictionary<string, User>();
         private readonly object sync = new object();
-        private HttpListener listener;
-        private Timer lifetimeTimer;
-
-        public string BaseUrl { get; private set; }
         public PhotoLibrary Library { get { return library; } }
 
         public PicasaWebService(string folder)
@@ -44,48 +38,7 @@ namespace PicasaService
             library = new PhotoLibrary(folder);
         }
 
-        /// <summary>
-        /// Listens on 127.0.0.1 (port 0: a free one) and stops by itself after lifetime.
-        /// </summary>
-        public void Start(int port, TimeSpan lifetime)
-        {
-            if (port == 0)
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            listener = new HttpListener();
-            listener.Prefixes.Add(BaseUrl);
-            listener.Start();
-            lifetimeTimer = new Timer(delegate { Dispose(); }, null, lifetime, Timeout.InfiniteTimeSpan);
-            Thread loop = new Thread(Listen);
-            loop.IsBackground = true;
-            loop.Start();
-        }
-
-        public void Dispose()
-        {
-            HttpListener l = Interlocked.Exchange(ref listener, null);
-            if (l != null) l.Close();
-            if (lifetimeTimer != null) lifetimeTimer.Dispose();
-        }
-
-        private void Listen()
-        {
-            HttpListener l = listener;
-            while (l != null && l.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = l.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(delegate { Serve(context); });
-            }
-        }
-
-        private void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             HttpListenerRequest request = context.Request;
             string[] path = request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
@@ -110,20 +63,12 @@ namespace PicasaService
                 type = "text/plain; charset=utf-8";
                 body = Encoding.UTF8.GetBytes(ex.Message);
             }
-            try
+            if ((request.Headers["Accept-Encoding"] ?? "").Contains("gzip"))
             {
-                context.Response.StatusCode = status;
-                context.Response.ContentType = type;
-                if ((request.Headers["Accept-Encoding"] ?? "").Contains("gzip"))
-                {
-                    context.Response.AddHeader("Content-Encoding", "gzip");
-                    body = Gzip(body);
-                }
-                context.Response.ContentLength64 = body.Length;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                context.Response.AddHeader("Content-Encoding", "gzip");
+                body = Gzip(body);
             }
-            catch (Exception) { }
+            Reply(context.Response, status, type, body);
         }
 
         /// <summary>
