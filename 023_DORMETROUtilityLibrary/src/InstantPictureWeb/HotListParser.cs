@@ -9,6 +9,7 @@ namespace DORMETRO.UtilityLibrary.InstantPictureWeb
         // property
         protected String listUrl = SessionInfo.ServerIP + "_gallery/rest.php?action=photo.getHotList";
         protected String fileUrlPrefix = SessionInfo.ServerIP + "_hot/";
+        protected String imageUriSuffix = "@/";
 
         public HotListParser()
             : base()
@@ -84,7 +85,7 @@ namespace DORMETRO.UtilityLibrary.InstantPictureWeb
 
                             photo.AuthenticateRequired = false;
 
-                            photo.ImageUri = new Uri(fileUrlPrefix + photo.id + "@/");
+                            photo.ImageUri = new Uri(fileUrlPrefix + photo.id + imageUriSuffix);
                             photo.ThumbnailUri = new Uri(fileUrlPrefix + photo.id + "@192/");
 
                             photos.Add(photo);

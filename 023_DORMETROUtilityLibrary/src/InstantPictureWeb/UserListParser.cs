@@ -1,15 +1,13 @@
 using System;
-using System.Collections.Generic;
-using System.Xml;
 
 namespace DORMETRO.UtilityLibrary.InstantPictureWeb
 {
-    public class UserListParser : ListParser
+    /// <summary>
+    /// One user's photos: the hot list's reply, asked for with photo.getUserList&amp;uid= and with
+    /// the photos under _user/uid/.
+    /// </summary>
+    public class UserListParser : HotListParser
     {
-        // property
-        protected String listUrl = SessionInfo.ServerIP + "_gallery/rest.php?action=photo.getUserList&uid=";
-        protected String fileUrlPrefix = SessionInfo.ServerIP + "_user/";
-
         private String uid = String.Empty;
 
         public String Uid
@@ -27,85 +25,14 @@ namespace DORMETRO.UtilityLibrary.InstantPictureWeb
         public UserListParser()
             : base()
         {
+            imageUriSuffix = "@";
         }
 
         public override void Parse()
         {
-            photos = new List<PhotoInfo>();
-
-            System.Xml.XmlTextReader reader = new XmlTextReader(listUrl + Uri.EscapeDataString(uid));
-            reader.XmlResolver = null;
-            reader.Read();
-
-            XmlDocument doc = new XmlDocument();
-            doc.Load(reader);
-            // Closing the reader hands the connection back; open ones block later requests to the server.
-            reader.Close();
-
-            XmlElement responseElm = doc.DocumentElement;
-            if (responseElm.Name.ToLower() != "response")
-            {
-                return;
-            }
-
-            foreach (XmlAttribute attr in doc.DocumentElement.Attributes)
-            {
-                switch (attr.Name.ToLower())
-                {
-                    case "code":
-                        responseCode = int.Parse(attr.Value);
-                        break;
-                    case "msg":
-                        responseMsg = attr.Value;
-                        break;
-                }
-            }
-
-            foreach (XmlNode node in responseElm.ChildNodes)
-            {
-                if (node.Name.ToLower() == "photos")
-                {
-                    foreach (XmlAttribute attr in node.Attributes)
-                    {
-                        switch (attr.Name.ToLower())
-                        {
-                            case "count":
-                                photoCounts = int.Parse(attr.Value);
-                                break;
-                        }
-                    }
-                    foreach (XmlNode photoNode in node.ChildNodes)
-                    {
-                        if (photoNode.Name.ToLower() == "photo")
-                        {
-                            PhotoInfo photo = new PhotoInfo();
-
-                            foreach (XmlAttribute attr in photoNode.Attributes)
-                            {
-                                switch (attr.Name.ToLower())
-                                {
-                                    case "id":
-                                        photo.id = attr.Value;
-                                        break;
-                                    case "view_count":
-                                        photo.viewCount = int.Parse(attr.Value);
-                                        break;
-                                    case "title":
-                                        photo.title = attr.Value;
-                                        break;
-                                }
-                            }
-
-                            photo.AuthenticateRequired = false;
-
-                            photo.ImageUri = new Uri(fileUrlPrefix + Uri.EscapeDataString(uid) + "/" + photo.id + "@");
-                            photo.ThumbnailUri = new Uri(fileUrlPrefix + Uri.EscapeDataString(uid) + "/" + photo.id + "@192/");
-
-                            photos.Add(photo);
-                        }
-                    }
-                }
-            }
+            listUrl = SessionInfo.ServerIP + "_gallery/rest.php?action=photo.getUserList&uid=" + Uri.EscapeDataString(uid);
+            fileUrlPrefix = SessionInfo.ServerIP + "_user/" + Uri.EscapeDataString(uid) + "/";
+            base.Parse();
         }
     }
 }
