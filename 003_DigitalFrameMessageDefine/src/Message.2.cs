@@ -30,7 +30,7 @@ namespace DigitalFrame.MessageDefine
 
         public const int MSG_CONTROL_LOADING_START = WM_APP + 700;
         public const int MSG_CONTROL_LOADING_END = WM_APP + 701;
-        public const int MSG_CONTROL_CHANNEL_ADDED = WM_APP + 702;
+        public const int MSG_CONTROL_CHANNEL_ADDED = _ControlCenterMessage.ReferenceChannelInfoDispacher;
         public const int MSG_HARDWARE_ALBUM_LIST = WM_APP + 703;
         public const int MSG_HARDWARE_DEVICE_ERROR = WM_APP + 704;
     }
@@ -136,7 +136,7 @@ namespace DigitalFrame.MessageDefine
         public const int MSG_INIT_MAINWINDOW = WM_APP + 432;
         public const int MSG_INIT_SETTING = WM_APP + 433;
         public const int MSG_IS_CPATURE = WM_APP + 434;
-        public const int MSG_MODIFY_CHANNEL_BY_DOWNLOAD = WM_APP + 435;
+        public const int MSG_MODIFY_CHANNEL_BY_DOWNLOAD = _ControlCenterMessage.ChangePlaylist;
         public const int MSG_MODIFY_XMLALBUMINFO = WM_APP + 436;
         public const int MSG_MOVE_NEXT_PHOTO_BY_RMS = WM_APP + 437;
         public const int MSG_OK_FOR_LAYOUT_CHANGE = WM_APP + 438;

@@ -6,7 +6,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using ControlCenter.Tests;
+using DigitalFrame.HostPluginModule;
 using DigitalFrame.MessageDefine;
+using DigitalFrame.PluginInterface;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.TerminalManager;
 using EvtaTix;
@@ -138,6 +140,17 @@ namespace Hub.Tests
 
             Assert.Empty(User32Log.To(server));
             Assert.Equal((int)THREAD_COMMAND.REMOVE_SYNC_THREAD, Assert.Single(ui)[0]);
+        }
+
+        [Fact]
+        public void WizardsNewChannelReachesTheUIAsTheChannelAdded()
+        {
+            DFPlugin hd = (DFPlugin)cc.Get<Hashtable>("Plugins")[HDGuid];
+            DFPluginModule.Instance.SetChannelData(hd, new ChannelInfo { Name = "New", ImagePath = photos, Resource = PhotoResource.HD });
+
+            object[] added = Assert.Single(ui);
+            Assert.Equal(SettingMsg.MSG_CONTROL_CHANNEL_ADDED, added[0]);
+            Assert.Equal("New", ((ChannelInfo)added[1]).Name);
         }
 
         [Fact]
