@@ -34,7 +34,7 @@ namespace DigitalFrame.StructureDefine
     public class FunctionList
     {
         const int WM_APP = 0x8000;
-        public const int setChannel = WM_APP + 115;             // UIActionMsg.MSG_SPECIFY_CHANNEL
+        public const int setChannel = WM_APP + 4;               // SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO (its answer fills aChannel)
         public const int setChannelInUse = WM_APP + 115;        // UIActionMsg.MSG_SPECIFY_CHANNEL
         public const int setChannelAlbum = WM_APP + 122;        // UIActionMsg.MSG_CHANGE_SPECIFY_ALBUM
         public const int setPlaylist = WM_APP + 159;            // UIActionMsg.MSG_SET_PLAYLIST_IN_USE
@@ -62,7 +62,7 @@ namespace DigitalFrame.StructureDefine
         public const int UpdateChannelBlockEventKey = WM_APP + 3;                // SettingMsg.MSG_MODIFY_CHANNEL_INFO
         public const int DeleteChannelInfo_GUIDdEventKey = WM_APP + 7;           // SettingMsg.MSG_DELETE_CHANNEL
         public const int DeleteMypublicMyGallery = WM_APP + 53;                  // SettingMsg.MSG_DELETE_GALLERY_ALBUM
-        public const int DownloadChannelGUIDEventKey = WM_APP + 910;
+        public const int DownloadChannelGUIDEventKey = WM_APP + 4;               // SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO (its answer fills aChannel)
     }
 
     public class ProgramController
