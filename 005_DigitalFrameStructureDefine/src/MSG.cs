@@ -83,9 +83,9 @@ namespace DigitalFrame.StructureDefine
         const int WM_APP = 0x8000;
         public const int ACT_UPDATE_GENERGALSETTING = WM_APP + 6; // SettingMsg.MSG_SET_GENERAL_SETTING
         public const int ACT_GETCHANNELINFO = WM_APP + 1;         // SettingMsg.MSG_GET_CHANNEL_INFO
-        public const int ACT_CHANNEL_ALREADY = WM_APP + 920;
-        public const int ACT_INCLUDE_A_LIST = WM_APP + 921;
-        public const int ACT_MESSAGECENTER_MODE = WM_APP + 922;
-        public const int ACT_STREAMING_LIVE_TO_STANDBY = WM_APP + 923;
+        public const int ACT_CHANNEL_ALREADY = WM_APP + 2;            // SettingMsg.MSG_SET_CHANNEL_INFO
+        public const int ACT_INCLUDE_A_LIST = WM_APP + 16;            // SettingMsg.MSG_ADD_PLAYLIST
+        public const int ACT_MESSAGECENTER_MODE = WM_APP + 5;         // SettingMsg.MSG_GET_GENERAL_SETTING (the settings' answer ends the import)
+        public const int ACT_STREAMING_LIVE_TO_STANDBY = WM_APP + 7;  // SettingMsg.MSG_DELETE_CHANNEL (the live channels an import replaces)
     }
 }
