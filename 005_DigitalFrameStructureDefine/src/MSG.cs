@@ -34,7 +34,7 @@ namespace DigitalFrame.StructureDefine
     public class FunctionList
     {
         const int WM_APP = 0x8000;
-        public const int setChannel = WM_APP + 115;             // UIActionMsg.MSG_SPECIFY_CHANNEL
+        public const int setChannel = WM_APP + 4;               // SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO (its answer fills aChannel)
         public const int setChannelInUse = WM_APP + 115;        // UIActionMsg.MSG_SPECIFY_CHANNEL
         public const int setChannelAlbum = WM_APP + 122;        // UIActionMsg.MSG_CHANGE_SPECIFY_ALBUM
         public const int setPlaylist = WM_APP + 159;            // UIActionMsg.MSG_SET_PLAYLIST_IN_USE
@@ -43,13 +43,13 @@ namespace DigitalFrame.StructureDefine
         public const int UpdateChannel = WM_APP + 125;          // UIActionMsg.MSG_UPDATE_CHANNEL
         public const int GetChannelAlbum = WM_APP + 154;        // UIActionMsg.MSG_GET_ACCOUNT_ALBUM
         public const int deleteChannels = WM_APP + 7;           // SettingMsg.MSG_DELETE_CHANNEL
-        public const int DownloadCheck = WM_APP + 900;
+        public const int DownloadCheck = WM_APP + 421;          // UIActionMsg.MSG_DOWNLOAD_ALL
         public const int OpenAlbumURL = WM_APP + 901;
-        public const int OpenChannelProperty = WM_APP + 902;
+        public const int OpenChannelProperty = WM_APP + 440;    // UIActionMsg.MSG_PLUGIN_READYCHANNELSETTING
         public const int OpenChannelURL = WM_APP + 903;
         public const int setAllUIStatus = WM_APP + 904;
-        public const int setChannelInfo = WM_APP + 905;
-        public const int setDownloadAlbumInfo = WM_APP + 906;
+        public const int setChannelInfo = WM_APP + 116;         // UIActionMsg.MSG_SPECIFY_CHANNEL_BY_GUID
+        public const int setDownloadAlbumInfo = WM_APP + 125;   // UIActionMsg.MSG_UPDATE_CHANNEL (007's MSG_ADD_DOWNLOAD)
     }
 
     public class MessageList
@@ -62,7 +62,7 @@ namespace DigitalFrame.StructureDefine
         public const int UpdateChannelBlockEventKey = WM_APP + 3;                // SettingMsg.MSG_MODIFY_CHANNEL_INFO
         public const int DeleteChannelInfo_GUIDdEventKey = WM_APP + 7;           // SettingMsg.MSG_DELETE_CHANNEL
         public const int DeleteMypublicMyGallery = WM_APP + 53;                  // SettingMsg.MSG_DELETE_GALLERY_ALBUM
-        public const int DownloadChannelGUIDEventKey = WM_APP + 910;
+        public const int DownloadChannelGUIDEventKey = WM_APP + 4;               // SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO (its answer fills aChannel)
     }
 
     public class ProgramController
@@ -83,9 +83,9 @@ namespace DigitalFrame.StructureDefine
         const int WM_APP = 0x8000;
         public const int ACT_UPDATE_GENERGALSETTING = WM_APP + 6; // SettingMsg.MSG_SET_GENERAL_SETTING
         public const int ACT_GETCHANNELINFO = WM_APP + 1;         // SettingMsg.MSG_GET_CHANNEL_INFO
-        public const int ACT_CHANNEL_ALREADY = WM_APP + 920;
-        public const int ACT_INCLUDE_A_LIST = WM_APP + 921;
-        public const int ACT_MESSAGECENTER_MODE = WM_APP + 922;
-        public const int ACT_STREAMING_LIVE_TO_STANDBY = WM_APP + 923;
+        public const int ACT_CHANNEL_ALREADY = WM_APP + 2;            // SettingMsg.MSG_SET_CHANNEL_INFO
+        public const int ACT_INCLUDE_A_LIST = WM_APP + 16;            // SettingMsg.MSG_ADD_PLAYLIST
+        public const int ACT_MESSAGECENTER_MODE = WM_APP + 5;         // SettingMsg.MSG_GET_GENERAL_SETTING (the settings' answer ends the import)
+        public const int ACT_STREAMING_LIVE_TO_STANDBY = WM_APP + 7;  // SettingMsg.MSG_DELETE_CHANNEL (the live channels an import replaces)
     }
 }
