@@ -74,12 +74,11 @@ namespace DigitalFrameServer
                 // The device list is copied so changes made elsewhere do not affect this loop.
                 List<DeviceInfo> list = new List<DeviceInfo>();
                 list.AddRange(DFTM.DeviceInfoList.ToArray());
-                string sStr = Marshal.PtrToStringAuto(m.WParam);
 
-                // A WParam of the DFTM receiver id means the key is only forwarded to the frames
-                // when one of them is in transmit mode. Otherwise the key is passed to DFTM with
-                // WParam as an integer.
-                if (sStr != null && sStr.ToString() == ((int)RECEIVER.DFTM).ToString())
+                // The frame parts post a key with an integer WParam (the frame's photo number, 0
+                // or -1). A WParam of the DFTM receiver id means the key is only forwarded to the
+                // frames when one of them is in transmit mode. Otherwise the key is passed to DFTM.
+                if (m.WParam.ToInt32() == (int)RECEIVER.DFTM)
                 {
                     //先判斷當前設備是否為手機模式，是則送訊息給MONACO
                     if (list.Count == 0)
