@@ -54,7 +54,8 @@ namespace DigitalFrame.MessageDefine
         // Its handler hides the OSD ("0" for every frame).
         SET_PICTURE_INTERVAL = UIActionMsg.MSG_HIDE_DEVICE_OSD,
         DEVICE_ADD_INTERFACE_INSTALLED = 0x8000 + 820,
-        DEVICE_ANGLE_RES = 0x8000 + 821,
+        // A frame turned: the control center sends the picture again at the frames' angles.
+        DEVICE_ANGLE_RES = UIActionMsg.MSG_SEND_IMAGE_TO_HW,
         DEVICE_CONFLICT = 0x8000 + 822,
         DEVICE_CONNECT_REQ = 0x8000 + 823,
         DEVICE_DISCONNECT_ALL_RES = 0x8000 + 824,

@@ -154,6 +154,16 @@ namespace DigitalFrame.TerminalManager
                 case ModuleList.DigitalFrame_Server:
                     return ToServer(code, target, param1, param2);
                 case DFWinMsg.DFTaskMgr:
+                    // A frame's key (its key message, the frame's photo number in param1) goes to
+                    // the control center's case for it, and a pause or play to the UI as well, as
+                    // the control center tells it its own; a frame turned, to the case that sends
+                    // the picture again.
+                    if (code == UIActionMsg.MSG_KEY_EVENT || code == (int)DEVICE_MSG.DEVICE_ANGLE_RES)
+                    {
+                        int command = code == UIActionMsg.MSG_KEY_EVENT ? KeyCommand(Convert.ToInt32(target)) : code;
+                        ToUI(command, null);
+                        return ControlCenter.SendMsg(command, null, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, null);
+                    }
                     // The server's own news (it names the UI as sender) is not sent back to it:
                     // several of its handlers pass on the number they handle.
                     if (Module(from) == ModuleList.DigitalFrame_ControlCenter)
@@ -162,6 +172,23 @@ namespace DigitalFrame.TerminalManager
                 default:
                     return ToUI(code, target);
             }
+        }
+
+        /// <summary>
+        /// The control center's command for a frame's key: next, previous, pause and play; 0 (no
+        /// case) for the others.
+        /// </summary>
+        private static int KeyCommand(int key)
+        {
+            if (key == KeyEvent.WM_KEY_NEXT)
+                return UIActionMsg.MGS_HDD_MOVE_NEXT;
+            if (key == KeyEvent.WM_KEY_PRE)
+                return UIActionMsg.MGS_HDD_MOVE_PREVIOUS;
+            if (key == KeyEvent.WM_KEY_PAUSE)
+                return UIActionMsg.MSG_STOP_NEXT_PHOTO;
+            if (key == KeyEvent.WM_KEY_PLAY)
+                return UIActionMsg.MSG_CONTINUE_NEXT_PHOTO;
+            return 0;
         }
 
         /// <summary>What the server asks for with a message: the data last sent with it.</summary>
