@@ -725,7 +725,7 @@ namespace DigitalFrame
 
                     DFSM.GetGeneralSetting(ref general);
                     general.Size = general_size;
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, from, to, null, null);
+                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, from, to, param1, param2);
 
                     break;
 

@@ -215,13 +215,15 @@ namespace DigitalFrameServer
                 XMLGeneralInfo xmlge = new XMLGeneralInfo();
                 xmlge.playinterval = gec.ImageInterval + "";
                 xmlge.name = gec.DownloadPath;
+                // The answer to the frame's GET General (WParam its id, LParam the message id).
                 DFXMLModule.Instance2.GeneralFileName = "";
-                DFXMLModule.Instance2.IsCommand = true;
-                DFXMLModule.Instance2.IsSET = true;
-                DFXMLModule.Instance2.Command_ID = "123123123";
+                DFXMLModule.Instance2.IsResponse = true;
+                DFXMLModule.Instance2.PropertyName = "General";
+                DFXMLModule.Instance2.Response_ID = Marshal.PtrToStringAuto(m.LParam);
                 DFXMLModule.Instance2.GeneralInfo = xmlge;
                 DFXMLModule.Instance2.SetGeneralSetting();
                 string settingsXML = DFXMLModule.Instance2.GeneralString;
+                DFTM.ExecXMLNoThread(Marshal.PtrToStringAuto(m.WParam), settingsXML);
                 DFXMLModule.Instance2.GetGeneralSetting();
                 DFXMLModule.Instance2.GetCommandID();
                 DFXMLModule.Instance2.GetCommandType();
