@@ -3480,6 +3480,13 @@ namespace DigitalFrame
 
                 #region Playlist & channel info
 
+                // The server asks first that what it selects next be checked for something to play.
+                case SettingMsg.MSG_CHECK_PLAYING:
+                    CheckPlaying = true;
+                    break;
+
+                // A frame's SET Playing with a category only plays the category.
+                case UIActionMsg.MSG_PLAY_PLAYLIST:
                 case (int)UIActionMsg.MSG_SELECT_PLAYLIST:
                     string playlistid = (string)target;
                     PlaylistInfo selectplaylist = new PlaylistInfo();
