@@ -161,11 +161,13 @@ namespace DigitalFrame.MessageDefine
         public const int MSG_SEND_SAVE_IMAGE_PROPERTY = WM_APP + 457;
         public const int MSG_SEND_SET_PREVIEW_IMAGE = WM_APP + 458;
         public const int MSG_SEND_SET_PREVIEW_IMAGE_TIMEOUT = WM_APP + 459;
-        public const int MSG_SEND_SYNC_STATUS = WM_APP + 460;
+        // The server's sync error for a frame ({id: error code} in param1), handed to the UI.
+        public const int MSG_SEND_SYNC_STATUS = MSG_SYNC_FAILED;
         public const int MSG_SET_PRO_INFO = WM_APP + 461;
         public const int MSG_STORAGE_NOT_EXIST = WM_APP + 462;
         public const int MSG_SYNC_PROGRESS = WM_APP + 463;
-        public const int MSG_SYNC_START = WM_APP + 464;
+        // The server's acknowledgement of a frame's sync (its id in param1), handed to the UI.
+        public const int MSG_SYNC_START = MSG_SET_SYNC_RES;
         public const int MSG_ZOOM_INIT = WM_APP + 465;
         public const int MSG_ZOOM_SEND_INIT = WM_APP + 466;
     }
