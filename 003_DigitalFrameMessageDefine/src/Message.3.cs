@@ -81,7 +81,8 @@ namespace DigitalFrame.MessageDefine
         REMOVE_SYNC_THREAD = UIActionMsg.MSG_CANCEL_SYNC,
         REQUEST_SUSPEND = UIActionMsg.MSG_PAUSE_SYNC,
         REQUEST_RESUME = UIActionMsg.MSG_RESUME_SYNC,
-        PREPARE = 0x8000 + 845,
+        // Posted where a frame's own new library location sends 0x802d: the frame is asked again.
+        PREPARE = SettingMsg.MSG_REGET_DEVICE_INFO,
         SYNC_START = 0x8000 + 846,
         SYNC_END = 0x8000 + 847,
         REMOVE_SYNC_THREADS = 0x8000 + 848,
