@@ -136,13 +136,15 @@ namespace DigitalFrame.MessageDefine
         // A table of device id and disk error, as the UI's 32949 case reads it.
         MSG_PLAY_CHANNEL_ERROR = UIActionMsg.MSG_SYNC_FAILED,
         MSG_FINISH_SYNC_DEVICE = UIActionMsg.MSG_FINISH_SYNC,
-        getShowDateSetting = 0x8000 + 862,
+        // The frame's date setting goes as a frame's general settings do: 0x8006 from 0x812e to
+        // 0x812d, under the key 007 reads.
+        getShowDateSetting = SettingMsg.MSG_SET_GENERAL_SETTING,
     }
 
     public enum MessageType
     {
         TO_SERVER = ModuleList.DigitalFrame_Server,
-        province = 0x8000 + 863,
+        province = ModuleList.DigitalFrame_ControlCenter,
     }
 
     public enum MessageModule
@@ -159,13 +161,13 @@ namespace DigitalFrame.MessageDefine
         SYNCSTATUS_DONE = 2,
     }
 
-    public enum Key
+    public class Key
     {
-        ShowDateInformation,
+        public const string ShowDateInformation = "ShowDateInformation";
     }
 
     public enum Result
     {
-        success = ErrorMsg.MSG_OK,
+        success = ModuleList.DigitalFrame_Server,
     }
 }
