@@ -50,6 +50,14 @@ namespace DigitalFrameServer
                     SendPictureTimer.Stop();
                     return;
                 }
+                // The program's picture goes to the frames as the control center's do: the raw
+                // picture for each angle and size the frames need, rendered and sent.
+                byte[] picture = PhotosHost.Photos.RetrievePictureInfo().PImage;
+                Hashtable raw = new Hashtable();
+                foreach (string res in GetRequireResolution())
+                    raw.Add(res, picture);
+                Send2ServerBMP(raw);
+                changepic(ShowMode, new PhotoInfo());
             }
             else if (m.Msg == DigitalFrame.MessageDefine.KeyEvent.WM_KEY_PRESS)
             {

@@ -19,7 +19,7 @@ namespace DigitalFrameServer
         /// <summary>
         /// What the photo programs write: their window, name, and the picture they show.
         /// </summary>
-        private static RemoteObject Photos;
+        internal static RemoteObject Photos;
 
         /// <summary>
         /// Hosts the object once per process and returns its port.
