@@ -54,7 +54,8 @@ namespace DigitalFrame.MessageDefine
         // Its handler hides the OSD ("0" for every frame).
         SET_PICTURE_INTERVAL = UIActionMsg.MSG_HIDE_DEVICE_OSD,
         DEVICE_ADD_INTERFACE_INSTALLED = 0x8000 + 820,
-        DEVICE_ANGLE_RES = 0x8000 + 821,
+        // A frame turned: the control center sends the picture again at the frames' angles.
+        DEVICE_ANGLE_RES = UIActionMsg.MSG_SEND_IMAGE_TO_HW,
         DEVICE_CONFLICT = 0x8000 + 822,
         DEVICE_CONNECT_REQ = 0x8000 + 823,
         DEVICE_DISCONNECT_ALL_RES = 0x8000 + 824,
@@ -80,7 +81,8 @@ namespace DigitalFrame.MessageDefine
         REMOVE_SYNC_THREAD = UIActionMsg.MSG_CANCEL_SYNC,
         REQUEST_SUSPEND = UIActionMsg.MSG_PAUSE_SYNC,
         REQUEST_RESUME = UIActionMsg.MSG_RESUME_SYNC,
-        PREPARE = 0x8000 + 845,
+        // Posted where a frame's own new library location sends 0x802d: the frame is asked again.
+        PREPARE = SettingMsg.MSG_REGET_DEVICE_INFO,
         SYNC_START = 0x8000 + 846,
         SYNC_END = 0x8000 + 847,
         REMOVE_SYNC_THREADS = 0x8000 + 848,
@@ -134,13 +136,15 @@ namespace DigitalFrame.MessageDefine
         // A table of device id and disk error, as the UI's 32949 case reads it.
         MSG_PLAY_CHANNEL_ERROR = UIActionMsg.MSG_SYNC_FAILED,
         MSG_FINISH_SYNC_DEVICE = UIActionMsg.MSG_FINISH_SYNC,
-        getShowDateSetting = 0x8000 + 862,
+        // The frame's date setting goes as a frame's general settings do: 0x8006 from 0x812e to
+        // 0x812d, under the key 007 reads.
+        getShowDateSetting = SettingMsg.MSG_SET_GENERAL_SETTING,
     }
 
     public enum MessageType
     {
         TO_SERVER = ModuleList.DigitalFrame_Server,
-        province = 0x8000 + 863,
+        province = ModuleList.DigitalFrame_ControlCenter,
     }
 
     public enum MessageModule
@@ -157,13 +161,13 @@ namespace DigitalFrame.MessageDefine
         SYNCSTATUS_DONE = 2,
     }
 
-    public enum Key
+    public class Key
     {
-        ShowDateInformation,
+        public const string ShowDateInformation = "ShowDateInformation";
     }
 
     public enum Result
     {
-        success = ErrorMsg.MSG_OK,
+        success = ModuleList.DigitalFrame_Server,
     }
 }

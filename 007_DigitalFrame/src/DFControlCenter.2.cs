@@ -725,7 +725,7 @@ namespace DigitalFrame
 
                     DFSM.GetGeneralSetting(ref general);
                     general.Size = general_size;
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, from, to, null, null);
+                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, from, to, param1, param2);
 
                     break;
 
@@ -3480,6 +3480,13 @@ namespace DigitalFrame
 
                 #region Playlist & channel info
 
+                // The server asks first that what it selects next be checked for something to play.
+                case SettingMsg.MSG_CHECK_PLAYING:
+                    CheckPlaying = true;
+                    break;
+
+                // A frame's SET Playing with a category only plays the category.
+                case UIActionMsg.MSG_PLAY_PLAYLIST:
                 case (int)UIActionMsg.MSG_SELECT_PLAYLIST:
                     string playlistid = (string)target;
                     PlaylistInfo selectplaylist = new PlaylistInfo();

@@ -50,6 +50,14 @@ namespace DigitalFrameServer
                     SendPictureTimer.Stop();
                     return;
                 }
+                // The program's picture goes to the frames as the control center's do: the raw
+                // picture for each angle and size the frames need, rendered and sent.
+                byte[] picture = PhotosHost.Photos.RetrievePictureInfo().PImage;
+                Hashtable raw = new Hashtable();
+                foreach (string res in GetRequireResolution())
+                    raw.Add(res, picture);
+                Send2ServerBMP(raw);
+                changepic(ShowMode, new PhotoInfo());
             }
             else if (m.Msg == DigitalFrame.MessageDefine.KeyEvent.WM_KEY_PRESS)
             {
@@ -74,12 +82,11 @@ namespace DigitalFrameServer
                 // The device list is copied so changes made elsewhere do not affect this loop.
                 List<DeviceInfo> list = new List<DeviceInfo>();
                 list.AddRange(DFTM.DeviceInfoList.ToArray());
-                string sStr = Marshal.PtrToStringAuto(m.WParam);
 
-                // A WParam of the DFTM receiver id means the key is only forwarded to the frames
-                // when one of them is in transmit mode. Otherwise the key is passed to DFTM with
-                // WParam as an integer.
-                if (sStr != null && sStr.ToString() == ((int)RECEIVER.DFTM).ToString())
+                // The frame parts post a key with an integer WParam (the frame's photo number, 0
+                // or -1). A WParam of the DFTM receiver id means the key is only forwarded to the
+                // frames when one of them is in transmit mode. Otherwise the key is passed to DFTM.
+                if (m.WParam.ToInt32() == (int)RECEIVER.DFTM)
                 {
                     //先判斷當前設備是否為手機模式，是則送訊息給MONACO
                     if (list.Count == 0)
@@ -216,13 +223,15 @@ namespace DigitalFrameServer
                 XMLGeneralInfo xmlge = new XMLGeneralInfo();
                 xmlge.playinterval = gec.ImageInterval + "";
                 xmlge.name = gec.DownloadPath;
+                // The answer to the frame's GET General (WParam its id, LParam the message id).
                 DFXMLModule.Instance2.GeneralFileName = "";
-                DFXMLModule.Instance2.IsCommand = true;
-                DFXMLModule.Instance2.IsSET = true;
-                DFXMLModule.Instance2.Command_ID = "123123123";
+                DFXMLModule.Instance2.IsResponse = true;
+                DFXMLModule.Instance2.PropertyName = "General";
+                DFXMLModule.Instance2.Response_ID = Marshal.PtrToStringAuto(m.LParam);
                 DFXMLModule.Instance2.GeneralInfo = xmlge;
                 DFXMLModule.Instance2.SetGeneralSetting();
                 string settingsXML = DFXMLModule.Instance2.GeneralString;
+                DFTM.ExecXMLNoThread(Marshal.PtrToStringAuto(m.WParam), settingsXML);
                 DFXMLModule.Instance2.GetGeneralSetting();
                 DFXMLModule.Instance2.GetCommandID();
                 DFXMLModule.Instance2.GetCommandType();
