@@ -166,7 +166,8 @@ namespace DigitalFrame.TerminalManager
                     if (code == UIActionMsg.MSG_KEY_EVENT || code == (int)DEVICE_MSG.DEVICE_ANGLE_RES)
                     {
                         int command = code == UIActionMsg.MSG_KEY_EVENT ? KeyCommand(Convert.ToInt32(target)) : code;
-                        ToUI(command, null);
+                        if (command == UIActionMsg.MSG_STOP_NEXT_PHOTO || command == UIActionMsg.MSG_CONTINUE_NEXT_PHOTO)
+                            ToUI(command, null);
                         return ControlCenter.SendMsg(command, null, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, null);
                     }
                     // The server's own news (it names the UI as sender) is not sent back to it:
