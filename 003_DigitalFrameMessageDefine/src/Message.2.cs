@@ -128,8 +128,9 @@ namespace DigitalFrame.MessageDefine
         public const int MSG_GET_CARD_SPACE = WM_APP + 424;
         public const int MSG_GET_CHANNELS_LONG_INFO = WM_APP + 425;
         public const int MSG_GET_CHANNEL_SOURCE_INFO = WM_APP + 426;
-        public const int MSG_GET_PHOTOS_FROM_SERVER = WM_APP + 427;
-        public const int MSG_GET_REVERSE_PHOTOS_FROM_SERVER = WM_APP + 428;
+        // A gallery channel's cover (its GUID, the folder under DownloadPath) and an album's (its folder).
+        public const int MSG_GET_PHOTOS_FROM_SERVER = MSG_GET_THUMBNAIL;
+        public const int MSG_GET_REVERSE_PHOTOS_FROM_SERVER = MSG_GET_ALBUM_THUMBNAIL;
         public const int MSG_GET_WIFI_NUMBER = WM_APP + 429;
         public const int MSG_IAMBUSY_FOR_LAYOUT_CHANGE = WM_APP + 430;
         public const int MSG_INIT_CHANGE_SHOW_MODE_VALUE = WM_APP + 431;
@@ -159,8 +160,8 @@ namespace DigitalFrame.MessageDefine
         public const int MSG_SEND_PHOTO_INFO = WM_APP + 455;
         public const int MSG_SEND_RESOLUTION_SCREEN = WM_APP + 456;
         public const int MSG_SEND_SAVE_IMAGE_PROPERTY = WM_APP + 457;
-        public const int MSG_SEND_SET_PREVIEW_IMAGE = WM_APP + 458;
-        public const int MSG_SEND_SET_PREVIEW_IMAGE_TIMEOUT = WM_APP + 459;
+        public const int MSG_SEND_SET_PREVIEW_IMAGE = MSG_GET_THUMBNAIL_RES;
+        public const int MSG_SEND_SET_PREVIEW_IMAGE_TIMEOUT = MSG_GET_ALBUM_THUMBNAIL_RES;
         public const int MSG_SEND_SYNC_STATUS = WM_APP + 460;
         public const int MSG_SET_PRO_INFO = WM_APP + 461;
         public const int MSG_STORAGE_NOT_EXIST = WM_APP + 462;

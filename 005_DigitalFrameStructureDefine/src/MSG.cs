@@ -72,10 +72,10 @@ namespace DigitalFrame.StructureDefine
         public const int EyeStage_UI_Send_ChangeChannel = WM_APP + 115;  // UIActionMsg.MSG_SPECIFY_CHANNEL
         public const int EyeStage_UI_Send_ChangePlaylist = WM_APP + 159; // UIActionMsg.MSG_SET_PLAYLIST_IN_USE
         public const int EyeStage_UI_Send_DeleteAlbum = WM_APP + 53;     // SettingMsg.MSG_DELETE_GALLERY_ALBUM
-        public const int EyeStage_UI_Send_GetAlbumCovers = WM_APP + 915;
-        public const int EyeStage_UI_Send_RefreshImportChannelAlbum = WM_APP + 916;
-        public const int EyeStage_UI_Send_TransimitStructure = WM_APP + 917;
-        public const int EyeStage_UI_Send_UpdatePhotolibraryAlbums = WM_APP + 918;
+        public const int EyeStage_UI_Send_GetAlbumCovers = WM_APP + 163; // UIActionMsg.MSG_GET_ALBUM_THUMBNAIL
+        public const int EyeStage_UI_Send_RefreshImportChannelAlbum = WM_APP + 154; // UIActionMsg.MSG_GET_ACCOUNT_ALBUM
+        public const int EyeStage_UI_Send_TransimitStructure = WM_APP + 4; // SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO
+        public const int EyeStage_UI_Send_UpdatePhotolibraryAlbums = WM_APP + 125; // UIActionMsg.MSG_UPDATE_CHANNEL
     }
 
     public class DFTM_ACTION
