@@ -339,7 +339,8 @@ namespace DigitalFrame.CmdDefine
         public const int UC_DO_FAIL = ErrorMsg.MSG_IMPORT_DISK_NOT_EXIST;
         public const int UC_READ_ERROR = ErrorMsg.MSG_IMPORT_FAILED;
         public const int UC_DOWNLOAD_START = SettingMsg.MSG_DOWNLOAD_CHANNEL_STATUS;
-        public const int UC_DO_DELETE_FILE_FAIL_TARGET_BUSY = 0x8000 + 660;
+        // A download thread's end, with the channel: after its last photo or on an error exit.
+        public const int UC_DO_DELETE_FILE_FAIL_TARGET_BUSY = UIActionMsg.MSG_FINISH_DOWNLOAD;
         public const int UC_CAST_DOWNLOAD_NOTICE = 0x8000 + 661;
     }
 
