@@ -10,7 +10,8 @@ namespace DigitalFrame.MessageDefine
         public const int UPDATE_SEARCH_DEVICE = SettingMsg.MSG_GET_DEVICE_LIST;
         public const int UPDATE_PLUGIN_LIST = SettingMsg.MSG_GET_PLUGINS;
         public const int GET_ACTIVED_PLUGIN_LIST = SettingMsg.MSG_GET_PLUGINS;
-        public const int UPDATE_PLAYLIST = UIActionMsg.MSG_GET_PLAYLIST;
+        // The groups come with the general settings, whose case rebuilds the groups' tree.
+        public const int UPDATE_PLAYLIST = SettingMsg.MSG_GET_GENERAL_SETTING;
         public const int UPDATE_ALL_CHANNEL = SettingMsg.MSG_GET_CHANNEL_INFO;
         public const int ADD_PLAYLIST = SettingMsg.MSG_ADD_PLAYLIST;
         public const int SCHEDULER_START = UIActionMsg.MSG_PLAY;
