@@ -28,8 +28,9 @@ namespace DigitalFrame.MessageDefine
         public const int MSG_DEVICE_CARD_GALLERY_DELET_FINISHED = MSG_DELETE_CARD_GALLERY_RES;
         public const int MSG_DEVICE_CARD_GALLERY_MOVE_FINISHED = MSG_MOVE_CARD_GALLERY_RES;
 
-        public const int MSG_CONTROL_LOADING_START = WM_APP + 700;
-        public const int MSG_CONTROL_LOADING_END = WM_APP + 701;
+        // 007 sends 32947 while it waits for pictures and 32948 when its channel check ends.
+        public const int MSG_CONTROL_LOADING_START = UIActionMsg.MSG_SET_READING;
+        public const int MSG_CONTROL_LOADING_END = UIActionMsg.MSG_CANCEL_READING;
         public const int MSG_CONTROL_CHANNEL_ADDED = WM_APP + 702;
         public const int MSG_HARDWARE_ALBUM_LIST = WM_APP + 703;
         public const int MSG_HARDWARE_DEVICE_ERROR = WM_APP + 704;
@@ -105,7 +106,8 @@ namespace DigitalFrame.MessageDefine
         public const int MGS_CHANGE_LAYOUT = WM_APP + 401;
         public const int MGS_CHANGE_PHOTO_DATA_API_FOR_INDICATOR = WM_APP + 402;
         public const int MGS_HDD_MOVE_NEXT_PHOTO_FROM_WIFI = WM_APP + 403;
-        public const int MGS_MOVE_NEXT = WM_APP + 404;
+        // The player's Goto: opens the address of the photo shown.
+        public const int MGS_MOVE_NEXT = MSG_GOTO;
         public const int MGS_MOVE_NEXT_PHOTO = WM_APP + 405;
         public const int MGS_MOVE_NEXT_WEB = WM_APP + 406;
         public const int MGS_MOVE_PREVIOUS_WEB = WM_APP + 407;
@@ -114,7 +116,8 @@ namespace DigitalFrame.MessageDefine
         public const int MSD_DEL_STRING_SHOW = WM_APP + 410;
         public const int MSG_AVATAR_UPDATE = WM_APP + 411;
         public const int MSG_BACKUP_CARD = WM_APP + 412;
-        public const int MSG_CANCLE_UI_THREAD = WM_APP + 413;
+        // The UI's SCHEDULER_CLOSE at its exit: the workers stop and the layout is saved.
+        public const int MSG_CANCLE_UI_THREAD = MSG_EXIT;
         public const int MSG_CARD_NOT_EXIST = WM_APP + 414;
         public const int MSG_CHANGE_CHECKED_ALBUM = WM_APP + 415;
         public const int MSG_CHANNEL_CANNOT_WRITE = WM_APP + 416;
@@ -134,7 +137,7 @@ namespace DigitalFrame.MessageDefine
         public const int MSG_GET_WIFI_NUMBER = WM_APP + 429;
         public const int MSG_IAMBUSY_FOR_LAYOUT_CHANGE = WM_APP + 430;
         public const int MSG_INIT_CHANGE_SHOW_MODE_VALUE = WM_APP + 431;
-        public const int MSG_INIT_MAINWINDOW = WM_APP + 432;
+        public const int MSG_INIT_MAINWINDOW = MSG_SET_WINDOW_SIZE;
         public const int MSG_INIT_SETTING = WM_APP + 433;
         public const int MSG_IS_CPATURE = WM_APP + 434;
         public const int MSG_MODIFY_CHANNEL_BY_DOWNLOAD = WM_APP + 435;
@@ -144,7 +147,8 @@ namespace DigitalFrame.MessageDefine
         public const int MSG_PLUGIN_NEWCHANNELINFO = WM_APP + 439;
         public const int MSG_PLUGIN_READYCHANNELSETTING = WM_APP + 440;
         public const int MSG_PLUGIN_SETTING = WM_APP + 441;
-        public const int MSG_POWER_DOWN = WM_APP + 442;
+        // Loads the channel shown again from its start: the player's Refresh.
+        public const int MSG_POWER_DOWN = MSG_REFRESH_CHANNEL;
         public const int MSG_PREPARE_LAYOUT_CHANGE = WM_APP + 443;
         public const int MSG_RESTORE_CARD = WM_APP + 444;
         public const int MSG_RESUME_PAUSE_ACTION = WM_APP + 445;

@@ -23,7 +23,8 @@ namespace DigitalFrame.MessageDefine
     {
         public const int SAVE_GENERALSET = SettingMsg.MSG_SET_GENERAL_SETTING;
         public const int SORT_DOWNLOAD_FOLDER = 0x8000 + 925;
-        public const int STOP_ALL = 0x8000 + 926;
+        // Sent, as the close button sends its pause, before the UI shows the pause.
+        public const int STOP_ALL = UIActionMsg.MSG_PAUSE;
     }
 
     public class DeviceStatusInfo
@@ -72,6 +73,6 @@ namespace DFMessageDefine
         public const int LIVECHANNEL_UPDATE_PLAYLIST = SettingMsg.MSG_UPDATE_PLAYLIST;
         public const int TVMENU_GET_CHINFO_BY_GUID = SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO;
         public const int TVMENU_INIT = 0x8000 + 935;
-        public const int TVMENU_RUN_UPDATE_TASK = 0x8000 + 936;
+        public const int TVMENU_RUN_UPDATE_TASK = UIActionMsg.MSG_DOWNLOAD_CHANNEL;
     }
 }

@@ -141,6 +141,20 @@ namespace Hub.Tests
         }
 
         [Fact]
+        public void PlayersLoadingStartsWhilePicturesAreAwaitedAndEndsWithTheChannelCheck()
+        {
+            // Playing, with no picture in hand: the retry tells the UI once that it waits.
+            cc.Set("ShowMode", DigitalFrame.ShowInfoStatus.SHOW_PLAY_PROGRESSBAR);
+            cc.Set("pic_count", 0);
+            MethodInfo retry = typeof(DigitalFrame.DFControlCenter).GetMethod("OnResendTimedEvent", BindingFlags.Instance | BindingFlags.NonPublic);
+            retry.Invoke(cc.CC, new object[] { null, null });
+            retry.Invoke(cc.CC, new object[] { null, null });
+            cc.Call("CheckChannelStatus");
+
+            Assert.Equal(new object[] { SettingMsg.MSG_CONTROL_LOADING_START, SettingMsg.MSG_CONTROL_LOADING_END }, ui.Select(u => u[0]));
+        }
+
+        [Fact]
         public void NewGroupTakesTheFirstFreeNumber()
         {
             PlaylistInfoCollection groups = new PlaylistInfoCollection();
