@@ -717,6 +717,7 @@ namespace DigitalFrame
                     if (ShowInfoStatus.Instance.IS_SHOW_PAUSE(ShowMode))
                         MainTimer.Stop();
                     break;
+                case 33024 + 32: // the number 7.cs posts its show modes with
                 case (int)_ControlCenterMessage.SendShowMode:
                     // This is created on the thread handling this message. SetShowModeDispacher is
                     // queued to that thread's dispatcher and runs after this message is handled,
@@ -731,6 +732,9 @@ namespace DigitalFrame
                     ht.Add((int)m.WParam, (int)m.LParam);
                     showthread.IsBackground = true;
                     showthread.Start(ht);
+                    break;
+                case CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL:
+                    SendMsg((int)UIActionMsg.MSG_MOVE_NEXT_CHANNEL, null, null, null, null, null);
                     break;
                 case (int)_ControlCenterMessage.ReDownload:
                     
