@@ -10,7 +10,8 @@ namespace DigitalFrame.MessageDefine
         public const int UPDATE_SEARCH_DEVICE = SettingMsg.MSG_GET_DEVICE_LIST;
         public const int UPDATE_PLUGIN_LIST = SettingMsg.MSG_GET_PLUGINS;
         public const int GET_ACTIVED_PLUGIN_LIST = SettingMsg.MSG_GET_PLUGINS;
-        public const int UPDATE_PLAYLIST = UIActionMsg.MSG_GET_PLAYLIST;
+        // The groups come with the general settings, whose case rebuilds the groups' tree.
+        public const int UPDATE_PLAYLIST = SettingMsg.MSG_GET_GENERAL_SETTING;
         public const int UPDATE_ALL_CHANNEL = SettingMsg.MSG_GET_CHANNEL_INFO;
         public const int ADD_PLAYLIST = SettingMsg.MSG_ADD_PLAYLIST;
         public const int SCHEDULER_START = UIActionMsg.MSG_PLAY;
@@ -22,7 +23,8 @@ namespace DigitalFrame.MessageDefine
     {
         public const int SAVE_GENERALSET = SettingMsg.MSG_SET_GENERAL_SETTING;
         public const int SORT_DOWNLOAD_FOLDER = 0x8000 + 925;
-        public const int STOP_ALL = 0x8000 + 926;
+        // Sent, as the close button sends its pause, before the UI shows the pause.
+        public const int STOP_ALL = UIActionMsg.MSG_PAUSE;
     }
 
     public class DeviceStatusInfo
@@ -71,6 +73,6 @@ namespace DFMessageDefine
         public const int LIVECHANNEL_UPDATE_PLAYLIST = SettingMsg.MSG_UPDATE_PLAYLIST;
         public const int TVMENU_GET_CHINFO_BY_GUID = SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO;
         public const int TVMENU_INIT = 0x8000 + 935;
-        public const int TVMENU_RUN_UPDATE_TASK = 0x8000 + 936;
+        public const int TVMENU_RUN_UPDATE_TASK = UIActionMsg.MSG_DOWNLOAD_CHANNEL;
     }
 }
