@@ -119,7 +119,8 @@ namespace DigitalFrame.MessageDefine
         public const int MSG_CHANGE_CHECKED_ALBUM = WM_APP + 415;
         public const int MSG_CHANNEL_CANNOT_WRITE = WM_APP + 416;
         public const int MSG_CNNECT_SERVER_NO = WM_APP + 417;
-        public const int MSG_CONNECT_SERVER = WM_APP + 418;
+        // The server's DEVICE_DISCONNECT_DFMC_REQ (a frame unpaired); the UI's 32812 case takes the reply.
+        public const int MSG_CONNECT_SERVER = SettingMsg.MSG_DEVICE_REMOVAL;
         public const int MSG_CONTINUE_PLAY = WM_APP + 419;
         public const int MSG_COPY_CARD_DATA = WM_APP + 420;
         public const int MSG_DOWNLOAD_ALL = WM_APP + 421;

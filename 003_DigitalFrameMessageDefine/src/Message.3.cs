@@ -46,7 +46,9 @@ namespace DigitalFrame.MessageDefine
     {
         DEVICE_LIST_REQ = SettingMsg.MSG_GET_DEVICE_LIST,
         DEVICE_LIST_RES = SettingMsg.MSG_GET_DEVICE_LIST_RES,
-        DEVICE_DISCONNECT_REQ = SettingMsg.MSG_DISCONNECT_DEVICE,
+        // Provences posts 32817 with the frame's id when a frame drops; the UI's disconnect
+        // (32803, the id as its data) is DEVICE_DISCONNECT_ALL_RES.
+        DEVICE_DISCONNECT_REQ = SettingMsg.MSG_DEVICE_DISCONNECT,
         DEVICE_UNPAIR_REQ = SettingMsg.MSG_UNPAIR_DEVICE,
         DEVICE_REMOVE = SettingMsg.MSG_DEVICE_REMOVAL,
         DEVICE_INFO_SET = SettingMsg.MSG_SET_DEVICE_INFO,
@@ -55,12 +57,16 @@ namespace DigitalFrame.MessageDefine
         SET_PICTURE_INTERVAL = UIActionMsg.MSG_HIDE_DEVICE_OSD,
         DEVICE_ADD_INTERFACE_INSTALLED = 0x8000 + 820,
         DEVICE_ANGLE_RES = 0x8000 + 821,
-        DEVICE_CONFLICT = 0x8000 + 822,
+        // {frame id: DEVICE_NOT_MATCHING}, as the UI's 32820 case reads it.
+        DEVICE_CONFLICT = SettingMsg.MSG_LINK_DEVICE_RES,
         DEVICE_CONNECT_REQ = 0x8000 + 823,
-        DEVICE_DISCONNECT_ALL_RES = 0x8000 + 824,
-        DEVICE_DISCONNECT_DFMC_REQ = 0x8000 + 825,
+        DEVICE_DISCONNECT_ALL_RES = SettingMsg.MSG_DISCONNECT_DEVICE,
+        // A frame unpaired: 007's MSG_CONNECT_SERVER drops it from the paired frames (id, type in
+        // param1, param2) and tells the UI (32812, "DeviceIsDeleted").
+        DEVICE_DISCONNECT_DFMC_REQ = SettingMsg.MSG_DEVICE_REMOVAL,
         DEVICE_IP_PASSWORD_INCORRECT = 0x8000 + 826,
-        DEVICE_STATUS_CHANGED = 0x8000 + 827,
+        // A frame's DeviceInfo, for the UI's 32803 case ("DeviceIsUpdate").
+        DEVICE_STATUS_CHANGED = SettingMsg.MSG_DISCONNECT_DEVICE,
         MSG_ALARM = 0x8000 + 828,
         WM_DEVICE_UPDATE_DATA = 0x8000 + 829,
     }

@@ -32,7 +32,8 @@ namespace DigitalFrame.MessageDefine
 
     public class DeviceError
     {
-        public const int SYNC_CANCEL = 0x8000 + 931;
+        // What the server's DEVICE_CONFLICT (32820) carries for a link it refused.
+        public const int SYNC_CANCEL = (int)DEVICE_STATUS.DEVICE_NOT_MATCHING;
     }
 
     public enum FlowControl

@@ -82,7 +82,7 @@ namespace DigitalFrame.TerminalManager
             {
                 case (int)DEVICE_MSG.DEVICE_LIST_REQ:
                 case (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ:
-                case (int)DEVICE_MSG.DEVICE_DISCONNECT_REQ:
+                case (int)DEVICE_MSG.DEVICE_DISCONNECT_ALL_RES:
                 case (int)DEVICE_MSG.DEVICE_UNPAIR_REQ:
                 case (int)THREAD_COMMAND.REQUEST_SUSPEND:
                 case (int)THREAD_COMMAND.REQUEST_RESUME:
@@ -154,6 +154,9 @@ namespace DigitalFrame.TerminalManager
                 case ModuleList.DigitalFrame_Server:
                     return ToServer(code, target, param1, param2);
                 case DFWinMsg.DFTaskMgr:
+                    // A frame unpaired: the control center drops it from the paired frames.
+                    if (code == (int)DEVICE_MSG.DEVICE_DISCONNECT_DFMC_REQ)
+                        return ControlCenter.SendMsg(code, target, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, param2);
                     // The server's own news (it names the UI as sender) is not sent back to it:
                     // several of its handlers pass on the number they handle.
                     if (Module(from) == ModuleList.DigitalFrame_ControlCenter)

@@ -105,9 +105,13 @@ namespace Hub.Tests
         {
             hub.SendMsg(SettingMsg.MSG_HARDWARE_CONNECT_CMD, "frame-1");
             hub.SendMsg(DFMSG_TYPE.UPDATE_SEARCH_DEVICE);
+            // The disconnect menu's 32803: the handler that disconnects reads the id as its data.
+            hub.SendMsg(32803, "frame-2");
 
-            Assert.Equal(new[] { (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ, (int)DEVICE_MSG.DEVICE_LIST_REQ }, User32Log.To(server).Select(m => m.Msg));
+            Assert.Equal(new[] { (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ, (int)DEVICE_MSG.DEVICE_LIST_REQ, (int)DEVICE_MSG.DEVICE_DISCONNECT_ALL_RES },
+                User32Log.To(server).Select(m => m.Msg));
             Assert.Equal("frame-1", ServerData((int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ));
+            Assert.Equal("frame-2", ServerData((int)DEVICE_MSG.DEVICE_DISCONNECT_ALL_RES));
             Assert.Empty(ui);
         }
 
