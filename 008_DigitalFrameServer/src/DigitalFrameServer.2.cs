@@ -1020,6 +1020,11 @@ namespace DigitalFrameServer
                         CheckGetInfoTimer.Stop();
                 }
             }
+            else if (m.Msg == DigitalFrame.MessageDefine.KeyEvent.WM_DEVICE_ARRIVAL)
+            {
+                // A USB frame plugged in (010, 016): the search opens it, and it shows what it is sent.
+                DFTM.GetDeviceListInfo();
+            }
             else if (m.Msg == DigitalFrame.MessageDefine.KeyEvent.WM_DEVICE_REMOVAL)
             {
 

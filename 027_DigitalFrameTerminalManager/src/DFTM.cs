@@ -115,9 +115,12 @@ namespace DigitalFrame.TerminalManager
                         ToServer(code, sync, entry.Key, null);
                     }
                     return 0;
+                case SettingMsg.MSG_MODIFY_DEVICE_INFO:
                 case (int)DEVICE_MSG.DEVICE_INFO_SET:
-                    // A frame renamed: the server renames it on the frame, the control center in
-                    // the settings (and tells the UI).
+                    // A frame renamed, or its library moved to another card (the devices page's
+                    // 32814): the server renames it or moves it on the frame, the control center
+                    // keeps the name in the settings (and tells the UI).
+                    code = (int)DEVICE_MSG.DEVICE_INFO_SET;
                     ToServer(code, target, null, null);
                     return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_UI, null, null);
                 default:
