@@ -135,8 +135,10 @@ namespace DigitalFrame.MessageDefine
 
     public enum Messages
     {
-        SEND_MSG_PLAY_END_EX = 0x8000 + 860,
-        MSG_REFRESH_STATUS_SCREEN = 0x8000 + 861,
+        // A sync the frame ended: the UI's MSG_HARDWARE_SYNC_CANCEL case (cancelled by the device).
+        SEND_MSG_PLAY_END_EX = SettingMsg.MSG_HARDWARE_SYNC_CANCEL,
+        // {frame id: the channel syncing}, as the UI's Sync_Progress reads it.
+        MSG_REFRESH_STATUS_SCREEN = SettingMsg.MSG_HARDWARE_ALBUM_LIST,
         // A table of device id and disk error, as the UI's 32949 case reads it.
         MSG_PLAY_CHANNEL_ERROR = UIActionMsg.MSG_SYNC_FAILED,
         MSG_FINISH_SYNC_DEVICE = UIActionMsg.MSG_FINISH_SYNC,

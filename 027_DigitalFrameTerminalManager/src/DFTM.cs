@@ -161,10 +161,11 @@ namespace DigitalFrame.TerminalManager
                     if (code == (int)DEVICE_MSG.DEVICE_DISCONNECT_DFMC_REQ)
                         return ControlCenter.SendMsg(code, target, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, param2);
                     // The server's own news (it names the UI as sender) is not sent back to it:
-                    // several of its handlers pass on the number they handle.
+                    // several of its handlers pass on the number they handle. Some carry their
+                    // data in param1 (a sync's error table).
                     if (Module(from) == ModuleList.DigitalFrame_ControlCenter)
                         ToServer(code, target, param1, param2);
-                    return ToUI(code, target);
+                    return ToUI(code, target ?? param1);
                 default:
                     return ToUI(code, target);
             }

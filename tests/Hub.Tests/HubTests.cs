@@ -145,6 +145,24 @@ namespace Hub.Tests
         }
 
         [Fact]
+        public void TheSyncThreadsNewsReachTheUIsSyncCasesWithTheirData()
+        {
+            // As 008's sync thread sends them (DigitalFrameServer.7.cs): a photo sent, a disk
+            // error (its table in param1), and a sync the frame ended.
+            SimplifyChannelInfo channel = new SimplifyChannelInfo { CHGUID = "ch-1" };
+            Hashtable progress = new Hashtable { { "frame-1", channel } };
+            Hashtable error = new Hashtable { { "frame-1", ErrorMsg.MSG_SYNC_DISK_FULL } };
+            cc.CC.SendMsgExToDFTM((int)Messages.MSG_REFRESH_STATUS_SCREEN, progress, (int)MessageType.TO_SERVER, (int)MessageModule.TO_USER, null, null);
+            cc.CC.SendMsgExToDFTM((int)Messages.MSG_PLAY_CHANNEL_ERROR, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, error, null);
+            cc.CC.SendMsgExToDFTM((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, "frame-1", null);
+
+            Assert.Equal(new object[] { SettingMsg.MSG_HARDWARE_ALBUM_LIST, 32949, SettingMsg.MSG_HARDWARE_SYNC_CANCEL }, ui.Select(m => m[0]));
+            Assert.Same(progress, ui[0][1]);
+            Assert.Same(error, ui[1][1]);
+            Assert.Empty(User32Log.To(server));
+        }
+
+        [Fact]
         public void NewGroupTakesTheFirstFreeNumber()
         {
             PlaylistInfoCollection groups = new PlaylistInfoCollection();
