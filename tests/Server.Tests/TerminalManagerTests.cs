@@ -97,6 +97,8 @@ namespace Server.Tests
             Assert.Empty(ListDevices());
             WindowMessage removal = User32Log.WaitFor(m_server, KeyEvent.WM_DEVICE_REMOVAL, Wait);
             Assert.Equal(frame.Id.ToString(), Text(removal.LParam));
+            // The type too: the control center finds the frame in the paired frames by both.
+            Assert.Equal("Provence", Text(removal.WParam));
         }
 
         [Fact]
