@@ -82,7 +82,7 @@ namespace DigitalFrame.TerminalManager
             {
                 case (int)DEVICE_MSG.DEVICE_LIST_REQ:
                 case (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ:
-                case (int)DEVICE_MSG.DEVICE_DISCONNECT_REQ:
+                case (int)DEVICE_MSG.DEVICE_DISCONNECT_ALL_RES:
                 case (int)DEVICE_MSG.DEVICE_UNPAIR_REQ:
                 case (int)THREAD_COMMAND.REQUEST_SUSPEND:
                 case (int)THREAD_COMMAND.REQUEST_RESUME:
@@ -115,9 +115,12 @@ namespace DigitalFrame.TerminalManager
                         ToServer(code, sync, entry.Key, null);
                     }
                     return 0;
+                case SettingMsg.MSG_MODIFY_DEVICE_INFO:
                 case (int)DEVICE_MSG.DEVICE_INFO_SET:
-                    // A frame renamed: the server renames it on the frame, the control center in
-                    // the settings (and tells the UI).
+                    // A frame renamed, or its library moved to another card (the devices page's
+                    // 32814): the server renames it or moves it on the frame, the control center
+                    // keeps the name in the settings (and tells the UI).
+                    code = (int)DEVICE_MSG.DEVICE_INFO_SET;
                     ToServer(code, target, null, null);
                     return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_UI, null, null);
                 case StructureDefine.FunctionList.OpenAlbumURL:
@@ -159,6 +162,9 @@ namespace DigitalFrame.TerminalManager
                 case ModuleList.DigitalFrame_Server:
                     return ToServer(code, target, param1, param2);
                 case DFWinMsg.DFTaskMgr:
+                    // A frame unpaired: the control center drops it from the paired frames.
+                    if (code == (int)DEVICE_MSG.DEVICE_DISCONNECT_DFMC_REQ)
+                        return ControlCenter.SendMsg(code, target, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, param2);
                     // A frame's key (its key message, the frame's photo number in param1) goes to
                     // the control center's case for it, and a pause or play to the UI as well, as
                     // the control center tells it its own; a frame turned, to the case that sends
@@ -171,10 +177,11 @@ namespace DigitalFrame.TerminalManager
                         return ControlCenter.SendMsg(command, null, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, null);
                     }
                     // The server's own news (it names the UI as sender) is not sent back to it:
-                    // several of its handlers pass on the number they handle.
+                    // several of its handlers pass on the number they handle. Some carry their
+                    // data in param1 (a sync's error table).
                     if (Module(from) == ModuleList.DigitalFrame_ControlCenter)
                         ToServer(code, target, param1, param2);
-                    return ToUI(code, target);
+                    return ToUI(code, target ?? param1);
                 default:
                     return ToUI(code, target);
             }

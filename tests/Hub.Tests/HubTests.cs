@@ -108,9 +108,13 @@ namespace Hub.Tests
         {
             hub.SendMsg(SettingMsg.MSG_HARDWARE_CONNECT_CMD, "frame-1");
             hub.SendMsg(DFMSG_TYPE.UPDATE_SEARCH_DEVICE);
+            // The disconnect menu's 32803: the handler that disconnects reads the id as its data.
+            hub.SendMsg(32803, "frame-2");
 
-            Assert.Equal(new[] { (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ, (int)DEVICE_MSG.DEVICE_LIST_REQ }, User32Log.To(server).Select(m => m.Msg));
+            Assert.Equal(new[] { (int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ, (int)DEVICE_MSG.DEVICE_LIST_REQ, (int)DEVICE_MSG.DEVICE_DISCONNECT_ALL_RES },
+                User32Log.To(server).Select(m => m.Msg));
             Assert.Equal("frame-1", ServerData((int)SETTING_MSG.MSG_CONNECT_DEVICE_REQ));
+            Assert.Equal("frame-2", ServerData((int)DEVICE_MSG.DEVICE_DISCONNECT_ALL_RES));
             Assert.Empty(ui);
         }
 
@@ -182,6 +186,24 @@ namespace Hub.Tests
             cc.Call("CheckChannelStatus");
 
             Assert.Equal(new object[] { SettingMsg.MSG_CONTROL_LOADING_START, SettingMsg.MSG_CONTROL_LOADING_END }, ui.Select(u => u[0]));
+        }
+
+        [Fact]
+        public void TheSyncThreadsNewsReachTheUIsSyncCasesWithTheirData()
+        {
+            // As 008's sync thread sends them (DigitalFrameServer.7.cs): a photo sent, a disk
+            // error (its table in param1), and a sync the frame ended.
+            SimplifyChannelInfo channel = new SimplifyChannelInfo { CHGUID = "ch-1" };
+            Hashtable progress = new Hashtable { { "frame-1", channel } };
+            Hashtable error = new Hashtable { { "frame-1", ErrorMsg.MSG_SYNC_DISK_FULL } };
+            cc.CC.SendMsgExToDFTM((int)Messages.MSG_REFRESH_STATUS_SCREEN, progress, (int)MessageType.TO_SERVER, (int)MessageModule.TO_USER, null, null);
+            cc.CC.SendMsgExToDFTM((int)Messages.MSG_PLAY_CHANNEL_ERROR, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, error, null);
+            cc.CC.SendMsgExToDFTM((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, "frame-1", null);
+
+            Assert.Equal(new object[] { SettingMsg.MSG_HARDWARE_ALBUM_LIST, 32949, SettingMsg.MSG_HARDWARE_SYNC_CANCEL }, ui.Select(m => m[0]));
+            Assert.Same(progress, ui[0][1]);
+            Assert.Same(error, ui[1][1]);
+            Assert.Empty(User32Log.To(server));
         }
 
         [Fact]
