@@ -734,6 +734,7 @@ namespace DigitalFrame
                     showthread.Start(ht);
                     break;
                 case CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL:
+                case UIActionMsg.MSG_MOVE_NEXT_CHANNEL: // 4.cs posts it when the HD plug-in is missing
                     SendMsg((int)UIActionMsg.MSG_MOVE_NEXT_CHANNEL, null, null, null, null, null);
                     break;
                 case (int)_ControlCenterMessage.ReDownload:
