@@ -44,9 +44,9 @@ namespace DigitalFrame.StructureDefine
         public const int GetChannelAlbum = WM_APP + 154;        // UIActionMsg.MSG_GET_ACCOUNT_ALBUM
         public const int deleteChannels = WM_APP + 7;           // SettingMsg.MSG_DELETE_CHANNEL
         public const int DownloadCheck = WM_APP + 421;          // UIActionMsg.MSG_DOWNLOAD_ALL
-        public const int OpenAlbumURL = WM_APP + 901;
+        public const int OpenAlbumURL = WM_APP + 407;           // UIActionMsg.MGS_MOVE_PREVIOUS_WEB (opens the address)
         public const int OpenChannelProperty = WM_APP + 440;    // UIActionMsg.MSG_PLUGIN_READYCHANNELSETTING
-        public const int OpenChannelURL = WM_APP + 903;
+        public const int OpenChannelURL = WM_APP + 406;         // UIActionMsg.MGS_MOVE_NEXT_WEB (opens the address or the Pictures folder)
         public const int setAllUIStatus = WM_APP + 904;
         public const int setChannelInfo = WM_APP + 116;         // UIActionMsg.MSG_SPECIFY_CHANNEL_BY_GUID
         public const int setDownloadAlbumInfo = WM_APP + 125;   // UIActionMsg.MSG_UPDATE_CHANNEL (007's MSG_ADD_DOWNLOAD)

@@ -123,11 +123,6 @@ namespace DigitalFrame.TerminalManager
                     code = (int)DEVICE_MSG.DEVICE_INFO_SET;
                     ToServer(code, target, null, null);
                     return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_UI, null, null);
-                case StructureDefine.FunctionList.OpenAlbumURL:
-                case StructureDefine.FunctionList.OpenChannelURL:
-                    // An album's or a channel's address, opened as the shell opens it.
-                    System.Diagnostics.Process.Start((string)target);
-                    return 0;
                 default:
                     return ControlCenter.SendMsg(code, target, DFWinMsg.FROM_UI, DFWinMsg.FROM_UI, null, null);
             }

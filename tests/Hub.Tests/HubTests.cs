@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -156,22 +155,6 @@ namespace Hub.Tests
             object[] added = Assert.Single(ui);
             Assert.Equal(SettingMsg.MSG_CONTROL_CHANNEL_ADDED, added[0]);
             Assert.Equal("New", ((ChannelInfo)added[1]).Name);
-        }
-
-        [Fact]
-        public void AddressOfAChannelIsOpenedByTheHub()
-        {
-            // The shell runs an executable address as it opens a web address in the browser.
-            string opened = Path.Combine(cc.Dir, "opened");
-            string address = Path.Combine(cc.Dir, "open.sh");
-            File.WriteAllText(address, "#!/bin/sh\ntouch '" + opened + "'\n");
-            Process.Start("chmod", "+x '" + address + "'").WaitForExit();
-
-            hub.SendMsg(FunctionList.OpenChannelURL, address);
-
-            for (int i = 0; i < 100 && !File.Exists(opened); i++)
-                System.Threading.Thread.Sleep(100);
-            Assert.True(File.Exists(opened));
         }
 
         [Fact]
