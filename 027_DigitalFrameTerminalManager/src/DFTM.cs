@@ -157,20 +157,20 @@ namespace DigitalFrame.TerminalManager
                 case ModuleList.DigitalFrame_Server:
                     return ToServer(code, target, param1, param2);
                 case DFWinMsg.DFTaskMgr:
-                    // A frame unpaired: the control center drops it from the paired frames.
-                    if (code == (int)DEVICE_MSG.DEVICE_DISCONNECT_DFMC_REQ)
-                        return ControlCenter.SendMsg(code, target, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, param2);
                     // A frame's key (its key message, the frame's photo number in param1) goes to
                     // the control center's case for it, and a pause or play to the UI as well, as
-                    // the control center tells it its own; a frame turned, to the case that sends
-                    // the picture again.
-                    if (code == UIActionMsg.MSG_KEY_EVENT || code == (int)DEVICE_MSG.DEVICE_ANGLE_RES)
+                    // the control center tells it its own.
+                    if (code == UIActionMsg.MSG_KEY_EVENT)
                     {
-                        int command = code == UIActionMsg.MSG_KEY_EVENT ? KeyCommand(Convert.ToInt32(target)) : code;
+                        int command = KeyCommand(Convert.ToInt32(target));
                         if (command == UIActionMsg.MSG_STOP_NEXT_PHOTO || command == UIActionMsg.MSG_CONTINUE_NEXT_PHOTO)
                             ToUI(command, null);
                         return ControlCenter.SendMsg(command, null, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, null);
                     }
+                    // A frame unpaired (the control center drops it from the paired frames) or
+                    // turned (it sends the picture again): the control center's case for it.
+                    if (code == (int)DEVICE_MSG.DEVICE_DISCONNECT_DFMC_REQ || code == (int)DEVICE_MSG.DEVICE_ANGLE_RES)
+                        return ControlCenter.SendMsg(code, target, DFWinMsg.DFTaskMgr, DFWinMsg.DFTaskMgr, param1, param2);
                     // The server's own news (it names the UI as sender) is not sent back to it:
                     // several of its handlers pass on the number they handle. Some carry their
                     // data in param1 (a sync's error table).
