@@ -375,6 +375,10 @@ namespace DigitalFrame.ImageModule
                 // copy taken from prevImage, not the bitmap it was made from.
                 _originalBitmap = (BitmapSource)prevImage.Source;
                 Console.WriteLine("prevImage.Source" + e.Message);
+                if (_originalBitmap == null)
+                {
+                    return;
+                }
             }
 
             System.Windows.Controls.Image image = new System.Windows.Controls.Image();
@@ -509,6 +513,7 @@ namespace DigitalFrame.ImageModule
 
             TransformedBitmap b = null;
             System.Windows.Controls.Image rotatedImage = null;
+            Grid container = DisplayMode == LayoutStyle.Mode4 ? Mode4ImageGrid : _ImageContainer;
 
             // Duration 0 sets the angle and redraws at once with no animation. The animated path
             // also ends here, through its Completed handler.
@@ -535,8 +540,8 @@ namespace DigitalFrame.ImageModule
                 // the container's current RenderSize.
                 rotatedImage.Source = ScaleBitmap(b, OutputSize, BgBrush);
                 rotatedImage.RenderTransform = new TransformGroup();
-                _ImageContainer.Children.Clear();
-                _ImageContainer.Children.Add(rotatedImage);
+                container.Children.Clear();
+                container.Children.Add(rotatedImage);
                 return;
             }
 
@@ -561,14 +566,14 @@ namespace DigitalFrame.ImageModule
 
             rotatedImage = new System.Windows.Controls.Image();
             //rectationプロパティを変更する前に、回転前の画像を削除
-            rotatedImage.Source = ScaleBitmap(b, _ImageContainer.RenderSize, BgBrush);
+            rotatedImage.Source = ScaleBitmap(b, container.RenderSize, BgBrush);
 
             // Spin about the image centre.
             rotatedImage.RenderTransformOrigin = new Point(0.5, 0.5);
             rotatedImage.RenderTransform = new TransformGroup();
 
-            _ImageContainer.Children.Clear();
-            _ImageContainer.Children.Add(rotatedImage);
+            container.Children.Clear();
+            container.Children.Add(rotatedImage);
 
             RotateTransform rt = new RotateTransform();
             (rotatedImage.RenderTransform as TransformGroup).Children.Add(rt);
