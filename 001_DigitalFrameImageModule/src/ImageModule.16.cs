@@ -42,6 +42,7 @@ namespace DigitalFrame.ImageModule
 
         private static ImageModule _instance = null;
         private static ImageModule _instance2 = null;
+        private DoubleAnimation _menuFadeOut = null;
 
         #region NextPhotoIndicatorProperty
         public static readonly DependencyProperty NextPhotoIndicatorProperty =
@@ -54,7 +55,7 @@ namespace DigitalFrame.ImageModule
         /// an empty string.
         /// </summary>
         public static readonly DependencyProperty PrePhotoIndicatorProperty =
-            DependencyProperty.Register(" PrePhotoIndicator", typeof(string), typeof(ImageModule), new FrameworkPropertyMetadata("N/A"));
+            DependencyProperty.Register("PrePhotoIndicator", typeof(string), typeof(ImageModule), new FrameworkPropertyMetadata("N/A"));
         #endregion
 
         #region PhotoIndicator properties
@@ -680,8 +681,14 @@ namespace DigitalFrame.ImageModule
                 if (value == MenuType.None)
                 {
                     var fadeOutAnimation = new DoubleAnimation(0.9, 0, System.TimeSpan.FromSeconds(0.5));
+                    _menuFadeOut = fadeOutAnimation;
                     fadeOutAnimation.Completed += (sender, e) =>
                                                       {
+                                                          if (_menuFadeOut != fadeOutAnimation)
+                                                          {
+                                                              return;
+                                                          }
+                                                          _menuFadeOut = null;
                                                           _menuType = value;
                                                           _UpdateMenu();
                                                       };
@@ -689,6 +696,11 @@ namespace DigitalFrame.ImageModule
                 }
                 else
                 {
+                    if (_menuFadeOut != null)
+                    {
+                        _menuFadeOut = null;
+                        _menuGrid.BeginAnimation(OpacityProperty, new DoubleAnimation(0.9, System.TimeSpan.FromSeconds(0.5)));
+                    }
                     _menuType = value;
                     _UpdateMenu();
                 }
