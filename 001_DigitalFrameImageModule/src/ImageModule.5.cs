@@ -176,6 +176,7 @@ namespace DigitalFrame.ImageModule
             animOpForDuration2.Completed += (sender, e) =>
             {
                 grid.Children.Remove(prevImage);
+                ProcessFIN(Callbacktrans);
             };
             AnimationClock clock2 = animOpForDuration2.CreateClock();
             prevImage.OpacityMask = rgbForPrev;
