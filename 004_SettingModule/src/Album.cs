@@ -56,7 +56,7 @@ namespace SettingModule
         /// <value>String array specifing the identifier of the album</value>
 		public string [] Ids
 		{
-			set{_ids = value == null ? new string[]{} : value;}
+			set{_ids = value == null ? new string[]{} : value; _id_list = new List<string>(_ids);}
             get { return _ids; }
 		}
         /// <summary>
@@ -65,7 +65,7 @@ namespace SettingModule
         /// <value>String array specifying the title of the album</value>
 		public string [] Title
 		{
-			set{_title = value == null ? new string[]{} : value;}
+			set{_title = value == null ? new string[]{} : value; _title_list = new List<string>(_title);}
 			get{return _title;}	
 		}
         /// <summary>
@@ -74,7 +74,7 @@ namespace SettingModule
         /// <value>String array specifying the description of the album</value>
 		public string [] Description
 		{
-			set{_description = value == null ? new string[]{} : value;}
+			set{_description = value == null ? new string[]{} : value; _description_list = new List<string>(_description);}
 			get{return _description;}	
 		}
         /// <summary>
@@ -83,7 +83,7 @@ namespace SettingModule
         /// <value>String array specifying the ids of the album</value>
 		public string [] Share
 		{
-            set{_id_share = value == null ? new string[]{} : value;}
+            set{_id_share = value == null ? new string[]{} : value; _id_share_list = new List<string>(_id_share);}
 			get{return _id_share;}	
 		}
         /// <summary>
