@@ -39,7 +39,7 @@ namespace SettingModule
                     return new Channel[] { };
                 return _channels; 
             }
-            set { _channels = value == null ? new Channel[] { } : value; }
+            set { _channels = value == null ? new Channel[] { } : value; _cc = new ChannelCollection(_channels); }
         }
 
         /// <summary>
