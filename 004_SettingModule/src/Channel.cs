@@ -160,7 +160,7 @@ namespace SettingModule
 
         public Album[] AlbumCollection
         {
-            set { _albums = value == null ? new Album[] { } : value; }
+            set { _albums = value == null ? new Album[] { } : value; _ac = new AlbumCollection(_albums); }
             get { return _albums; }
         }
 
