@@ -102,7 +102,7 @@ namespace SettingModule
 
         public Playlist[] PlaylistCollection
         {
-            set { _playlists = value == null ? new Playlist[] { } : value; }
+            set { _playlists = value == null ? new Playlist[] { } : value; _pc = new PlaylistCollection(_playlists); }
             get { return _playlists; }
         }
 
