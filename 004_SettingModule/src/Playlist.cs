@@ -61,7 +61,7 @@ namespace SettingModule
         /// <value>Array of string specifying the channel id</value>
         public string[] Channel_Ids
         {
-            set { _channel_guids = value == null ? new string[] { } : value; }
+            set { _channel_guids = value == null ? new string[] { } : value; _channel_guid_list = new List<string>(_channel_guids); }
             get { 
                 if (_channel_guids == null) {
                     return new string[] { };
