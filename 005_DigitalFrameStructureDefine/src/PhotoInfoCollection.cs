@@ -94,11 +94,15 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public int SearchIndexbyPhotoID(string photoid)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            if (!System.Threading.Monitor.TryEnter(List, 100))
+            {
+                return -1;
+            }
             foreach (PhotoInfo photo in List)
             {
                 if (photo.Id == photoid)
                 {
+                    int index = List.IndexOf(photo);
                     try
                     {
                         System.Threading.Monitor.Exit(List);
@@ -107,7 +111,7 @@ namespace DigitalFrame.StructureDefine
                     {
                         Console.WriteLine("System.Threading.Monitor.Exit Exception", e.Message);
                     }
-                    return List.IndexOf(photo);
+                    return index;
                 }
             }
             try
@@ -127,18 +131,24 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public void CopyTo(PhotoInfoCollection photos)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            if (!System.Threading.Monitor.TryEnter(List, 100))
+            {
+                return;
+            }
             try
             {
                 foreach (PhotoInfo photo in List)
                 {
                     photos.Add(photo);
                 }
-                System.Threading.Monitor.Exit(List);
             }
             catch (System.Exception e)
             {
                 Console.WriteLine("Copy PhotoInfoCollection Exception", e.Message);
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(List);
             }
         }
     }
