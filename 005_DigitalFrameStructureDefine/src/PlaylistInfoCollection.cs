@@ -93,7 +93,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public void CopyTo(PlaylistInfoCollection playlists)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (PlaylistInfo playlist in List)
             {
                 playlists.Add(playlist);
@@ -113,7 +113,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public PlaylistInfo SearchPlayListInuse()
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (PlaylistInfo playlist in List)
             {
                 if (playlist.Inuse)
@@ -148,7 +148,7 @@ namespace DigitalFrame.StructureDefine
         {
             // Counts positions by hand because foreach gives no index. It matches List order.
             int indexi = 0;
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (PlaylistInfo playlist in List)
             {
                 if (playlist.Inuse)
@@ -184,7 +184,7 @@ namespace DigitalFrame.StructureDefine
         private string SearchNextChannelId(PlaylistInfo currentplaylist)
         {
             bool bfind = false;
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (PlaylistInfo playlist in List)
             {
                 // The playlist is matched by reference, so an equal copy that is not in this list
@@ -244,7 +244,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         private string SearchPreviousChannelId(PlaylistInfo currentplaylist)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (PlaylistInfo playlist in List)
             {
                 if (currentplaylist == playlist)
@@ -319,7 +319,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public int SearchPlaylistIndexbyID(string guid)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             for (int i = 0; i < List.Count; i++)
             {
                 if (guid == (List[i] as PlaylistInfo).Id)
