@@ -50,9 +50,9 @@ namespace DigitalFrame
                 DigitalFrame.ImageModule.ImageModule.Instance.LayoutAngle = "0";
             }
 
-            // this.channel is dereferenced here without a null check, although the block above and
-            // the final else branch allow for a null channel.
-            if (this.photoinfocollection[now_pic_count].AlbumId != this.channel.CurrentAlbumId)
+            // this.channel is checked for null here, as the block above and the final else branch
+            // also allow for a null channel.
+            if (this.channel != null && this.photoinfocollection[now_pic_count].AlbumId != this.channel.CurrentAlbumId)
             {
                 this.channel.CurrentAlbumId = this.photoinfocollection[now_pic_count].AlbumId;
             }
