@@ -357,6 +357,7 @@ namespace DigitalFrame
                             res = "Res: N/A\n";
                             res = "Res: " + img.Width + "x" + img.Height + "\n";
                         }
+                        img.Dispose();
                         if (exposure.Length == 0)
                         {
                             exposure = "Exposure: N/A\n";
@@ -676,6 +677,7 @@ namespace DigitalFrame
                     res = "Resolution: N/A\n";
                     res = "Res: " + img.Width + "x" + img.Height + "\n";
                 }
+                img.Dispose();
                 if (exposure.Length == 0)
                 {
                     exposure = "Exposure: N/A\n";
