@@ -250,8 +250,8 @@ namespace DigitalFrame
 
                         if ((now_pic_count + 1 >= 0) && (photoinfocollection.Length != 0) && (photoinfocollection.Length > now_pic_count + 2))
                         {
-                            // The second comparison reads pic_count + 1, not now_pic_count + 1.
-                            if ((photoinfocollection[now_pic_count + 1].AlbumAccount != photoinfocollection[now_pic_count + 2].AlbumAccount) || (photoinfocollection[pic_count + 1].AlbumId != photoinfocollection[now_pic_count + 2].AlbumId))
+                            // Both comparisons read now_pic_count + 1 against now_pic_count + 2.
+                            if ((photoinfocollection[now_pic_count + 1].AlbumAccount != photoinfocollection[now_pic_count + 2].AlbumAccount) || (photoinfocollection[now_pic_count + 1].AlbumId != photoinfocollection[now_pic_count + 2].AlbumId))
                             {
                                 //album after next is empty
                                 if (currentalbumindex + 1 < albuminfocollection.Count && albuminfocollection[currentalbumindex + 1].PhotoCount == 0)
