@@ -1337,9 +1337,9 @@ namespace DigitalFrame
                     SimplifyChannelInfoCollection sici = (SimplifyChannelInfoCollection)target;
                     foreach (SimplifyChannelInfo si in sici)
                     {
-                        // Keeps the playing channel's id in step when entries are moved. channel
-                        // must not be null here.
-                        if (channel.Id == si.OrgId)
+                        // Keeps the playing channel's id in step when entries are moved. With no
+                        // playing channel there is nothing to keep in step.
+                        if (channel != null && channel.Id == si.OrgId)
                         {
                             channel.Id = si.Id;
                         }
@@ -1702,9 +1702,9 @@ namespace DigitalFrame
                         // id is what is left after the prefix.
                         bool isdownload = false;
                         string hhhhh = (param1 as string);
-                        if ((param1 as string).Length > 22)
+                        if ((param1 as string).Length > 25)
                         {
-                            hhhhh = (param1 as string).Substring(0, 22);
+                            hhhhh = (param1 as string).Substring(0, 25);
                         }
                         if (hhhhh == "DORMETRODownloadedChannel")
                         {
@@ -2075,9 +2075,9 @@ namespace DigitalFrame
                     String PlaylistGUID = (String)target;
 
                     string g = "";
-                    if (PlaylistGUID.Length > 22)
+                    if (PlaylistGUID.Length > 25)
                     {
-                        g = PlaylistGUID.Substring(0, 22);
+                        g = PlaylistGUID.Substring(0, 25);
                     }
                     // A prefixed id chooses the downloaded entry. The playlist in use remembers
                     // the choice, and it is saved only when it changes.
@@ -2626,7 +2626,7 @@ namespace DigitalFrame
 
                         // When pc falls inside the album, it steps back to the album's first
                         // photo.
-                        if (photoinfocollection[pc].AlbumId == ab_id && pc > 0 && photoinfocollection.Length > pc)
+                        if (pc > 0 && photoinfocollection.Length > pc && photoinfocollection[pc].AlbumId == ab_id)
                         {
                             int initpc = pc;
                             for (int h = initpc; h >= 0; h--)
