@@ -81,8 +81,9 @@ namespace DigitalFrame
                     return;
                 }
                 bool hdPluginFound = false;
-                // This loop reads Plugins without a null check. The downloaded path can reach it
-                // after the branch above with Plugins null, so it relies on Plugins being set.
+                // The downloaded path can reach this loop after the branch above with Plugins
+                // null, so the loop only runs when Plugins is set.
+                if (Plugins != null)
                 foreach (DictionaryEntry entry in Plugins)
                 {
                     // The plugin whose DllName is "HD" becomes the one in use for downloaded
@@ -509,6 +510,10 @@ namespace DigitalFrame
                                 }
                                 return;
                             }
+                            if ((this._SpecifyAlbumId != null) && (this._SpecifyAlbumId != string.Empty) && (albums.SearchIndexbyAlbumID(this._SpecifyAlbumId) == -1))
+                            {
+                                this._SpecifyAlbumId = string.Empty;
+                            }
                             for (int albumIndex = 0; albumIndex < albums.Length; albumIndex++)
                             {
                                 // On the first album of each pass, if neither a current nor a
@@ -696,6 +701,7 @@ namespace DigitalFrame
                                                 break;
                                             }
                                         }
+                                        string playAlbumId = (pic_count != -1) ? photoinfocollection[pic_count].AlbumId : null;
                                         // Slots are removed from the highest index down, so
                                         // removing one does not shift the indexes still to be
                                         // removed.
@@ -729,12 +735,11 @@ namespace DigitalFrame
                                         if (photos.Length != albums[albumIndex].PhotoCount)
                                         {
                                             int albumPos = albuminfocollection.SearchIndexbyAlbumID(albums[albumIndex].Id);
-                                            // photoinfocollection[pic_count] relies on pic_count
-                                            // being a valid index into the list as it is after the
-                                            // removal above.
+                                            // playAlbumId was read at pic_count from the list as
+                                            // it was before the removal above.
                                             if (pic_count != -1)
                                             {
-                                                int currentAlbumPos = albuminfocollection.SearchIndexbyAlbumID(photoinfocollection[pic_count].AlbumId);
+                                                int currentAlbumPos = albuminfocollection.SearchIndexbyAlbumID(playAlbumId);
                                                 if ((currentAlbumPos != -1) && (currentAlbumPos >= albumPos))
                                                 {
                                                     // now_pic_count, pic_count, start_index and
