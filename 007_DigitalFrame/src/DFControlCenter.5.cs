@@ -936,6 +936,7 @@ namespace DigitalFrame {
                         }
                     }
                     lstPhotos2.Add(xmlpt);
+                    lstPhotosp.Clear();
                     lstPhotosp.AddRange(lstPhotos2.ToArray());
                     try {
                         xmlmp.PhotoInfoList = lstPhotosp;
@@ -1053,6 +1054,7 @@ namespace DigitalFrame {
                         }
                     }
                     image2 = this.Convert2Image(photoslt.Bmp);
+                    image2.Dispose();
 
                     pic_tmp2 = photoslt.Clone();
 
@@ -1248,6 +1250,7 @@ namespace DigitalFrame {
                             Console.WriteLine(xmlpts.description);
 
                             lstPhotos2.Add(xmlpts);
+                            lstPhotosp.Clear();
                             lstPhotosp.AddRange(lstPhotos2.ToArray());
                             try {
                                 xmlmp.PhotoInfoList = lstPhotosp;
@@ -1368,6 +1371,7 @@ namespace DigitalFrame {
                                     }
 
                                     lstPhotos2.Add( xmlpt2 );
+                                    lstPhotosp.Clear();
                                     lstPhotosp.AddRange( lstPhotos2.ToArray() );
                                     try {
                                         xmlmp.PhotoInfoList = lstPhotosp;
@@ -1438,6 +1442,7 @@ namespace DigitalFrame {
                                         }
 
                                         lstPhotos2.Add( xmlpt2t );
+                                        lstPhotosp.Clear();
                                         lstPhotosp.AddRange( lstPhotos2.ToArray() );
                                         try {
                                             xmlmp.PhotoInfoList = lstPhotosp;
@@ -1513,6 +1518,7 @@ namespace DigitalFrame {
                                     }
 
                                     lstPhotos2.Add( xmlpt3 );
+                                    lstPhotosp.Clear();
                                     lstPhotosp.AddRange( lstPhotos2.ToArray() );
                                     try {
                                         xmlmp.PhotoInfoList = lstPhotosp;
