@@ -378,7 +378,7 @@ namespace DigitalFrame
                         // num can only reach per on the last pass of the loop, so the decision
                         // below is made at most once per round, and only when every checked slot
                         // is unloaded.
-                        if (num == per)
+                        if (num == per && pic_count >= 0)
                         {
                             // If the current picture has no Id yet, there is nothing to jump from.
                             // The window is recentred on pic_count instead of jumping.
@@ -540,6 +540,7 @@ namespace DigitalFrame
                                 }
                                 else
                                 {
+                                    Thread.Sleep(500);
                                     continue;
                                 }
 
@@ -666,6 +667,7 @@ namespace DigitalFrame
                                 }
                                 else
                                 {
+                                    Thread.Sleep(500);
                                     continue;
                                 }
 
@@ -852,10 +854,14 @@ namespace DigitalFrame
                                     photoinfocollection[start_index] = photoinfo.Clone();
                                 }
 
-                                // No image even after retrieval. The loop restarts without moving
-                                // start_index, so this slot is retried on the next pass.
+                                // No image even after retrieval. start_index is stepped back and
+                                // the loop restarts, so this slot is passed over.
                                 if (photoinfocollection[start_index].Bmp == null || photoinfocollection[start_index].Bmp.Length == 0)
                                 {
+                                    if (start_index > 0)
+                                    {
+                                        start_index--;
+                                    }
                                     continue;
                                 }
 
@@ -952,6 +958,7 @@ namespace DigitalFrame
                                 }
                                 else
                                 {
+                                    Thread.Sleep(500);
                                     continue;
                                 }
 
