@@ -238,6 +238,7 @@ namespace DigitalFrame
                         // This restores the shared encoder quality. Any path that returns early
                         // between the two settings would leave it at 100.
                         m_imagequality.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 95L);
+                        image.Dispose();
                     }
                     catch (Exception ex)
                     {
@@ -588,7 +589,7 @@ namespace DigitalFrame
                 else if (pic_count == 0 && end_index > 0)
                 {
                     int currentalbum = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
-                    if (currentalbum == 0)
+                    if (currentalbum <= 0)
                     {
                         MainTimer.Start();
                         return;
