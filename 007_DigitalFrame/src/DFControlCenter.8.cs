@@ -87,10 +87,10 @@ namespace DigitalFrame
             if (ShowInfoStatus.Instance.IS_SHOW_RSSSINGLEBROWSE_LAYOUT(ShowMode))
             {
                 Size singlebrowsesize = new Size();
-                // Indexes now_pic_count without the bounds test used above, so this layout expects
-                // a valid cursor. When the photo has bitmap bytes the title takes three quarters
+                // Tests now_pic_count against the list bounds before indexing it. When the photo
+                // has bitmap bytes the title takes three quarters
                 // of the width; for an 800-pixel output that is 600 x full height.
-                if (photoinfocollection[now_pic_count].Bmp != null && photoinfocollection[now_pic_count].Bmp.Length != 0)
+                if (now_pic_count >= 0 && now_pic_count < photoinfocollection.Length && photoinfocollection[now_pic_count].Bmp != null && photoinfocollection[now_pic_count].Bmp.Length != 0)
                 {
                     singlebrowsesize = new Size((int)DigitalFrame.ImageModule.ImageModule.Instance.OutputSize.Width * 3 / 4, (int)DigitalFrame.ImageModule.ImageModule.Instance.OutputSize.Height);
                 }
@@ -130,7 +130,7 @@ namespace DigitalFrame
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameText = albuminfocollection[this.channel.CurrentAlbum % albuminfocollection.Count].Title;
             }
-            else if (albuminfocollection.Count > 0 && albuminfocollection.Length > this.channel.CurrentAlbum && pic_count != -1 && photoinfocollection[pic_count].AlbumId != null)
+            else if (albuminfocollection.Count > 0 && albuminfocollection.Length > this.channel.CurrentAlbum && pic_count != -1 && pic_count < photoinfocollection.Length && photoinfocollection[pic_count].AlbumId != null)
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameText = albuminfocollection[this.channel.CurrentAlbum].Title;
             }
@@ -405,10 +405,9 @@ namespace DigitalFrame
             // The channel is marked for play in the setting manager before the status message is
             // queued.
             DFSM.SpecifyChannelForPlay(this.channel);
-            System.Windows.Threading.DispatcherTimer prech = new System.Windows.Threading.DispatcherTimer();
             Thread thtt = new Thread(new ParameterizedThreadStart((o) =>
                 {
-                    prech.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
+                    this.chanhechangedis.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
                 }));
             Hashtable htttt = new Hashtable();
             htttt.Add(64, 0);
