@@ -618,14 +618,14 @@ namespace DigitalFrame
                                         MainTimer.Start();
                                         ResendTimer.Stop();
                                     }
-                                    // This branch arms ChannelTimer only on the first picture and
-                                    // does not set its Interval, so the timer keeps the value last
-                                    // assigned.
+                                    // This branch arms ChannelTimer only on the first picture,
+                                    // with the interval taken from ChannelInterval in minutes.
                                     if (pic_count == 0 && general.ChannelInterval > 0 && general.ChannelRepeat)
                                     {
                                         if (!ChannelTimer.Enabled)
                                         {
                                             ChangeChannel = false;
+                                            ChannelTimer.Interval = general.ChannelInterval * 60000;
                                             ChannelTimer.Stop();
                                             ChannelTimer.Start();
                                         }
