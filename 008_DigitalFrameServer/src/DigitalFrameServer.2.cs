@@ -820,11 +820,14 @@ namespace DigitalFrameServer
             {
 
                 string deviceid = Marshal.PtrToStringAuto(m.WParam);
-                //sleep 10秒，確定server進入wait狀態
-                Thread.Sleep(10000);
                 // The worker thread is named after the device id and receives that id as its
                 // argument.
-                Thread thread = new Thread(new ParameterizedThreadStart(SyncThread));
+                Thread thread = new Thread(new ParameterizedThreadStart(o =>
+                {
+                    //sleep 10秒，確定server進入wait狀態
+                    Thread.Sleep(10000);
+                    SyncThread(o);
+                }));
                 thread.Name = deviceid;
                 thread.IsBackground = true;
                 if (!m_deviceid_threadstatus.ContainsKey((object)deviceid))
@@ -1207,7 +1210,7 @@ namespace DigitalFrameServer
                             // The thread is only resumed and aborted when it is currently
                             // suspended. A running thread is left alone, though its table entries
                             // are still removed below.
-                            if (m_deviceid_thread.Count > 0 && (((((Thread)m_deviceid_thread[deviceid]).ThreadState & ThreadState.Suspended) == (ThreadState.Suspended))))
+                            if (m_deviceid_thread.Count > 0 && m_deviceid_thread.ContainsKey(deviceid) && (((((Thread)m_deviceid_thread[deviceid]).ThreadState & ThreadState.Suspended) == (ThreadState.Suspended))))
                             {
                                 ((Thread)(m_deviceid_thread[deviceid])).Resume();
                                 ((Thread)(m_deviceid_thread[deviceid])).Abort();
