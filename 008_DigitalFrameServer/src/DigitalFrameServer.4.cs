@@ -642,10 +642,10 @@ namespace DigitalFrameServer
                     if (cardsDone && channelsDone)
                     {
                         // Stored sync channels are cleared only when no sync thread exists for the
-                        // frame. Clear() empties them for all frames, not just this one.
+                        // frame. Only this frame's entry is removed.
                         if (m_deviceid_syncchannels != null && m_deviceid_syncchannels.Count > 0 && m_deviceid_syncchannels.Contains(key) && m_deviceid_syncchannels[key] != null && !m_deviceid_thread.ContainsKey(key))
                         {
-                            m_deviceid_syncchannels.Clear();
+                            m_deviceid_syncchannels.Remove(key);
                         }
                         // The timer is shared, so it is stopped as soon as any frame completes.
                         CheckGetInfoTimer.Stop();
@@ -702,10 +702,21 @@ namespace DigitalFrameServer
                         ((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).PhotoLibraryChannels = channelCollection;
                         m_channelcmdid_deviceid.Remove(messageId);
                         // After the matched command is removed, any other pending channel commands
-                        // are discarded too, for every frame.
+                        // for this frame are discarded too.
                         if (m_channelcmdid_deviceid.Values.Count > 0)
                         {
-                            m_channelcmdid_deviceid.Clear();
+                            List<string> staleCommandIds = new List<string>();
+                            foreach (string pendingCommandId in m_channelcmdid_deviceid.Keys)
+                            {
+                                if (m_channelcmdid_deviceid[pendingCommandId].ToString() == key)
+                                {
+                                    staleCommandIds.Add(pendingCommandId);
+                                }
+                            }
+                            foreach (string staleCommandId in staleCommandIds)
+                            {
+                                m_channelcmdid_deviceid.Remove(staleCommandId);
+                            }
                         }
                     }
 
@@ -735,7 +746,7 @@ namespace DigitalFrameServer
                         {
                             if ((m_deviceid_thread.Count == 0) || !m_deviceid_thread.ContainsKey(key))
                             {
-                                m_deviceid_syncchannels.Clear();
+                                m_deviceid_syncchannels.Remove(key);
                             }
                         }
                         SendMsgExToDFTM.Invoke(0x801b, m_deviceid_deviceinfo[key], 0x812e, 0x812d, null, null);
