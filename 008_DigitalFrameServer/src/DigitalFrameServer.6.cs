@@ -33,6 +33,7 @@ namespace DigitalFrameServer
             ImageModule.Instance2.PhotoIndicatorVisibility = System.Windows.Visibility.Hidden;
             ImageModule.Instance2.Message = "";
             ImageModule.Instance2.FogVisibility = System.Windows.Visibility.Hidden;
+            ImageModule.Instance2.ResourceVisibility = System.Windows.Visibility.Hidden;
             //正常顯示
             if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(ShowMode))
             {
@@ -279,6 +280,7 @@ namespace DigitalFrameServer
                  
                 try
                 {
+                    tempOutput.SetLength(0);
                     // The first retry keeps only the first 40 property items.
                     if (scaled_im.PropertyItems != null && scaled_im.PropertyItems.Length > 40)
                     {
@@ -326,6 +328,7 @@ namespace DigitalFrameServer
                 }
                 catch (Exception ex2)
                 {
+                    tempOutput.SetLength(0);
                     // If the trimmed retry threw, all remaining items are stripped and one final
                     // save is tried. Any failure here is swallowed too.
                     if (scaled_im.PropertyItems != null)
