@@ -258,8 +258,11 @@ namespace DigitalFrameServer
 					foreach (XMLAlbumInfo xmlai in oldlistai)
 					{
 						DirectoryInfo dir = new DirectoryInfo(@generalsetting.DownloadPath + ic.CHGUID + @"\" + xmlai.guid);
-						// GetFiles throws when an album folder listed in albums.xml is missing,
-						// and nothing here catches that.
+						// An album folder listed in albums.xml but missing on disk is skipped.
+						if (!dir.Exists)
+						{
+							continue;
+						}
 						FileInfo[] photofiles = dir.GetFiles("*.jpg");
 						if (photofiles.Length > 0)
 						{
