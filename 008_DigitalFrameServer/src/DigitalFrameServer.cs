@@ -99,6 +99,7 @@ namespace DigitalFrameServer
 		List<string> m_wait_deviceid = new List<string>();
 		private GeneralSetting generalsetting = new GeneralSetting();
 		private Hashtable m_rawbmphash = new Hashtable();
+		private readonly object m_rawbmplock = new object();
 		private Hashtable m_finalbmphash = new Hashtable();
 		private Hashtable m_deviceid_syncchannels = new Hashtable();
 		Hashtable m_cardcmd_deviceid = new Hashtable();
@@ -233,7 +234,7 @@ namespace DigitalFrameServer
 		/// </summary>
 		private void ProcessRawBitmpap(PhotoInfo photo1, PhotoInfo photo2, PhotoInfo photo3)
         {
-			foreach (DictionaryEntry pair in this.m_rawbmphash)
+			foreach (DictionaryEntry pair in this.CopyRawBmpHash())
 			{
 				string AngleRes = (string)pair.Key;
 				byte[] Raw = (byte[])pair.Value;
@@ -279,7 +280,7 @@ namespace DigitalFrameServer
 
 		private void ProcessRawBitmpap()
         {
-			foreach (DictionaryEntry pair in this.m_rawbmphash)
+			foreach (DictionaryEntry pair in this.CopyRawBmpHash())
 			{
 				//Get Angle/Resolution from key
 				string AngleRes = (string)pair.Key;
@@ -372,7 +373,7 @@ namespace DigitalFrameServer
 
 			Thread ProcessRaw2ImageThread = new Thread(new ParameterizedThreadStart(Raw2Image));
 			ProcessRaw2ImageThread.IsBackground = true;
-			ProcessRaw2ImageThread.Start(this.m_rawbmphash);
+			ProcessRaw2ImageThread.Start(this.CopyRawBmpHash());
 			// The thread works from m_rawbmphash, not photo.Bmp, so the photo's own buffer is
 			// replaced by an empty array right away.
 			Array.Resize(ref photo.Bmp, 0);
@@ -416,7 +417,7 @@ namespace DigitalFrameServer
 			// cmd travels as a string and is parsed back with int.Parse in SnapshotforData.
 			data1.Add("cmd", cmd.ToString());
 			data1.Add("data", data);
-			data1.Add("bmphash", this.m_rawbmphash);
+			data1.Add("bmphash", this.CopyRawBmpHash());
 			ProcessRaw2ImageThread.Start(data1);
 		}
 
@@ -603,14 +604,26 @@ namespace DigitalFrameServer
 		}
 
 		/// <summary>
-		/// Clears both tables only after SendBitmap returns, so a table filled during the send is
-		/// also wiped.
+		/// Clears both tables only after SendBitmap returns; the raw table cleared is the one held
+		/// when the send began.
 		/// </summary>
 		private void DFTMSendBMP()
 		{
+			Hashtable rawbmphash = this.m_rawbmphash;
 			this.DFTM.SendBitmap();
-			this.m_rawbmphash.Clear();
+			lock (this.m_rawbmplock)
+			{
+				rawbmphash.Clear();
+			}
 			this.m_finalbmphash.Clear();
+		}
+
+		private Hashtable CopyRawBmpHash()
+		{
+			lock (this.m_rawbmplock)
+			{
+				return new Hashtable(this.m_rawbmphash);
+			}
 		}
 
 	}
