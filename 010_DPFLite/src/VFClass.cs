@@ -409,7 +409,7 @@ namespace DPFLite
 				// no stale audio.
 				if (m_pnlHeader.spiHeader.spAudioSpan != 0 && m_bClrAudioSpan) 
 				{
-					*(Int32*)(dst + offset) = 0;
+					*(Int32*)(dst + (Int32) m_pnlHeader.spiHeader.spVideoSpan) = 0;
 				}
 				src += stride;
 				dst += iDst;
@@ -803,8 +803,7 @@ namespace DPFLite
 		// retrieve the information we will need about the panel
 		private unsafe void GetPanelInfo() 
 		{
-			// The device fills this buffer. It is read back after at most 200 ms, whether or not
-			// the request has completed.
+			// The device fills this buffer. It is read back once the request has completed.
 			IntPtr pPanelInfoBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(m_pnlHeader));
 
 			Int32 hEvent = PInvoke.CreateEvent(null, Convert.ToInt32(true), Convert.ToInt32(true), null);
@@ -819,9 +818,14 @@ namespace DPFLite
 
 			Marshal.StructureToPtr(m_pnlHeader, pPanelInfoBuffer, false);
 
-			PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_GET_PANEL_CONFIG, null, 0, (void*) pPanelInfoBuffer, (UInt32) Marshal.SizeOf(m_pnlHeader), IntPtr.Zero, overlapped);
+			Boolean done = PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_GET_PANEL_CONFIG, null, 0, (void*) pPanelInfoBuffer, (UInt32) Marshal.SizeOf(m_pnlHeader), IntPtr.Zero, overlapped);
 
-			PInvoke.WaitForSingleObject(hEvent, 200);
+			if (done || PInvoke.GetLastError() == 997) 
+			{
+				while (PInvoke.WaitForSingleObject(hEvent, 200) != 0) 
+				{
+				}
+			}
 			
 			m_pnlHeader = (PInvoke.tagPANELINFOHEADER) Marshal.PtrToStructure (pPanelInfoBuffer, typeof(PInvoke.tagPANELINFOHEADER));
 			
@@ -919,7 +923,7 @@ namespace DPFLite
 				size = (Int32) (fs.Length - fs.Position < (2 * 2048) ? fs.Length - fs.Position : (2 * 2048));	// Page Size for EEPROM writes is 4K
 			}			
 			fs.Position = 0;
-			size = 2 * 2048;
+			size = (Int32) (fs.Length > (2 * 2048) ? (2 * 2048) : fs.Length);
 
 			// read the eeprom & verify it.
 			Boolean retFlag;
@@ -936,7 +940,8 @@ namespace DPFLite
 				sp.wValue = (UInt16) totalread;
 				sp.wIndex = 0;
 				SetupPacket(sp);
-				USBControlTransfer(ref dst, size);
+				USBControlTransfer(ref buf, size);
+				Array.Copy(buf, 0, dst, totalread, size);
 				totalread += size;
 				size = (Int32) (fs.Length - totalread < (2 * 2048) ? fs.Length - totalread : (2 * 2048));	// Page Size for EEPROM reads is 4K
 			}
