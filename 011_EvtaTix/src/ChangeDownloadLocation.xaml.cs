@@ -23,6 +23,7 @@ namespace EvtaTix
         GeneralSetting _setting;
         string _oldPath;
         Thread thread_MoveFiles;
+        volatile bool _cancelMove;
 
         string _defaultDirectoryName = "DORMETRO_EyeStage";
 
@@ -68,6 +69,8 @@ namespace EvtaTix
                 {
                     // Passing true closes the dialog without reporting the new path to the main
                     // window, so the saved location stays the old one.
+                    _cancelMove = true;
+                    thread_MoveFiles.Resume();
                     CloseWindowInThread(true);
                 }
                 else
@@ -358,8 +361,24 @@ namespace EvtaTix
                     // every copy has finished.
                     thread_MoveFiles = new Thread(new ThreadStart(() =>
                     {
-                        DoMoveFolder(oldDirInfo, newDirInfo);
-                        oldDirInfo.Delete(true);
+                        try
+                        {
+                            DoMoveFolder(oldDirInfo, newDirInfo);
+                        }
+                        catch (Exception moveEx)
+                        {
+                            if (moveEx is OperationCanceledException)
+                            {
+                                try { newDirInfo.Delete(true); }
+                                catch (Exception) { }
+                                return;
+                            }
+                            System.Windows.MessageBox.Show(moveEx.Message);
+                            CloseWindowInThread(true);
+                            return;
+                        }
+                        try { oldDirInfo.Delete(true); }
+                        catch (Exception) { }
                         _setting.DownloadPath = newPath;
                         string message = Properties.Resources.ChangeMyGalleryLocation_Done;
                         System.Windows.MessageBox.Show(message);
@@ -532,6 +551,10 @@ namespace EvtaTix
 
         private void DoMoveFile(string source, string destination)
         {
+            if (_cancelMove)
+            {
+                throw new OperationCanceledException();
+            }
             string destinationFile = String.Empty;
             // This works whether or not the destination ends in a backslash, so no doubled or
             // missing separator appears in the name.
