@@ -55,9 +55,8 @@ namespace EvtaTix
             else if (State == CustomCanvasState.Normal)
             {
                 uiEle = Children[0];
-                // Child 0 starts one of its own heights down, not at the top, yet child 1 still
-                // starts at that same height.
-                point = new Point((finalSize.Width - uiEle.DesiredSize.Width) / 2, uiEle.DesiredSize.Height);
+                // Child 0 starts at the top, and child 1 starts just below it.
+                point = new Point((finalSize.Width - uiEle.DesiredSize.Width) / 2, 0);
                 uiEle.Arrange(new Rect(point, uiEle.DesiredSize));
 
                 uiEle = Children[2];
