@@ -566,7 +566,12 @@ namespace EvtaTix
         private void DoWork()
         {
 
-            ObservableCollection<ImportItem> importList = ListBox_Destination.ItemsSource as ObservableCollection<ImportItem>;
+            ObservableCollection<ImportItem> importList = null;
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                new ImportStatus(delegate
+                {
+                    importList = ListBox_Destination.ItemsSource as ObservableCollection<ImportItem>;
+                }));
             List<ChannelInfo> importChannels = new List<ChannelInfo>();
             List<string> chList = new List<string>();
 
