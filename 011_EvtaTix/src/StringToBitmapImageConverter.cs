@@ -25,7 +25,7 @@ namespace EvtaTix
                     try
                     {
                         image.BeginInit();
-                        image.UriSource = new Uri(value as string);
+                        image.UriSource = new Uri(Path.GetFullPath(strValue));
                         // OnLoad reads the whole file during EndInit, so the file is not held open
                         // after conversion.
                         image.CacheOption = BitmapCacheOption.OnLoad;
