@@ -99,7 +99,7 @@ namespace EvtaTix
 
             // Any status update ends a pending connect, so the timeout must not later turn this
             // row into a failure.
-            if (IsConnecting != null && IsConnecting == true)
+            if (IsConnecting != null)
             {
                 if (timer != null)
                 {
