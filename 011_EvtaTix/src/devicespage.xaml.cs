@@ -431,6 +431,12 @@ namespace EvtaTix
 				{
 					listviewContent itemContent = this.listbox_Channels.Items[i] as listviewContent;
 					System.Windows.Controls.ListBoxItem item = this.listbox_Channels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+					if (item == null)
+					{
+						this.listbox_Channels.ScrollIntoView(itemContent);
+						this.listbox_Channels.UpdateLayout();
+						item = this.listbox_Channels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+					}
 					// Every item needs a generated container here, as the CheckBox is reached
 					// through it.
 					Border border = VisualTreeHelper.GetChild(item, 0) as Border;
@@ -500,7 +506,7 @@ namespace EvtaTix
 				// SyncCount 5.
 				this.AllMsgData.SyncCount = selectSChInfos.Count;
 
-				for (int i = 0; i < this.MyDeviceInfo.PhotoLibraryChannels.Count; i++)
+				for (int i = 0; this.MyDeviceInfo.PhotoLibraryChannels != null && i < this.MyDeviceInfo.PhotoLibraryChannels.Count; i++)
 				{
 					//去除已经存在的channel。
 					SimplifyChannelInfo info = MyDeviceInfo.PhotoLibraryChannels[i];
@@ -533,6 +539,12 @@ namespace EvtaTix
 			{
 				listviewContent itemContent = this.listbox_Channels.Items[i] as listviewContent;
 				System.Windows.Controls.ListBoxItem item = this.listbox_Channels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+				if (item == null)
+				{
+					this.listbox_Channels.ScrollIntoView(itemContent);
+					this.listbox_Channels.UpdateLayout();
+					item = this.listbox_Channels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+				}
 				Border border = VisualTreeHelper.GetChild(item, 0) as Border;
 				CheckBox checkbox = border.Child as CheckBox;
 				if (checkbox.IsChecked.Value)
@@ -637,6 +649,12 @@ namespace EvtaTix
 				{
 					listviewContent itemContent = this.listbox_DeleteChannels.Items[i] as listviewContent;
 					System.Windows.Controls.ListBoxItem item = this.listbox_DeleteChannels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+					if (item == null)
+					{
+						this.listbox_DeleteChannels.ScrollIntoView(itemContent);
+						this.listbox_DeleteChannels.UpdateLayout();
+						item = this.listbox_DeleteChannels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+					}
 					Border border = VisualTreeHelper.GetChild(item, 0) as Border;
 					CheckBox checkbox = border.Child as CheckBox;
 					if (checkbox.IsChecked.Value)
@@ -693,6 +711,12 @@ namespace EvtaTix
 				{
 					listviewContent itemContent = this.listbox_DeleteChannels.Items[i] as listviewContent;
 					System.Windows.Controls.ListBoxItem item = this.listbox_DeleteChannels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+					if (item == null)
+					{
+						this.listbox_DeleteChannels.ScrollIntoView(itemContent);
+						this.listbox_DeleteChannels.UpdateLayout();
+						item = this.listbox_DeleteChannels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+					}
 					Border border = VisualTreeHelper.GetChild(item, 0) as Border;
 					CheckBox checkbox = border.Child as CheckBox;
 					if (checkbox.IsChecked.Value)
