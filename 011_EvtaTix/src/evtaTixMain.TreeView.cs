@@ -238,13 +238,15 @@ namespace EvtaTix
                 {
                     string name = provenceIds[i]["Name"] as string;
                     string guid = provenceIds[i]["GUID"] as string;
-                    // Every entry in the settings overwrites the name of the first device row. The
+                    // The first device row takes the name of the entry whose GUID matches it. The
                     // matching row is renamed only when a device edit has just finished (false).
-                    // After the first pass the flag is reset to null, so later entries only touch
-                    // the first row.
+                    // The flag is reset to null once all entries have been checked.
                     DeviceInfo firstDevice = (tvDevice.Items[0] as treeviewContent).MyDeviceInfo;
-                    firstDevice.DeviceName = name;
-                    devicePage.MyDeviceInfo = firstDevice;
+                    if (firstDevice.DeviceID == guid)
+                    {
+                        firstDevice.DeviceName = name;
+                        devicePage.MyDeviceInfo = firstDevice;
+                    }
                     if (_isEditingDevice.HasValue && !_isEditingDevice.Value)
                     {
                         for (int j = 0; j < devices.Count; j++)
@@ -258,9 +260,10 @@ namespace EvtaTix
                                 break;
                             }
                         }
-                        _isEditingDevice = null;
                     }
                 }
+                if (_isEditingDevice.HasValue && !_isEditingDevice.Value)
+                    _isEditingDevice = null;
             }
 
             // The device list is only rebuilt while it is the visible page and no connection
