@@ -312,7 +312,7 @@ namespace EvtaTix
                     iconKey.SetValue("", exePath + @"\Icon\DORMETRO_EyeStage_win.ico");
 
                     iconKey = key.CreateSubKey(@"shell\open\command");
-                    iconKey.SetValue("", executablePath + " %1");
+                    iconKey.SetValue("", "\"" + executablePath + "\" \"%1\"");
                     iconKey.Close();
                     key.Close();
 
@@ -322,7 +322,7 @@ namespace EvtaTix
                     iconKey.SetValue("", exePath + @"\Icon\DORMETRO_EyeStage_mac.ico");
 
                     iconKey = key.CreateSubKey(@"shell\open\command");
-                    iconKey.SetValue("", executablePath + " %1");
+                    iconKey.SetValue("", "\"" + executablePath + "\" \"%1\"");
                     iconKey.Close();
                     key.Close();
 
