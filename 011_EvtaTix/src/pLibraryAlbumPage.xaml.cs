@@ -306,7 +306,7 @@ namespace EvtaTix
         {
             public int cbSize;
             public int fMask;
-            public int hwnd;
+            public IntPtr hwnd;
             [MarshalAs(UnmanagedType.LPWStr)]
             public string lpVerb;
             [MarshalAs(UnmanagedType.LPWStr)]
@@ -316,13 +316,13 @@ namespace EvtaTix
             [MarshalAs(UnmanagedType.LPWStr)]
             public string lpDirectory;
             public int nShow;
-            public int hInstApp;
-            public int lpIDList;
+            public IntPtr hInstApp;
+            public IntPtr lpIDList;
             public string lpClass;
-            public int hkeyClass;
+            public IntPtr hkeyClass;
             public int dwHotKey;
-            public int hIcon;
-            public int hProcess;
+            public IntPtr hIcon;
+            public IntPtr hProcess;
         }
 
         private void menuitem_Properties_Click(object sender, RoutedEventArgs e)
