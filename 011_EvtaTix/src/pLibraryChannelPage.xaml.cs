@@ -119,6 +119,7 @@ namespace EvtaTix
             refreshAlbum.Add(System.Guid.NewGuid().ToString(), Channel);
             DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_RefreshImportChannelAlbum, refreshAlbum);
 
+            _albums = null;
             foreach (DictionaryEntry data in AllMsgData.PhotoLibraryAlbums)
             {
                 if ((data.Key as ChannelInfo).CHGUID == Channel.CHGUID)
@@ -127,11 +128,11 @@ namespace EvtaTix
                     break;
                 }
             }
+            plChannelList = new CustomObservableCollection<listviewContent>();
+            lvPhotoLibraryChannel.ItemsSource = plChannelList;
             if (_albums == null || _albums.Count == 0)
                 return;
 
-            plChannelList = new CustomObservableCollection<listviewContent>();
-            lvPhotoLibraryChannel.ItemsSource = plChannelList;
             //This will let one album cover list one by one.
             this.lvPhotoLibraryChannel.Dispatcher.BeginInvoke(DispatcherPriority.Background, new PLChannelsDelegate(LoadPhotoLibraryChannelDelegate), 0);
         }
@@ -672,7 +673,7 @@ namespace EvtaTix
                 DeleteAlbumCover(Channel.CHGUID, lc.AlbumInfo.AlbumGUID);
                 ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromItem(lc)) as ListViewItem;
                 if (listViewItem == null)
-                    return;
+                    continue;
 
                 Border brd = VisualTreeHelper.GetChild(listViewItem, 0) as Border;
                 GridViewRowPresenter grp = brd.Child as GridViewRowPresenter;
