@@ -1129,6 +1129,9 @@ public partial class PlayerWindow : Window
 
         switch ((TimerPerSlide)e.NewValue)
         {
+            case TimerPerSlide.ThreeSec:
+                pW.m_currentTimePerSlideMenuItem = null;
+                break;
             case TimerPerSlide.FiveSec:
                 pW.m_currentTimePerSlideMenuItem = pW.TimePerSlide_5Sec_ContextMenuItem;
                 break;
@@ -1152,7 +1155,10 @@ public partial class PlayerWindow : Window
                 break;
         }
 
-        pW.m_currentTimePerSlideMenuItem.IsChecked = true;
+        if (pW.m_currentTimePerSlideMenuItem != null)
+        {
+            pW.m_currentTimePerSlideMenuItem.IsChecked = true;
+        }
 
         pW.OnTimerPerSlideChange((TimerPerSlide)e.NewValue);
     }
