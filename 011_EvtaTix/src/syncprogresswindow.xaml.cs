@@ -90,7 +90,7 @@ namespace EvtaTix
 
         private void OnMinimizeButtonClick(object sender, RoutedEventArgs e)
         {
-            evtaTixMain tag = (evtaTixMain) base.Tag;
+            evtaTixMain tag = (evtaTixMain) ((devicesPage) base.Tag).Tag;
             tag.WindowState = WindowState.Minimized;
             tag.Hide();
         }
