@@ -309,13 +309,14 @@ namespace Facebook
                 return null;
             }
 
-            Image img = Image.FromStream(resp.GetResponseStream(), false, false);
+            Image img = null;
             MemoryStream ms = new MemoryStream();
 
 
-            Image img2;
+            Image img2 = null;
             try
             {
+                img = Image.FromStream(resp.GetResponseStream(), false, false);
                 // The picture is shrunk once here to 800x480. ProcessPhoto later rotates it and
                 // scales it again to the size it is given.
                 img2 = ScaleImagedown2(img, new System.Windows.Size(800, 480));
@@ -368,8 +369,13 @@ namespace Facebook
                                 img2.RemovePropertyItem(img2.PropertyIdList[i]);
                             }
                             img2.SetPropertyItem(img2.PropertyItems[0]);
+                            ms.SetLength(0);
                             img2.Save(ms, m_imagecodec, m_imagequality);
 
+                        }
+                        else
+                        {
+                            throw;
                         }
 
                     }
@@ -388,6 +394,7 @@ namespace Facebook
                         }
                         try
                         {
+                            ms.SetLength(0);
                             img2.Save(ms, m_imagecodec, m_imagequality);
                         }
                         catch (Exception ex2)
@@ -408,6 +415,15 @@ namespace Facebook
                 {
                     ms.Dispose();
                 }
+                if (img2 != null && img2 != img)
+                {
+                    img2.Dispose();
+                }
+                if (img != null)
+                {
+                    img.Dispose();
+                }
+                resp.Close();
             }
             return photo;
 
@@ -546,6 +562,7 @@ namespace Facebook
 
                 if (img == null)
                 {
+                    imgOld.Dispose();
                     return photo.Bmp;
                 }
                 try
@@ -554,7 +571,12 @@ namespace Facebook
                     // to width x height with its new orientation. If either step throws, the image
                     // is left in whatever state it reached.
                     img.RotateFlip(ConvertIntAngle(angle));
-                    img = ScaleImagedown(img, size);
+                    Image scaled = ScaleImagedown(img, size);
+                    if (scaled != img && img != imgOld)
+                    {
+                        img.Dispose();
+                    }
+                    img = scaled;
                 }
                 catch (Exception ex)
                 {
@@ -604,6 +626,7 @@ namespace Facebook
                                             img.RemovePropertyItem(img.PropertyIdList[i]);
                                         }
                                         img.SetPropertyItem(img.PropertyItems[0]);
+                                        m.SetLength(0);
                                         img.Save(m, m_imagecodec, m_imagequality);
 
                                     }
@@ -615,6 +638,7 @@ namespace Facebook
                                         }
                                         try
                                         {
+                                            m.SetLength(0);
                                             img.Save(m, m_imagecodec, m_imagequality);
                                         }
                                         catch (Exception ex1)
@@ -637,6 +661,7 @@ namespace Facebook
                                     }
                                     try
                                     {
+                                        m.SetLength(0);
                                         img.Save(m, m_imagecodec, m_imagequality);
                                     }
                                     catch (Exception ex2)
@@ -653,6 +678,11 @@ namespace Facebook
                             {
                                 m.Dispose();
                             }
+                            if (img != imgOld)
+                            {
+                                img.Dispose();
+                            }
+                            imgOld.Dispose();
                         }
                     }
                 }
