@@ -142,7 +142,7 @@ namespace Facebook
                     var win2 = new My_login_fail_permission()
                     {
                         m_plugin = m_plugin,
-                        Owner = (MainWindow)Tag,
+                        Owner = Window.GetWindow(this),
                         WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner,
                     };
                     win2.ShowDialog();
