@@ -214,31 +214,34 @@ namespace PhotoRSSPlugin
         /// </summary>
         public byte[] ProcessPhoto(ChannelInfo ch, int angle, int width, int height, PhotoInfo photo)
         {
-            System.IO.MemoryStream imgstream = new System.IO.MemoryStream(photo.Bmp);
-
-            // Get size.
-            Size newSize;
-            newSize = new Size(width, height);
-
-
-            System.Drawing.Image image = System.Drawing.Image.FromStream(imgstream, false, false);
-            try
+            using (System.IO.MemoryStream imgstream = new System.IO.MemoryStream(photo.Bmp))
             {
-                image.RotateFlip(ConvertIntAngle(angle));
+                // Get size.
+                Size newSize;
+                newSize = new Size(width, height);
+
+
+                using (System.Drawing.Image image = System.Drawing.Image.FromStream(imgstream, false, false))
+                {
+                    try
+                    {
+                        image.RotateFlip(ConvertIntAngle(angle));
+                    }
+                    catch (System.Exception)
+                    {
+                        return photo.Bmp;
+                    }
+
+                    // Only ever shrinks. A zero width or height leaves the size unchanged.
+                    using (System.Drawing.Image scaled = ScaleImagedown(image, newSize))
+                    using (System.IO.MemoryStream outstream = new System.IO.MemoryStream())
+                    {
+                        scaled.Save(outstream, System.Drawing.Imaging.ImageFormat.Jpeg);
+
+                        return outstream.ToArray();
+                    }
+                }
             }
-            catch (System.Exception)
-            {
-                return photo.Bmp;
-            }
-
-            // Only ever shrinks. A zero width or height leaves the size unchanged.
-            image = ScaleImagedown(image, newSize);
-
-
-            imgstream = new System.IO.MemoryStream();
-            image.Save(imgstream, System.Drawing.Imaging.ImageFormat.Jpeg);
-
-            return imgstream.ToArray();
         }
 
         public int getModeNumber()
