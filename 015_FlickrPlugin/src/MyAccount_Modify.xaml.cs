@@ -18,6 +18,7 @@ namespace FlickrPlugin
         private ChannelInfo _channel = null;
 
         private Thread checkAccountThread;
+        private bool windowClosed;
         private MyAccount_AuthorInValid invalidWindow = null;
 
         public DFPluginHost m_host
@@ -69,6 +70,7 @@ namespace FlickrPlugin
             this.rb_PlaySelected.Content = FlickrPlugin.Properties.Resources.RadioButton_MyAccount_TextBlock_Albums_Selected;
 
             this.Loaded += new RoutedEventHandler(MyAccount_Modify_Loaded);
+            this.Closed += delegate { windowClosed = true; };
         }
 
         private void MyAccount_Modify_Loaded(object sender, RoutedEventArgs e)
@@ -135,6 +137,10 @@ namespace FlickrPlugin
 				case 33030:
 					this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate ()
 					{
+						if (windowClosed)
+						{
+							return;
+						}
 						if (invalidWindow != null)
 						{
 							this.invalidWindow.DialogResult = true;
@@ -188,7 +194,33 @@ namespace FlickrPlugin
 			tempCh.Source = "Flickr";
 			tempCh.CustomizedData = this.MyChannel.CustomizedData;
 
-			AlbumInfoCollection infoCollect = this.m_plugin.RetrieveAlbumList(tempCh);
+			// The album list is fetched on a worker thread while the dispatcher keeps pumping, so
+			// the window and the loading cancel button stay responsive.
+			AlbumInfoCollection infoCollect = null;
+			Exception fetchError = null;
+			DispatcherFrame fetchFrame = new DispatcherFrame();
+			Thread fetchThread = new Thread(() =>
+			{
+				try
+				{
+					infoCollect = this.m_plugin.RetrieveAlbumList(tempCh);
+				}
+				catch (Exception ex)
+				{
+					fetchError = ex;
+				}
+				this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate ()
+				{
+					fetchFrame.Continue = false;
+				}));
+			});
+			fetchThread.IsBackground = true;
+			fetchThread.Start();
+			Dispatcher.PushFrame(fetchFrame);
+			if (fetchError != null)
+			{
+				throw fetchError;
+			}
 			ChannelInfo ch = this.MyChannel;
 			List<string> aId = ch.AlbumId;
 			ChannelInfo channel = ch;
