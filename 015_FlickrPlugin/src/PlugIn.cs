@@ -322,7 +322,10 @@ namespace FlickrPlugin
 
             // A stream is only reached here after a successful download, because every failed path
             // returns inside the loop.
-            Image imag = Image.FromStream(stream, false, false);
+            Image imag = null;
+            try
+            {
+            imag = Image.FromStream(stream, false, false);
             // Description and date are fetched only when the description is empty, so a photo that
             // already carries one keeps its stored date as well.
             if(string.Empty == photo.Description)
@@ -332,7 +335,7 @@ namespace FlickrPlugin
                 // its default fields.
                 try { pinfo = flickr.PhotosGetInfo(photo.Id);}
                 catch(Exception) { }
-                photo.Description = pinfo.Description;
+                photo.Description = pinfo.Description ?? string.Empty;
                 // The non-greedy pattern drops every tag, across line breaks too, before entities
                 // are decoded; decoding first would turn an escaped "&lt;b&gt;" into a tag that
                 // then got removed.
@@ -343,7 +346,7 @@ namespace FlickrPlugin
                 {
                     photo.Description = pinfo.Title;
                 }
-                photo.DateTime = formatDateTime(pinfo.Dates.TakenDate);
+                if (null != pinfo.Dates) photo.DateTime = formatDateTime(pinfo.Dates.TakenDate);
             }
             
             using (MemoryStream memorystream = new MemoryStream())
@@ -377,6 +380,7 @@ namespace FlickrPlugin
                             for (int i = newmg.PropertyItems.Length - 1; 40 <= i; i--) 
                                 try { newmg.RemovePropertyItem(newmg.PropertyIdList[i]); } catch (Exception) { }
                             newmg.SetPropertyItem(newmg.PropertyItems[0]);
+                            memorystream.SetLength(0);
                             newmg.Save(memorystream, m_imagecodec, m_imagequality);
                         }
                         else
@@ -384,6 +388,7 @@ namespace FlickrPlugin
                             if(null != newmg.PropertyItems)
                                 for (int i = newmg.PropertyItems.Length - 1; 0 <= i; i--)
                                     try { newmg.RemovePropertyItem(newmg.PropertyIdList[i]); } catch (Exception) { }
+                            memorystream.SetLength(0);
                             try { newmg.Save(memorystream, m_imagecodec, m_imagequality); } catch (Exception) { }
                         }
                     }
@@ -392,15 +397,21 @@ namespace FlickrPlugin
                         if (null != newmg.PropertyItems)
                             for (int i = newmg.PropertyItems.Length - 1; 0 <= i; i--)
                                 try { newmg.RemovePropertyItem(newmg.PropertyIdList[i]); } catch (Exception) { }
+                        memorystream.SetLength(0);
                         try { newmg.Save(memorystream, m_imagecodec, m_imagequality); } catch (Exception) { }
                     }
                 }
 
                 // ToArray copies the bytes out before the using block disposes the memory stream.
                 photo.Bmp = memorystream.ToArray();
+                if (newmg != imag) newmg.Dispose();
             }
-
-            stream.Close();
+            }
+            finally
+            {
+                if (null != imag) imag.Dispose();
+                stream.Close();
+            }
             return photo;
         }
 
@@ -462,8 +473,10 @@ namespace FlickrPlugin
 
                 // Rotation comes before scaling so that the fit check runs on the rotated size; a
                 // 90 degree turn of a landscape photo is then measured as portrait.
-                try { newimag.RotateFlip(ConvertIntAngle(angle)); } catch (Exception) { return photo.Bmp; }
+                try { newimag.RotateFlip(ConvertIntAngle(angle)); } catch (Exception) { if (newimag != image) newimag.Dispose(); image.Dispose(); return photo.Bmp; }
+                Image rotated = newimag;
                 newimag = ScaleImagedown(newimag, newsize);
+                if (rotated != newimag && rotated != image) rotated.Dispose();
                 // Metadata is copied from the unrotated source, so any orientation tag in it no
                 // longer matches the turned pixels.
                 foreach (PropertyItem prop in image.PropertyItems)
@@ -485,6 +498,7 @@ namespace FlickrPlugin
                                 for (int i = newimag.PropertyItems.Length - 1; 40 <= i; i--)
                                     try { newimag.RemovePropertyItem(newimag.PropertyIdList[i]); } catch (Exception) { }
                                 newimag.SetPropertyItem(newimag.PropertyItems[0]);
+                                stream.SetLength(0);
                                 newimag.Save(stream, m_imagecodec, m_imagequality);
                             }
                             else
@@ -492,6 +506,7 @@ namespace FlickrPlugin
                                 if (null != newimag.PropertyItems)
                                     for (int i = newimag.PropertyItems.Length - 1; 0 <= i; i--)
                                         try { newimag.RemovePropertyItem(newimag.PropertyIdList[i]); } catch (Exception) { }
+                                stream.SetLength(0);
                                 try { newimag.Save(stream, m_imagecodec, m_imagequality); } catch (Exception) { }
                             }
                         }
@@ -500,10 +515,14 @@ namespace FlickrPlugin
                             if (null != newimag.PropertyItems)
                                 for (int i = newimag.PropertyItems.Length - 1; 0 <= i; i--)
                                     try { newimag.RemovePropertyItem(newimag.PropertyIdList[i]); } catch (Exception) { }
+                            stream.SetLength(0);
                             try { newimag.Save(stream, m_imagecodec, m_imagequality); } catch (Exception) { }
                         }
                     }
-                    return stream.ToArray();
+                    byte[] result = stream.ToArray();
+                    if (newimag != image) newimag.Dispose();
+                    image.Dispose();
+                    return result;
                 }
             }
         }
@@ -876,8 +895,8 @@ namespace FlickrPlugin
                 if (albuminfo.NumberOfPhotos > MaxNumberPerPage)
                 {
                     int catchcount = 2;
-                    // The loop ends only when the count is reached; any failed page returns
-                    // NOTFOUND_ERROR at once.
+                    // The loop ends when the count is reached or a page adds no photos; any failed
+                    // page returns NOTFOUND_ERROR at once.
                     while (shots.Count < albuminfo.NumberOfPhotos)
                     {
                         Photoset xread = null;
@@ -890,7 +909,9 @@ namespace FlickrPlugin
                             nresult = ERRORCODE.NOTFOUND_ERROR;
                             return nresult;
                         }
+                        int before = shots.Count;
                         if (null != xread) shots.AddRange(xread.PhotoCollection);
+                        if (shots.Count == before) break;
                         catchcount += 1;
                     }
                 }
@@ -1077,6 +1098,7 @@ namespace FlickrPlugin
                         if (nshowphotocount > MaxNumberPerPage) options.PerPage = MaxNumberPerPage;
                         else options.PerPage = nshowphotocount;
 
+                        if (0 == photos1.TotalPhotos) return nresult;
                         double pagenum = (double)photos1.TotalPhotos / (double)(options.PerPage);
                         int totalpage = (int)Math.Ceiling(pagenum);
 
@@ -1234,6 +1256,9 @@ namespace FlickrPlugin
                     catch (Exception) { }
                 }
             }
+            if (newimg != imag) newimg.Dispose();
+            imag.Dispose();
+            stream.Close();
             return nresult;
         }
 

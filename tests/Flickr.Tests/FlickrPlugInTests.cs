@@ -124,6 +124,9 @@ namespace Flickr.Tests
             AlbumInfoCollection albums = plugin.RetrieveAlbumList(ch);
             Assert.Equal(new[] { "Untitled" }, Titles(albums));
             Assert.Equal(new[] { "sunset sea", "beach" }, Titles(plugin.RetrievePhotoList(ch, albums[0])));
+
+            ch.Keyword = "zebra";
+            Assert.Empty(plugin.RetrievePhotoList(ch, albums[0]));
         }
 
         [Fact]
