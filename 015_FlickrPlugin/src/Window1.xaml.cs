@@ -109,9 +109,10 @@ namespace FlickrPlugin {
             ChannelInfo returnData = null;
             Hashtable customData = null;
             if (myCh != null) {
-                // When editing, the incoming channel object itself is filled in. Fields already
-                // written stay changed even when a later check returns without saving.
-                returnData = myCh;
+                // When editing, a copy of the incoming channel is filled in and copied back
+                // only after every check passes.
+                returnData = new ChannelInfo();
+                CopyChannelFields(myCh, returnData);
             }
             else {
                 returnData = new ChannelInfo();
@@ -184,8 +185,26 @@ namespace FlickrPlugin {
             // When editing, this reattaches the channel's own table. A new channel gets an empty
             // one.
             returnData.CustomizedData = customData;
+            if (myCh != null) {
+                CopyChannelFields(returnData, myCh);
+                returnData = myCh;
+            }
             this.m_host.SetChannelData(m_plugin, returnData);
             Close();
+        }
+
+        private static void CopyChannelFields(ChannelInfo source, ChannelInfo target) {
+            target.Name = source.Name;
+            target.Resource = source.Resource;
+            target.Source = source.Source;
+            target.AlbumMode = source.AlbumMode;
+            target.AlbumClass = source.AlbumClass;
+            target.Account = source.Account;
+            target.Password = source.Password;
+            target.Keyword = source.Keyword;
+            target.ChannelURL = source.ChannelURL;
+            target.PlayStyle = source.PlayStyle;
+            target.CustomizedData = source.CustomizedData;
         }
 
         /// <summary>
