@@ -21,6 +21,7 @@ namespace PicasaPlugin
     public partial class My_Modify : Window
     {
         private Thread checkAccountThread;
+        private bool windowClosed;
 
         private DFPluginHost myHost;
         private DFPlugin myPlugin;
@@ -35,6 +36,7 @@ namespace PicasaPlugin
             InitializeComponent();
 
             this.Loaded += new RoutedEventHandler(My_Modify_Loaded);
+            this.Closed += delegate { windowClosed = true; };
         }
 
         /// <summary>
@@ -168,6 +170,10 @@ namespace PicasaPlugin
                 case (int)PicasaErrorCode.AUTHFAIL:
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (ThreadStart)delegate()
                     {
+                        if (windowClosed)
+                        {
+                            return;
+                        }
                         My_LoginFail listDialog = new My_LoginFail();
                         listDialog.Owner = this;
                         listDialog.m_plugin = this.m_plugin;
