@@ -248,6 +248,8 @@ namespace PicasaPlugin
 
             if (response != null)
             {
+                try
+                {
                 using (System.IO.MemoryStream memStream = new System.IO.MemoryStream())
                 {
                     int bytesize = 0;
@@ -262,6 +264,14 @@ namespace PicasaPlugin
                     memStream.Position = 0;
                     photo.Bmp = memStream.ToArray();
                     Array.Resize(ref downBuffer, 0);
+                    response.Close();
+                }
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
                     response.Close();
                 }
             }
@@ -279,6 +289,8 @@ namespace PicasaPlugin
                 // Loads the image without validating the image data.
                 System.Drawing.Image image = System.Drawing.Image.FromStream(memStream, false, false);
                 System.Drawing.Image copyimage = null;
+                try
+                {
                 // Works on a copy so the property items of the original image are still available
                 // to copy back after rotation and scaling.
                 try
@@ -303,7 +315,9 @@ namespace PicasaPlugin
                     // re-encoding.
                     return photo.Bmp;
                 }
+                System.Drawing.Image unscaled = copyimage;
                 copyimage = ScaleImagedown(copyimage, size);
+                if ((unscaled != copyimage) && (unscaled != image)) unscaled.Dispose();
                 // Scaling into a new Bitmap drops the metadata, so each property item from the
                 // source image is copied back. Items that cannot be set are skipped.
                 foreach (System.Drawing.Imaging.PropertyItem propertyItem in image.PropertyItems)
@@ -358,6 +372,7 @@ namespace PicasaPlugin
                                         }
                                     }
                                     copyimage.SetPropertyItem(copyimage.PropertyItems[0]);
+                                    tmpMemStream.SetLength(0);
                                     copyimage.Save(tmpMemStream, m_imagecodec, m_imagequality);
                                 }
                                 else
@@ -379,6 +394,7 @@ namespace PicasaPlugin
                                     }
                                     try
                                     {
+                                        tmpMemStream.SetLength(0);
                                         copyimage.Save(tmpMemStream, m_imagecodec, m_imagequality);
                                     }
                                     catch (System.Exception expo1)
@@ -403,6 +419,7 @@ namespace PicasaPlugin
                                 }
                                 try
                                 {
+                                    tmpMemStream.SetLength(0);
                                     copyimage.Save(tmpMemStream, m_imagecodec, m_imagequality);
                                 }
                                 catch (System.Exception expo)
@@ -417,6 +434,12 @@ namespace PicasaPlugin
                     {
                         if (tmpMemStream!=null) tmpMemStream.Dispose();
                     }
+                }
+                }
+                finally
+                {
+                    if ((copyimage != null) && (copyimage != image)) copyimage.Dispose();
+                    image.Dispose();
                 }
             }
         }
@@ -769,7 +792,7 @@ namespace PicasaPlugin
                 // The start offset is random so repeated keyword searches show different photos.
                 // The window is capped at 1000 hits. For example, with HitCount 3000 and count
                 // 500, From is drawn from [1, 500).
-                if ((count == 1000) || (HitCount <= count)) From = 1;
+                if ((count >= 1000) || (HitCount <= count)) From = 1;
                 else if (HitCount < 1000) From = rnd.Next(1, HitCount - count);
                 else From = rnd.Next(1, 1000 - count);
                 int numbersearch = 1;
