@@ -158,7 +158,8 @@ namespace DORMETRO.UtilityLibrary.InstantPictureWeb
             InputStream.Write(enc.GetBytes(SessionInfo.CurrentSession.Uid), 0, enc.GetBytes(SessionInfo.CurrentSession.Uid).Length);
 
             // end of upload data buffer
-            InputStream.Write(boundarybytes, 0, boundarybytes.Length);
+            byte[] trailerbytes = enc.GetBytes("\r\n--" + boundary + "--\r\n");
+            InputStream.Write(trailerbytes, 0, trailerbytes.Length);
 
             // set total bytes (from base class)
             TotalBytes = InputStream.Length;
