@@ -23,7 +23,7 @@ namespace DORMETRO.UtilityLibrary.InstantPictureWeb
             int _responseCode = -1;
             String _responseMsg = String.Empty;
 
-            XmlTextReader reader = new XmlTextReader(new Uri(loginUrl + "&uid=" + uid + "&password=" + password).ToString());
+            XmlTextReader reader = new XmlTextReader(new Uri(loginUrl + "&uid=" + Uri.EscapeDataString(uid) + "&password=" + Uri.EscapeDataString(password)).ToString());
             reader.XmlResolver = null;
             reader.Read();
 
