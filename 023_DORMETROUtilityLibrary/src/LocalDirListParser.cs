@@ -27,6 +27,7 @@ namespace DORMETRO.UtilityLibrary
                 }
                 catch
                 {
+                    throw;
                 }
             }
             for (int i = 0; i < files.Count; i++)
