@@ -116,7 +116,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public void CopyTo(ChannelInfoCollection channels)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (ChannelInfo channel in List)
             {
                 // Each item is cloned, so later edits to the target's channels do not reach this
@@ -134,12 +134,12 @@ namespace DigitalFrame.StructureDefine
         }
 
         /// <summary>
-        /// Returns the position of the first channel with this Id, or -1 if there is none. Waits up
-        /// to 100 ms for the lock on List.
+        /// Returns the position of the first channel with this Id, or -1 if there is none. Waits for
+        /// the lock on List.
         /// </summary>
         public int SearchIndexbyChannelID(int channelid)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (ChannelInfo channel in List)
             {
                 if (channel.Id == channelid)
@@ -172,7 +172,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public int SearchIndexbyChannelGUID(string guid)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (ChannelInfo channel in List)
             {
                 if (channel.CHGUID == guid)
@@ -204,7 +204,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public ChannelInfo SearchChannelInuse()
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (ChannelInfo channel in List)
             {
                 if (channel.Status)
@@ -237,7 +237,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public ChannelInfo SearchChannelFirstChoosed(string playlistid)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (ChannelInfo channel in List)
             {
                 if ((string)channel.Choosed[playlistid] == "1")
@@ -270,7 +270,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public ChannelInfo SearchNextChannelForUse(object channelid, string playlistid)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             bool bfind = false;
             // A null channelid skips straight to the wrap-around search below. Any value other
             // than a boxed int throws on the unboxing cast.
@@ -337,7 +337,7 @@ namespace DigitalFrame.StructureDefine
             {
                 int id = (Int32)channelid;
                 ChannelInfo channelbefore = null;
-                System.Threading.Monitor.TryEnter(List, 100);
+                System.Threading.Monitor.Enter(List);
                 foreach (ChannelInfo channel in List)
                 {
                     if (channel.Id == id)
