@@ -90,12 +90,12 @@ namespace DigitalFrame.StructureDefine
         }
 
         /// <summary>
-        /// Returns the position of the first channel with this Id, or -1 if there is none. Waits up
-        /// to 100 ms for the lock on List.
+        /// Returns the position of the first channel with this Id, or -1 if there is none. Waits for
+        /// the lock on List.
         /// </summary>
         public int SearchIndexbyChannelID(int channelid)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (SimplifyChannelInfo channel in List)
             {
                 if (channel.Id == channelid)
