@@ -92,7 +92,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public int SearchIndexbyNickname(string friendname)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (FriendInfo friend in List)
             {
                 if (friend.Nickname == friendname)
