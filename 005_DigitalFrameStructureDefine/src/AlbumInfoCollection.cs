@@ -94,7 +94,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public int SearchIndexbyAlbumID(string albumid)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (AlbumInfo album in List)
             {
                 if (album.Id == albumid)
@@ -128,7 +128,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public void CopyTo(AlbumInfoCollection albums)
         {
-            System.Threading.Monitor.TryEnter(List, 100);
+            System.Threading.Monitor.Enter(List);
             foreach (AlbumInfo album in List)
             {
                 albums.Add(album);
