@@ -42,7 +42,8 @@ namespace DPFLite
 		/// <summary>
 		/// Sends the request set by SetupPacket, followed by size bytes of buf, as a vendor control
 		/// transfer on the device handle. For a read (bTarget 1) the device answers in the same
-		/// place, and the answer is copied back into buf. Waits up to 200 ms, as GetPanelInfo does.
+		/// place, and the answer is copied back into buf. Waits until the request has completed, as
+		/// GetPanelInfo does.
 		/// </summary>
 		public unsafe void USBControlTransfer(ref Byte[] buf, Int32 size) 
 		{
@@ -64,8 +65,12 @@ namespace DPFLite
 
 			fixed (Byte* p = packet) 
 			{
-				PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_VENDOR_CONTROL_TRANSFER, (void*) p, (UInt32) packet.Length, (void*) p, (UInt32) packet.Length, IntPtr.Zero, overlapped);
-				PInvoke.WaitForSingleObject(hEvent, 200);
+				if (PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_VENDOR_CONTROL_TRANSFER, (void*) p, (UInt32) packet.Length, (void*) p, (UInt32) packet.Length, IntPtr.Zero, overlapped) || PInvoke.GetLastError() == 997) 
+				{
+					while (PInvoke.WaitForSingleObject(hEvent, 200) != 0) 
+					{
+					}
+				}
 			}
 			if (m_CtrlEndPt.bTarget == 1) 
 			{
