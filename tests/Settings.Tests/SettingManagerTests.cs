@@ -239,6 +239,15 @@ namespace Settings.Tests
         }
 
         [Fact]
+        public void PlaylistKeepsAssignedChannelIdsWhenOneIsDeleted()
+        {
+            SettingModule.Playlist pl = new SettingModule.Playlist();
+            pl.Channel_Ids = new[] { "a", "b" };
+            pl.deleteChannelId("a");
+            Assert.Equal(new[] { "b" }, pl.Channel_Ids);
+        }
+
+        [Fact]
         public void NextAndPreviousChannelForPlay()
         {
             GeneralSetting gs;
