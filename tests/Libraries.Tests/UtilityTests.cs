@@ -47,5 +47,12 @@ namespace Libraries.Tests
             Assert.Equal(new[] { "a.jpg", "b.png" }, parser.Photos.Select(p => p.title).OrderBy(t => t).ToArray());
             Assert.Equal(0, parser.ResponseCode);
         }
+
+        [Fact]
+        public void LocalDirListParserFailsOnAMissingFolder()
+        {
+            var parser = new LocalDirListParser { LocalPath = Path.Combine(TempDir(), "gone") };
+            Assert.Throws<DirectoryNotFoundException>(() => parser.Parse());
+        }
     }
 }
