@@ -19,7 +19,7 @@ namespace PhotoSite.Tests
         public StandInSite()
         {
             Directory.CreateDirectory(Path.Combine(Folder, "alice"));
-            File.WriteAllText(Path.Combine(Folder, "users.txt"), "alice wonder\n");
+            File.WriteAllText(Path.Combine(Folder, "users.txt"), "alice wonder\nbob a&b+c\n");
             File.WriteAllBytes(Path.Combine(Folder, "alice", "beach.jpg"), Beach);
             File.WriteAllBytes(Path.Combine(Folder, "alice", "hill.jpg"), new byte[] { 0xFF, 0xD8, 9, 0xFF, 0xD9 });
             Server = new InstantPictureWeb.Server(Folder);
@@ -98,6 +98,15 @@ namespace PhotoSite.Tests
             session.Uid = "alice";
             session.Password = "wrong";
             Assert.False(session.Login());
+        }
+
+        [Fact]
+        public void PasswordWithQueryDelimitersLogsIn()
+        {
+            SessionInfo session = SessionInfo.CurrentSession;
+            session.Uid = "bob";
+            session.Password = "a&b+c";
+            Assert.True(session.Login());
         }
     }
 }
