@@ -152,6 +152,19 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
+        public void PhotoListAskedForAnAlbumTheChannelNoLongerHasLoadsEveryAlbum()
+        {
+            ChannelInfo ch = FolderChannel("asked");
+            hub.Set("channel", ch);
+            hub.Set("_SpecifyAlbumId", "gone");
+            hub.RunThread("GetPhotoListThread", ch);
+
+            PhotoInfoCollection list = hub.Get<PhotoInfoCollection>("photoinfocollection");
+            Assert.Equal(3, list.Count);
+            Assert.All(list.Cast<PhotoInfo>(), p => Assert.False(string.IsNullOrEmpty(p.PhotoURL)));
+        }
+
+        [Fact]
         public void DownloadedChannelPlaysFromItsFolder()
         {
             // What a download leaves: DownloadPath + CHGUID holds albums.xml and a folder per album GUID.
