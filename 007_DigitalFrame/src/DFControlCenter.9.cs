@@ -108,7 +108,8 @@ namespace DigitalFrame
 							// If the image itself still needs a rotate or flip, Orientation is
 							// forced to "0" so the stored orientation is not added again on top of
 							// the image's own rotation.
-							if(DFGeneralFunction.GetRotateAngle(Convert2Image(info.Bmp)) != RotateFlipType.RotateNoneFlipNone)
+							using(System.Drawing.Image decoded = Convert2Image(info.Bmp))
+							if(DFGeneralFunction.GetRotateAngle(decoded) != RotateFlipType.RotateNoneFlipNone)
 								tempInfo.Orientation = "0";
 							
 							if ( PluginInuse != null ) 
