@@ -22,6 +22,7 @@ namespace Facebook
 
         private ChannelInfo _channel;
         private Thread checkAccountThread = null;
+        private bool windowClosed;
         /// <summary>
         /// Currently shown re-authorization prompts; ListAlbum closes them with DialogResult true
         /// before checking the session again.
@@ -75,6 +76,7 @@ namespace Facebook
         public MyAccount_Modify()
         {
             InitializeComponent();
+            this.Closed += delegate { windowClosed = true; };
             
             this.Title = Properties.Resources.String_ModifyChannel_Channel_Source;
             textSourceTitle.Text = Properties.Resources.String_ModifyChannel_Channel_Source_Title;
@@ -242,6 +244,10 @@ namespace Facebook
                         this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, 
                             (ThreadStart)delegate
                             {
+                                if (windowClosed)
+                                {
+                                    return;
+                                }
                                 if (invalidWindow != null)
                                 {
                                     invalidWindow.DialogResult = true;
@@ -287,6 +293,10 @@ namespace Facebook
                         this.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
                           (ThreadStart)delegate
                           {
+                              if (windowClosed)
+                              {
+                                  return;
+                              }
                               if (invalidWindowO != null)
                               {
                                   invalidWindowO.DialogResult = true;
