@@ -731,6 +731,7 @@ namespace HDPlugin
                             
                         }
                         final.SetPropertyItem(final.PropertyItems[0]);
+                        ms.SetLength(0);
                         final.Save(ms, m_imagecodec, m_imagequality);
 
                     }
@@ -753,6 +754,7 @@ namespace HDPlugin
                         }
                         try
                         {
+                            ms.SetLength(0);
                             final.Save(ms, m_imagecodec, m_imagequality);
                         }
                         catch (System.Exception exx)
@@ -779,6 +781,7 @@ namespace HDPlugin
                     }
                     try
                     {
+                        ms.SetLength(0);
                         final.Save(ms, m_imagecodec, m_imagequality);
                     }
                     catch (System.Exception exxx)
@@ -1090,6 +1093,7 @@ namespace HDPlugin
 
                                     }
                                     final.SetPropertyItem(final.PropertyItems[0]);
+                                    ms.SetLength(0);
                                     final.Save(ms, m_imagecodec, m_imagequality);
 
                                 }
@@ -1112,6 +1116,7 @@ namespace HDPlugin
                                     }
                                     try
                                     {
+                                        ms.SetLength(0);
                                         final.Save(ms, m_imagecodec, m_imagequality);
                                     }
                                     catch (System.Exception exx)
@@ -1138,6 +1143,7 @@ namespace HDPlugin
                                 }
                                 try
                                 {
+                                    ms.SetLength(0);
                                     final.Save(ms, m_imagecodec, m_imagequality);
                                 }
                                 catch (System.Exception exxx)
