@@ -1043,7 +1043,9 @@ namespace HDPlugin
                 }
                 // After scaling, final is a new Bitmap with no metadata, so the EXIF items are
                 // restored from the source in the region below.
+                Image unscaled = final;
                 final = ScaleImagedown(final, s);
+                if (unscaled != final && unscaled != oBitMapImage) unscaled.Dispose();
 
                 #region Get the property data from original bitmap
                 foreach (PropertyItem propertyItem in oBitMapImage.PropertyItems)
@@ -1161,6 +1163,8 @@ namespace HDPlugin
                     {
                         if (ms != null)
                             ((IDisposable)ms).Dispose();
+                        if (final != oBitMapImage) final.Dispose();
+                        oBitMapImage.Dispose();
                     }
                 }
             }
