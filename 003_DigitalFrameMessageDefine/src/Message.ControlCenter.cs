@@ -325,7 +325,7 @@ namespace DigitalFrame.MessageDefine
     }
 }
 
-// The names 007's download piece (DFControlCenter.5.cs) takes from DigitalFrame.CmdDefine.
+// The names 007's download piece (DFControlCenter.DownloadThread.cs) takes from DigitalFrame.CmdDefine.
 namespace DigitalFrame.CmdDefine
 {
     using DigitalFrame.MessageDefine;
