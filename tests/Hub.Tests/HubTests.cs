@@ -174,7 +174,7 @@ namespace Hub.Tests
         [Fact]
         public void TheSyncThreadsNewsReachTheUIsSyncCasesWithTheirData()
         {
-            // As 008's sync thread sends them (DigitalFrameServer.7.cs): a photo sent, a disk
+            // As 008's sync thread sends them (DigitalFrameServer.SyncThread.cs): a photo sent, a disk
             // error (its table in param1), and a sync the frame ended.
             SimplifyChannelInfo channel = new SimplifyChannelInfo { CHGUID = "ch-1" };
             Hashtable progress = new Hashtable { { "frame-1", channel } };
