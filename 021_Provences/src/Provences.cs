@@ -174,45 +174,45 @@ namespace Provences
                 if (deviceinfo[i].PairStatus == Pair_Status.UNMATCH ||
                     deviceinfo[i].PairStatus == Pair_Status.UNPAIR)
                 {
-                    List<DeviceInfo> cdevname = new List<DeviceInfo>();
+                    List<DeviceInfo> controlDevices = new List<DeviceInfo>();
                     // Iterate a copy because m_ControlDeviceInfo.Remove is called inside the loop.
-                    cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-                    foreach (DeviceInfo name in cdevname)
+                    controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+                    foreach (DeviceInfo info in controlDevices)
                     {
-                        if (name.DeviceID == deviceinfo[i].DeviceID)
+                        if (info.DeviceID == deviceinfo[i].DeviceID)
                         {
-                            name.IsConnect = false;
-                            name.IsTransmit = false;
-                            name.IsFound = false;
-                            name.IsSync = false;
+                            info.IsConnect = false;
+                            info.IsTransmit = false;
+                            info.IsFound = false;
+                            info.IsSync = false;
 
                             // The miss counter is reset so a later relink starts from zero.
-                            if (name.TimeoutCounter > 0)
+                            if (info.TimeoutCounter > 0)
                             {
-                                name.TimeoutCounter = 0;
+                                info.TimeoutCounter = 0;
                             }
 
-                            name.Provence_Disconnect();
+                            info.Provence_Disconnect();
 
                             // mvoe attribute of receving tmsg to UI thread
                             PostMessage(TM_handle, DigitalFrame.MessageDefine.KeyEvent.WM_DEVICE_REMOVAL,
                                 Marshal.StringToHGlobalAuto("Provence"),
                                 Marshal.StringToHGlobalAuto(deviceinfo[i].DeviceID.ToString()));
 
-                            m_ControlDeviceInfo.Remove(name);
+                            m_ControlDeviceInfo.Remove(info);
 
                             break;
                         }
                     }
 
-                    List<Hashtable> autocName = new List<Hashtable>();
+                    List<Hashtable> autoConnectDevices = new List<Hashtable>();
                     // Snapshot of the queue, since Clear is called inside the loop.
-                    autocName.AddRange(m_AutoConnectDevice.ToArray());
-                    int nameCount;
+                    autoConnectDevices.AddRange(m_AutoConnectDevice.ToArray());
+                    int index;
                     // Every queue entry for this frame posts its own removal message.
-                    for (nameCount = 0; nameCount < autocName.Count; nameCount++)
+                    for (index = 0; index < autoConnectDevices.Count; index++)
                     {
-                        if (deviceinfo[i].DeviceID.ToString() == (String)autocName[nameCount]["GUID"])
+                        if (deviceinfo[i].DeviceID.ToString() == (String)autoConnectDevices[index]["GUID"])
                         {
                             PostMessage(TM_handle, DigitalFrame.MessageDefine.KeyEvent.WM_DEVICE_REMOVAL,
                                 Marshal.StringToHGlobalAuto("Provence"),
@@ -228,40 +228,40 @@ namespace Provences
                 }
                 else if (deviceinfo[i].PairStatus == Pair_Status.PAIRING)
                 {
-                    List<DeviceInfo> cdevname = new List<DeviceInfo>();
+                    List<DeviceInfo> controlDevices = new List<DeviceInfo>();
                     // Snapshot of the list, since Remove is called inside the loop.
-                    cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-                    foreach (DeviceInfo name in cdevname)
+                    controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+                    foreach (DeviceInfo info in controlDevices)
                     {
-                        if (name.DeviceID == deviceinfo[i].DeviceID)
+                        if (info.DeviceID == deviceinfo[i].DeviceID)
                         {
-                            name.IsConnect = false;
-                            name.IsTransmit = false;
-                            name.IsFound = false;
-                            name.IsSync = false;
+                            info.IsConnect = false;
+                            info.IsTransmit = false;
+                            info.IsFound = false;
+                            info.IsSync = false;
 
-                            if (name.TimeoutCounter > 0)
+                            if (info.TimeoutCounter > 0)
                             {
-                                name.TimeoutCounter = 0;
+                                info.TimeoutCounter = 0;
                             }
 
                             PostMessage(TM_handle, DigitalFrame.MessageDefine.KeyEvent.WM_DEVICE_REMOVAL,
                                 Marshal.StringToHGlobalAuto("Provence"),
                                 Marshal.StringToHGlobalAuto(deviceinfo[i].DeviceID.ToString()));
 
-                            m_ControlDeviceInfo.Remove(name);
+                            m_ControlDeviceInfo.Remove(info);
 
                             break;
                         }
                     }
 
-                    List<Hashtable> autocName = new List<Hashtable>();
+                    List<Hashtable> autoConnectDevices = new List<Hashtable>();
                     // Snapshot of the queue, since Clear is called inside the loop.
-                    autocName.AddRange(m_AutoConnectDevice.ToArray());
-                    int nameCount;
-                    for (nameCount = 0; nameCount < autocName.Count; nameCount++)
+                    autoConnectDevices.AddRange(m_AutoConnectDevice.ToArray());
+                    int index;
+                    for (index = 0; index < autoConnectDevices.Count; index++)
                     {
-                        if (deviceinfo[i].DeviceID.ToString() == (String)autocName[nameCount]["GUID"])
+                        if (deviceinfo[i].DeviceID.ToString() == (String)autoConnectDevices[index]["GUID"])
                         {
                             // This branch sends the device type as wParam where the unpaired
                             // branch sends the fixed "Provence" text.
@@ -363,7 +363,7 @@ namespace Provences
             linking = true;
             
 
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
             // With an empty device list, a connect-initiated link cannot succeed yet. It starts an
             // enumeration and returns -2, and the auto-connect pass after enumeration retries the
             // link.
@@ -400,12 +400,12 @@ namespace Provences
             
 
             // Snapshot of the list, since links change entries.
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
 
             try
             {
                 // Looks up the frame by its id text.
-                foreach (DeviceInfo info in cdevname)
+                foreach (DeviceInfo info in controlDevices)
                 {
                     if (info.DeviceID.ToString() == guid)
                     {
@@ -533,9 +533,9 @@ namespace Provences
                     angle = -1;
 
                 // Snapshot of the list for this call.
-                List<DeviceInfo> cdevname = new List<DeviceInfo>();
-                cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-                foreach (DeviceInfo info in cdevname)
+                List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+                controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+                foreach (DeviceInfo info in controlDevices)
                 {
                     // One message is posted for each connected or transmitting device, and every
                     // one of them carries the sending frame's id.
@@ -585,21 +585,21 @@ namespace Provences
                         // 32817.
                         if (paired == Pair_Status.UNPAIR)
                         {
-                            List<DeviceInfo> cdevname = new List<DeviceInfo>();
+                            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
                             // Snapshot of the list, since Remove is called inside the loop.
-                            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-                            foreach (DeviceInfo name in cdevname)
+                            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+                            foreach (DeviceInfo info in controlDevices)
                             {
-                                if (name.DeviceID == device.DeviceID)
+                                if (info.DeviceID == device.DeviceID)
                                 {
-                                    name.IsConnect = false;
-                                    name.IsTransmit = false;
-                                    name.IsFound = false;
-                                    name.IsSync = false;
+                                    info.IsConnect = false;
+                                    info.IsTransmit = false;
+                                    info.IsFound = false;
+                                    info.IsSync = false;
 
-                                    if (name.TimeoutCounter > 0)
+                                    if (info.TimeoutCounter > 0)
                                     {
-                                        name.TimeoutCounter = 0;
+                                        info.TimeoutCounter = 0;
                                     }
 
                                     // mvoe attribute of receving tmsg to UI thread
@@ -607,7 +607,7 @@ namespace Provences
                                         Marshal.StringToHGlobalAuto("Provence"),
                                         Marshal.StringToHGlobalAuto(m_ControlDeviceInfo[i].DeviceID.ToString()));
 
-                                    m_ControlDeviceInfo.Remove(name);
+                                    m_ControlDeviceInfo.Remove(info);
 
                                     break;
                                 }
@@ -670,8 +670,8 @@ namespace Provences
                 (keymsg.mode == (int)DigitalFrame.MessageDefine.KeyDef.KEY_MODE.MODE_SLIDESHOW))
             {
                 // Snapshot of the list for this call.
-                List<DeviceInfo> cdevname = new List<DeviceInfo>();
-                cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+                List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+                controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
 
                 // Setting and slideshow keys carry an optional UTF-8 number in data2, for example
                 // "12" giving 12. A missing or unparsable payload becomes -1, which is passed as
@@ -772,7 +772,7 @@ namespace Provences
                 {
                     // 'y' stops transmission on the frame that sent it. Only the first matching
                     // connected, transmitting entry is handled.
-                    foreach (DeviceInfo info in cdevname)
+                    foreach (DeviceInfo info in controlDevices)
                     {
                         if (info.DeviceID.ToString() == deviceid && info.IsConnect && info.IsTransmit)
                         {
@@ -792,7 +792,7 @@ namespace Provences
                 }
                 else if (keymsg.mode == (int)DigitalFrame.MessageDefine.KeyDef.KEY_MODE.MODE_VIEWER)
                 {
-                    foreach (DeviceInfo info in cdevname)
+                    foreach (DeviceInfo info in controlDevices)
                     {
                         // Viewer keys match the frame that sent them.
                         if (info.DeviceID.ToString() == threaddeviceid && info.IsConnect && info.IsTransmit)
@@ -807,7 +807,7 @@ namespace Provences
                 }
                 else if (keymsg.key_setvalue == 'z' && keymsg.cur_index == 0) // SETTING WK_MACRO2_KEY
                 {
-                    foreach (DeviceInfo info in cdevname)
+                    foreach (DeviceInfo info in controlDevices)
                     {
                         if (info.IsConnect && info.IsTransmit)
                         {
@@ -821,7 +821,7 @@ namespace Provences
                 }
                 else if (keymsg.key_setvalue == 'z' && keymsg.cur_index == 1) // SETTING WK_MACRO2_KEY
                 {
-                    foreach (DeviceInfo info in cdevname)
+                    foreach (DeviceInfo info in controlDevices)
                     {
                         if (info.IsConnect && info.IsTransmit)
                         {
@@ -955,9 +955,9 @@ namespace Provences
         public void SetDeviceInfoList(DeviceInfo device)
         {
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-            foreach (DeviceInfo info in cdevname)
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+            foreach (DeviceInfo info in controlDevices)
             {
                 // The byte form of the id is copied as well, so the identity fields stay
                 // consistent.
@@ -1211,27 +1211,27 @@ namespace Provences
         {
             m_TransmitTimeout.Stop();
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
 
-            for (int i = 0; i < cdevname.Count; i++)
+            for (int i = 0; i < controlDevices.Count; i++)
             {
                 // Only frames that stopped being connected while still marked transmitting are
                 // switched off.
-                if (cdevname[i].IsTransmit && !cdevname[i].IsConnect)
+                if (controlDevices[i].IsTransmit && !controlDevices[i].IsConnect)
                 {
-                    cdevname[i].IsTransmit = false;
+                    controlDevices[i].IsTransmit = false;
                     // i indexes the snapshot but is also used on the live list. The Count check
                     // prevents an out-of-range index when the live list has shrunk; if the lists
                     // differ in order, a different entry can be touched.
-                    if (m_ControlDeviceInfo.Count > i && m_ControlDeviceInfo[i].IsTransmit && !cdevname[i].IsConnect)
+                    if (m_ControlDeviceInfo.Count > i && m_ControlDeviceInfo[i].IsTransmit && !controlDevices[i].IsConnect)
                     {
                         // Clears the flag on the live entry at the same index.
                         m_ControlDeviceInfo[i].IsTransmit = false;
                     }
                     // The host is told the frame stopped transmitting.
                     PostMessage(TM_handle, 32794,
-                        Marshal.StringToHGlobalAuto(cdevname[i].DeviceID.ToString()),
+                        Marshal.StringToHGlobalAuto(controlDevices[i].DeviceID.ToString()),
                         Marshal.StringToHGlobalAuto(""));
                 }
             }
@@ -1266,9 +1266,9 @@ namespace Provences
             
             List<Hashtable> deviceAutoconnect = new List<Hashtable>();
             // Snapshot of the list, since LinkDevice changes entries during the loop.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-            foreach (DeviceInfo device in cdevname)
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+            foreach (DeviceInfo device in controlDevices)
             {
                 // For each device, the first queue entry with its guid decides the outcome.
                 foreach (Hashtable hash in m_AutoConnectDevice)
@@ -1555,9 +1555,9 @@ namespace Provences
         public void SetData(Hashtable hash)
         {
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-            foreach (DeviceInfo device in cdevname)
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+            foreach (DeviceInfo device in controlDevices)
             {
                 // Only a connected match skips queueing.
                 if (device.DeviceID.ToString() == (String)hash["GUID"])
@@ -1585,8 +1585,8 @@ namespace Provences
         {
             int ret = 0;
             // Snapshot of the list; this method changes entries in the live list directly.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
             // The enumeration timer is stopped first so a pending auto-connect pass does not
             // relink the device while it is being disconnected.
             m_EnumTimer.Stop();
@@ -1639,9 +1639,9 @@ namespace Provences
         {
             int ret = 0;
             // Snapshot of the list, since Remove is called on the live list inside the loop.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-            foreach (DeviceInfo device in cdevname)
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+            foreach (DeviceInfo device in controlDevices)
             {
                 // Only the first matching entry is unpaired.
                 if (device.DeviceID.ToString() == deviceid)
@@ -1727,10 +1727,10 @@ namespace Provences
         {
             int iRet = 0;
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
             Error ret = Error.PLERROR_SUCCESS;
-            foreach (DeviceInfo device in cdevname)
+            foreach (DeviceInfo device in controlDevices)
             {
                 // Each matching entry's call replaces the previous result.
                 if (device.DeviceID.ToString() == guid)
@@ -1759,11 +1759,11 @@ namespace Provences
         public int SendSyncResult(string guid, int result)
         {
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
             Error ret = Error.PLERROR_SUCCESS;
             int iRet = 0;
-            foreach (DeviceInfo device in cdevname)
+            foreach (DeviceInfo device in controlDevices)
             {
                 // The first matching entry decides the result.
                 if (device.DeviceID.ToString() == guid)
@@ -1936,9 +1936,9 @@ namespace Provences
                 Marshal.StringToHGlobalAuto(deviceguid), IntPtr.Zero);
 
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
-            foreach (DeviceInfo info in cdevname)
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
+            foreach (DeviceInfo info in controlDevices)
             {
                 // Only the first matching entry is updated.
                 if (info.DeviceID.ToString() == deviceguid)
@@ -2421,10 +2421,10 @@ namespace Provences
         {
             int iRet = 0;
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
             Error ret = Error.PLERROR_SUCCESS;
-            foreach (DeviceInfo device in cdevname)
+            foreach (DeviceInfo device in controlDevices)
             {
                 // Each matching entry's call replaces the previous result.
                 if (device.DeviceID.ToString() == guid)
@@ -2454,10 +2454,10 @@ namespace Provences
         {
             int iRet = 0;
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
             Error ret = Error.PLERROR_SUCCESS;
-            foreach (DeviceInfo device in cdevname)
+            foreach (DeviceInfo device in controlDevices)
             {
                 // Each matching entry's call replaces the previous result.
                 if (device.DeviceID.ToString() == guid)
@@ -2485,12 +2485,12 @@ namespace Provences
         {
             int iRet = 0;
             // Snapshot of the list for this call.
-            List<DeviceInfo> cdevname = new List<DeviceInfo>();
-            cdevname.AddRange(m_ControlDeviceInfo.ToArray());
+            List<DeviceInfo> controlDevices = new List<DeviceInfo>();
+            controlDevices.AddRange(m_ControlDeviceInfo.ToArray());
             // If no device matches, the caller gets a zeroed 10-byte buffer and 0.
             generalsettings = new byte[10];
             Error ret = Error.PLERROR_SUCCESS;
-            foreach (DeviceInfo device in cdevname)
+            foreach (DeviceInfo device in controlDevices)
             {
                 // Each match overwrites the buffer; only one match is expected.
                 if (device.DeviceID.ToString() == guid)
