@@ -129,12 +129,12 @@ namespace NewsRSSPlugin
         { 
             //尋找相簿
             m_photocollection.Clear();
-            ChannelInfo m_tmpChannel = new ChannelInfo();
+            ChannelInfo channelCopy = new ChannelInfo();
             if (ch != null)
             {
                 // The channel is cloned so GetPhotoList works on a copy. A null channel becomes an
                 // empty ChannelInfo, whose ImagePath is then used as the feed address.
-                m_tmpChannel = ch.Clone();
+                channelCopy = ch.Clone();
             }
             int iresult = 0;
             try
@@ -144,7 +144,7 @@ namespace NewsRSSPlugin
                 // in it.
                 Monitor.TryEnter(m_photocollection, Int32.MaxValue);
                 m_photocollection.Clear();
-                iresult = GetAllPhotos(m_tmpChannel, ref m_photocollection);
+                iresult = GetAllPhotos(channelCopy, ref m_photocollection);
                 Monitor.Exit(m_photocollection);
             }
             catch (Exception ex)
@@ -952,11 +952,11 @@ namespace NewsRSSPlugin
         public string getChannelTitle(string url)
         {
             RSSParser.RSSParser channel = new RSSParser.RSSParser(url);
-            RSS.Structure.PhotoCollection m_channelTemp = channel.GetChannelsInfo();
-            if (m_channelTemp !=null
-                && m_channelTemp.Count!=0)
+            RSS.Structure.PhotoCollection channelTemp = channel.GetChannelsInfo();
+            if (channelTemp !=null
+                && channelTemp.Count!=0)
             {
-                return m_channelTemp[0].Title;
+                return channelTemp[0].Title;
             }
             return string.Empty;
         }
