@@ -307,11 +307,6 @@ namespace NewsRSSPlugin
                 {
                     Thread.Sleep(0);
                 }
-                ThreadState tnow;
-                if (m_getLayoutThread != null)
-                {
-                    tnow = m_getLayoutThread.ThreadState;
-                }
                 // The date is cleared after rendering, so it is drawn on the page only and not
                 // shown again by the host.
                 photo.DateTime = string.Empty;
@@ -435,11 +430,6 @@ namespace NewsRSSPlugin
                     while (m_processLayoutThread != null)
                     {
                         Thread.Sleep(0);
-                    }
-                    ThreadState tnow;
-                    if (m_processLayoutThread != null)
-                    {
-                        tnow = m_processLayoutThread.ThreadState;
                     }
                     // The page is decoded from LayoutMS before that stream is disposed below.
                     // Disposing first would leave nothing to decode.
