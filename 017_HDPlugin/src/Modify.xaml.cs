@@ -90,8 +90,8 @@ namespace HDPlugin
         }
         private void OnDefaultNameClick(object sender, RoutedEventArgs e)
         {
-            string[] testNames = this.FolderPath.Text.Split('\\');
-            this.textChannelName.Text = testNames[testNames.Length - 1].ToString();
+            string[] pathParts = this.FolderPath.Text.Split('\\');
+            this.textChannelName.Text = pathParts[pathParts.Length - 1].ToString();
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace HDPlugin
             }
 
             ChannelInfo   ci = null;
-            Hashtable     ht1 = null;
+            Hashtable     customizedData = null;
 
             if (myCh != null)
                 ci = myCh;
@@ -119,9 +119,9 @@ namespace HDPlugin
 
             // Existing CustomizedData is kept; a new table is made only when there is no channel.
             if (myCh != null)
-                ht1 = myCh.CustomizedData;
+                customizedData = myCh.CustomizedData;
             else
-                ht1 = new Hashtable();
+                customizedData = new Hashtable();
 
             ci.Resource = PhotoResource.HD;
             ci.Source = "Local HD";
@@ -145,7 +145,7 @@ namespace HDPlugin
                 ci.PlayStyle = PLAYSTYLE.SEQUENCE;
             }
 
-            ci.CustomizedData = ht1;
+            ci.CustomizedData = customizedData;
 
             // The host is updated before the window closes.
             m_host.SetChannelData(m_plugin, ci);

@@ -355,8 +355,8 @@ namespace HDPlugin
             string iso = "";
             string focallength = "";
             string exposurebias = "";
-            string noiseless = "";
-            string datalog = "";
+            string cameraLine = "";
+            string resolutionLine = "";
             uint pixelx = 0;
             uint pixely = 0;
 
@@ -614,7 +614,7 @@ namespace HDPlugin
                     // been seen the line holds the final pair.
                     if (pixelx != 0 || pixely != 0)
                     {
-                        datalog = "Res: " + pixelx.ToString() + "x" + pixely.ToString() + "\n";
+                        resolutionLine = "Res: " + pixelx.ToString() + "x" + pixely.ToString() + "\n";
                     }
                 }
             }
@@ -638,16 +638,16 @@ namespace HDPlugin
                     }
 
                 }
-                noiseless = "Camera:\n " + camera + "\n";
+                cameraLine = "Camera:\n " + camera + "\n";
             }
             else
             {
-                noiseless = "Camera: N/A\n";
+                cameraLine = "Camera: N/A\n";
             }
 
-            if (datalog.Length == 0)
+            if (resolutionLine.Length == 0)
             {
-                datalog = "Res: N/A\n";
+                resolutionLine = "Res: N/A\n";
             }
             if (exposure.Length == 0)
             {
@@ -680,7 +680,7 @@ namespace HDPlugin
             }
             // The summary text joins the file name, camera, resolution, exposure, aperture and
             // ISO. Focal length and exposure bias get N/A defaults but are not included here.
-            photo.ExifData = fi.Name + "\n" + noiseless + datalog + exposure + aperture + iso;
+            photo.ExifData = fi.Name + "\n" + cameraLine + resolutionLine + exposure + aperture + iso;
 
 
             //get the title of the photo

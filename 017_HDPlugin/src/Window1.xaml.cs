@@ -184,7 +184,7 @@ namespace HDPlugin
             }
 
             ChannelInfo   ci = null;
-            Hashtable     ht1 = null;
+            Hashtable     customizedData = null;
             // An existing channel keeps its CustomizedData, and a new channel starts with an empty
             // table.
             if (myCh != null)
@@ -192,9 +192,9 @@ namespace HDPlugin
             else
                 ci = new ChannelInfo();
             if (myCh != null)
-                ht1 = myCh.CustomizedData;
+                customizedData = myCh.CustomizedData;
             else
-                ht1 = new Hashtable();
+                customizedData = new Hashtable();
 
             ci.Resource = PhotoResource.HD;
             ci.Source = "Local HD";
@@ -223,7 +223,7 @@ namespace HDPlugin
                 ci.PlayStyle = PLAYSTYLE.SEQUENCE;
             }
 
-            ci.CustomizedData = ht1;
+            ci.CustomizedData = customizedData;
 
             // The host gets the channel before the window closes.
             m_host.SetChannelData(m_plugin, ci);
@@ -246,8 +246,8 @@ namespace HDPlugin
                 // The name is the last path segment, so "C:\Photos\Trip" gives "Trip". A drive
                 // root such as "D:\" splits into "D:" and "", which leaves the name empty and
                 // makes Done ask for a name.
-                string[] testNames = this.FolderPath.Text.Split('\\');
-                this.textChannelName.Text = testNames[testNames.Length - 1].ToString();
+                string[] pathParts = this.FolderPath.Text.Split('\\');
+                this.textChannelName.Text = pathParts[pathParts.Length - 1].ToString();
                 // Done starts disabled in the XAML and is enabled only here. A folder must
                 // therefore be browsed even when setChannel filled in a path.
                 this.bnDone.IsEnabled = true;
@@ -259,8 +259,8 @@ namespace HDPlugin
         /// </summary>
         private void OnDefaultNameClick(object sender, RoutedEventArgs e)
         {
-            string[] testNames = this.FolderPath.Text.Split('\\');
-            this.textChannelName.Text = testNames[testNames.Length - 1].ToString();
+            string[] pathParts = this.FolderPath.Text.Split('\\');
+            this.textChannelName.Text = pathParts[pathParts.Length - 1].ToString();
         }
 
         private void OnBnCancelClick(object sender, RoutedEventArgs e)
