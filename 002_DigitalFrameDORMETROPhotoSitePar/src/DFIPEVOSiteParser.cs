@@ -16,30 +16,30 @@ namespace DigitalFrame.DORMETRO.PhotoSiteParser
         {
             // The same code is returned whether or not an album was added. Other album classes
             // leave the collection untouched.
-            int abort = 33024;
+            int result = 33024;
             ALBUMCLASS album_type = channel.AlbumClass;
 
             switch (album_type)
             {
                 case ALBUMCLASS.CLASS_MY_EVENT:
-                    AlbumInfo abc = new AlbumInfo();
-                    abc.Account = "demo_user";
-                    abc.Id = "unset";
-                    abc.Title = "示範相簿";
-                    abc.Description = "假的相簿";
-                    abc.PhotoCount = 10;
-                    albums.Add(abc);
+                    AlbumInfo album = new AlbumInfo();
+                    album.Account = "demo_user";
+                    album.Id = "unset";
+                    album.Title = "示範相簿";
+                    album.Description = "假的相簿";
+                    album.PhotoCount = 10;
+                    albums.Add(album);
                     break;
                 default: break;
             }
           
-            return abort;
+            return result;
         }
 
 
         public int GetPhotoList(string account, string id, ref PhotoInfoCollection photos)
         {
-            int abort = 33024;
+            int result = 33024;
             PhotoInfo eachPhoto = new PhotoInfo();
             UserListParser parser = new UserListParser();
             parser.Uid = "demo_user";
@@ -67,7 +67,7 @@ namespace DigitalFrame.DORMETRO.PhotoSiteParser
                 photos.Add(info);
             }
 
-            return abort;
+            return result;
         }
 
         public int SaveDORMETRO(string url, string filepath)
