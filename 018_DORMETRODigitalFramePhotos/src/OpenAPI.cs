@@ -154,7 +154,7 @@ namespace DORMETRO.DigitalFrame.Photos
 				RemotingHandler.channelinfo = channel;									
 				RemotingHandler.rhandle = handle;	
 				
-				SendMessage(ServerHandle,(int) WM_MSG_CHANGE_PICTURE, 0,0);		
+				SendMessage(ServerHandle,WM_MSG_CHANGE_PICTURE, 0,0);		
 			}
 			catch (Exception)
 			{
@@ -173,14 +173,14 @@ namespace DORMETRO.DigitalFrame.Photos
 				
 				RemotingHandler = (RemoteObject)System.Runtime.Remoting.RemotingServices.Connect(typeof(RemoteObject), urlhead + "RemotingHandlerEndPoint");					
 
-				SendMessage(m.LParam,(int) WM_MSG_HEARTBEAT_ACK, (int)this.Handle,0);
+				SendMessage(m.LParam,WM_MSG_HEARTBEAT_ACK, (int)this.Handle,0);
 				ServerHandle = m.LParam;
 				handle = this.Handle;
 				try
 				{
 				RemotingHandler.rhandle = this.Handle;
 				RemotingHandler.APname = m_name;
-				SendMessage(ServerHandle,(int) WM_MSG_HANDLE_CHANGE, 0,0);
+				SendMessage(ServerHandle,WM_MSG_HANDLE_CHANGE, 0,0);
 				}
 				catch ( Exception)
 				{
@@ -189,7 +189,7 @@ namespace DORMETRO.DigitalFrame.Photos
 			}
 			else if(m.Msg==WM_MSG_HEARTBEAT_REQ)
 			{
-				SendMessage(m.WParam,(int) WM_MSG_HEARTBEAT_ACK, (int)this.Handle,0);
+				SendMessage(m.WParam,WM_MSG_HEARTBEAT_ACK, (int)this.Handle,0);
 				ServerHandle = m.WParam;
 				ServerAlive = 0;
 			} 
