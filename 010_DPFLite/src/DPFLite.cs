@@ -111,8 +111,7 @@ namespace DPFLite
         /// </summary>
         public int Post(ref System.Drawing.Imaging.BitmapData bmData)
         {
-              int ret = vfc.PostX(ref bmData, bmData.Scan0);
-            return ret;
+            return vfc.PostX(ref bmData, bmData.Scan0);
 
         }
 

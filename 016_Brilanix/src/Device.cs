@@ -149,9 +149,7 @@ namespace Brilanix {
 			if (m.Msg == WM_DEVICECHANGE) {
 				byte[] _ByteDesc;
 				int ret;
-				IntPtr para_tmp = m.WParam;
-
-				if (para_tmp.ToInt32() == DBT_DEVICEARRIVAL) {
+				if (m.WParam.ToInt32() == DBT_DEVICEARRIVAL) {
 					_ByteDesc = new byte[3];
 					ret = 0;
 					// The plug event covers any USB device, so the frame is looked for again, and

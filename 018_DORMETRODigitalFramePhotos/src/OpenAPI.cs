@@ -121,9 +121,8 @@ namespace DORMETRO.DigitalFrame.Photos
 			else
 				m_name = name;
 			int res;	
-			int outres=0;		
-			outres=SendMessageTimeout((IntPtr)0xffff, WM_MSG_REQUEST_PORT, (int)this.Handle, 0, SendMessageTimeoutFlags.SMTO_BLOCK|SendMessageTimeoutFlags.SMTO_ABORTIFHUNG|SendMessageTimeoutFlags.SMTO_NOTIMEOUTIFNOTHUNG, 10,out res);
-			outres=SendMessageTimeout((IntPtr)0xffff, WM_MSG_HEARTBEAT_ACK, (int)this.Handle, 0, SendMessageTimeoutFlags.SMTO_BLOCK|SendMessageTimeoutFlags.SMTO_ABORTIFHUNG|SendMessageTimeoutFlags.SMTO_NOTIMEOUTIFNOTHUNG, 10,out res);
+			SendMessageTimeout((IntPtr)0xffff, WM_MSG_REQUEST_PORT, (int)this.Handle, 0, SendMessageTimeoutFlags.SMTO_BLOCK|SendMessageTimeoutFlags.SMTO_ABORTIFHUNG|SendMessageTimeoutFlags.SMTO_NOTIMEOUTIFNOTHUNG, 10,out res);
+			SendMessageTimeout((IntPtr)0xffff, WM_MSG_HEARTBEAT_ACK, (int)this.Handle, 0, SendMessageTimeoutFlags.SMTO_BLOCK|SendMessageTimeoutFlags.SMTO_ABORTIFHUNG|SendMessageTimeoutFlags.SMTO_NOTIMEOUTIFNOTHUNG, 10,out res);
 		}
 		
 		public void SetPictureInfo()
