@@ -373,11 +373,11 @@ namespace DigitalFrameTerminal
         }
 
         /// <summary>
-        /// The frame's date display setting (province: the frame's id).
+        /// The frame's date display setting.
         /// </summary>
-        public int GetProvenceShowDateInformation(string province, ref int showdate)
+        public int GetProvenceShowDateInformation(string guid, ref int showdate)
         {
-            return m_provences.GetDateTime_Setting(province, ref showdate);
+            return m_provences.GetDateTime_Setting(guid, ref showdate);
         }
 
         public int HideDeviceOSD(string guid)
