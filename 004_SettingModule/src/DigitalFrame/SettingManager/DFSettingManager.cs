@@ -2110,9 +2110,7 @@ namespace DigitalFrame.SettingManager
 
                 if (count == 3)
                 {
-                    Hashtable h2 = new Hashtable();
-                    h2 = (Hashtable)h.Clone();
-                    rtn.Add(h2);
+                    rtn.Add((Hashtable)h.Clone());
                     h.Clear();
                     count = 0;
                 }
