@@ -2096,17 +2096,17 @@ namespace DigitalFrame.SettingManager
             Regex re = new Regex(@"(.*?)=(.*?)&");
             MatchCollection matches = re.Matches(s);
 
-            string a1 = string.Empty;
-            string a2 = string.Empty;
+            string key = string.Empty;
+            string value = string.Empty;
 
             int count = 0;
 
             foreach (Match m in matches)
             {
                 count++;
-                a1 = HttpUtility.UrlDecode(m.Groups[1].Value);
-                a2 = HttpUtility.UrlDecode(m.Groups[2].Value);
-                h.Add(a1, a2);
+                key = HttpUtility.UrlDecode(m.Groups[1].Value);
+                value = HttpUtility.UrlDecode(m.Groups[2].Value);
+                h.Add(key, value);
 
                 if (count == 3)
                 {
@@ -2131,13 +2131,13 @@ namespace DigitalFrame.SettingManager
             Regex re = new Regex(@"(.*?)=(.*?)&");
             MatchCollection matches = re.Matches(data);
 
-            string a1 = string.Empty;
-            string a2 = string.Empty;
+            string key = string.Empty;
+            string value = string.Empty;
             foreach (Match m in matches)
             {
-                a1 = HttpUtility.UrlDecode(m.Groups[1].Value);
-                a2 = HttpUtility.UrlDecode(m.Groups[2].Value);
-                h.Add(a1, a2);
+                key = HttpUtility.UrlDecode(m.Groups[1].Value);
+                value = HttpUtility.UrlDecode(m.Groups[2].Value);
+                h.Add(key, value);
             }
 
             return h;
