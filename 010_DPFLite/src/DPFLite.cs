@@ -191,48 +191,48 @@ namespace DPFLite
                     // with both parameters zero; unlisted codes are ignored.
                     switch (receivedata[4])
                     {
-                        case 0x06:
+                        case PInvoke.KEY_STOP:
                             System.Console.WriteLine("Stop");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_STOP, 0, 0);
                             break;
-                        case 0x09:
+                        case PInvoke.KEY_UP:
                             System.Console.WriteLine("Up");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_UP, 0, 0);
                             break;
-                        case 0x0A:
+                        case PInvoke.KEY_DOWN:
                             System.Console.WriteLine("Down");
 
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_DOWN, 0, 0);
                             break;
-                        case 0x0B:
+                        case PInvoke.KEY_PRE:
                             System.Console.WriteLine("Previous");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_PRE, 0, 0);
                             break;
-                        case 0x0C:
+                        case PInvoke.KEY_NEXT:
                             System.Console.WriteLine("Next");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_NEXT, 0, 0);
                             break;
-                        case 0x0D:
+                        case PInvoke.KEY_PLAY:
                             System.Console.WriteLine("Play");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_PLAY, 0, 0);
                             break;
-                        case 0x24:
+                        case PInvoke.KEY_MENU:
                             System.Console.WriteLine("Menu");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_MENU, 0, 0);
                             break;
-                        case 0x25:
+                        case PInvoke.KEY_SAVE:
                             System.Console.WriteLine("Save");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_SAVE, 0, 0);
                             break;
-                        case 0x26:
+                        case PInvoke.KEY_TEXT:
                             System.Console.WriteLine("Text");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_TEXT, 0, 0);
                             break;
-                        case 0x27:
+                        case PInvoke.KEY_GOTO:
                             System.Console.WriteLine("Goto");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_GOTO, 0, 0);
                             break;
-                        case 0x28:
+                        case PInvoke.KEY_DORMETRO:
                             System.Console.WriteLine("DORMETRO");
                             PInvoke.PostMessage(TM_handle, KeyEvent.WM_KEY_DORMETRO, 0, 0);
                             break;

@@ -32,7 +32,7 @@ namespace DPFLite
 			overlapped->hEvent = m_hDspBufRdyEvts[bidx];
 			PInvoke.WriteFile(m_devWriteHandle, (void*) src, size, (IntPtr) m_pNumberOfBytesWrittens[bidx], overlapped);
 
-			if (PInvoke.GetLastError() == 997) 
+			if (PInvoke.GetLastError() == PInvoke.ERROR_IO_PENDING) 
 			{
 				return m_hDspBufRdyEvts[bidx];
 			}

@@ -83,7 +83,7 @@ namespace DPFLite
 			bool result;
 			// Sample rate and byte rate are not tested, so any rate passes. Block align 4 equals 2
 			// channels × 16 bits / 8.
-			if (this.wFormatTag != 1 || this.nChannels != 2 || this.nBlockAlign != 4 || this.wBitsPerSample != 16)
+			if (this.wFormatTag != AUDIO_TAGFORAMT_PCM || this.nChannels != AUDIO_NUM_CHANNELS || this.nBlockAlign != AUDIO_BLOCK_ALIGN || this.wBitsPerSample != AUDIO_BITS_PER_SAMPLE)
 			{
 				result = false;
 			}
