@@ -4,43 +4,30 @@ using System.Text;
 
 namespace DPFLite
 {
-	// Token: 0x0200000B RID: 11
 	internal class clsWaveStream
 	{
-		// Token: 0x040000C8 RID: 200
 		private const short AUDIO_TAGFORAMT_PCM = 1;
 
-		// Token: 0x040000C9 RID: 201
 		private const short AUDIO_NUM_CHANNELS = 2;
 
-		// Token: 0x040000CA RID: 202
 		private const int AUDIO_SAMPLE_RATE_16K = 16000;
 
-		// Token: 0x040000CB RID: 203
 		private const short AUDIO_BLOCK_ALIGN = 4;
 
-		// Token: 0x040000CC RID: 204
 		private const short AUDIO_BITS_PER_SAMPLE = 16;
 
-		// Token: 0x040000CD RID: 205
 		public short wFormatTag;
 
-		// Token: 0x040000CE RID: 206
 		public short nChannels;
 
-		// Token: 0x040000CF RID: 207
 		public int nSamplesPerSec;
 
-		// Token: 0x040000D0 RID: 208
 		public int nAvgBytesPerSec;
 
-		// Token: 0x040000D1 RID: 209
 		public short nBlockAlign;
 
-		// Token: 0x040000D2 RID: 210
 		public short wBitsPerSample;
 
-		// Token: 0x0600009F RID: 159 RVA: 0x000064D4 File Offset: 0x000046D4
 		public bool isValidAudioStream(string sPath)
 		{
 			// Throws if the path is missing or cannot be opened for reading. Nothing in this
@@ -94,7 +81,6 @@ namespace DPFLite
 			return result;
 		}
 
-		// Token: 0x060000A0 RID: 160 RVA: 0x00006644 File Offset: 0x00004844
 		private string ReadChunk(BinaryReader reader)
 		{
 			// Near the end of the stream Read may fill fewer than 4 bytes. The unfilled bytes stay
