@@ -717,7 +717,7 @@ namespace DigitalFrame
                     if (ShowInfoStatus.Instance.IS_SHOW_PAUSE(ShowMode))
                         MainTimer.Stop();
                     break;
-                case 33024 + 32: // the number 7.cs posts its show modes with
+                case 33024 + 32: // the number DFControlCenter.RotateAndChangeImage.cs posts its show modes with
                 case (int)_ControlCenterMessage.SendShowMode:
                     // This is created on the thread handling this message. SetShowModeDispacher is
                     // queued to that thread's dispatcher and runs after this message is handled,
@@ -734,7 +734,7 @@ namespace DigitalFrame
                     showthread.Start(ht);
                     break;
                 case CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL:
-                case UIActionMsg.MSG_MOVE_NEXT_CHANNEL: // 4.cs posts it when the HD plug-in is missing
+                case UIActionMsg.MSG_MOVE_NEXT_CHANNEL: // DFControlCenter.PhotoListThread.cs posts it when the HD plug-in is missing
                     SendMsg((int)UIActionMsg.MSG_MOVE_NEXT_CHANNEL, null, null, null, null, null);
                     break;
                 case (int)_ControlCenterMessage.ReDownload:
