@@ -118,7 +118,7 @@ namespace DigitalFrame {
                 }
                 if (del_count == 1) {
                     this.SendMsgExToDFTM((UInt32)DFTM_CmdDefine.UC_CAST_DOWNLOAD_NOTICE, null, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, (UInt32)DF_AppID.AP_ID_DF_MODULE_SETTING, null, null);
-                    this.SendMsg((int)DFTM_CmdDefine.UC_CAST_DOWNLOAD_NOTICE, null, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, null, null);
+                    this.SendMsg(DFTM_CmdDefine.UC_CAST_DOWNLOAD_NOTICE, null, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, (UInt32)DF_AppID.AP_ID_DF_TASK_MANAGER, null, null);
                     this.pic_count = this.now_pic_count = 0;
                     this.start_index = this.end_index = 0;
                 }
@@ -438,9 +438,9 @@ namespace DigitalFrame {
                 // created, the thread ends without a message.
                 nRet = DFGeneralFunction.CheckDirectory(general.DownloadPath + channelinfo.CHGUID + "\\" + api.AlbumGUID);
                 switch (nRet) {
-                    case (int)DFGF_RetCode.RET_SUCCESS:
+                    case DFGF_RetCode.RET_SUCCESS:
                         break;
-                    case (int)DFGF_RetCode.RET_NO_ACCESS_AUTHORITY:
+                    case DFGF_RetCode.RET_NO_ACCESS_AUTHORITY:
                         return;
                     default:
                         return;
@@ -559,9 +559,9 @@ namespace DigitalFrame {
 
                     nRet = DFGeneralFunction.CheckDirectory(general.DownloadPath + channelinfo.CHGUID + "\\" + pic_tmp[0].AlbumGUID);
                     switch (nRet) {
-                        case (int)DFGF_RetCode.RET_SUCCESS:
+                        case DFGF_RetCode.RET_SUCCESS:
                             break;
-                        case (int)DFGF_RetCode.RET_NO_ACCESS_AUTHORITY:
+                        case DFGF_RetCode.RET_NO_ACCESS_AUTHORITY:
                             return;
                         default:
                             return;
@@ -602,11 +602,11 @@ namespace DigitalFrame {
             }
             nRet = DFGeneralFunction.CheckDirectory(general.DownloadPath);
             switch (nRet) {
-                case (int)DFGF_RetCode.RET_SUCCESS:
+                case DFGF_RetCode.RET_SUCCESS:
                     break;
-                case (int)DFGF_RetCode.RET_INSUFFICIENT_FREESPACE:
+                case DFGF_RetCode.RET_INSUFFICIENT_FREESPACE:
                     return;
-                case (int)DFGF_RetCode.RET_NO_ACCESS_AUTHORITY:
+                case DFGF_RetCode.RET_NO_ACCESS_AUTHORITY:
                     return;
                 default:
                     return;
@@ -687,11 +687,11 @@ namespace DigitalFrame {
             // silently.
             nRet = DFGeneralFunction.CheckDirectory(general.DownloadPath + channelinfo.CHGUID);
             switch (nRet) {
-                case (int)DFGF_RetCode.RET_SUCCESS:
+                case DFGF_RetCode.RET_SUCCESS:
                     break;
-                case (int)DFGF_RetCode.RET_NO_ACCESS_AUTHORITY:
+                case DFGF_RetCode.RET_NO_ACCESS_AUTHORITY:
                     return;
-                case (int)DFGF_RetCode.RET_INSUFFICIENT_FREESPACE:
+                case DFGF_RetCode.RET_INSUFFICIENT_FREESPACE:
                     return;
                 default:
                     return;

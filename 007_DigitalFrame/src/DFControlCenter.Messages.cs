@@ -31,7 +31,7 @@ namespace DigitalFrame
             int result = DFResult.DFR_CC_OK;
 
             #region 下載管理
-            if ((int)cmd == (int)UIActionMsg.MSG_ADD_DOWNLOAD)
+            if ((int)cmd == UIActionMsg.MSG_ADD_DOWNLOAD)
             {
                 // The download timer is stopped while the queues are changed, so its tick does not
                 // read half-changed lists. It is restarted at the end.
@@ -160,7 +160,7 @@ namespace DigitalFrame
                     DownloadTimer.Start();
                 }
             }
-            else if ((int)cmd == (int)UIActionMsg.MSG_DOWNLOAD_CHANNEL)
+            else if ((int)cmd == UIActionMsg.MSG_DOWNLOAD_CHANNEL)
             {
                 string downguid = (target as ChannelInfo).CHGUID;
                 // A channel that was cancelled is switched to Reget, so a new download request is
@@ -199,7 +199,7 @@ namespace DigitalFrame
                 // command ends here.
                 if (!isfound)
                 {
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_DOWNLOAD_NOT_EXIST, downchannel, (int)DFWinMsg.FROM_UI, null, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_DOWNLOAD_NOT_EXIST, downchannel, DFWinMsg.FROM_UI, null, null, null);
                     return result;
                 }
                 bool ischange = false;
@@ -232,7 +232,7 @@ namespace DigitalFrame
                     DownloadTimer.Start();
                 }
             }
-            else if ((int)cmd == (int)UIActionMsg.MSG_DOWNLOAD_ALL)
+            else if ((int)cmd == UIActionMsg.MSG_DOWNLOAD_ALL)
             {
                 Console.WriteLine("###############################");
                 if (!DownloadTimer.Enabled)
@@ -268,7 +268,7 @@ namespace DigitalFrame
                     }
                     if (!isfound)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_DOWNLOAD_NOT_EXIST, allinfo, (int)DFWinMsg.FROM_UI, null, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_DOWNLOAD_NOT_EXIST, allinfo, DFWinMsg.FROM_UI, null, null, null);
                     }
                     else if (!DownloadHash.ContainsKey(allinfo.CHGUID))
                     {
@@ -294,7 +294,7 @@ namespace DigitalFrame
                     DownloadTimer.Start();
                 }
             }
-            else if ((int)cmd == (int)UIActionMsg.MSG_PAUSE_DOWNLOAD)
+            else if ((int)cmd == UIActionMsg.MSG_PAUSE_DOWNLOAD)
             {
                 ChannelInfo pauseinfo = (target as ChannelInfo).Clone();
                 // Only a channel waiting in DownloadList can be paused here. Others are ignored.
@@ -318,7 +318,7 @@ namespace DigitalFrame
                     DownloadTimer.Start();
                 }
             }
-            else if ((int)cmd == (int)UIActionMsg.MSG_CANCEL_DOWNLOAD)
+            else if ((int)cmd == UIActionMsg.MSG_CANCEL_DOWNLOAD)
             {
                 ChannelInfo cancelinfo = (target as ChannelInfo).Clone();
                 // A running download is cancelled through its thread status.
@@ -350,7 +350,7 @@ namespace DigitalFrame
                     DownloadTimer.Start();
                 }
             }
-            else if ((int)cmd == (int)UIActionMsg.MSG_RESUME_DOWNLOAD)
+            else if ((int)cmd == UIActionMsg.MSG_RESUME_DOWNLOAD)
             {
                 string resumeguid = (target as ChannelInfo).CHGUID;
                 // A resumed channel has a suspend entry, so the timer tick can find it.
@@ -379,7 +379,7 @@ namespace DigitalFrame
             System.Windows.Size general_size = general.Size;
             switch ((int)cmd)
             {
-                case (int)UIActionMsg.MGS_INITDATA:
+                case UIActionMsg.MGS_INITDATA:
                     // The stored size is reset to 600x360 at start-up, and saved only if it
                     // differs.
                     System.Windows.Size temp = new System.Windows.Size(600, 360);
@@ -611,8 +611,8 @@ namespace DigitalFrame
                         {
                             channel.CurrentAlbumId = _SpecifyAlbumId;
                         }
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_SHOW_GET_PHOTO, 0, 0);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_SHOW_GET_PHOTO, 0, 0);
 
 
                     }
@@ -630,14 +630,14 @@ namespace DigitalFrame
                     // Known devices are sent to the task manager only when there are any.
                     if (general.ProvenceID != null && general.ProvenceID.Count != 0)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SET_PRO_INFO, general.ProvenceID, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SET_PRO_INFO, general.ProvenceID, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_STOP_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_GENERAL_SETTING, general, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, "1", null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_GENERAL_SETTING, general, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, "1", null);
                     RescuePhotoTimer.Start();
                     break;
 
-                case (int)UIActionMsg.MSG_GET_CHANNEL_LIST:
+                case UIActionMsg.MSG_GET_CHANNEL_LIST:
                     DFSM.GetAllSimplifyChannelInfo(ref simplechannel);
                     ChannelInfo cinfo = channel;
 
@@ -647,7 +647,7 @@ namespace DigitalFrame
                     {
                         // For the task manager, the playing downloaded channel is added as an
                         // extra entry whose GUID carries the "DORMETRODownloadedChannel" prefix.
-                        if ((int)from == (int)DFWinMsg.DFTaskMgr && cinfo != null && cinfo.Downloaded)
+                        if ((int)from == DFWinMsg.DFTaskMgr && cinfo != null && cinfo.Downloaded)
                         {
                             SimplifyChannelInfo cd = new SimplifyChannelInfo();
                             cd.Id = cinfo.Id;
@@ -656,7 +656,7 @@ namespace DigitalFrame
                             simplechannel.Add(cd);
                         }
                         SimplifyChannelInfoCollection Sici = new SimplifyChannelInfoCollection();
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_CHANNEL_LIST, simplechannel, from, to, param1, param2);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_CHANNEL_LIST, simplechannel, from, to, param1, param2);
                     }
                     else
                     {
@@ -669,7 +669,7 @@ namespace DigitalFrame
                         if (playlistindex == -1)
                         {
                             simplechannel.Clear();
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_CHANNEL_LIST, simplechannel, from, to, param1, param2);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_CHANNEL_LIST, simplechannel, from, to, param1, param2);
                             return DFResult.DFR_CC_OK;
                         }
                         SimplifyChannelInfoCollection SCI = new SimplifyChannelInfoCollection();
@@ -686,13 +686,13 @@ namespace DigitalFrame
                                 }
                             }
                         }
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_CHANNEL_LIST, SCI, from, to, param1, param2);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_CHANNEL_LIST, SCI, from, to, param1, param2);
 
                     }
 
                     break;
 
-                case (int)UIActionMsg.MSG_CHANGE_CHECKED_ALBUM:
+                case UIActionMsg.MSG_CHANGE_CHECKED_ALBUM:
                     List<int> allChannels = new List<int>();
                     PlaylistInfo playlist = new PlaylistInfo();
                     // The hashtable is expected to hold one entry. If it holds more, the last
@@ -711,29 +711,29 @@ namespace DigitalFrame
                         // selection.
                         if (!allChannels.Contains(channel.Id))
                         {
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
                         }
                     }
                     else
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
                     }
 
                     break;
 
-                case (int)UIActionMsg.MSG_GET_GENERAL_SETTING:
+                case UIActionMsg.MSG_GET_GENERAL_SETTING:
 
                     DFSM.GetGeneralSetting(ref general);
                     general.Size = general_size;
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, from, to, param1, param2);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, from, to, param1, param2);
 
                     break;
 
-                case (int)UIActionMsg.MSG_CHANGE_GENERAL_SETTING:
+                case UIActionMsg.MSG_CHANGE_GENERAL_SETTING:
                     // From the task manager the target is a Hashtable of string values. From the
                     // settings UI it is a GeneralSetting object, which is forwarded and handled
                     // below.
-                    if ((int)from == (int)DFWinMsg.DFTaskMgr)//由main发给set者
+                    if ((int)from == DFWinMsg.DFTaskMgr)//由main发给set者
                     {
                         DFSM.GetGeneralSetting(ref general);
                         general.Size = general_size;
@@ -921,13 +921,13 @@ namespace DigitalFrame
                         // below works for both senders.
                         target = general;
 
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, (GeneralSetting)target, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_GENERAL_SETTING, general, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, "1", null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, (GeneralSetting)target, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_GENERAL_SETTING, general, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, "1", null);
 
                     }
                     else //由set发给DFTM再由main发回来
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_GENERAL_SETTING, (GeneralSetting)target, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_GENERAL_SETTING, (GeneralSetting)target, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                     }
                     GeneralSetting oldgsg = new GeneralSetting();
                     DFSM.GetGeneralSetting(ref oldgsg);
@@ -1049,15 +1049,15 @@ namespace DigitalFrame
                     MainTimer.Interval = 500;
                     MainTimer.Start();
                     break;
-                case (int)UIActionMsg.MSG_GET_CHANNEL_INFO:
+                case UIActionMsg.MSG_GET_CHANNEL_INFO:
 
                     ChannelInfo cim = new ChannelInfo();
                     DFSM.GetChannelInfo(ref cim, (SimplifyChannelInfo)target);
                    
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_CHANNEL_INFO, cim, from, to, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_CHANNEL_INFO, cim, from, to, null, null);
 
                     break;
-                case (int)UIActionMsg.MSG_SET_CHANNEL_INFO:
+                case UIActionMsg.MSG_SET_CHANNEL_INFO:
 
                     Type A = typeof(ChannelInfo);
                     Type B = typeof(List<ChannelInfo>);
@@ -1068,20 +1068,20 @@ namespace DigitalFrame
                         DFSM.SetChannelInfo((target as ChannelInfo).Clone());
                         DFSM.GetAllChannelInfo(ref allchannelinfo);
                         if (channel == null)
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
                     }
                     else if (target != null && B.IsInstanceOfType(target))
                     {
                         DFSM.SetChannelInfo((target as List<ChannelInfo>));
                         DFSM.GetAllChannelInfo(ref allchannelinfo);
                         if (channel == null)
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
                     }
 
 
 
                     break;
-                case (int)UIActionMsg.MSG_MODIFY_CHANNEL_BY_DOWNLOAD:
+                case UIActionMsg.MSG_MODIFY_CHANNEL_BY_DOWNLOAD:
 
                     ChannelInfo cib = new ChannelInfo();
                     PlaylistInfo pl = new PlaylistInfo();
@@ -1160,14 +1160,14 @@ namespace DigitalFrame
                                 DirectoryInfo where = new DirectoryInfo(general.DownloadPath);
                                 if (!where.Root.Exists)
                                 {
-                                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_CARD_NOT_EXIST, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                    this.SendMsgExToDFTM(UIActionMsg.MSG_CARD_NOT_EXIST, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                     break;
                                 }
                                 if (where.Exists)
                                 {
                                     if (where.Attributes == FileAttributes.ReadOnly)
                                     {
-                                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                        this.SendMsgExToDFTM(UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         break;
                                     }
 
@@ -1179,15 +1179,15 @@ namespace DigitalFrame
                                     {
                                         if (R == DFResult.DFR_GF_CardNotExist)
                                         {
-                                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_STORAGE_NOT_EXIST, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                            this.SendMsgExToDFTM(UIActionMsg.MSG_STORAGE_NOT_EXIST, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
                                         else if (R == DFResult.DFR_GF_ReadOnly)
                                         {
-                                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                            this.SendMsgExToDFTM(UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
                                         else
                                         {
-                                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_IS_CPATURE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                            this.SendMsgExToDFTM(UIActionMsg.MSG_IS_CPATURE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
                                         break;
                                     }
@@ -1197,7 +1197,7 @@ namespace DigitalFrame
 
                             if (channel == null)
                             {
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
                             }
 
                             // The playing channel takes the edited copy when it is the same entry.
@@ -1215,7 +1215,7 @@ namespace DigitalFrame
                             break;
                     }
                     break;
-                case (int)UIActionMsg.MSG_MODIFY_CHANNEL:
+                case UIActionMsg.MSG_MODIFY_CHANNEL:
 
                     DFSM.ModifyChannelInfo((target as ChannelInfo).Clone());
 
@@ -1287,14 +1287,14 @@ namespace DigitalFrame
                                 DirectoryInfo where = new DirectoryInfo(general.DownloadPath);
                                 if (!where.Root.Exists)
                                 {
-                                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_CARD_NOT_EXIST, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                    this.SendMsgExToDFTM(UIActionMsg.MSG_CARD_NOT_EXIST, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                     break;
                                 }
                                 if (where.Exists)
                                 {
                                     if (where.Attributes == FileAttributes.ReadOnly)
                                     {
-                                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                        this.SendMsgExToDFTM(UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         break;
                                     }
 
@@ -1306,15 +1306,15 @@ namespace DigitalFrame
                                     {
                                         if (QQ == DFResult.DFR_GF_CardNotExist)
                                         {
-                                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_STORAGE_NOT_EXIST, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                            this.SendMsgExToDFTM(UIActionMsg.MSG_STORAGE_NOT_EXIST, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
                                         else if (QQ == DFResult.DFR_GF_ReadOnly)
                                         {
-                                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                            this.SendMsgExToDFTM(UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
                                         else
                                         {
-                                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_IS_CPATURE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                            this.SendMsgExToDFTM(UIActionMsg.MSG_IS_CPATURE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
                                         break;
                                     }
@@ -1333,7 +1333,7 @@ namespace DigitalFrame
 
 
                     break;
-                case (int)UIActionMsg.MSG_MOVE_CHANNELINFO:
+                case UIActionMsg.MSG_MOVE_CHANNELINFO:
                     SimplifyChannelInfoCollection sici = (SimplifyChannelInfoCollection)target;
                     foreach (SimplifyChannelInfo si in sici)
                     {
@@ -1350,7 +1350,7 @@ namespace DigitalFrame
 
 
                     break;
-                case (int)UIActionMsg.MSG_DELETE_CHANNEL:
+                case UIActionMsg.MSG_DELETE_CHANNEL:
 
                     List<SimplifyChannelInfo> delchannels = (List<SimplifyChannelInfo>)target;
                     if (delchannels.Count <= 0)
@@ -1373,7 +1373,7 @@ namespace DigitalFrame
                                 // first.
                                 if (cd.CHGUID == sdic.CHGUID && cd.Downloaded)
                                 {
-                                    this.SendMsgToDFTM((int)UIActionMsg.MSG_CANCEL_DOWNLOAD, cd);
+                                    this.SendMsgToDFTM(UIActionMsg.MSG_CANCEL_DOWNLOAD, cd);
                                     if (_download_index > 0)
                                     {
                                         _download_index--;
@@ -1429,8 +1429,8 @@ namespace DigitalFrame
                                                 SimplifyChannelInfo deddd = new SimplifyChannelInfo();
                                                 deddd.CHGUID = channelinfocollection[k].CHGUID;
                                                 deddd.Downloaded = channelinfocollection[k].Downloaded;
-                                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_REFRESHSetChannels, deddd,
-                                                    (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, 0, 0);
+                                                this.SendMsgExToDFTM(UIActionMsg.MSG_REFRESHSetChannels, deddd,
+                                                    DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, 0, 0);
                                                 return result;
                                             }
                                         }
@@ -1438,7 +1438,7 @@ namespace DigitalFrame
                                     }
                                 }
 
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
                             }
                         }
                     }
@@ -1449,7 +1449,7 @@ namespace DigitalFrame
 
                     break;
 
-                case (int)UIActionMsg.MSG_DELETE_XMLALBUMINFO:
+                case UIActionMsg.MSG_DELETE_XMLALBUMINFO:
 
                     List<Hashtable> target1 = (List<Hashtable>)target;
                     foreach (Hashtable albumht in target1)
@@ -1488,7 +1488,7 @@ namespace DigitalFrame
 
                     break;
 
-                case (int)UIActionMsg.MSG_DELETE_XMLPHOTOINFO:
+                case UIActionMsg.MSG_DELETE_XMLPHOTOINFO:
 
                     List<String> del = (List<String>)target;
                     if (del.Count == 0)
@@ -1565,13 +1565,13 @@ namespace DigitalFrame
                     DFXMLModule.Instance.SetPhotoCollection();
 
                     break;
-                case (int)UIActionMsg.MSG_MOVE_NEXT_PHOTO_BY_RMS:
+                case UIActionMsg.MSG_MOVE_NEXT_PHOTO_BY_RMS:
 
                     ShowMode = ShowMode | ShowInfoStatus.SHOW_PLAY_PROGRESSBAR;
                     MainTimer.Start();
                     break;
 
-                case (int)UIActionMsg.MSG_INIT_MAINWINDOW:
+                case UIActionMsg.MSG_INIT_MAINWINDOW:
 
                     // Restarting a running timer begins a full new interval after the resize.
                     if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
@@ -1639,13 +1639,13 @@ namespace DigitalFrame
 
                     if (showLoadingIcon)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_UPDATE_OSD_ICON, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr,
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_UPDATE_OSD_ICON, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr,
                             ((int)OSD_Icon.ICON_LOADING2).ToString()
                             , null);
                     }
                     break;
 
-                case (int)UIActionMsg.MSG_GET_ALBUM_LIST:
+                case UIActionMsg.MSG_GET_ALBUM_LIST:
 
                     GetAlbumListTimer.Stop();
                     AlbumInfoCollection alist = new AlbumInfoCollection();
@@ -1689,11 +1689,11 @@ namespace DigitalFrame
                             ximi.Add(new DigitalFrame.StructureDefine.ChannelInfo(), new DigitalFrame.StructureDefine.AlbumInfoCollection());
                             if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                             {
-                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ximi, from, to, param2, null);
+                                this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ximi, from, to, param2, null);
                             }
                             else
                             {
-                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ximi, from, to, null, null);
+                                this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ximi, from, to, null, null);
                             }
                             break;
                         }
@@ -1784,18 +1784,18 @@ namespace DigitalFrame
 
                                     if (info.CustomizedData.ContainsKey("IPEVOSERVER-" + info.CHGUID))
                                     {
-                                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_ALBUM_LIST, albumht, (int)DFWinMsg.DFTaskMgr, (string)info.CustomizedData["IPEVOSERVER-" + info.CHGUID], (string)info.CustomizedData["IPEVOMSGID-" + info.CHGUID], null);
+                                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, albumht, DFWinMsg.DFTaskMgr, (string)info.CustomizedData["IPEVOSERVER-" + info.CHGUID], (string)info.CustomizedData["IPEVOMSGID-" + info.CHGUID], null);
                                     }
                                     else
                                     {
-                                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_ALBUM_LIST, albumht, (int)DFWinMsg.FROM_UI, null, null, null);
+                                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, albumht, DFWinMsg.FROM_UI, null, null, null);
                                     }
 
                                     if (_SpecifyAlbumId != null && _SpecifyAlbumId != string.Empty)
                                     {
                                         channel.CurrentAlbumId = _SpecifyAlbumId;
                                     }
-                                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                                    this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                     GetAlbumListTimer.Start();
                                     break;
                                 }
@@ -1847,17 +1847,17 @@ namespace DigitalFrame
                     ht_ximi.Add(info, alist);
                     if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ht_ximi, from, to, param2, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ht_ximi, from, to, param2, null);
 
                     }
                     else
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ht_ximi, from, to, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ht_ximi, from, to, null, null);
                     }
                     GetAlbumListTimer.Start();
                     break;
 
-                case (int)UIActionMsg.MSG_CANCLE_UI_THREAD:
+                case UIActionMsg.MSG_CANCLE_UI_THREAD:
                     this.DeleteThread();
                     if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(this.PreShowMode))
                     {
@@ -1882,7 +1882,7 @@ namespace DigitalFrame
                     ChangeLayoutWaitEvent.Release();
                     break;
 
-                case (int)UIActionMsg.MSG_STOP_NEXT_PHOTO:
+                case UIActionMsg.MSG_STOP_NEXT_PHOTO:
                     MainTimer.Stop();
                     if (GetPhotoTimeout.Enabled)
                         GetPhotoTimeout.Stop();
@@ -1901,16 +1901,16 @@ namespace DigitalFrame
                         break;
                     }
                     pic_count = now_pic_count = stoppicid;
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_CONTINUE_TO_NEXT, 0, 0);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_CONTINUE_TO_NEXT, 0, 0);
                     break;
 
-                case (int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO:
+                case UIActionMsg.MSG_CONTINUE_NEXT_PHOTO:
 
                     if (!GetPhotoTimeout.Enabled)
                         GetPhotoTimeout.Start();
                     if (from.ToString() == DFWinMsg.FROM_UI + "")
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONTINUE_PLAY, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CONTINUE_PLAY, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
 
                     }
                     if (!ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
@@ -1925,7 +1925,7 @@ namespace DigitalFrame
                     }
 
                     break;
-                case (int)UIActionMsg.MGS_HDD_MOVE_NEXT:
+                case UIActionMsg.MGS_HDD_MOVE_NEXT:
 
                     if (!CheckRunAction())
                     {
@@ -1954,7 +1954,7 @@ namespace DigitalFrame
                     NextPictureTimer.Start();
 
                     break;
-                case (int)UIActionMsg.MGS_HDD_MOVE_PREVIOUS:
+                case UIActionMsg.MGS_HDD_MOVE_PREVIOUS:
 
                     if (!CheckRunAction())
                     {
@@ -1980,7 +1980,7 @@ namespace DigitalFrame
                     break;
 
 
-                case (int)UIActionMsg.MSG_REFRESHSetChannels:
+                case UIActionMsg.MSG_REFRESHSetChannels:
                     // A null target means no channel: the playback threads are stopped and the
                     // empty state is shown.
                     if (target == null)
@@ -2013,7 +2013,7 @@ namespace DigitalFrame
                                 break;
                             else
                             {
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_ERRORCODE, (int)DFWinMsg.NOT_EXIST_CHANNEL_IN_PLAYLIST, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_ERRORCODE, DFWinMsg.NOT_EXIST_CHANNEL_IN_PLAYLIST, 0);
 
                                 return 0;
                             }
@@ -2052,7 +2052,7 @@ namespace DigitalFrame
                     this.DeleteThread();
                     if(channel != null)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     }
 
                     if (channel != null)
@@ -2070,7 +2070,7 @@ namespace DigitalFrame
                     }
                     break;
 
-                case (int)UIActionMsg.MSG_SELECT_CHANNEL:
+                case UIActionMsg.MSG_SELECT_CHANNEL:
 
                     String PlaylistGUID = (String)target;
 
@@ -2115,7 +2115,7 @@ namespace DigitalFrame
                                 break;
                             else
                             {
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_ERRORCODE, (int)DFWinMsg.NOT_EXIST_CHANNEL_IN_PLAYLIST, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_ERRORCODE, DFWinMsg.NOT_EXIST_CHANNEL_IN_PLAYLIST, 0);
 
                                 return 0;
                             }
@@ -2134,7 +2134,7 @@ namespace DigitalFrame
                             SimplifyChannelInfo ddd = new SimplifyChannelInfo();
                             ddd.CHGUID = cd.CHGUID;
                             ddd.Downloaded = cd.Downloaded;
-                            this.SendMsgToDFTM((int)UIActionMsg.MSG_REFRESHSetChannels, ddd);
+                            this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, ddd);
                         }
                     }
 
@@ -2142,16 +2142,16 @@ namespace DigitalFrame
                     int listindex = allchannelinfo.SearchIndexbyChannelGUID(PlaylistGUID);
                     if (listindex == -1)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_ERRORCODE, (int)DFWinMsg.NOT_EXIST_CHANNEL_IN_PLAYLIST, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_ERRORCODE, DFWinMsg.NOT_EXIST_CHANNEL_IN_PLAYLIST, 0);
                         // If the channel cannot be found and playback was waiting on it, the pause
                         // is released and the play state is cleared.
                         if (CheckPlaying)
                         {
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_RESUME_PAUSE_ACTION, 8, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_RESUME_PAUSE_ACTION, 8, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                             if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                             {
-                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_STOP_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                                this.SendMsg((int)UIActionMsg.MSG_STOP_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
+                                this.SendMsgExToDFTM(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                                this.SendMsg(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, null, null);
                             }
                             CheckPlaying = false;
                         }
@@ -2160,22 +2160,22 @@ namespace DigitalFrame
                     break;
 
 
-                case (int)UIActionMsg.MSG_MOVE_NEXT_CHANNEL:
+                case UIActionMsg.MSG_MOVE_NEXT_CHANNEL:
 
                     // Changing channel while paused resumes playback first.
                     if (ShowInfoStatus.Instance.IS_SHOW_PAUSE(ShowMode))
                     {
                         this.ShowMode = this.ShowMode | ShowInfoStatus.SHOW_PLAY_PROGRESSBAR;
                         this.ShowMode = this.ShowMode & ~ShowInfoStatus.SHOW_PAUSE_PROGRESSBAR;
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                        this.SendMsg((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                        this.SendMsg(UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, null, null);
                     }
 
                     // DeleteThread runs after the new channel is announced. ChangeChannelTimer
                     // then loads it.
                     channel = DFSM.GetNextChannelForPlay();
                     if (channel != null)
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     this.DeleteThread();
                     if (channel != null)
                     {
@@ -2192,21 +2192,21 @@ namespace DigitalFrame
                     this.ChannelTimer.Stop();
                     break;
 
-                case (int)UIActionMsg.MSG_MOVE_PREVIOUS_CHANNEL:
+                case UIActionMsg.MSG_MOVE_PREVIOUS_CHANNEL:
 
                     if (ShowInfoStatus.Instance.IS_SHOW_PAUSE(ShowMode))
                     {
                         this.ShowMode = this.ShowMode | ShowInfoStatus.SHOW_PLAY_PROGRESSBAR;
                         this.ShowMode = this.ShowMode & ~ShowInfoStatus.SHOW_PAUSE_PROGRESSBAR;
 
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                        this.SendMsg((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                        this.SendMsg(UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, null, null);
                     }
 
 
                     channel = DFSM.GetPreviousChannelForPlay();
                     if (channel != null)
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     this.DeleteThread();
                     if (channel != null)
                     {
@@ -2222,8 +2222,8 @@ namespace DigitalFrame
                     this.ChannelTimer.Stop();
                     break;
 
-                case (int)UIActionMsg.MSG_PREPARE_LAYOUT_CHANGE:
-                    SendMsgExToDFTM((int)UIActionMsg.MSG_OK_FOR_LAYOUT_CHANGE, target, from, to, null, null);
+                case UIActionMsg.MSG_PREPARE_LAYOUT_CHANGE:
+                    SendMsgExToDFTM(UIActionMsg.MSG_OK_FOR_LAYOUT_CHANGE, target, from, to, null, null);
                     DeleteThread();
 
                     //设置Timer
@@ -2231,11 +2231,11 @@ namespace DigitalFrame
                     RetryTimer.Start();
 
                     break;
-                case (int)UIActionMsg.MSG_ZOOM_INIT:
-                    SendMsgExToDFTM((int)UIActionMsg.MSG_ZOOM_SEND_INIT, result, from, to, null, null);
+                case UIActionMsg.MSG_ZOOM_INIT:
+                    SendMsgExToDFTM(UIActionMsg.MSG_ZOOM_SEND_INIT, result, from, to, null, null);
                     break;
 
-                case (int)UIActionMsg.MGS_MOVE_NEXT:
+                case UIActionMsg.MGS_MOVE_NEXT:
                     if (!CheckRunAction())
                     {
                         return result;
@@ -2283,7 +2283,7 @@ namespace DigitalFrame
                     }
                     break;
 
-                case (int)UIActionMsg.MGS_MOVE_NEXT_WEB:
+                case UIActionMsg.MGS_MOVE_NEXT_WEB:
 
                     if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                     {
@@ -2325,7 +2325,7 @@ namespace DigitalFrame
 
                     break;
 
-                case (int)UIActionMsg.MGS_MOVE_PREVIOUS_WEB:
+                case UIActionMsg.MGS_MOVE_PREVIOUS_WEB:
 
                     if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                     {
@@ -2358,7 +2358,7 @@ namespace DigitalFrame
                     }
 
                     break;
-                case (int)UIActionMsg.MSG_MANUAL_ROTATE_RIGHT:
+                case UIActionMsg.MSG_MANUAL_ROTATE_RIGHT:
                 
                     if (!CheckRunAction())
                     {
@@ -2373,7 +2373,7 @@ namespace DigitalFrame
                         {
                             foreach (System.Collections.Hashtable provence in general.ProvenceID)
                             {
-                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_UPDATE_OSD_ICON, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, ((int)OSD_Icon.ICON_LOADING2).ToString(), null);
+                                this.SendMsgExToDFTM(UIActionMsg.MSG_UPDATE_OSD_ICON, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, ((int)OSD_Icon.ICON_LOADING2).ToString(), null);
                                 SendHideIconTimer.Stop();
                                 SendHideIconTimer.Start();
                             }
@@ -2404,7 +2404,7 @@ namespace DigitalFrame
                     }
 
                     // The UI is told a layout change is under way before the timers stop.
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_IAMBUSY_FOR_LAYOUT_CHANGE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_IAMBUSY_FOR_LAYOUT_CHANGE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     showLoadingIcon = false;
                     this.MainTimer.Stop();
                     SendRotateToHWTimer.Stop();
@@ -2448,7 +2448,7 @@ namespace DigitalFrame
                     }
                     break;
 
-                case (int)UIActionMsg.MSG_MANUAL_ROTATE_LEFT:
+                case UIActionMsg.MSG_MANUAL_ROTATE_LEFT:
                     if (!CheckRunAction())
                     {
                         return result;
@@ -2460,7 +2460,7 @@ namespace DigitalFrame
                         {
                             foreach (System.Collections.Hashtable provence in general.ProvenceID)
                             {
-                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_UPDATE_OSD_ICON, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, ((int)OSD_Icon.ICON_LOADING2).ToString(), null);
+                                this.SendMsgExToDFTM(UIActionMsg.MSG_UPDATE_OSD_ICON, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, ((int)OSD_Icon.ICON_LOADING2).ToString(), null);
                                 SendHideIconTimer.Stop();
                                 SendHideIconTimer.Start();
                             }
@@ -2473,7 +2473,7 @@ namespace DigitalFrame
                     {
                         break;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_IAMBUSY_FOR_LAYOUT_CHANGE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_IAMBUSY_FOR_LAYOUT_CHANGE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     showLoadingIcon = false;
                     this.MainTimer.Stop();
                     SendRotateToHWTimer.Stop();
@@ -2511,7 +2511,7 @@ namespace DigitalFrame
                     break;
 
 
-                case (int)UIActionMsg.MGS_MOVE_NEXT_PHOTO:
+                case UIActionMsg.MGS_MOVE_NEXT_PHOTO:
                     if (!CheckRunAction())
                     {
                         return result;
@@ -2550,7 +2550,7 @@ namespace DigitalFrame
                                 // reloaded.
                                 DigitalFrame.GeneralFunction.DFGeneralFunction.DeleteDirectory("C:\\DORMETRO_DigitalFrame\\");
                                 DFGeneralFunction.PInvoke.PostMessage(ParentHandle,
-                                (int)DFWinMsg.MSG_NOT_NEW_CHANNEL,
+                                DFWinMsg.MSG_NOT_NEW_CHANNEL,
                                 Marshal.StringToHGlobalAuto(channel.CHGUID),
                                 Marshal.StringToHGlobalAuto(channel.Downloaded + ""));
 
@@ -2589,7 +2589,7 @@ namespace DigitalFrame
                             break;
                     }
                     break;
-                case (int)UIActionMsg.MGS_CHANGE_ALBUM_API:
+                case UIActionMsg.MGS_CHANGE_ALBUM_API:
                     int pc = 0;
                     String ab_id = null;
                     // With no channel, the album id is kept and used once a channel starts.
@@ -2604,7 +2604,7 @@ namespace DigitalFrame
                         channel.CurrentAlbumId = "";
                     }
                     channel.CurrentAlbumId = (string)target;
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     // For a user-chosen channel, the album is applied when that channel loads.
                     if (channel.IsSpecifyChannel == true)
                     {
@@ -2692,7 +2692,7 @@ namespace DigitalFrame
                         {
                             MainTimer.Start();
                             channel.CurrentAlbumId = ab_id;
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             pic_count = now_pic_count = -1;
 
                             break;
@@ -2729,7 +2729,7 @@ namespace DigitalFrame
                                 _SpecifyAlbumId = ab_id;
                             }
                             channel.CurrentAlbumId = ab_id;
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                         if (pic_count == -1 && photoinfocollection.Length > 0 && photoinfocollection[0].Id == string.Empty)
@@ -2743,7 +2743,7 @@ namespace DigitalFrame
                                 _SpecifyAlbumId = ab_id;
                             }
                             channel.CurrentAlbumId = ab_id;
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
 
@@ -2763,7 +2763,7 @@ namespace DigitalFrame
                             if (adpcpcpcpc != -1 && albuminfocollection[adpcpcpcpc].PhotoCount == 0)
                             {
                                 this.ShowMode |= ShowInfoStatus.SHOW_ALL_EMPTY_ALBUM;
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_ERRORCODE, (int)DFWinMsg.SHOW_ALL_EMPTY_ALBUM, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_ERRORCODE, DFWinMsg.SHOW_ALL_EMPTY_ALBUM, 0);
                                 break;
                             }
                             // While the photo list is loading, the range resets, and ResendTimer
@@ -2781,7 +2781,7 @@ namespace DigitalFrame
                             }
                             else
                             {
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_INIT_CHANNEL, 0, 0);
                             }
                             break;
                         }
@@ -2799,11 +2799,11 @@ namespace DigitalFrame
                                 start_index = end_index = 0;
                             }
                             channel.CurrentAlbumId = ab_id;
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                             {
                                 MainTimer.Stop();
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_CONTINUE_TO_NEXT, 0, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_CONTINUE_TO_NEXT, 0, 0);
                             }
 
 
@@ -2814,7 +2814,7 @@ namespace DigitalFrame
                     break;
 
 
-                case (int)UIActionMsg.MGS_CHANGE_PHOTO_API_THUMBS:
+                case UIActionMsg.MGS_CHANGE_PHOTO_API_THUMBS:
                     string filepath = (string)target;
                     //替换分割模式
                     filepath = filepath.Replace("/", @"\");
@@ -2854,7 +2854,7 @@ namespace DigitalFrame
                                     SimplifyChannelInfo fsf = new SimplifyChannelInfo();
                                     fsf.CHGUID = cf.CHGUID;
                                     fsf.Downloaded = cf.Downloaded;
-                                    this.SendMsgToDFTM((int)UIActionMsg.MSG_REFRESHSetChannels, fsf);
+                                    this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, fsf);
                                     break;
                                 }
                             }
@@ -2887,7 +2887,7 @@ namespace DigitalFrame
                         {
                             MainTimer.Start();
                         }
-                        DigitalFrame.GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_ERRORCODE, (int)DFWinMsg.SHOW_ALL_EMPTY_ALBUM, 0);
+                        DigitalFrame.GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_ERRORCODE, DFWinMsg.SHOW_ALL_EMPTY_ALBUM, 0);
                         break;
                     }
 
@@ -2914,7 +2914,7 @@ namespace DigitalFrame
                     }
                     channel.CurrentAlbum = current_album = albumindex;
                     channel.CurrentAlbumId = photoinfocollection[photoindex].AlbumId;
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
 
                     MainTimer.Stop();
                     if (!ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
@@ -2925,22 +2925,22 @@ namespace DigitalFrame
                     MainTimer.Start();
                     break;
 
-                case (int)UIActionMsg.MGS_SEND_RESOLUTION_SCREEN:
+                case UIActionMsg.MGS_SEND_RESOLUTION_SCREEN:
 
                     // Tvalue is always 0, so NO_TRANSITION is always sent.
                     double Tvalue = 0;
                     if (Tvalue > 0)
                     {
-                        SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_RESOLUTION_SCREEN, (int)S_Resolution_Screen.TRANSITION, from, to, null, null);
+                        SendMsgExToDFTM(UIActionMsg.MSG_SEND_RESOLUTION_SCREEN, S_Resolution_Screen.TRANSITION, from, to, null, null);
                     }
                     else
                     {
-                        SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_RESOLUTION_SCREEN, (int)S_Resolution_Screen.NO_TRANSITION, from, to, null, null);
+                        SendMsgExToDFTM(UIActionMsg.MSG_SEND_RESOLUTION_SCREEN, S_Resolution_Screen.NO_TRANSITION, from, to, null, null);
                     }
 
                     break;
 
-                case (int)UIActionMsg.MSG_SEND_SAVE_IMAGE_PROPERTY://Send message for save place at Captured file
+                case UIActionMsg.MSG_SEND_SAVE_IMAGE_PROPERTY://Send message for save place at Captured file
                     if (!CheckRunAction())
                     {
                         return result;
@@ -3015,7 +3015,7 @@ namespace DigitalFrame
 
 
 
-                case (int)UIActionMsg.MSG_AVATAR_UPDATE:
+                case UIActionMsg.MSG_AVATAR_UPDATE:
 
                     if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(this.ShowMode))
                     {
@@ -3040,24 +3040,24 @@ namespace DigitalFrame
                         avatar_flag = false;
                     }
                     break;
-                case (int)UIActionMsg.MGS_CHANGE_MODE_API:
+                case UIActionMsg.MGS_CHANGE_MODE_API:
                     if (!CheckRunAction())
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MGS_GET_MODE_ID_API, null, (int)DFWinMsg.FROM_CC,
-                            (int)DFWinMsg.FROM_CC, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MGS_GET_MODE_ID_API, null, DFWinMsg.FROM_CC,
+                            DFWinMsg.FROM_CC, null, null);
                         return DFResult.DFR_CC_OK;
                     }
                     if (this.albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId) >= 0 &&
                       this.albuminfocollection[this.albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId)].PhotoCount == 0)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MGS_GET_MODE_ID_API, null, (int)DFWinMsg.FROM_CC,
-                            (int)DFWinMsg.FROM_CC, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MGS_GET_MODE_ID_API, null, DFWinMsg.FROM_CC,
+                            DFWinMsg.FROM_CC, null, null);
                         break;
                     }
                     if (this.channel == null)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MGS_GET_MODE_ID_API, null, (int)DFWinMsg.FROM_CC,
-                        (int)DFWinMsg.FROM_CC, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MGS_GET_MODE_ID_API, null, DFWinMsg.FROM_CC,
+                        DFWinMsg.FROM_CC, null, null);
                         break;
                     }
 
@@ -3198,7 +3198,7 @@ namespace DigitalFrame
                         this.ChangeModeTimer.Start();
                     }
                     break;
-                case (int)UIActionMsg.MGS_GET_MODE_ID_API:
+                case UIActionMsg.MGS_GET_MODE_ID_API:
                     int modeid = 0;
                     if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(this.ShowMode))
                     {
@@ -3216,24 +3216,24 @@ namespace DigitalFrame
                     {
                         modeid = 4;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_MODE_ID_API, modeid, (int)DFWinMsg.FROM_CC,
-                        (int)DFWinMsg.FROM_UI, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_MODE_ID_API, modeid, DFWinMsg.FROM_CC,
+                        DFWinMsg.FROM_UI, null, null);
 
                     break;
 
-                case (int)UIActionMsg.MGS_CHANGE_LAYOUT:
+                case UIActionMsg.MGS_CHANGE_LAYOUT:
                     SetShowMode(ShowInfoStatus.SHOW_CHANGE_LAYOUT, 0);
                     break;
 
                 #region Playlist manager
-                case (int)UIActionMsg.MSG_ADD_PLAYLIST:
+                case UIActionMsg.MSG_ADD_PLAYLIST:
 
                     this.DFSM.AddPlaylist((PlaylistInfo)target);
 
 
                     break;
 
-                case (int)UIActionMsg.MSG_DELETE_PLAYLIST:
+                case UIActionMsg.MSG_DELETE_PLAYLIST:
 
                     for (int i = 0; i < general.PlaylistCollection.Count; i++)
                     {
@@ -3244,8 +3244,8 @@ namespace DigitalFrame
                             DeleteThread();
                             channel = null;
                             CheckChannelStatus();
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_STOP_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                            this.SendMsg((int)UIActionMsg.MSG_STOP_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                            this.SendMsg(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, null, null);
 
                         }
                     }
@@ -3254,7 +3254,7 @@ namespace DigitalFrame
 
                     break;
 
-                case (int)UIActionMsg.MSG_MODIFY_PLAYLIST:
+                case UIActionMsg.MSG_MODIFY_PLAYLIST:
 
 
                     this.DFSM.UpdatePlaylist((PlaylistInfo)target);
@@ -3270,18 +3270,18 @@ namespace DigitalFrame
 
                     break;
 
-                case (int)UIActionMsg.MSG_GET_PULGIN_INFO:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_PULGIN_INFO, Plugins, from, to, null, null);
+                case UIActionMsg.MSG_GET_PULGIN_INFO:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_PULGIN_INFO, Plugins, from, to, null, null);
 
                     break;
-                case (int)UIActionMsg.MSG_PLUGIN_SETTING:
+                case UIActionMsg.MSG_PLUGIN_SETTING:
                     Hashtable Pp = (Hashtable)target;
                     DFPlugin a = Pp["plugin"] as DFPlugin;
                     System.Windows.Point ppv = (System.Windows.Point)Pp["point"];
                     a.Show(null, general.Language, ppv.X, ppv.Y);
 
                     break;
-                case (int)UIActionMsg.MSG_PLUGIN_READYCHANNELSETTING:
+                case UIActionMsg.MSG_PLUGIN_READYCHANNELSETTING:
                     Hashtable Ip = (Hashtable)target;
                     ChannelInfo readyinfo = Ip["ChannelInfo"] as ChannelInfo;
                     System.Windows.Point point = (System.Windows.Point)Ip["point"];
@@ -3297,7 +3297,7 @@ namespace DigitalFrame
                     }
 
                     break;
-                case (int)UIActionMsg.MSG_PLUGIN_NEWCHANNELINFO:
+                case UIActionMsg.MSG_PLUGIN_NEWCHANNELINFO:
                     Hashtable I = (Hashtable)target;
                     ChannelInfo cii = new ChannelInfo();
                     string ppi = string.Empty;
@@ -3316,12 +3316,12 @@ namespace DigitalFrame
                     }
 
                     break;
-                case (int)UIActionMsg.MSG_CHANGE_PLAYLIST:
+                case UIActionMsg.MSG_CHANGE_PLAYLIST:
                     PlaylistInfo playlistinfo = (PlaylistInfo)target;
                     DFSM.SetPlaylistInuse(playlistinfo);
                     break;
 
-                case (int)UIActionMsg.MSG_INIT_SETTING:
+                case UIActionMsg.MSG_INIT_SETTING:
                     DFSM.GetGeneralSetting(ref general);
                     general.Size = general_size;
                     foreach (PlaylistInfo pf in general.PlaylistCollection)
@@ -3334,11 +3334,11 @@ namespace DigitalFrame
                     }
                     if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     }
                     break;
 
-                case (int)UIActionMsg.MSG_GET_PHOTOS_FROM_SERVER:
+                case UIActionMsg.MSG_GET_PHOTOS_FROM_SERVER:
                     Hashtable photoser = new Hashtable();
                     string serpath = (string)target;
                     List<string> photosfromser = DigitalFrame.GeneralFunction.DFGeneralFunction.SearchFirstFile(general.DownloadPath + serpath);
@@ -3362,11 +3362,11 @@ namespace DigitalFrame
                         _img = DigitalFrame.ImageModule.ImageModule.ClipImage2Square(_img);
                     }
                     photoser.Add(serpath, _img);
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_SET_PREVIEW_IMAGE, photoser, from, to, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_SET_PREVIEW_IMAGE, photoser, from, to, null, null);
                     if (photofs != null)
                         photofs.Dispose();
                     break;
-                case (int)UIActionMsg.MSG_GET_REVERSE_PHOTOS_FROM_SERVER:
+                case UIActionMsg.MSG_GET_REVERSE_PHOTOS_FROM_SERVER:
                     String serpath1 = target as string;
                     List<String> photosfromser1 = DigitalFrame.GeneralFunction.DFGeneralFunction.SearchFirstFile(serpath1);
                     System.Drawing.Image _img1 = null;
@@ -3385,7 +3385,7 @@ namespace DigitalFrame
                             _img1 = DigitalFrame.ImageModule.ImageModule.ScaleImagedown(_img1, new System.Windows.Size(100, 100));
                             _img1 = DigitalFrame.ImageModule.ImageModule.ClipImage2Square(_img1);
 
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_SET_PREVIEW_IMAGE_TIMEOUT, _img1, from, to, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_SET_PREVIEW_IMAGE_TIMEOUT, _img1, from, to, null, null);
                         }
                         catch
                         {
@@ -3393,34 +3393,34 @@ namespace DigitalFrame
                         }
                         return result;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_SET_PREVIEW_IMAGE_TIMEOUT, _img1, from, to, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_SET_PREVIEW_IMAGE_TIMEOUT, _img1, from, to, null, null);
                     break;
-                case (int)UIActionMsg.MSG_GET_PLAYLIST_SEQUENCE:
+                case UIActionMsg.MSG_GET_PLAYLIST_SEQUENCE:
                     DFSM.GetGeneralSetting(ref general);
                     general.Size = general_size;
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_PLAYLIST_SEQUENCE, general.PlaylistCollection, from, to, param1, param2);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_PLAYLIST_SEQUENCE, general.PlaylistCollection, from, to, param1, param2);
                     break;
                 #endregion // Playlist manger
 
                 #region Device
 
-                case (int)UIActionMsg.MSG_INIT_CHANGE_SHOW_MODE_VALUE:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_INIT_CHANGE_SHOW_MODE_VALUE, null, (int)DFWinMsg.FROM_CC,
-                    (int)DFWinMsg.DFTaskMgr, null, null);
+                case UIActionMsg.MSG_INIT_CHANGE_SHOW_MODE_VALUE:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_INIT_CHANGE_SHOW_MODE_VALUE, null, DFWinMsg.FROM_CC,
+                    DFWinMsg.DFTaskMgr, null, null);
                     Console.WriteLine("abcde");
                     break;
 
-                case (int)UIActionMsg.MSG_SEND_DEVICE_LIST:
+                case UIActionMsg.MSG_SEND_DEVICE_LIST:
                     List<DeviceInfo> devices = (List<DeviceInfo>)target;
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_DEVICE_LIST, devices, (int)DFWinMsg.FROM_UI, null, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_DEVICE_LIST, devices, DFWinMsg.FROM_UI, null, null, null);
                     break;
 
-                case (int)UIActionMsg.MSD_ADD_STRING_SHOW:
+                case UIActionMsg.MSD_ADD_STRING_SHOW:
                     string PushMsgNotificationS = (string)target;
-                    SendMsgExToDFTM((int)UIActionMsg.MSD_ADD_STRING_SHOW, PushMsgNotificationS, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                    SendMsgExToDFTM(UIActionMsg.MSD_ADD_STRING_SHOW, PushMsgNotificationS, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                     break;
 
-                case (int)UIActionMsg.MSG_RENAME_DEVICE:
+                case UIActionMsg.MSG_RENAME_DEVICE:
                     DeviceInfo rinfo = (DeviceInfo)target;
                     bool isfound = false;
                     // An empty name is ignored. A device that is not known yet is added with this
@@ -3448,22 +3448,22 @@ namespace DigitalFrame
                         general.ProvenceID.Add(newdevice);
                         DFSM.SetGeneralSetting(general);
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_RENAME_DEVICE, rinfo, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_RENAME_DEVICE, rinfo, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONTINUE_PLAY, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CONTINUE_PLAY, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                     }
                     break;
 
-                case (int)UIActionMsg.MSD_DEL_STRING_SHOW:
+                case UIActionMsg.MSD_DEL_STRING_SHOW:
                     string PushMsgNotificationD = (string)target;
-                    SendMsgExToDFTM((int)UIActionMsg.MSD_DEL_STRING_SHOW, PushMsgNotificationD, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                    SendMsgExToDFTM(UIActionMsg.MSD_DEL_STRING_SHOW, PushMsgNotificationD, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                     break;
 
-                case (int)UIActionMsg.MSG_GET_WIFI_NUMBER:
+                case UIActionMsg.MSG_GET_WIFI_NUMBER:
 
                     string WiFiNum = (string)target;
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_GET_WIFI_NUMBER, WiFiNum, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_GET_WIFI_NUMBER, WiFiNum, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                     // Removes the device with that GUID and saves the settings.
                     for (int k = 0; k < general.ProvenceID.Count; k++)
                     {
@@ -3487,7 +3487,7 @@ namespace DigitalFrame
 
                 // A frame's SET Playing with a category only plays the category.
                 case UIActionMsg.MSG_PLAY_PLAYLIST:
-                case (int)UIActionMsg.MSG_SELECT_PLAYLIST:
+                case UIActionMsg.MSG_SELECT_PLAYLIST:
                     string playlistid = (string)target;
                     PlaylistInfo selectplaylist = new PlaylistInfo();
                     foreach (PlaylistInfo pli in general.PlaylistCollection)
@@ -3501,7 +3501,7 @@ namespace DigitalFrame
                     // An unknown playlist id gets an error code and nothing else.
                     if (selectplaylist.Id == "" || selectplaylist.Id == null)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_ERRORCODE, (int)DFWinMsg.NOT_EXIST_CHANNEL_IN_PLAYLIST, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_ERRORCODE, DFWinMsg.NOT_EXIST_CHANNEL_IN_PLAYLIST, 0);
                         return 0;
                     }
                     if (selectplaylist.Inuse)
@@ -3531,12 +3531,12 @@ namespace DigitalFrame
                         }
                         if (!havechannel)
                         {
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_SEND_ERRORCODE, (int)DFWinMsg.EMPTY_PLAYLIST, 0);
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_RESUME_PAUSE_ACTION, 0, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_ERRORCODE, DFWinMsg.EMPTY_PLAYLIST, 0);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_RESUME_PAUSE_ACTION, 0, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                             if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                             {
-                                this.SendMsgExToDFTM((int)UIActionMsg.MSG_STOP_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                                this.SendMsg((int)UIActionMsg.MSG_STOP_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
+                                this.SendMsgExToDFTM(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                                this.SendMsg(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, null, null);
                             }
                             CheckPlaying = false;
                             return result;
@@ -3554,12 +3554,12 @@ namespace DigitalFrame
                     }
                     if (ShowInfoStatus.Instance.IS_SHOW_PAUSE(ShowMode))
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                        this.SendMsg((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                        this.SendMsg(UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, null, null);
                     }
                     if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_GENERAL_SETTING, general, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     }
                     // Playback starts on the first stored channel of the playlist, taken in
                     // allchannelinfo order.
@@ -3568,14 +3568,14 @@ namespace DigitalFrame
                         SimplifyChannelInfo firstinfo = new SimplifyChannelInfo();
                         firstinfo.CHGUID = firstchannel.CHGUID;
                         firstinfo.Downloaded = firstchannel.Downloaded;
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_REFRESHSetChannels, firstinfo, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, 0, 0);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_REFRESHSetChannels, firstinfo, DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, 0, 0);
                         break;
                     }
                     DeleteThread();
                     CheckChannelStatus();
                     break;
 
-                case (int)UIActionMsg.MSG_GET_NOW_PLAY_INFO:
+                case UIActionMsg.MSG_GET_NOW_PLAY_INFO:
                     DFSM.GetGeneralSetting(ref general);
                     general.Size = general_size;
                     PlaylistInfo inuseplaylist = general.PlaylistCollection.SearchPlayListInuse();
@@ -3632,10 +3632,10 @@ namespace DigitalFrame
                             }
                         }
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_NOW_PLAY_INFO, nowplay, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, to, param1);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_NOW_PLAY_INFO, nowplay, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, to, param1);
                     break;
 
-                case (int)UIActionMsg.MSG_GET_CHANNEL_SOURCE_INFO:
+                case UIActionMsg.MSG_GET_CHANNEL_SOURCE_INFO:
                     string channelmsgid = "";
                     SimplifyChannelInfoCollection sourcechannels = new SimplifyChannelInfoCollection();
                     foreach (DictionaryEntry DE in (Hashtable)target)
@@ -3680,10 +3680,10 @@ namespace DigitalFrame
                             }
                         }
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_GET_CHANNEL_SOURCE_INFO, sourcechannels, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, channelmsgid, sourcecount.ToString());
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_GET_CHANNEL_SOURCE_INFO, sourcechannels, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, channelmsgid, sourcecount.ToString());
                     break;
 
-                case (int)UIActionMsg.MSG_SEND_PHOTO_INFO:
+                case UIActionMsg.MSG_SEND_PHOTO_INFO:
                     string photomsg1 = (string)param1;
                     string photomsg2 = (string)param2;
                     if (!SendPhotoComplete)
@@ -3692,13 +3692,13 @@ namespace DigitalFrame
                     }
                     if (target == null)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_PHOTO_INFO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, photomsg1, photomsg2);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_PHOTO_INFO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, photomsg1, photomsg2);
                         break;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_PHOTO_INFO, (string)target, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, photomsg1, photomsg2);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_PHOTO_INFO, (string)target, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, photomsg1, photomsg2);
                     break;
 
-                case (int)UIActionMsg.MSG_SEND_CHANNEL_NAME_TO_HW:
+                case UIActionMsg.MSG_SEND_CHANNEL_NAME_TO_HW:
                     MainTimer.Stop();
                     string channeltitle = "";
                     if (channel != null)
@@ -3718,7 +3718,7 @@ namespace DigitalFrame
                     MainTimer.Start();
                     break;
 
-                case (int)UIActionMsg.MSG_SEND_IMAGE_TO_HW:
+                case UIActionMsg.MSG_SEND_IMAGE_TO_HW:
                     // With a channel but no photo, the channel title is sent instead of an image.
                     if (channel != null && (now_pic_count < 0 || end_index == 0))
                     {
@@ -3739,7 +3739,7 @@ namespace DigitalFrame
 
                 #endregion // Playlist & channel info
 
-                case (int)UIActionMsg.MSG_GET_CHANNELS_LONG_INFO:
+                case UIActionMsg.MSG_GET_CHANNELS_LONG_INFO:
                     Hashtable hht = new Hashtable();
                     DFSM.GetGeneralSetting(ref general);
                     general.Size = general_size;
@@ -3764,46 +3764,46 @@ namespace DigitalFrame
                         }
                     }
                     hht.Add(sii, general);
-                    SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_GET_CHANNELS_LONG_INFO, hht, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, param1, param2);
+                    SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_CHANNELS_LONG_INFO, hht, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, param1, param2);
 
                     break;
 
                 #region Sync
 
-                case (int)UIActionMsg.MSG_SEND_SYNC_STATUS:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_SYNC_STATUS, param1, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                case UIActionMsg.MSG_SEND_SYNC_STATUS:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_SYNC_STATUS, param1, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     break;
 
-                case (int)UIActionMsg.MSG_SYNC_START:
+                case UIActionMsg.MSG_SYNC_START:
                     if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SYNC_START, param1, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SYNC_START, param1, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                         break;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SYNC_START, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, (string)target, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SYNC_START, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, (string)target, null);
                     break;
 
-                case (int)UIActionMsg.MSG_SYNC_PROGRESS:
+                case UIActionMsg.MSG_SYNC_PROGRESS:
                     if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SYNC_PROGRESS, param1, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SYNC_PROGRESS, param1, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                         break;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SYNC_PROGRESS, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, (string)target, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SYNC_PROGRESS, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, (string)target, null);
                     break;
 
-                case (int)UIActionMsg.MSG_SYNC_FINISH:
+                case UIActionMsg.MSG_SYNC_FINISH:
                     if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SYNC_FINISH, param1, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SYNC_FINISH, param1, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                         break;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SYNC_FINISH, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, (string)target, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SYNC_FINISH, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, (string)target, null);
                     break;
 
                 #endregion // Sync
 
-                case (int)UIActionMsg.MSG_MODIFY_XMLALBUMINFO:
+                case UIActionMsg.MSG_MODIFY_XMLALBUMINFO:
                     ChannelInfo xmlchannel = new ChannelInfo();
                     AlbumInfo xmlalbum = new AlbumInfo();
                     foreach (DictionaryEntry DE in (Hashtable)target)
@@ -3816,7 +3816,7 @@ namespace DigitalFrame
 
                 #region Role From UI WIFI SETTING
 
-                case (int)UIActionMsg.MSG_CONNECT_SERVER:
+                case UIActionMsg.MSG_CONNECT_SERVER:
                     #region Local WIFI
                     string smid = (string)param1;
                     string stype = (string)param2;
@@ -3831,19 +3831,19 @@ namespace DigitalFrame
                             sinfo.DeviceType = stype;
                             sinfo.DeviceID = smid;
                             DFSM.SetGeneralSetting(general);
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONNECT_SERVER, sinfo, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_CONNECT_SERVER, sinfo, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                     }
                     #endregion // Local WIFI
                     break;
-                case (int)UIActionMsg.MSG_CNNECT_SERVER_NO:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_CNNECT_SERVER_NO, (DeviceInfo)target, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, null, null);
+                case UIActionMsg.MSG_CNNECT_SERVER_NO:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_CNNECT_SERVER_NO, (DeviceInfo)target, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, null, null);
                     break;
 
 
                 #region Global WIFI SETTING
-                case (int)UIActionMsg.MSG_POWER_DOWN:
+                case UIActionMsg.MSG_POWER_DOWN:
 
                     // Playback resumes before power-down, so the channel refresh below finds the
                     // play state.
@@ -3851,8 +3851,8 @@ namespace DigitalFrame
                     {
                         this.ShowMode = this.ShowMode | ShowInfoStatus.SHOW_PLAY_PROGRESSBAR;
                         this.ShowMode = this.ShowMode & ~ShowInfoStatus.SHOW_PAUSE_PROGRESSBAR;
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
-                        this.SendMsg((int)UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_CC, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
+                        this.SendMsg(UIActionMsg.MSG_CONTINUE_NEXT_PHOTO, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, null, null);
                     }
 
                     if (!CheckRunAction())
@@ -3872,11 +3872,11 @@ namespace DigitalFrame
                     // from the start.
                     channel = null;
 
-                    this.SendMsgToDFTM((int)UIActionMsg.MSG_REFRESHSetChannels, sidd);
+                    this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, sidd);
                     break;
 
 
-                case (int)UIActionMsg.MSG_ROTATE:
+                case UIActionMsg.MSG_ROTATE:
                     // The layout flips between "0" and "90".
                     if (DigitalFrame.ImageModule.ImageModule.Instance.LayoutAngle == "90")
                     {
@@ -3893,7 +3893,7 @@ namespace DigitalFrame
                     break;
 
 
-                case (int)UIActionMsg.MGS_HDD_MOVE_NEXT_PHOTO_FROM_WIFI:
+                case UIActionMsg.MGS_HDD_MOVE_NEXT_PHOTO_FROM_WIFI:
 
                     if (param2 != null && (string)param2 != "0")
                     {
@@ -3917,7 +3917,7 @@ namespace DigitalFrame
                             if (now_pic_count != (wifinext - 1))
                             {
                                 pic_count = now_pic_count = wifinext - 1;
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, (int)DFWinMsg.MSG_CONTINUE_TO_NEXT, 0, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_CONTINUE_TO_NEXT, 0, 0);
                                 break;
                             }
                         }
@@ -3936,10 +3936,10 @@ namespace DigitalFrame
 
                 #endregion // Role From UI WIFI SETTING
 
-                case (int)UIActionMsg.MSG_SEND_CAPTURE_COMPLETE:
+                case UIActionMsg.MSG_SEND_CAPTURE_COMPLETE:
                     SendPhotoComplete = true;
                     break;
-                case (int)UIActionMsg.MGS_CHANGE_ALBUM_DATA_API_FOR_INDICATOR:
+                case UIActionMsg.MGS_CHANGE_ALBUM_DATA_API_FOR_INDICATOR:
                     String indicator = String.Empty;
                     String album_id = String.Empty;
                     foreach (DictionaryEntry dd in (Hashtable)target)
@@ -3947,10 +3947,10 @@ namespace DigitalFrame
                         indicator = (String)dd.Key;
                         album_id = (String)dd.Value;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MGS_CHANGE_ALBUM_DATA_API_FOR_INDICATOR, null, (int)DFWinMsg.FROM_CC,
-                    (int)DFWinMsg.DFTaskMgr, indicator, album_id);
+                    this.SendMsgExToDFTM(UIActionMsg.MGS_CHANGE_ALBUM_DATA_API_FOR_INDICATOR, null, DFWinMsg.FROM_CC,
+                    DFWinMsg.DFTaskMgr, indicator, album_id);
                     break;
-                case (int)UIActionMsg.MGS_CHANGE_PHOTO_DATA_API_FOR_INDICATOR:
+                case UIActionMsg.MGS_CHANGE_PHOTO_DATA_API_FOR_INDICATOR:
                     String photoindicator = String.Empty;
                     String photo_id = String.Empty;
                     foreach (DictionaryEntry dd in (Hashtable)target)
@@ -3958,45 +3958,45 @@ namespace DigitalFrame
                         photoindicator = (String)dd.Key;
                         photo_id = (String)dd.Value;
                     }
-                    this.SendMsgExToDFTM((int)UIActionMsg.MGS_CHANGE_PHOTO_DATA_API_FOR_INDICATOR, null, (int)DFWinMsg.FROM_CC,
-                    (int)DFWinMsg.DFTaskMgr, photoindicator, photo_id);
+                    this.SendMsgExToDFTM(UIActionMsg.MGS_CHANGE_PHOTO_DATA_API_FOR_INDICATOR, null, DFWinMsg.FROM_CC,
+                    DFWinMsg.DFTaskMgr, photoindicator, photo_id);
                     break;
 
                 #region Card
 
-                case (int)UIActionMsg.MSG_COPY_CARD_DATA:
+                case UIActionMsg.MSG_COPY_CARD_DATA:
                     string deviceguid = (string)(target as Hashtable)["DEVICEGUID"];
                     string sourcecard = (string)(target as Hashtable)["SOURCECARDNAME"];
                     string destcard = (string)(target as Hashtable)["DESTINATIONCARDNAME"];
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_COPY_CARD_DATA, destcard, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, deviceguid, sourcecard);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_COPY_CARD_DATA, destcard, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, deviceguid, sourcecard);
                     break;
-                case (int)UIActionMsg.MSG_FORMAT_CARD:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_FORMAT_CARD, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, (string)target, null);
+                case UIActionMsg.MSG_FORMAT_CARD:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_FORMAT_CARD, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, (string)target, null);
                     break;
-                case (int)UIActionMsg.MSG_EJECT_CARD:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_EJECT_CARD, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, (string)target, null);
+                case UIActionMsg.MSG_EJECT_CARD:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_EJECT_CARD, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, (string)target, null);
                     break;
-                case (int)UIActionMsg.MSG_GET_CARD_SPACE:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_GET_CARD_SPACE, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, (string)target, null);
+                case UIActionMsg.MSG_GET_CARD_SPACE:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_GET_CARD_SPACE, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, (string)target, null);
                     break;
-                case (int)UIActionMsg.MSG_SEND_FIRMWARE_STATUS:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_FIRMWARE_STATUS, param1, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                case UIActionMsg.MSG_SEND_FIRMWARE_STATUS:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_FIRMWARE_STATUS, param1, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     break;
-                case (int)UIActionMsg.MSG_BACKUP_CARD:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_BACKUP_CARD, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, (string)target, null);
+                case UIActionMsg.MSG_BACKUP_CARD:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_BACKUP_CARD, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, (string)target, null);
                     break;
-                case (int)UIActionMsg.MSG_RESTORE_CARD:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_RESTORE_CARD, null, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.DFTaskMgr, (string)target, null);
+                case UIActionMsg.MSG_RESTORE_CARD:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_RESTORE_CARD, null, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, (string)target, null);
                     break;
-                case (int)UIActionMsg.MSG_SEND_NETWORK_STATUS:
-                    this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_NETWORK_STATUS, param1, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                case UIActionMsg.MSG_SEND_NETWORK_STATUS:
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_NETWORK_STATUS, param1, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     break;
 
                 #endregion // Card
 
                 #region 匯出匯入頻道
 
-                case (int)UIActionMsg.MSG_EXPORT_CHANNEL_XML:
+                case UIActionMsg.MSG_EXPORT_CHANNEL_XML:
                     try
                     {
                         List<XMLChannelInfo> exportlist = new List<XMLChannelInfo>();
@@ -4010,7 +4010,7 @@ namespace DigitalFrame
                         // fewer entries is rejected at once.
                         if (exportinfo == null || exportinfo.Count < 4)
                         {
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                         if (exportinfo.ContainsKey("TYPE"))
@@ -4068,7 +4068,7 @@ namespace DigitalFrame
                                 }
                             }
                             new DFXMLModule() { ChannelFileName = exportpath, ChannelInfoList = exportlist }.SetChannelCollection();
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_OK, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_OK, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                         // Type "1" exports only the chosen channels, without playlist names.
@@ -4091,7 +4091,7 @@ namespace DigitalFrame
                                 exportlist.Add(ToExportXMLChannelInfo(exportchannel, exporttype, false));
                             }
                             new DFXMLModule() { ChannelFileName = exportpath, ChannelInfoList = exportlist }.SetChannelCollection();
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_OK, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_OK, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                         // Type "2" exports the channels that belong to the chosen playlists, each
@@ -4142,17 +4142,17 @@ namespace DigitalFrame
                                 }
                             }
                             new DFXMLModule() { ChannelFileName = exportpath, ChannelInfoList = exportlist }.SetChannelCollection();
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_OK, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_OK, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                     }
                     catch (Exception)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     }
                     break;
 
-                case (int)UIActionMsg.MSG_IMPORT_CHANNEL_XML:
+                case UIActionMsg.MSG_IMPORT_CHANNEL_XML:
                     try
                     {
                         string importtype = "0";
@@ -4163,13 +4163,13 @@ namespace DigitalFrame
                         // as an error and nothing is imported.
                         if (importpath == null || importpath == string.Empty)
                         {
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                         FileInfo importfile = new FileInfo(importpath);
                         if (!importfile.Exists)
                         {
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                         DFXMLModule importxml = new DFXMLModule();
@@ -4181,7 +4181,7 @@ namespace DigitalFrame
                         }
                         catch (Exception)
                         {
-                            this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                             break;
                         }
                         List<string> groupids = new List<string>();
@@ -4350,11 +4350,11 @@ namespace DigitalFrame
                         importresult.Add("TYPE", importtype);
                         importresult.Add("CHANNEL", importchannels);
                         importresult.Add("GROUP", importgroups);
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_IMPORT_CHANNEL_INFO, importresult, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_IMPORT_CHANNEL_INFO, importresult, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     }
                     catch (Exception)
                     {
-                        this.SendMsgExToDFTM((int)UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, (int)DFWinMsg.FROM_CC, (int)DFWinMsg.FROM_UI, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_CHANNEL_XML_RESULT, DFResult.DFR_CC_ERROR, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                     }
                     break;
 

@@ -588,7 +588,7 @@ namespace DigitalFrame
 				{
 					ShowInfoTimer.Stop();
 					ShowInfoTimer.Start();
-					DFGeneralFunction.PInvoke.PostMessage(ParentHandle,(int)FormWinMessage.ERROR_HAPPEN,(int)FormWinMessage.ERROR_HAPPEN_ARG.ERROR_DLL_CANT_LOAD,0);
+					DFGeneralFunction.PInvoke.PostMessage(ParentHandle,FormWinMessage.ERROR_HAPPEN,(int)FormWinMessage.ERROR_HAPPEN_ARG.ERROR_DLL_CANT_LOAD,0);
 					return;
 				}
 
@@ -645,14 +645,14 @@ namespace DigitalFrame
 							// the channel from the list.
 							if ( (ThreadStatus)DownloadThreadStatus[KeyCheck] != ThreadStatus.Reget )
 							{
-								SendMsgExToDFTM((int)ServerMessage.DF_REQUEST_RESETDOWNLOAD, DownloadList[i], (int)ServerMessage.DF_RESET_DOWNLOAD_COMPLETE, null, null ,null);
+								SendMsgExToDFTM(ServerMessage.DF_REQUEST_RESETDOWNLOAD, DownloadList[i], ServerMessage.DF_RESET_DOWNLOAD_COMPLETE, null, null ,null);
 								DownloadList.RemoveAt(i);
 							}
 							DownloadThreadStatus[KeyCheck] = ThreadStatus.Normal;
 						}
 						else
 						{
-							SendMsgExToDFTM((int)ServerMessage.DF_REQUEST_RESETDOWNLOAD, DownloadList[i], (int)ServerMessage.DF_RESET_DOWNLOAD_COMPLETE, null, null ,null);
+							SendMsgExToDFTM(ServerMessage.DF_REQUEST_RESETDOWNLOAD, DownloadList[i], ServerMessage.DF_RESET_DOWNLOAD_COMPLETE, null, null ,null);
 							DownloadList.RemoveAt(i);
 						}
 						break;

@@ -309,7 +309,7 @@ namespace DigitalFrame
         /// </summary>
         private void callbackfin()
         {
-            SendMsgExToDFTM((int)_ControlCenterMessage.InittonexttransitionDispacher, null, (int)_MessageSource.ControlCenter, (int)_MessageSource.Analyzer, null, null);
+            SendMsgExToDFTM(_ControlCenterMessage.InittonexttransitionDispacher, null, _MessageSource.ControlCenter, _MessageSource.Analyzer, null, null);
         }
 
 
@@ -342,8 +342,8 @@ namespace DigitalFrame
                 }
 
 
-                SendMsgToDFTM((int)_ControlCenterMessage.ChangePlaylist, ht);
-                SendMsgExToDFTM((int)_ControlCenterMessage.ReferenceChannelInfoDispacher, ch, (int)_MessageSource.ControlCenter, (int)_MessageSource.Analyzer, null, null);
+                SendMsgToDFTM(_ControlCenterMessage.ChangePlaylist, ht);
+                SendMsgExToDFTM(_ControlCenterMessage.ReferenceChannelInfoDispacher, ch, _MessageSource.ControlCenter, _MessageSource.Analyzer, null, null);
             }
             else
             {
@@ -367,13 +367,13 @@ namespace DigitalFrame
                 // Saving comes before the reload, so allchannelinfo.Count includes this channel on
                 // the next call.
                 DFSM.SetChannelInfo(ch);
-                SendMsgExToDFTM((int)_ControlCenterMessage.ReferenceChannelInfoDispacher, ch, (int)_MessageSource.ControlCenter, (int)_MessageSource.Analyzer, null, null);
+                SendMsgExToDFTM(_ControlCenterMessage.ReferenceChannelInfoDispacher, ch, _MessageSource.ControlCenter, _MessageSource.Analyzer, null, null);
                 DFSM.GetAllChannelInfo(ref allchannelinfo);
                 // This is posted rather than sent, so it is handled later on the UI thread, and
                 // only when no channel is current.
                 if (channel == null)
                 {
-                    GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, (int)PluginMessage.PluginNotReplyButCanPlay, 0, 0);
+                    GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, PluginMessage.PluginNotReplyButCanPlay, 0, 0);
                 }
             }
         }
@@ -381,7 +381,7 @@ namespace DigitalFrame
         private void PluginReplyError(DFPlugin pl, int error)
         {
             // The plugin's error code travels as wParam.
-            GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, (int)PluginMessage.DownLoadException, error, 0);
+            GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, PluginMessage.DownLoadException, error, 0);
         }
         #endregion
 
@@ -410,16 +410,16 @@ namespace DigitalFrame
         {
             switch (m.Msg)
             {
-                case (int)_ControlCenterMessage.SendErrorCodeToDFTM:
+                case _ControlCenterMessage.SendErrorCodeToDFTM:
                     SendMsg(m.Msg,
                         (int)m.WParam,
                         null, null, null, null);
                     break;
-                case (int)_ControlCenterMessage.PluginNotReplyButCanPlay:
+                case _ControlCenterMessage.PluginNotReplyButCanPlay:
                     pic_count = 0;
-                    SendMsg((int)_ControlCenterMessage.NoPictureCanPlayResultDispacher, null, null, null, null, null);
+                    SendMsg(_ControlCenterMessage.NoPictureCanPlayResultDispacher, null, null, null, null, null);
                     break;
-                case (int)_ControlCenterMessage.HadReadExternalMessage:
+                case _ControlCenterMessage.HadReadExternalMessage:
 
                     // Both parameters must point to strings that stay valid until this posted
                     // message is handled. Only the exact text "True" marks the channel as
@@ -432,10 +432,10 @@ namespace DigitalFrame
                     SimplifyChannelInfo sc = new SimplifyChannelInfo();
                     sc.CHGUID = chguid;
                     sc.Downloaded = downloaded;
-                    SendMsg((int)_ControlCenterMessage.ReelectExternalMessageDispacher, sc, null, null, null, null);
+                    SendMsg(_ControlCenterMessage.ReelectExternalMessageDispacher, sc, null, null, null, null);
                     break;
 
-                case (int)_ControlCenterMessage.ShowNext:
+                case _ControlCenterMessage.ShowNext:
                     if (channel != null)
                     {
 
@@ -461,7 +461,7 @@ namespace DigitalFrame
                     }
 
                     break;
-                case (int)_ControlCenterMessage.AddDownloadCount:
+                case _ControlCenterMessage.AddDownloadCount:
                     // WParam must point to the channel string handed to the new thread. While
                     // GetWebImage is non-null the message returns at once without starting a
                     // thread.
@@ -502,7 +502,7 @@ namespace DigitalFrame
                     break;
                 // Both timers are stopped first, so only the branches below decide which one runs
                 // next.
-                case (int)_ControlCenterMessage.SendPictureEvent:
+                case _ControlCenterMessage.SendPictureEvent:
                     MainTimer.Stop();
                     ResendTimer.Stop();
                     // -1 means no picture has been chosen; the first send event starts at index 0.
@@ -538,11 +538,11 @@ namespace DigitalFrame
                                 // An index of -1 (album not listed) does not block the send.
                                 if ((albumindex != -1) && (albuminfocollection[albumindex].PhotoCount == 0))
                                 {
-                                    ShowMode |= (int)_ShowMessageCode.NoPictureCanPlay;
-                                    GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, (int)_ControlCenterMessage.NoPictureCanPlayMessage, (int)_ShowMessageCode.NoPictureCanPlay, 0);
+                                    ShowMode |= _ShowMessageCode.NoPictureCanPlay;
+                                    GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, _ControlCenterMessage.NoPictureCanPlayMessage, _ShowMessageCode.NoPictureCanPlay, 0);
                                     return;
                                 }
-                                SendMsgExToDFTM((int)_ControlCenterMessage.SetImageLayoutDispacher, null, (int)_MessageSource.ControlCenter, (int)_MessageSource.Analyzer, null, null);
+                                SendMsgExToDFTM(_ControlCenterMessage.SetImageLayoutDispacher, null, _MessageSource.ControlCenter, _MessageSource.Analyzer, null, null);
                                 GetLayoutImageThread(photoinfocollection[pic_count].Clone());
 
                                 GetSendHWImageThread(photoinfocollection[pic_count].Clone());
@@ -586,10 +586,10 @@ namespace DigitalFrame
                                     int albumindex = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
                                     if ((albumindex != -1) && (albuminfocollection[albumindex].PhotoCount == 0))
                                     {
-                                        ShowMode |= (int)_ShowMessageCode.NoPictureCanPlay;
+                                        ShowMode |= _ShowMessageCode.NoPictureCanPlay;
                                         GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle,
-                                            (int)_ControlCenterMessage.NoPictureCanPlayMessage,
-                                            (int)_ShowMessageCode.NoPictureCanPlay, 0);
+                                            _ControlCenterMessage.NoPictureCanPlayMessage,
+                                            _ShowMessageCode.NoPictureCanPlay, 0);
                                         return;
                                     }
                                     // The channel's current album follows the photo being shown,
@@ -597,7 +597,7 @@ namespace DigitalFrame
                                     // album.
                                     if (channel.CurrentAlbumId != photoinfocollection[pic_count].AlbumId)
                                         channel.CurrentAlbumId = photoinfocollection[pic_count].AlbumId;
-                                    SendMsgExToDFTM((int)_ControlCenterMessage.ReferenceChannel, channel, (int)_MessageSource.ControlCenter, (int)_MessageSource.Analyzer, null, null);
+                                    SendMsgExToDFTM(_ControlCenterMessage.ReferenceChannel, channel, _MessageSource.ControlCenter, _MessageSource.Analyzer, null, null);
                                     GetLayoutImageThread(photoinfocollection[pic_count].Clone());
 
 
@@ -607,7 +607,7 @@ namespace DigitalFrame
                                         GetPhotoTimeout.Stop();
 
 
-                                    SendMsgExToDFTM((int)_ControlCenterMessage.SetImageLayoutDispacher, null, (int)_MessageSource.ControlCenter, (int)_MessageSource.Analyzer, null, null);
+                                    SendMsgExToDFTM(_ControlCenterMessage.SetImageLayoutDispacher, null, _MessageSource.ControlCenter, _MessageSource.Analyzer, null, null);
                                     MainTimer.Interval = general.ImageInterval * 1000;
                                     if (ImageModule.ImageModule.Instance.TransitionEffect != TransitionEffect.NONE)
                                     { 
@@ -698,8 +698,8 @@ namespace DigitalFrame
                                 int albumindex = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
                                 if ((albumindex != -1) && (albuminfocollection[albumindex].PhotoCount == 0))
                                 {
-                                    ShowMode |= (int)_ShowMessageCode.NoPictureCanPlay;
-                                    GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, (int)_ControlCenterMessage.NoPictureCanPlayMessage, (int)_ShowMessageCode.NoPictureCanPlay, 0);
+                                    ShowMode |= _ShowMessageCode.NoPictureCanPlay;
+                                    GeneralFunction.DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, _ControlCenterMessage.NoPictureCanPlayMessage, _ShowMessageCode.NoPictureCanPlay, 0);
                                     break;
                                 }
                             }
@@ -718,7 +718,7 @@ namespace DigitalFrame
                         MainTimer.Stop();
                     break;
                 case 33024 + 32: // the number DFControlCenter.RotateAndChangeImage.cs posts its show modes with
-                case (int)_ControlCenterMessage.SendShowMode:
+                case _ControlCenterMessage.SendShowMode:
                     // This is created on the thread handling this message. SetShowModeDispacher is
                     // queued to that thread's dispatcher and runs after this message is handled,
                     // not inside it.
@@ -735,9 +735,9 @@ namespace DigitalFrame
                     break;
                 case CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL:
                 case UIActionMsg.MSG_MOVE_NEXT_CHANNEL: // DFControlCenter.PhotoListThread.cs posts it when the HD plug-in is missing
-                    SendMsg((int)UIActionMsg.MSG_MOVE_NEXT_CHANNEL, null, null, null, null, null);
+                    SendMsg(UIActionMsg.MSG_MOVE_NEXT_CHANNEL, null, null, null, null, null);
                     break;
-                case (int)_ControlCenterMessage.ReDownload:
+                case _ControlCenterMessage.ReDownload:
                     
 
 
