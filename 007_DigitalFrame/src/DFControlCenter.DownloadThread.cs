@@ -486,9 +486,9 @@ namespace DigitalFrame {
                 // UC_DOWNLOAD_START progress message.
                 picTemps.CopyTo(pic_tmp);
                 channelinfo.DownloadTotalPhoto = (int)(pic_tmp.Length);
-                Hashtable hash22 = new Hashtable();
-                hash22.Add(channelinfo, aiccopy);
-                SendMsgExToDFTM((UInt32)DFTM_CmdDefine.UC_DOWNLOAD_START, hash22, (UInt32)DF_AppID.AP_ID_DF_MODULE_SETTING, null, null, null);
+                Hashtable progressInfo = new Hashtable();
+                progressInfo.Add(channelinfo, aiccopy);
+                SendMsgExToDFTM((UInt32)DFTM_CmdDefine.UC_DOWNLOAD_START, progressInfo, (UInt32)DF_AppID.AP_ID_DF_MODULE_SETTING, null, null, null);
             }
 
 

@@ -1237,8 +1237,8 @@ namespace DigitalFrame
                     DFSM.SortPlaylistChannelids(ccd);
                     DFSM.GetAllChannelInfo(ref allchannelinfo);
 
-                    int QQ = DFGeneralFunction.CheckDirectory(general.DownloadPath);
-                    switch (QQ)
+                    int downloadPathStatus = DFGeneralFunction.CheckDirectory(general.DownloadPath);
+                    switch (downloadPathStatus)
                     {
                         case DFResult.DFR_GF_OK:
                             DFXMLModule.Instance.ChannelFileName = general.DownloadPath + "channels.xml";
@@ -1301,14 +1301,14 @@ namespace DigitalFrame
                                 }
                                 else
                                 {
-                                    QQ = DFGeneralFunction.CheckDirectory(general.DownloadPath);
-                                    if (QQ != DFResult.DFR_GF_OK)
+                                    downloadPathStatus = DFGeneralFunction.CheckDirectory(general.DownloadPath);
+                                    if (downloadPathStatus != DFResult.DFR_GF_OK)
                                     {
-                                        if (QQ == DFResult.DFR_GF_CardNotExist)
+                                        if (downloadPathStatus == DFResult.DFR_GF_CardNotExist)
                                         {
                                             this.SendMsgExToDFTM(UIActionMsg.MSG_STORAGE_NOT_EXIST, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
-                                        else if (QQ == DFResult.DFR_GF_ReadOnly)
+                                        else if (downloadPathStatus == DFResult.DFR_GF_ReadOnly)
                                         {
                                             this.SendMsgExToDFTM(UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
@@ -1426,10 +1426,10 @@ namespace DigitalFrame
                                             }
                                             if (istrue == false && channelinfocollection[k].Downloaded == sdic.Downloaded)
                                             {
-                                                SimplifyChannelInfo deddd = new SimplifyChannelInfo();
-                                                deddd.CHGUID = channelinfocollection[k].CHGUID;
-                                                deddd.Downloaded = channelinfocollection[k].Downloaded;
-                                                this.SendMsgExToDFTM(UIActionMsg.MSG_REFRESHSetChannels, deddd,
+                                                SimplifyChannelInfo remainingChannel = new SimplifyChannelInfo();
+                                                remainingChannel.CHGUID = channelinfocollection[k].CHGUID;
+                                                remainingChannel.Downloaded = channelinfocollection[k].Downloaded;
+                                                this.SendMsgExToDFTM(UIActionMsg.MSG_REFRESHSetChannels, remainingChannel,
                                                     DFWinMsg.FROM_CC, DFWinMsg.FROM_CC, 0, 0);
                                                 return result;
                                             }
@@ -1701,12 +1701,12 @@ namespace DigitalFrame
                         // The "DORMETRODownloadedChannel" prefix marks a downloaded channel. The
                         // id is what is left after the prefix.
                         bool isdownload = false;
-                        string hhhhh = (param1 as string);
+                        string idPrefix = (param1 as string);
                         if ((param1 as string).Length > 25)
                         {
-                            hhhhh = (param1 as string).Substring(0, 25);
+                            idPrefix = (param1 as string).Substring(0, 25);
                         }
-                        if (hhhhh == "DORMETRODownloadedChannel")
+                        if (idPrefix == "DORMETRODownloadedChannel")
                         {
                             id = (param1 as string).Replace("DORMETRODownloadedChannel", "");
                             isdownload = true;
@@ -2131,10 +2131,10 @@ namespace DigitalFrame
 
                         if (cd.CHGUID == PlaylistGUID && general.PlaylistCollection[general.PlaylistCollection.SearchPlayListIndexInuse()].CurrrentChannelIsDownload == cd.Downloaded)
                         {
-                            SimplifyChannelInfo ddd = new SimplifyChannelInfo();
-                            ddd.CHGUID = cd.CHGUID;
-                            ddd.Downloaded = cd.Downloaded;
-                            this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, ddd);
+                            SimplifyChannelInfo playlistChannel = new SimplifyChannelInfo();
+                            playlistChannel.CHGUID = cd.CHGUID;
+                            playlistChannel.Downloaded = cd.Downloaded;
+                            this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, playlistChannel);
                         }
                     }
 
@@ -2418,10 +2418,10 @@ namespace DigitalFrame
                         photoinfocollection[now_pic_count].Orientation = "0";
                     }
 
-                    int testasginIndicator = 0;
+                    int parsedOrientation = 0;
                     // A value that is not a number is also reset to "0", so the int.Parse on the
                     // next step cannot throw.
-                    bool success = int.TryParse(photoinfocollection[now_pic_count].Orientation, out testasginIndicator);
+                    bool success = int.TryParse(photoinfocollection[now_pic_count].Orientation, out parsedOrientation);
                     if (!success)
                     {
                         photoinfocollection[now_pic_count].Orientation =  "0";
@@ -2678,17 +2678,17 @@ namespace DigitalFrame
                         {
                             // If the current photo is already in the album, playback simply
                             // resumes.
-                            int adpc = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
-                            if (adpc != -1 && now_pic_count > pc && now_pic_count < (pc + albuminfocollection[adpc].PhotoCount))
+                            int sameAlbumIndex = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
+                            if (sameAlbumIndex != -1 && now_pic_count > pc && now_pic_count < (pc + albuminfocollection[sameAlbumIndex].PhotoCount))
                             {
                                 MainTimer.Start();
                                 break;
                             }
                         }
 
-                        int adpcadpc = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
+                        int currentAlbumIndex = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
                         // An empty album with no position clears the photo index and resumes.
-                        if (adpcadpc != -1 && albuminfocollection[adpcadpc].PhotoCount == 0 && pc == 0)
+                        if (currentAlbumIndex != -1 && albuminfocollection[currentAlbumIndex].PhotoCount == 0 && pc == 0)
                         {
                             MainTimer.Start();
                             channel.CurrentAlbumId = ab_id;
@@ -2699,9 +2699,9 @@ namespace DigitalFrame
                         }
                         if (pc > 0)
                         {
-                            int adpcpc = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
+                            int stepBackAlbumIndex = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
                             // An empty album steps back one photo, so the next step lands on it.
-                            if (adpcpc != -1 && albuminfocollection[adpcpc].PhotoCount == 0)
+                            if (stepBackAlbumIndex != -1 && albuminfocollection[stepBackAlbumIndex].PhotoCount == 0)
                             {
                                 pc--;
                             }
@@ -2759,8 +2759,8 @@ namespace DigitalFrame
                             }
 
 
-                            int adpcpcpcpc = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
-                            if (adpcpcpcpc != -1 && albuminfocollection[adpcpcpcpc].PhotoCount == 0)
+                            int pastEndAlbumIndex = albuminfocollection.SearchIndexbyAlbumID(channel.CurrentAlbumId);
+                            if (pastEndAlbumIndex != -1 && albuminfocollection[pastEndAlbumIndex].PhotoCount == 0)
                             {
                                 this.ShowMode |= ShowInfoStatus.SHOW_ALL_EMPTY_ALBUM;
                                 DFGeneralFunction.PInvoke.PostMessage(ParentHandle, DFWinMsg.MSG_SEND_ERRORCODE, DFWinMsg.SHOW_ALL_EMPTY_ALBUM, 0);
@@ -2851,10 +2851,10 @@ namespace DigitalFrame
                             {
                                 if (cf.Downloaded == true)
                                 {
-                                    SimplifyChannelInfo fsf = new SimplifyChannelInfo();
-                                    fsf.CHGUID = cf.CHGUID;
-                                    fsf.Downloaded = cf.Downloaded;
-                                    this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, fsf);
+                                    SimplifyChannelInfo downloadedChannel = new SimplifyChannelInfo();
+                                    downloadedChannel.CHGUID = cf.CHGUID;
+                                    downloadedChannel.Downloaded = cf.Downloaded;
+                                    this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, downloadedChannel);
                                     break;
                                 }
                             }
@@ -3865,14 +3865,14 @@ namespace DigitalFrame
                     {
                         break;
                     }
-                    SimplifyChannelInfo sidd = new SimplifyChannelInfo();
-                    sidd.CHGUID = channel.CHGUID;
-                    sidd.Downloaded = channel.Downloaded;
+                    SimplifyChannelInfo reloadChannel = new SimplifyChannelInfo();
+                    reloadChannel.CHGUID = channel.CHGUID;
+                    reloadChannel.Downloaded = channel.Downloaded;
                     // The channel is cleared before the refresh, so the same channel loads again
                     // from the start.
                     channel = null;
 
-                    this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, sidd);
+                    this.SendMsgToDFTM(UIActionMsg.MSG_REFRESHSetChannels, reloadChannel);
                     break;
 
 
@@ -3900,8 +3900,8 @@ namespace DigitalFrame
 
                         string wifiindex = (string)param2;
                         int wifinext = 0;
-                        bool xxx = Int32.TryParse(wifiindex, out wifinext);
-                        if (xxx == false)
+                        bool isWifiNumber = Int32.TryParse(wifiindex, out wifinext);
+                        if (isWifiNumber == false)
                         {
                             wifinext = -1;
 

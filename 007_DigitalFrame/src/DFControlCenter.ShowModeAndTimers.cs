@@ -383,14 +383,14 @@ namespace DigitalFrame
             // The status is handed to a background thread that posts SetShowModeDispacher back
             // through the dispatcher, so the overlay is updated on the UI thread; the Hashtable
             // key is the status and the value the send2hardware flag.
-            Thread thtt = new Thread(new ParameterizedThreadStart((o) =>
+            Thread showModeThread = new Thread(new ParameterizedThreadStart((o) =>
                 {
-                    this.chanhechangedis.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
+                    this.channelChangeDispatcherTimer.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
                 }));
-            Hashtable htttt = new Hashtable();
-            htttt.Add(64, 0);
-            thtt.IsBackground = true;
-            thtt.Start(htttt);
+            Hashtable showModeStatus = new Hashtable();
+            showModeStatus.Add(64, 0);
+            showModeThread.IsBackground = true;
+            showModeThread.Start(showModeStatus);
             // Plugin lookup and layout check run after the status is queued, then the parent
             // window is notified.
             FindPluginInuse();
@@ -405,14 +405,14 @@ namespace DigitalFrame
             // The channel is marked for play in the setting manager before the status message is
             // queued.
             DFSM.SpecifyChannelForPlay(this.channel);
-            Thread thtt = new Thread(new ParameterizedThreadStart((o) =>
+            Thread showModeThread = new Thread(new ParameterizedThreadStart((o) =>
                 {
-                    this.chanhechangedis.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
+                    this.channelChangeDispatcherTimer.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
                 }));
-            Hashtable htttt = new Hashtable();
-            htttt.Add(64, 0);
-            thtt.IsBackground = true;
-            thtt.Start(htttt);
+            Hashtable showModeStatus = new Hashtable();
+            showModeStatus.Add(64, 0);
+            showModeThread.IsBackground = true;
+            showModeThread.Start(showModeStatus);
             FindPluginInuse();
             this.CheckLayoutMode();
             PInvoke.PostMessage(ParentHandle, WMsg.WM_CTRL_MAIN, 0, 0);
@@ -701,14 +701,14 @@ namespace DigitalFrame
             }
             else
             {
-                Thread thtt = new Thread(new ParameterizedThreadStart((o) =>
+                Thread showModeThread = new Thread(new ParameterizedThreadStart((o) =>
                 {
                     ca.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
                 }));
-                Hashtable htttt = new Hashtable();
-                htttt.Add(4096, 0);
-                thtt.IsBackground = true;
-                thtt.Start(htttt);
+                Hashtable showModeStatus = new Hashtable();
+                showModeStatus.Add(4096, 0);
+                showModeThread.IsBackground = true;
+                showModeThread.Start(showModeStatus);
             }
             // 按鈕解鎖
             SendMsgExToDFTM(32948, null, WMsg.WM_CTRL_MAIN, WMsg.WM_CTRL_PHOTO_INFORMED, null, null);

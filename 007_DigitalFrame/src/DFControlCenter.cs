@@ -167,7 +167,7 @@ namespace DigitalFrame
         DispatcherTimer ShowImageTimer = new DispatcherTimer();
         DispatcherTimer ChangeGalleryLocation = new DispatcherTimer();
         DispatcherTimer spcifychreading = new DispatcherTimer();
-        DispatcherTimer chanhechangedis = new DispatcherTimer();
+        DispatcherTimer channelChangeDispatcherTimer = new DispatcherTimer();
         DispatcherTimer modelayout = new DispatcherTimer();
         DispatcherTimer ca = new DispatcherTimer();
         DispatcherTimer cancellayout = new DispatcherTimer();
