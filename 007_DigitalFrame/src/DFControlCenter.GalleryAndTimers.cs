@@ -146,7 +146,7 @@ namespace DigitalFrame
             this.DFSM.GetAllSimplifyChannelInfo(ref SimplifyChannelCollection);
             // Tells the tray that the channel list changed, using the reloaded simplified channel
             // list.
-            this.SendMsgExToDFTM(32779, SimplifyChannelCollection, 33069, 33071, null, null);
+            this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_CHANNEL_LIST, SimplifyChannelCollection, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
 
             StructureDefine.ChannelInfoCollection AllDownloadingChannelInfo=new ChannelInfoCollection() ;
             // The loop works on a copy, so ModifyChannelInfo can change channels without changing
@@ -240,7 +240,7 @@ namespace DigitalFrame
             if (pic_count <= end_index - 1)
             {
                 Thread.Sleep(500);
-                DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, 33071, 0, 0);
+                DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, _ControlCenterMessage.SendPictureEvent, 0, 0);
                 return;
             }
             else if (end_index < this.photoinfocollection.Length)
@@ -250,7 +250,7 @@ namespace DigitalFrame
                 if (GetWebImage == null || (GetWebImage != null && !GetWebImage.IsAlive))
                 {
                     this.GetWebImage = null;
-                    DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, 33070, Marshal.StringToHGlobalAuto(this.channel.CHGUID), Marshal.StringToHGlobalAuto(""));
+                    DFGeneralFunction.PInvoke.PostMessage(this.ParentHandle, _ControlCenterMessage.AddDownloadCount, Marshal.StringToHGlobalAuto(this.channel.CHGUID), Marshal.StringToHGlobalAuto(""));
                 }
             }
 
@@ -261,8 +261,8 @@ namespace DigitalFrame
                 if (!this.showLoadingIcon)
                 {
                     this.showLoadingIcon = true;
-                    this.SendMsgExToDFTM(32947, null, 33069, 33071, null, null);
-                    this.SendMsgExToDFTM(32955, null, 33069, 33070, ((int)Enum.Parse(typeof(OSD_Icon), OSD_Icon.ICON_LOADING.ToString())).ToString(), null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_SET_READING, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
+                    this.SendMsgExToDFTM(UIActionMsg.MSG_UPDATE_OSD_ICON, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_WEB_IMAGE, ((int)Enum.Parse(typeof(OSD_Icon), OSD_Icon.ICON_LOADING.ToString())).ToString(), null);
                 }
             }
 

@@ -652,7 +652,7 @@ namespace DigitalFrame
                 // After the active layout bit is cleared, the normal layout bit 0x00010000 is
                 // forced on.
                 ShowMode = ShowMode | 0x00010000;
-                SendMsgExToDFTM.Invoke(0x80B1, null, 0x812D, 0x812D, null, null);
+                SendMsgExToDFTM.Invoke(UIActionMsg.MGS_GET_MODE_ID_API, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
             }
             else
             {
@@ -717,7 +717,7 @@ namespace DigitalFrame
                 // 0x07010000 is the normal flag 0x00010000 together with the mode-2, mode-3 and
                 // mode-4 flags 0x01000000, 0x02000000 and 0x04000000.
                 channel.ImageLayout = 0x07010000;
-                SendMsgExToDFTM.Invoke(0x80B1, null, 0x812D, 0x812D, null, null);
+                SendMsgExToDFTM.Invoke(UIActionMsg.MGS_GET_MODE_ID_API, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
             }
         }
     }

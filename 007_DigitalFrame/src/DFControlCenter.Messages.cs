@@ -576,7 +576,7 @@ namespace DigitalFrame
                            (ParamUIAction)(SetShowModeDispacher), o);
                     });
                     Hashtable ht = new Hashtable();
-                    ht.Add(64, 0);
+                    ht.Add(ShowInfoStatus.SHOW_READING, 0);
                     SetLayoutTimer.IsBackground = true;
                     SetLayoutTimer.Start(ht);
                     #endregion // 插入模式數值解決順序不正確問題
@@ -2527,7 +2527,7 @@ namespace DigitalFrame
                            (ParamUIAction)(SetShowModeDispacher), o);
                     });
                     Hashtable at = new Hashtable();
-                    at.Add(128, 0);
+                    at.Add(ShowInfoStatus.SHOW_REFREASH, 0);
                     Y.IsBackground = true;
                     Y.Start(at);
                     switch (channel.Resource)

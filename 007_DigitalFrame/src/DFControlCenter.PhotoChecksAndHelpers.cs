@@ -77,7 +77,7 @@ namespace DigitalFrame
                         if (albuminfocollection.Count > currentalbumindex + 1 && albuminfocollection[currentalbumindex + 1].PhotoCount == 0)
                         {
                             channel.CurrentAlbumId = albuminfocollection[currentalbumindex + 1].Id;
-                            SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                            SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                             return result;
                         }
                     }
@@ -86,7 +86,7 @@ namespace DigitalFrame
                     result = 0;
                     end_index = start_index = 0;
                     channel.CurrentAlbumId = albuminfocollection[0].Id;
-                    SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                    SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                     return result;
                 }
                 else if (temp_count < (photoinfocollection.Length - 1))  // ACCOUNT CHECK
@@ -101,7 +101,7 @@ namespace DigitalFrame
                         if (albuminfocollection.Count > currentalbumindex + 1 && albuminfocollection[currentalbumindex].PhotoCount == 0)
                         {
                             channel.CurrentAlbumId = albuminfocollection[currentalbumindex + 1].Id;
-                            SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                            SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                             return result;
                         }
                     }
@@ -122,7 +122,7 @@ namespace DigitalFrame
                                 }
 
                                 channel.CurrentAlbumId = albuminfocollection[currentalbumindex + 1].Id;
-                                SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                                SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                                 return result;
                             }
                             else
@@ -130,7 +130,7 @@ namespace DigitalFrame
                                 // Crossing into a non-empty album makes that album current; the
                                 // result++ below still moves to its first photo.
                                 channel.CurrentAlbumId = photoinfocollection[temp_count + 1].AlbumId;
-                                SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                                SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                             }
                         }
                     }
@@ -152,7 +152,7 @@ namespace DigitalFrame
                     if (currentalbumindex == albuminfocollection.Count - 1 && albuminfocollection[currentalbumindex].PhotoCount == 0)
                     {
                         channel.CurrentAlbumId = albuminfocollection[currentalbumindex - 1].Id;
-                        SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                        SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                         return result;
                     }
                     if (temp_count < photoinfocollection.Count)
@@ -167,11 +167,11 @@ namespace DigitalFrame
                             if (currentpos > 0 && albuminfocollection[currentpos - 1].PhotoCount == 0)
                             {
                                 channel.CurrentAlbumId = albuminfocollection[currentpos - 1].Id;
-                                SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                                SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                                 return result;
                             }
                             channel.CurrentAlbumId = photoinfocollection[temp_count - 1].AlbumId;
-                            SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                            SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                             result--;
                             return result;
                         }
@@ -187,7 +187,7 @@ namespace DigitalFrame
                     if (currentalbumindex > 0 && albuminfocollection[currentalbumindex - 1].PhotoCount == 0)
                     {
                         channel.CurrentAlbumId = albuminfocollection[currentalbumindex - 1].Id;
-                        SendMsgExToDFTM(32926, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
+                        SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, this.channel, DigitalFrame.CCMessageDefine.MSG_GET_PHOTO_LIST, DigitalFrame.CCMessageDefine.MSG_IMAGE_READY, null, null);
                         return result;
                     }
                     // Stepping back from the first photo wraps to the last photo overall:

@@ -2,6 +2,7 @@ namespace DigitalFrame
 {
     using DigitalFrame.GeneralFunction;
     using DigitalFrame.HostPluginModule;
+    using DigitalFrame.MessageDefine;
     using DigitalFrame.PluginInterface;
     using DigitalFrame.StructureDefine;
     using DigitalFrame.XMLModule;
@@ -43,7 +44,7 @@ namespace DigitalFrame
             {
                 plugin = (DigitalFrame.PluginInterface.DFPlugin) Plugins[orgChannel.PluginGUID];
                 // This message is only posted when a plugin was found for the channel.
-                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 64, 0);
+                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_READING, 0);
             }
             // With no plugin, only a channel whose photos were already downloaded can be shown.
             // Otherwise the code posts a status message and stops.
@@ -56,14 +57,14 @@ namespace DigitalFrame
                     // channel being non-null here.
                     if ((channel == null) || (Thread.CurrentThread.Name == channel.CHGUID))
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 16384, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_CONNECTION_TIMEOUT, 0);
                         return;
                     }
                     // When another thread owns the live channel, the other status is only reported
                     // if that channel is still the one this thread started with.
                     if (!orgChannel.Downloaded && (orgChannel.CHGUID == channel.CHGUID))
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 1073741824, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_SPECIFY_CHANNEL, 0);
                     }
                     return;
                 }
@@ -77,7 +78,7 @@ namespace DigitalFrame
                 // stops the load, while a missing channel folder simply yields no albums.
                 if (!downloadFolder.Root.Exists)
                 {
-                    SendMsgExToDFTM.Invoke(33036, null, 33069, 33071, null, null);
+                    SendMsgExToDFTM.Invoke(ErrorMsg.MSG_MY_GALLERY_DISK_NOT_EXIST, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                     return;
                 }
                 bool hdPluginFound = false;
@@ -98,7 +99,7 @@ namespace DigitalFrame
                 }
                 if (!hdPluginFound)
                 {
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32885, 0, 0);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, UIActionMsg.MSG_MOVE_NEXT_CHANNEL, 0, 0);
                 }
                 // This overwrites the live channel's ImagePath. The path is the download root
                 // joined with the GUID and no separator, so DownloadPath must end with a
@@ -249,11 +250,11 @@ namespace DigitalFrame
                     }
                     if (albuminfocollection.Length == 0)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 268435456, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_ALBUM, 0);
                     }
                     else
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 536870912, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_PHOTO, 0);
                     }
                     if (channel.IsSpecifyChannel)
                     {
@@ -276,7 +277,7 @@ namespace DigitalFrame
                             GetPhotolistStatus.Remove(threadName);
                             return;
                         }
-                        SendMsgExToDFTM.Invoke(32890, this._SpecifyAlbumId, 33069, 33069, null, null);
+                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_SPECIFY_ALBUM, this._SpecifyAlbumId, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
                     }
                     this._SpecifyAlbumId = null;
                     // This handles a pending request to jump to a photo the same way as the album
@@ -292,7 +293,7 @@ namespace DigitalFrame
                             GetPhotolistStatus.Remove(threadName);
                             return;
                         }
-                        SendMsgExToDFTM.Invoke(32901, this._SpecifyPhotoId, 33069, 33069, null, null);
+                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_SPECIFY_PHOTO, this._SpecifyPhotoId, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
                     }
                     this._SpecifyPhotoId = null;
                     if (channel.IsSpecifyChannel)
@@ -309,7 +310,7 @@ namespace DigitalFrame
                     // it.
                     if (channel.CHGUID == orgChannel.CHGUID)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33070, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.AddDownloadCount, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
                     }
                     // The resend timer is only started if neither it nor the main timer is already
                     // running, so playback is not restarted twice.
@@ -341,7 +342,7 @@ namespace DigitalFrame
                 // report it and stop.
                 if (albums.Length == 0)
                 {
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 268435456, 0);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_ALBUM, 0);
                     return;
                 }
                 if ((GetPhotolistStatus.Count > 0) && (GetPhotolistStatus.ContainsKey(threadName) && (((ThreadStatus) GetPhotolistStatus[threadName]) == ThreadStatus.Cancel)))
@@ -354,7 +355,7 @@ namespace DigitalFrame
                 if ((this._SpecifyAlbumId == null) || (this._SpecifyAlbumId == string.Empty))
                 {
                     orgChannel.CurrentAlbumId = albums[0].Id;
-                    SendMsgExToDFTM.Invoke(32926, orgChannel, 33069, 33071, null, null);
+                    SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, orgChannel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                 }
                 if ((channel == null) || (channel.CHGUID != orgChannel.CHGUID))
                 {
@@ -374,7 +375,7 @@ namespace DigitalFrame
                 {
                     if (Thread.CurrentThread.Name == channel.CHGUID)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 1073741824, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_SPECIFY_CHANNEL, 0);
                     }
                     if (channel.IsSpecifyChannel)
                     {
@@ -528,7 +529,7 @@ namespace DigitalFrame
                                             if (!loadedAlbums.Contains(albumIndex))
                                             {
                                                 channel.CurrentAlbumId = albums[0].Id;
-                                                SendMsgExToDFTM.Invoke(32926, channel, 33069, 33071, null, null);
+                                                SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                                             }
                                         }
                                     }
@@ -555,7 +556,7 @@ namespace DigitalFrame
                                         channel.IsSpecifyChannel = false;
                                     }
                                     channel.CurrentAlbumId = this._SpecifyAlbumId;
-                                    SendMsgExToDFTM.Invoke(32890, this._SpecifyAlbumId, 33069, 33069, null, null);
+                                    SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_SPECIFY_ALBUM, this._SpecifyAlbumId, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
                                     this._SpecifyAlbumId = null;
                                     if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                                     {
@@ -577,11 +578,11 @@ namespace DigitalFrame
                                         {
                                             channel.IsSpecifyChannel = false;
                                         }
-                                        SendMsgExToDFTM.Invoke(32890, this._SpecifyAlbumId, 33069, 33069, null, null);
-                                        SendMsgExToDFTM.Invoke(32926, orgChannel, 33069, 33071, null, null);
+                                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_SPECIFY_ALBUM, this._SpecifyAlbumId, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
+                                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, orgChannel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                                         if (channel.CHGUID == orgChannel.CHGUID)
                                         {
-                                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33070, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
+                                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.AddDownloadCount, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
                                         }
                                         if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                                         {
@@ -804,11 +805,11 @@ namespace DigitalFrame
                                             {
                                                 channel.IsSpecifyChannel = false;
                                             }
-                                            SendMsgExToDFTM.Invoke(32890, this._SpecifyAlbumId, 33069, 33069, null, null);
-                                            SendMsgExToDFTM.Invoke(32926, orgChannel, 33069, 33071, null, null);
+                                            SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_SPECIFY_ALBUM, this._SpecifyAlbumId, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
+                                            SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, orgChannel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                                             if (channel.CHGUID == orgChannel.CHGUID)
                                             {
-                                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33070, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
+                                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.AddDownloadCount, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
                                             }
                                             if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                                             {
@@ -976,10 +977,10 @@ namespace DigitalFrame
                                                 channel.CurrentAlbumId = albums[0].Id;
                                                 orgChannel.CurrentAlbumId = albums[0].Id;
                                             }
-                                            SendMsgExToDFTM.Invoke(32926, orgChannel, 33069, 33071, null, null);
+                                            SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, orgChannel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                                             if (channel.CHGUID == orgChannel.CHGUID)
                                             {
-                                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33070, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
+                                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.AddDownloadCount, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
                                             }
                                             if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                                             {
@@ -1118,10 +1119,10 @@ namespace DigitalFrame
                                 }
                                 channel.CurrentAlbumId = albums[0].Id;
                                 orgChannel.CurrentAlbumId = albums[0].Id;
-                                SendMsgExToDFTM.Invoke(32926, orgChannel, 33069, 33071, null, null);
+                                SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, orgChannel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                                 if (channel.CHGUID == orgChannel.CHGUID)
                                 {
-                                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33070, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
+                                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.AddDownloadCount, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
                                 }
                                 if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                                 {
@@ -1158,10 +1159,10 @@ namespace DigitalFrame
                                     return;
                                 }
                                 channel.CurrentAlbumId = this._SpecifyAlbumId;
-                                SendMsgExToDFTM.Invoke(32890, this._SpecifyAlbumId, 33069, 33069, null, null);
+                                SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_SPECIFY_ALBUM, this._SpecifyAlbumId, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
                                 if (channel.CHGUID == orgChannel.CHGUID)
                                 {
-                                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33070, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
+                                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.AddDownloadCount, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
                                 }
                                 this._SpecifyAlbumId = null;
                                 if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
@@ -1201,11 +1202,11 @@ namespace DigitalFrame
                     }
                     if (albuminfocollection.Length == 0)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 268435456, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_ALBUM, 0);
                     }
                     else
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 536870912, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_PHOTO, 0);
                     }
                     if (channel.IsSpecifyChannel)
                     {
@@ -1233,12 +1234,12 @@ namespace DigitalFrame
                             shownIndex = 0;
                             this._SpecifyAlbumId = albuminfocollection[0].Id;
                         }
-                        SendMsgExToDFTM.Invoke(32890, this._SpecifyAlbumId, 33069, 33069, null, null);
+                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_SPECIFY_ALBUM, this._SpecifyAlbumId, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
                     }
                     // The first album becomes the channel's current album, even when a different
                     // album was requested above.
                     channel.CurrentAlbumId = albuminfocollection[0].Id;
-                    SendMsgExToDFTM.Invoke(32926, orgChannel, 33069, 33071, null, null);
+                    SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, orgChannel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                     this._SpecifyAlbumId = null;
                     if ((GetPhotolistStatus.Count > 0) && (GetPhotolistStatus.ContainsKey(threadName) && (((ThreadStatus) GetPhotolistStatus[threadName]) == ThreadStatus.Cancel)))
                     {
@@ -1247,7 +1248,7 @@ namespace DigitalFrame
                     }
                     if (channel.CHGUID == orgChannel.CHGUID)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33070, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.AddDownloadCount, Marshal.StringToHGlobalAuto(orgChannel.CHGUID), Marshal.StringToHGlobalAuto(""));
                     }
                     if ((ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode) && !ResendTimer.Enabled) && !MainTimer.Enabled)
                     {
@@ -1277,18 +1278,18 @@ namespace DigitalFrame
                 {
                     if (albuminfocollection.Length == 0)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 268435456, 0);
-                        SendMsgExToDFTM.Invoke(32799, 1, 33069, 33070, null, null);
-                        SendMsgExToDFTM.Invoke(32874, null, 33069, 33071, null, null);
-                        SendMsg(32874, null, 33069, 33069, null, null);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_ALBUM, 0);
+                        SendMsgExToDFTM.Invoke(SettingMsg.MSG_CHECK_PLAYING_RES, 1, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_WEB_IMAGE, null, null);
+                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
+                        SendMsg(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
                         this.CheckPlaying = false;
                     }
                     else if (albuminfocollection[shownIndex].PhotoCount == 0.0)
                     {
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 536870912, 0);
-                        SendMsgExToDFTM.Invoke(32799, 2, 33069, 33070, null, null);
-                        SendMsgExToDFTM.Invoke(32874, null, 33069, 33071, null, null);
-                        SendMsg(32874, null, 33069, 33069, null, null);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_NO_PHOTO, 0);
+                        SendMsgExToDFTM.Invoke(SettingMsg.MSG_CHECK_PLAYING_RES, 2, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_WEB_IMAGE, null, null);
+                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
+                        SendMsg(UIActionMsg.MSG_STOP_NEXT_PHOTO, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_GET_PHOTO_LIST, null, null);
                         this.CheckPlaying = false;
                     }
                     this.CheckPlaying = false;

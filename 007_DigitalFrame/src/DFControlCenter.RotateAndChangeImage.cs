@@ -269,7 +269,7 @@ namespace DigitalFrame
                     break;
                 default:
                     waitvisible = true;
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 48, result, 0);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendErrorCodeToDFTM, result, 0);
                     break;
             }
             return waitvisible;
@@ -362,7 +362,7 @@ namespace DigitalFrame
             {
                 ChannelTimer.Stop();
                 ChangeChannel = false;
-                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 50, 0, 0);
+                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL, 0, 0);
                 return;
             }
             if (ChangeChannel) return;
@@ -386,8 +386,8 @@ namespace DigitalFrame
                         ShowMode |= 536870912;
                         channel.CurrentAlbumId = albuminfocollection[currentalbum + 1].Id;
                         channel.CurrentAlbum++;
-                        SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 47, 0, 0);
+                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendPictureEvent, 0, 0);
                     }
                     else
                     {
@@ -404,12 +404,12 @@ namespace DigitalFrame
                                 }
                                 ));
                             Hashtable tmpp = new Hashtable();
-                            tmpp.Add(32 * 2, (int)0);
+                            tmpp.Add(ShowInfoStatus.SHOW_READING, 0);
                             temp.IsBackground = true;
                             temp.Start(tmpp);
                             // The strings made by StringToHGlobalAuto are handed to the receiver
                             // of the message. Nothing here frees them.
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 51,
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.HadReadExternalMessage,
                                          Marshal.StringToHGlobalAuto(tmp.CHGUID),
                                          Marshal.StringToHGlobalAuto(tmp.Downloaded.ToString()));
                         }
@@ -424,16 +424,16 @@ namespace DigitalFrame
                                 }
                                 ));
                             Hashtable tmpp = new Hashtable();
-                            tmpp.Add(32 * 2, (int)0);
+                            tmpp.Add(ShowInfoStatus.SHOW_READING, 0);
                             temp.IsBackground = true;
                             temp.Start(tmpp);
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 51,
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.HadReadExternalMessage,
                                          Marshal.StringToHGlobalAuto(tmp.CHGUID),
                                          Marshal.StringToHGlobalAuto(tmp.Downloaded.ToString()));
                         }
                         else
                         {
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 50, 0, 0);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL, 0, 0);
                         }
                     }
                     return;
@@ -454,8 +454,8 @@ namespace DigitalFrame
                             ShowMode |= 536870912;
                             channel.CurrentAlbumId = albuminfocollection[currentalbum + 1].Id;
                             channel.CurrentAlbum++;
-                            SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 47, 0, 0);
+                            SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendPictureEvent, 0, 0);
                         }
                         else
                         {
@@ -472,10 +472,10 @@ namespace DigitalFrame
                                     }
                                     ));
                                 Hashtable tmpp = new Hashtable();
-                                tmpp.Add(32 * 2, (int)0);
+                                tmpp.Add(ShowInfoStatus.SHOW_READING, 0);
                                 temp.IsBackground = true;
                                 temp.Start(tmpp);
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 51,
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.HadReadExternalMessage,
                                              Marshal.StringToHGlobalAuto(tmp.CHGUID),
                                              Marshal.StringToHGlobalAuto(tmp.Downloaded.ToString()));
                             }
@@ -490,16 +490,16 @@ namespace DigitalFrame
                                     }
                                     ));
                                 Hashtable tmpp = new Hashtable();
-                                tmpp.Add(32 * 2, (int)0);
+                                tmpp.Add(ShowInfoStatus.SHOW_READING, 0);
                                 temp.IsBackground = true;
                                 temp.Start(tmpp);
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 51,
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.HadReadExternalMessage,
                                              Marshal.StringToHGlobalAuto(tmp.CHGUID),
                                              Marshal.StringToHGlobalAuto(tmp.Downloaded.ToString()));
                             }
                             else
                             {
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 50, 0, 0);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL, 0, 0);
                             }
                         }
                         return;
@@ -510,8 +510,8 @@ namespace DigitalFrame
                         if (currentalbum != -1 && albuminfocollection.Count > currentalbum + 1 &&
                             albuminfocollection[currentalbum].PhotoCount == 0)
                         {
-                            SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 47, 0, 0);
+                            SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendPictureEvent, 0, 0);
                             return;
                         }
                         else
@@ -532,12 +532,12 @@ namespace DigitalFrame
                                         // pic_count moves past the boundary here because this path
                                         // returns before the normal increment further down.
                                         if (now_pic_count != -1) pic_count++;
-                                        SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
-                                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 47, 0, 0);
+                                        SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
+                                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendPictureEvent, 0, 0);
                                         return;
                                     }
                                     channel.CurrentAlbumId = photoinfocollection[pic_count + 1].AlbumId;
-                                    SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
+                                    SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                                 }
                             }
 
@@ -549,7 +549,7 @@ namespace DigitalFrame
                                 Console.WriteLine("ChangeImage pic_count");
                                 Console.WriteLine("MainTimer" + MainTimer.Interval.ToString());
                             }
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 47, 0, 0);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendPictureEvent, 0, 0);
                         }
                     }
                 }
@@ -572,19 +572,19 @@ namespace DigitalFrame
                             {
                                 ShowMode |= 536870912;
                                 channel.CurrentAlbumId = albuminfocollection[currentalbum - 1].Id;
-                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 32, 536870912, 0);//show mode new
-                                SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
+                                DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 32, ShowInfoStatus.SHOW_NO_PHOTO, 0);//show mode new
+                                SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                                 return;
                             }
                             channel.CurrentAlbumId = photoinfocollection[pic_count - 1].AlbumId;
-                            SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
+                            SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                         }
                     }
                     pic_count--;
                     // CurrentAlbumId is synced again after the decrement, so it holds even when no
                     // album boundary was crossed.
                     channel.CurrentAlbumId = photoinfocollection[pic_count].AlbumId;
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 47, 0, 0);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendPictureEvent, 0, 0);
                 }
                 else if (pic_count == 0 && end_index > 0)
                 {
@@ -596,9 +596,9 @@ namespace DigitalFrame
                     }
                     ShowMode |= 536870912;
                     channel.CurrentAlbumId = albuminfocollection[currentalbum - 1].Id;
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 32, 536870912, 0);//show mode new
-                    SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 47, 0, 0);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 32, ShowInfoStatus.SHOW_NO_PHOTO, 0);//show mode new
+                    SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendPictureEvent, 0, 0);
                 }
                 else
                 {
@@ -830,7 +830,7 @@ namespace DigitalFrame
                 temp.IsBackground = true;
                 temp.Start(tmp);
                 if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 50, 0, 0);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL, 0, 0);
             }
             else
             {
@@ -868,13 +868,13 @@ namespace DigitalFrame
                 if (currentalbum != -1 && currentalbum + 1 < albuminfocollection.Count && albuminfocollection[currentalbum].PhotoCount == 0)
                 {
                     channel.CurrentAlbumId = albuminfocollection[currentalbum + 1].Id;
-                    SendMsgExToDFTM.Invoke(32926, channel, 33024 + 45, 33024 + 47, null, null);
+                    SendMsgExToDFTM.Invoke(UIActionMsg.MSG_CHANGE_NOW_CHANNEL, channel, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                     if (currentalbum != -1 && albuminfocollection[currentalbum + 1].PhotoCount == 0)
                     {
                         ShowMode |= 536870912;
                         MainTimer.Stop();
                         ShowInfoTimer.Stop();
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 32, 536870912, 0);//show mode new
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33024 + 32, ShowInfoStatus.SHOW_NO_PHOTO, 0);//show mode new
                         return;
                     }
                 }

@@ -388,7 +388,7 @@ namespace DigitalFrame
                     this.channelChangeDispatcherTimer.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
                 }));
             Hashtable showModeStatus = new Hashtable();
-            showModeStatus.Add(64, 0);
+            showModeStatus.Add(ShowInfoStatus.SHOW_READING, 0);
             showModeThread.IsBackground = true;
             showModeThread.Start(showModeStatus);
             // Plugin lookup and layout check run after the status is queued, then the parent
@@ -410,7 +410,7 @@ namespace DigitalFrame
                     this.channelChangeDispatcherTimer.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
                 }));
             Hashtable showModeStatus = new Hashtable();
-            showModeStatus.Add(64, 0);
+            showModeStatus.Add(ShowInfoStatus.SHOW_READING, 0);
             showModeThread.IsBackground = true;
             showModeThread.Start(showModeStatus);
             FindPluginInuse();
@@ -448,7 +448,7 @@ namespace DigitalFrame
                 }
             }
             // 按鈕解鎖
-            SendMsgExToDFTM(32945, null, WMsg.WM_CTRL_MAIN, WMsg.WM_CTRL_MAIN, null, null);
+            SendMsgExToDFTM(UIActionMsg.MGS_GET_MODE_ID_API, null, WMsg.WM_CTRL_MAIN, WMsg.WM_CTRL_MAIN, null, null);
         }
         #endregion
         #region 次要實體裝置是否有會回應
@@ -695,7 +695,7 @@ namespace DigitalFrame
                         ca.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
                     }));
                 Hashtable hts = new Hashtable();
-                hts.Add(2048, 0);
+                hts.Add(ShowInfoStatus.SHOW_NO_SETTING_CHANNEL, 0);
                 th.IsBackground = true;
                 th.Start(hts);
             }
@@ -706,12 +706,12 @@ namespace DigitalFrame
                     ca.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ParamUIAction(SetShowModeDispacher), o);
                 }));
                 Hashtable showModeStatus = new Hashtable();
-                showModeStatus.Add(4096, 0);
+                showModeStatus.Add(ShowInfoStatus.SHOW_NO_CHOOSED_CHANNEL, 0);
                 showModeThread.IsBackground = true;
                 showModeThread.Start(showModeStatus);
             }
             // 按鈕解鎖
-            SendMsgExToDFTM(32948, null, WMsg.WM_CTRL_MAIN, WMsg.WM_CTRL_PHOTO_INFORMED, null, null);
+            SendMsgExToDFTM(UIActionMsg.MSG_CANCEL_READING, null, WMsg.WM_CTRL_MAIN, WMsg.WM_CTRL_PHOTO_INFORMED, null, null);
             // The loading icon is turned off after the channel status message is queued.
             showLoadingIcon = false;
         }

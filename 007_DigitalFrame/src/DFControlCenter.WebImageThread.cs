@@ -134,7 +134,7 @@ namespace DigitalFrame
                         {
                             // The list is complete and end_index is beyond it, so no more pictures
                             // can be loaded. The parent window is notified and the thread ends.
-                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33074, 0, 0);
+                            DFGeneralFunction.PInvoke.PostMessage(ParentHandle, CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL, 0, 0);
                             return;
                         }
                     }
@@ -307,7 +307,7 @@ namespace DigitalFrame
                         // 如果根目錄已不存在（代表資料夾已被移除）則停止DAP傳送並清除快取
                         if (!di.Root.Exists)
                             {
-                                SendMsgExToDFTM(33036, null, 33069, 33071, null, null);
+                                SendMsgExToDFTM(ErrorMsg.MSG_MY_GALLERY_DISK_NOT_EXIST, null, CCMessageDefine.MSG_GET_PHOTO_LIST, CCMessageDefine.MSG_IMAGE_READY, null, null);
                                 photoinfocollection.Clear();
                                 return;
                             }
@@ -410,7 +410,7 @@ namespace DigitalFrame
                 // the buffer keeps loading.
                 if (flag_jump && ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
                 {
-                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 32800, 0x4000, 0);
+                    DFGeneralFunction.PInvoke.PostMessage(ParentHandle, _ControlCenterMessage.SendShowMode, ShowInfoStatus.SHOW_CONNECTION_TIMEOUT, 0);
                     pic_count = now_pic_count = photoinfocollection.Length;
                     DeleteThread();
                     return;
@@ -469,7 +469,7 @@ namespace DigitalFrame
                     {
                         // Same end-of-list case: the parent window is notified and the thread
                         // ends.
-                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, 33074, 0, 0);
+                        DFGeneralFunction.PInvoke.PostMessage(ParentHandle, CCMessageDefine.MSG_CHANGE_NEXT_CHANNEL, 0, 0);
                         return;
                     }
                 }
