@@ -751,7 +751,7 @@ namespace DigitalFrame
                         }
                         ));
                     Hashtable tmp = new Hashtable();
-                    tmp.Add(32 * 256, (int)0);
+                    tmp.Add(ShowInfoStatus.SHOW_NO_CONNECTION, 0);
                     temp.IsBackground = true;
                     temp.Start(tmp);
                     return;
@@ -772,7 +772,7 @@ namespace DigitalFrame
                     }
                     ));
                 Hashtable tmp = new Hashtable();
-                tmp.Add(32 * 256, (int)0);
+                tmp.Add(ShowInfoStatus.SHOW_NO_CONNECTION, 0);
                 temp.IsBackground = true;
                 temp.Start(tmp);
                 return;
@@ -805,7 +805,7 @@ namespace DigitalFrame
                         }
                         ));
                     Hashtable tmp = new Hashtable();
-                    tmp.Add(32 * 256, (int)0);
+                    tmp.Add(ShowInfoStatus.SHOW_NO_CONNECTION, 0);
                     temp.IsBackground = true;
                     temp.Start(tmp);
                     return;
@@ -826,7 +826,7 @@ namespace DigitalFrame
                     }
                     ));
                 Hashtable tmp = new Hashtable();
-                tmp.Add(32 * 2, (int)0);
+                tmp.Add(ShowInfoStatus.SHOW_READING, 0);
                 temp.IsBackground = true;
                 temp.Start(tmp);
                 if (ShowInfoStatus.Instance.IS_SHOW_PLAY(ShowMode))
@@ -843,7 +843,7 @@ namespace DigitalFrame
                     }
                     ));
                 Hashtable tmp = new Hashtable();
-                tmp.Add(32 * 256, (int)0);
+                tmp.Add(ShowInfoStatus.SHOW_NO_CONNECTION, 0);
                 temp.IsBackground = true;
                 temp.Start(tmp);
             }
