@@ -485,7 +485,7 @@ namespace DigitalFrame {
                 // After each album, the channel's photo total and album list are sent as a
                 // UC_DOWNLOAD_START progress message.
                 picTemps.CopyTo(pic_tmp);
-                channelinfo.DownloadTotalPhoto = (int)(pic_tmp.Length);
+                channelinfo.DownloadTotalPhoto = pic_tmp.Length;
                 Hashtable progressInfo = new Hashtable();
                 progressInfo.Add(channelinfo, aiccopy);
                 SendMsgExToDFTM((UInt32)DFTM_CmdDefine.UC_DOWNLOAD_START, progressInfo, (UInt32)DF_AppID.AP_ID_DF_MODULE_SETTING, null, null, null);
