@@ -317,10 +317,10 @@ namespace EvtaTix
 
 		private void OnBrowseSlotClick(object sender, RoutedEventArgs e)
 		{
-			SlotWindow storvommawindow = new SlotWindow(this.MyDeviceInfo);
-			storvommawindow.Tag = this;
+			SlotWindow slotWindow = new SlotWindow(this.MyDeviceInfo);
+			slotWindow.Tag = this;
 			// this.Tag must hold the evtaTixMain window, or the cast throws.
-			storvommawindow.Owner = (evtaTixMain)(this.Tag);
+			slotWindow.Owner = (evtaTixMain)(this.Tag);
 			for(int i = 0;i < this.MyDeviceInfo.CardInfos.Count;i++)
 			{
 				System.Windows.Controls.ListBoxItem item = new System.Windows.Controls.ListBoxItem();
@@ -340,12 +340,12 @@ namespace EvtaTix
 				// The dialog reads the chosen card from each row's DataContext. The label follows
 				// the same name mapping as DisplayCardName.
 				item.DataContext = MyDeviceInfo.CardInfos[i];
-				storvommawindow.listbox_SlotList.Items.Add(item);
+				slotWindow.listbox_SlotList.Items.Add(item);
 			}
 
 			// Stored before ShowDialog, which blocks until the dialog closes.
-			this._slotwindow = storvommawindow;
-			storvommawindow.ShowDialog();
+			this._slotwindow = slotWindow;
+			slotWindow.ShowDialog();
 		}
 
 		public void GetCardGalleryResponse(Hashtable galleryInfo)

@@ -94,8 +94,8 @@ namespace EvtaTix
                                     string provenceName = provenceID[i]["Name"] as string;
                                     // A missing "Name" or "GUID" key gives null here, and the row
                                     // is still added.
-                                    string prbuenceGUID = provenceID[i]["GUID"] as string;
-                                    List.Add(new listviewContent(provenceName, prbuenceGUID, null, false, false, deviceListPage.IsConnecting, msg.IsPlaying));
+                                    string provenceGUID = provenceID[i]["GUID"] as string;
+                                    List.Add(new listviewContent(provenceName, provenceGUID, null, false, false, deviceListPage.IsConnecting, msg.IsPlaying));
                                 }
                             }
 

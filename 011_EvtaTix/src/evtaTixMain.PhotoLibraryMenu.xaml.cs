@@ -244,8 +244,8 @@ namespace EvtaTix
 
         /// <summary>
         /// Queues an update for each selected list row whose channel still exists in the network
-        /// channel list. Rows without a match set unAxis and trigger one warning after the loop,
-        /// not one per row.
+        /// channel list. Rows without a match set missingLiveChannel and trigger one warning after
+        /// the loop, not one per row.
         /// </summary>
         private void menuitem_UpdateSelectChannels_Click(object sender, RoutedEventArgs e)
         {
@@ -262,7 +262,7 @@ namespace EvtaTix
                 networkchGuids.Add(netchCols[index].CHGUID);
             }
 
-            bool unAxis = false;
+            bool missingLiveChannel = false;
             for (int index = 0; index < this.PhotoLibraryPage.lvPhotoLibrary.SelectedItems.Count; index++)
             {
                 listviewContent tmp = this.PhotoLibraryPage.lvPhotoLibrary.SelectedItems[index] as listviewContent;
@@ -284,10 +284,10 @@ namespace EvtaTix
                 }
                 else
                 {
-                    unAxis = true;
+                    missingLiveChannel = true;
                 }
             }
-            if (unAxis == true)
+            if (missingLiveChannel == true)
             {
                 // Display message box
                 MessageBox.Show(Properties.Resources.String_Update_MessageBox_Message, Properties.Resources.String_Update_MessageBox_Caption, MessageBoxButton.OK, MessageBoxImage.Warning);

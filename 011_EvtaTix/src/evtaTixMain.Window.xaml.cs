@@ -608,8 +608,8 @@ namespace EvtaTix
 			// Runs after PlayerWindowOpen has set player, so the handle belongs to the new or
 			// restored player window.
 			IntPtr _handle = new WindowInteropHelper(player).Handle;
-			BackgroundWorker workerFB2 = new BackgroundWorker();
-			workerFB2.DoWork += delegate(object s, DoWorkEventArgs args)
+			BackgroundWorker worker = new BackgroundWorker();
+			worker.DoWork += delegate(object s, DoWorkEventArgs args)
 			{
 				// The short delay on a worker thread lets the window finish showing before it is
 				// brought to the front.
@@ -623,7 +623,7 @@ namespace EvtaTix
 						player.Owner.WindowState = WindowState.Normal;
 					}));
 			};
-			workerFB2.RunWorkerAsync();
+			worker.RunWorkerAsync();
 
 		}
 

@@ -480,8 +480,8 @@ namespace EvtaTix
             Grid coverGrid = VisualTreeHelper.GetChild(cp, 0) as Grid;
             coverGrid.Children[1].Visibility = Visibility.Visible;
 
-            ContentPresenter hidCp2 = VisualTreeHelper.GetChild(grp, 4) as ContentPresenter;
-            System.Windows.Controls.StackPanel childSp2 = VisualTreeHelper.GetChild(hidCp2, 0) as System.Windows.Controls.StackPanel;
+            ContentPresenter actionCp = VisualTreeHelper.GetChild(grp, 4) as ContentPresenter;
+            System.Windows.Controls.StackPanel childSp2 = VisualTreeHelper.GetChild(actionCp, 0) as System.Windows.Controls.StackPanel;
             childSp2.Visibility = System.Windows.Visibility.Visible;
         }
 
@@ -493,8 +493,8 @@ namespace EvtaTix
             Grid coverGrid = VisualTreeHelper.GetChild(cp, 0) as Grid;
             coverGrid.Children[1].Visibility = Visibility.Hidden;
 
-            ContentPresenter hidCp2 = VisualTreeHelper.GetChild(grp, 4) as ContentPresenter;
-            System.Windows.Controls.StackPanel childSp2 = VisualTreeHelper.GetChild(hidCp2, 0) as System.Windows.Controls.StackPanel;
+            ContentPresenter actionCp = VisualTreeHelper.GetChild(grp, 4) as ContentPresenter;
+            System.Windows.Controls.StackPanel childSp2 = VisualTreeHelper.GetChild(actionCp, 0) as System.Windows.Controls.StackPanel;
             childSp2.Visibility = System.Windows.Visibility.Hidden;
         }
         

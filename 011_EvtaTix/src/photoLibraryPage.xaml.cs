@@ -635,9 +635,9 @@ namespace EvtaTix
             // This walks up from the Pause/Resume grid through the horizontal panel, the right
             // panel and the progress grid to the Name cell's StackPanel. Children[2] of that panel
             // is the status text.
-            var grandGpaParentStackPanel = VisualTreeHelper.GetParent(grandParentStackPanel) as Grid;
-            var grandGpaParent = VisualTreeHelper.GetParent(grandGpaParentStackPanel) as StackPanel;
-            TextBlock status = grandGpaParent.Children[2] as TextBlock;
+            var progressGrid = VisualTreeHelper.GetParent(grandParentStackPanel) as Grid;
+            var nameCellPanel = VisualTreeHelper.GetParent(progressGrid) as StackPanel;
+            TextBlock status = nameCellPanel.Children[2] as TextBlock;
             string statusText = status.Text;
             if (AllMsgData.DownloadingChannelGUID.Contains(series.CHGUID))
             {
@@ -673,9 +673,9 @@ namespace EvtaTix
 
             var parentStackPanel = (VisualTreeHelper.GetParent(grid) as StackPanel);
             var grandParentStackPanel = VisualTreeHelper.GetParent(parentStackPanel) as StackPanel;
-            var grandGpaParentStackPanel = VisualTreeHelper.GetParent(grandParentStackPanel) as Grid;
-            var grandGpaParent = VisualTreeHelper.GetParent(grandGpaParentStackPanel) as StackPanel;
-            TextBlock status = grandGpaParent.Children[2] as TextBlock;
+            var progressGrid = VisualTreeHelper.GetParent(grandParentStackPanel) as Grid;
+            var nameCellPanel = VisualTreeHelper.GetParent(progressGrid) as StackPanel;
+            TextBlock status = nameCellPanel.Children[2] as TextBlock;
             if (AllMsgData.DownloadingChannelGUID.Contains(series.CHGUID))
             {
                 status.Text = Properties.Resources.String_Progressbar_Status_Downloading;

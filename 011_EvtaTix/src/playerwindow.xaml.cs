@@ -1189,26 +1189,26 @@ public partial class PlayerWindow : Window
         {
             // Loading fades the icon in over 1 s and spins it one turn every 3 s without end.
             // Stopping only fades the opacity to 0.
-            DoubleAnimation testAnim1 = new DoubleAnimation(1, TimeSpan.FromSeconds(1));
-            AnimationClock testAnimClock1 = testAnim1.CreateClock();
-            p._loadingIconAnims.Add(testAnim1, testAnimClock1.Controller);
+            DoubleAnimation fadeAnim = new DoubleAnimation(1, TimeSpan.FromSeconds(1));
+            AnimationClock fadeClock = fadeAnim.CreateClock();
+            p._loadingIconAnims.Add(fadeAnim, fadeClock.Controller);
 
-            DoubleAnimation testAnim2 = new DoubleAnimation(0, 360, TimeSpan.FromSeconds(3));
-            testAnim2.RepeatBehavior = RepeatBehavior.Forever;
-            AnimationClock testAnimClock2 = testAnim2.CreateClock();
-            p._loadingIconAnims.Add(testAnim2, testAnimClock2.Controller);
+            DoubleAnimation spinAnim = new DoubleAnimation(0, 360, TimeSpan.FromSeconds(3));
+            spinAnim.RepeatBehavior = RepeatBehavior.Forever;
+            AnimationClock spinClock = spinAnim.CreateClock();
+            p._loadingIconAnims.Add(spinAnim, spinClock.Controller);
 
-            p.LoadingIcon.ApplyAnimationClock(Image.OpacityProperty, testAnimClock1);
-            (p.LoadingIcon.RenderTransform as RotateTransform).ApplyAnimationClock(RotateTransform.AngleProperty, testAnimClock2);
+            p.LoadingIcon.ApplyAnimationClock(Image.OpacityProperty, fadeClock);
+            (p.LoadingIcon.RenderTransform as RotateTransform).ApplyAnimationClock(RotateTransform.AngleProperty, spinClock);
         }
         else
         {
-            DoubleAnimation testAnim1 = new DoubleAnimation(0, TimeSpan.FromSeconds(1));
-            AnimationClock testAnimClock1 = testAnim1.CreateClock();
+            DoubleAnimation fadeAnim = new DoubleAnimation(0, TimeSpan.FromSeconds(1));
+            AnimationClock fadeClock = fadeAnim.CreateClock();
 
-            p._loadingIconAnims.Add(testAnim1, testAnimClock1.Controller);
+            p._loadingIconAnims.Add(fadeAnim, fadeClock.Controller);
 
-            p.LoadingIcon.ApplyAnimationClock(Image.OpacityProperty, testAnimClock1);
+            p.LoadingIcon.ApplyAnimationClock(Image.OpacityProperty, fadeClock);
         }
     }
 
@@ -2014,18 +2014,18 @@ public partial class PlayerWindow : Window
 
         // The icon stays fully visible for 0.3 s and fades out by 0.5 s. It is then unloaded by
         // clearing Source.
-        DoubleAnimationUsingKeyFrames testAnim1 = new DoubleAnimationUsingKeyFrames();
-        testAnim1.KeyFrames.Add(new LinearDoubleKeyFrame(1.0, TimeSpan.FromSeconds(0)));
-        testAnim1.KeyFrames.Add(new LinearDoubleKeyFrame(1.0, TimeSpan.FromSeconds(0.3)));
-        testAnim1.KeyFrames.Add(new LinearDoubleKeyFrame(0.0, TimeSpan.FromSeconds(0.5)));
-        testAnim1.Completed += ((sender, e) =>
+        DoubleAnimationUsingKeyFrames fadeAnim = new DoubleAnimationUsingKeyFrames();
+        fadeAnim.KeyFrames.Add(new LinearDoubleKeyFrame(1.0, TimeSpan.FromSeconds(0)));
+        fadeAnim.KeyFrames.Add(new LinearDoubleKeyFrame(1.0, TimeSpan.FromSeconds(0.3)));
+        fadeAnim.KeyFrames.Add(new LinearDoubleKeyFrame(0.0, TimeSpan.FromSeconds(0.5)));
+        fadeAnim.Completed += ((sender, e) =>
         {
             StateIcon.Source = null;
         });
-        AnimationClock testAnimClock1 = testAnim1.CreateClock();
-        _stateIconAnims.Add(testAnim1, testAnimClock1.Controller);
+        AnimationClock fadeClock = fadeAnim.CreateClock();
+        _stateIconAnims.Add(fadeAnim, fadeClock.Controller);
 
-        StateIcon.ApplyAnimationClock(Image.OpacityProperty, testAnimClock1);
+        StateIcon.ApplyAnimationClock(Image.OpacityProperty, fadeClock);
     }
 
     private void OnResizeStart(object sender, DragStartedEventArgs e)
