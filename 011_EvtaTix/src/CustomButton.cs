@@ -93,18 +93,18 @@ namespace EvtaTix
                 Sep0.SetValue(FrameworkElement.WidthProperty, 1.0);
                 // The splitter is 70% of the height with a 15% top margin; in big mode that is
                 // 22.4 tall at 9.6.
-                Sep0.SetValue(FrameworkElement.HeightProperty, (double)Height * 0.7);
-                Sep0.SetValue(Rectangle.FillProperty, new SolidColorBrush(Color.FromArgb(64, (byte)255, (byte)255, (byte)255)));
-                Sep0.SetValue(Canvas.TopProperty, (double)Height * 0.15);
+                Sep0.SetValue(FrameworkElement.HeightProperty, Height * 0.7);
+                Sep0.SetValue(Rectangle.FillProperty, new SolidColorBrush(Color.FromArgb(64, 255, 255, 255)));
+                Sep0.SetValue(Canvas.TopProperty, Height * 0.15);
                 Viewbox.AppendChild(Sep0);
             }
 
             if (ShowTopSplitter)
             {
                 FrameworkElementFactory Sep1 = new FrameworkElementFactory(typeof(Rectangle));
-                Sep1.SetValue(FrameworkElement.WidthProperty, (double)Width);
+                Sep1.SetValue(FrameworkElement.WidthProperty, Width);
                 Sep1.SetValue(FrameworkElement.HeightProperty, 1.0);
-                Sep1.SetValue(Rectangle.FillProperty, new SolidColorBrush(Color.FromArgb(64, (byte)255, (byte)255, (byte)255)));
+                Sep1.SetValue(Rectangle.FillProperty, new SolidColorBrush(Color.FromArgb(64, 255, 255, 255)));
                 Viewbox.AppendChild(Sep1);
             }
 
@@ -124,7 +124,7 @@ namespace EvtaTix
 
         protected override void OnMouseEnter(System.Windows.Input.MouseEventArgs e)
         {
-            Background = new LinearGradientBrush(Color.FromArgb(100, (byte)255, (byte)255, (byte)255), Color.FromArgb(0, (byte)255, (byte)255, (byte)255), 90);
+            Background = new LinearGradientBrush(Color.FromArgb(100, 255, 255, 255), Color.FromArgb(0, 255, 255, 255), 90);
             UpdateTemplate();
             base.OnMouseEnter(e);
         }
