@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using DigitalFrame.MessageDefine;
 using DigitalFrame.TerminalManager;
 using DigitalFrame.StructureDefine;
 using System;
@@ -324,7 +325,7 @@ namespace EvtaTix
                 dic["PATH"] = dialog.FileName;
                 // The export is sent only with a chosen path; 0x80B7 is the message id the
                 // terminal manager handles.
-                DFTM.Instance.SendMsg(0x80B7, dic);
+                DFTM.Instance.SendMsg(UIActionMsg.MSG_EXPORT, dic);
             }
         }
 

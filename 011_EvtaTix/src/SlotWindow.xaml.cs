@@ -1,3 +1,4 @@
+using DigitalFrame.MessageDefine;
 using DigitalFrame.TerminalManager;
 using DigitalFrame.StructureDefine;
 using System.Collections;
@@ -238,7 +239,7 @@ namespace EvtaTix
                     StartSyncScreenOnProvence();
                     Hashtable ht = new Hashtable();
                     ht.Add(_currentDeviceInfo.DeviceID, _originalCardInfo);
-                    DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32823, ht);
+                    DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_CHECK_CARD_GALLERY_SIZE, ht);
                     this.IsGalleryCheck = true;
 
                     this.textWaitingInformation.Text = EvtaTix.Properties.Resources.SyncDestinationWindow_String_SpaceChecking + "\n" + EvtaTix.Properties.Resources.SyncDestinationWindow_String_TimeCosumingTip;
@@ -337,7 +338,7 @@ namespace EvtaTix
                 StartSyncScreenOnProvence();
                 Hashtable ht = new Hashtable();
                 ht.Add(_currentDeviceInfo.DeviceID, _originalCardInfo);
-                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32824, ht);
+                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_CARD_GALLERY, ht);
                 this.IsDelete = true;
 
                 this.textWaitingInformation.Text = EvtaTix.Properties.Resources.SyncDestinationWindow_String_Deleting + "\n" + EvtaTix.Properties.Resources.SyncDestinationWindow_String_TimeCosumingTip;
@@ -346,7 +347,7 @@ namespace EvtaTix
             else
             {
                 (Tag as devicesPage).CardSelected = _selectedCardInfo.CardName;
-                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32833, _currentDeviceInfo.DeviceID);
+                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_STOP_MOVING_DEVICE_GALLERY, _currentDeviceInfo.DeviceID);
                 this.IsStartSyncatProvence = false;
                 this.completeGrid.Visibility = System.Windows.Visibility.Visible;
             }
@@ -396,7 +397,7 @@ namespace EvtaTix
 
             Hashtable ht = new Hashtable();
             ht.Add(_currentDeviceInfo.DeviceID, _originalCardInfo);
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32823, ht);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_CHECK_CARD_GALLERY_SIZE, ht);
             this.IsGalleryCheck = true;
             this.IsGetSourceGallery = true;
             
@@ -411,7 +412,7 @@ namespace EvtaTix
         {
             Hashtable ht = new Hashtable();
             ht.Add(_currentDeviceInfo.DeviceID, _originalCardInfo);
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32823, ht);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_CHECK_CARD_GALLERY_SIZE, ht);
             this.IsGalleryCheck = true;
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new UpdateStatus(() =>
             {
@@ -442,7 +443,7 @@ namespace EvtaTix
                     {
                         Hashtable ht = new Hashtable();
                         ht.Add(_currentDeviceInfo.DeviceID, _selectedCardInfo.CardName);
-                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32824, ht);
+                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_CARD_GALLERY, ht);
                         this.IsDelete = true;
                         this.IsMoveAfterDelete = true;
                     }
@@ -492,7 +493,7 @@ namespace EvtaTix
             ht.Add("DEVICEGUID", _currentDeviceInfo.DeviceID);
             ht.Add("SOURCECARDNAME", _originalCardInfo);
             ht.Add("DESTINATIONCARDNAME", _selectedCardInfo.CardName);
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32825, ht);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_MOVE_CARD_GALLERY, ht);
             this.IsMoving = true;
 
             this.textWaitingInformation.Text = EvtaTix.Properties.Resources.SyncDestinationWindow_String_Moving + "\n" + EvtaTix.Properties.Resources.SyncDestinationWindow_String_TimeCosumingTip; 
@@ -507,7 +508,7 @@ namespace EvtaTix
         {
             Hashtable ht = new Hashtable();
             ht.Add(_currentDeviceInfo.DeviceID, _originalCardInfo);
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32824, ht);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_CARD_GALLERY, ht);
             this.IsDelete = true;
 
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new UpdateStatus(() =>
@@ -536,17 +537,17 @@ namespace EvtaTix
                     if (this.IsMoving)
                     {
                         this.IsMoving = false;
-                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32831, _currentDeviceInfo.DeviceID);
+                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_STOP_MOVE_CARD_GALLERY, _currentDeviceInfo.DeviceID);
                     }
                     if (this.IsDelete)
                     {
                         this.IsDelete = false;
-                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32830, _currentDeviceInfo.DeviceID);
+                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_STOP_DELETE_CARD_GALLERY, _currentDeviceInfo.DeviceID);
                     }
                     if (this.IsGalleryCheck)
                     {
                         this.IsGalleryCheck = false;
-                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32829, _currentDeviceInfo.DeviceID);
+                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_STOP_CHECK_CARD_GALLERY_SIZE, _currentDeviceInfo.DeviceID);
                     }
 
                     // Hides the progress bar (waitingGrid child 1) and the title close button
@@ -577,7 +578,7 @@ namespace EvtaTix
             (Tag as devicesPage)._slotwindow = null;
             if (this.IsStartSyncatProvence)
             {
-                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32833, _currentDeviceInfo.DeviceID);
+                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_STOP_MOVING_DEVICE_GALLERY, _currentDeviceInfo.DeviceID);
                 this.IsStartSyncatProvence = false;
             }
         }
@@ -602,7 +603,7 @@ namespace EvtaTix
                 ht.Add("DEVICEGUID", _currentDeviceInfo.DeviceID);
                 ht.Add("SOURCECARDNAME", _originalCardInfo);
                 ht.Add("DESTINATIONCARDNAME", _selectedCardInfo.CardName);
-                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32825, ht);
+                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_MOVE_CARD_GALLERY, ht);
                 this.IsMoving = true;
 
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new UpdateStatus(() =>
@@ -615,7 +616,7 @@ namespace EvtaTix
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new UpdateStatus(() =>
                 {
                     (Tag as devicesPage).CardSelected = _selectedCardInfo.CardName;
-                    DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32833, _currentDeviceInfo.DeviceID);
+                    DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_STOP_MOVING_DEVICE_GALLERY, _currentDeviceInfo.DeviceID);
                     this.IsStartSyncatProvence = false;
                     this.waitingGrid.Visibility = System.Windows.Visibility.Collapsed;
                     this.completeGrid.Visibility = System.Windows.Visibility.Visible;
@@ -656,7 +657,7 @@ namespace EvtaTix
 
                     Hashtable ht = new Hashtable();
                     ht.Add(_currentDeviceInfo.DeviceID, _originalCardInfo);
-                    DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32824, ht);
+                    DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_CARD_GALLERY, ht);
                     this.IsDelete = true;
 
                     this.textWaitingInformation.Text = EvtaTix.Properties.Resources.SyncDestinationWindow_String_Deleting + "\n" + EvtaTix.Properties.Resources.SyncDestinationWindow_String_TimeCosumingTip;
@@ -675,7 +676,7 @@ namespace EvtaTix
 
                     Hashtable ht = new Hashtable();
                     ht.Add(_currentDeviceInfo.DeviceID, _selectedCardInfo.CardName);
-                    DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32824, ht);
+                    DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_CARD_GALLERY, ht);
                     this.IsDelete = true;
                     this.IsDeleteFoundGallery = true;
  
@@ -699,7 +700,7 @@ namespace EvtaTix
             {
                 Hashtable ht = new Hashtable();
                 ht.Add(_currentDeviceInfo.DeviceID, _originalCardInfo);
-                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32824, ht);
+                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_CARD_GALLERY, ht);
                 this.IsDelete = true;
                 
                 this.textWaitingInformation.Text = EvtaTix.Properties.Resources.SyncDestinationWindow_String_Deleting + "\n" + EvtaTix.Properties.Resources.SyncDestinationWindow_String_TimeCosumingTip;
@@ -710,7 +711,7 @@ namespace EvtaTix
             else
             {
                 (Tag as devicesPage).CardSelected = _selectedCardInfo.CardName;
-                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32833, _currentDeviceInfo.DeviceID);
+                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_STOP_MOVING_DEVICE_GALLERY, _currentDeviceInfo.DeviceID);
                 this.IsStartSyncatProvence = false;
                 this.waitingGrid.Visibility = System.Windows.Visibility.Collapsed;
                 this.completeGrid.Visibility = System.Windows.Visibility.Visible;
@@ -722,7 +723,7 @@ namespace EvtaTix
         /// </summary>
         public void SendStopMoveDeviceGallery()
         {
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32833, _currentDeviceInfo.DeviceID);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_STOP_MOVING_DEVICE_GALLERY, _currentDeviceInfo.DeviceID);
             this.IsStartSyncatProvence = false;
         }
 
@@ -765,7 +766,7 @@ namespace EvtaTix
         /// </summary>
         private void StartSyncScreenOnProvence()
         {
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32832, _currentDeviceInfo.DeviceID);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_START_MOVING_DEVICE_GALLERY, _currentDeviceInfo.DeviceID);
             this.IsStartSyncatProvence = true;
             // Any exception here is swallowed, including the null from the as cast when Owner is
             // not an evtaTixMain, so the device operation still goes ahead.

@@ -10,6 +10,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using DigitalFrame.MessageDefine;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.TerminalManager;
 using EvtaTix.Properties;
@@ -154,7 +155,7 @@ namespace EvtaTix
                                 tmp_page.Tag = this;
                                 tmp_page._channelIndex = currentIndex;
 
-                                DFTM.Instance.SendMsg(32772, tvc.SimChannel);
+                                DFTM.Instance.SendMsg(SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO, tvc.SimChannel);
 
                                 // msg.aChannel is read straight after the send above, so this
                                 // relies on that send having filled it before returning; keep the
@@ -473,13 +474,13 @@ namespace EvtaTix
 
             // Playing from the root uses playlist 0, the full live-channel list.
             PlaylistInfo playlistInfo = msg.GeneralSetting.PlaylistCollection[0];
-            DFTM.Instance.SendMsg(32927, playlistInfo);
+            DFTM.Instance.SendMsg(UIActionMsg.MSG_SET_PLAYLIST_IN_USE, playlistInfo);
 
             // An empty group still sends the play-channel message with null so that nothing stays
             // playing.
             if (playlistInfo.Channel_Ids.Count == 0)
             {
-                DFTM.Instance.SendMsg(32883, null);
+                DFTM.Instance.SendMsg(UIActionMsg.MSG_SPECIFY_CHANNEL, null);
             }
             else
             {
@@ -489,7 +490,7 @@ namespace EvtaTix
                 {
                     if (playlistInfo.Channel_Ids.Contains(sChInfo.CHGUID))
                     {
-                        DFTM.Instance.SendMsg(32883, sChInfo);
+                        DFTM.Instance.SendMsg(UIActionMsg.MSG_SPECIFY_CHANNEL, sChInfo);
                         break;
                     }
                 }
@@ -510,11 +511,11 @@ namespace EvtaTix
             treeviewContent tree = (sender as FrameworkElement).DataContext as treeviewContent;
             PlaylistInfo playlistInfo = tree.PlayListInfo;
 
-            DFTM.Instance.SendMsg(32927, playlistInfo);
+            DFTM.Instance.SendMsg(UIActionMsg.MSG_SET_PLAYLIST_IN_USE, playlistInfo);
 
             if (playlistInfo.Channel_Ids.Count == 0)
             {
-                DFTM.Instance.SendMsg(32883, null);
+                DFTM.Instance.SendMsg(UIActionMsg.MSG_SPECIFY_CHANNEL, null);
             }
             else
             {
@@ -522,7 +523,7 @@ namespace EvtaTix
                 {
                     if (playlistInfo.Channel_Ids.Contains(sChInfo.CHGUID))
                     {
-                        DFTM.Instance.SendMsg(32883, sChInfo);
+                        DFTM.Instance.SendMsg(UIActionMsg.MSG_SPECIFY_CHANNEL, sChInfo);
                         break;
                     }
                 }
@@ -619,9 +620,9 @@ namespace EvtaTix
             }
             
             // 主程式訊息, 移除 setting.xml 資料
-            DFTM.Instance.SendMsg(32785, pInfo);
-            DFTM.Instance.SendMsg(32775, chList);
-            DFTM.Instance.SendMsg(32769, null);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_PLAYLIST, pInfo);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_CHANNEL, chList);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_GET_CHANNEL_INFO, null);
 
             // 表單 ├ 直播頻道
             if (((gridRightContent.Child as UserControl).Name == "LiveChannels"))
@@ -684,7 +685,7 @@ namespace EvtaTix
             }
 
             // 主程式訊息, 移除 setting.xml 資料
-            DFTM.Instance.SendMsg(32785, pInfo);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_PLAYLIST, pInfo);
         }
         #endregion
 
@@ -704,7 +705,7 @@ namespace EvtaTix
             {
                 SimplifyChannelInfo tempChannel = msg.PhotoLibraryChCollection[mincount];
 
-                DFTM.Instance.SendMsg(32772, tempChannel);
+                DFTM.Instance.SendMsg(SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO, tempChannel);
 
                 // Same ordering rule: msg.aChannel is taken only after the send for this channel,
                 // so each pass reads the channel that was just sent.
@@ -714,7 +715,7 @@ namespace EvtaTix
                 // The hashtable carries a single entry under a fresh GUID key; the albums are then
                 // read back from msg.PhotoLibraryAlbums, so that send must come before the read
                 // below.
-                DFTM.Instance.SendMsg(32922, tmpHash);
+                DFTM.Instance.SendMsg(UIActionMsg.MSG_GET_ACCOUNT_ALBUM, tmpHash);
 
 
                 // Every entry in msg.PhotoLibraryAlbums is added under this one tree node, so
@@ -746,7 +747,7 @@ namespace EvtaTix
             CustomObservableCollection<treeviewContent> customList = tvPhotoLibrary.ItemsSource as CustomObservableCollection<treeviewContent>;
             Hashtable tmpHash = new Hashtable();
             tmpHash.Add(System.Guid.NewGuid().ToString(), channel);
-            DFTM.Instance.SendMsg(32922, tmpHash);
+            DFTM.Instance.SendMsg(UIActionMsg.MSG_GET_ACCOUNT_ALBUM, tmpHash);
             Hashtable ch_Albums = msg.PhotoLibraryAlbums;
             foreach (DictionaryEntry de in ch_Albums)
             {

@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Threading;
 using System.IO;
+using DigitalFrame.MessageDefine;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.TerminalManager;
 
@@ -55,7 +56,7 @@ namespace EvtaTix
             // add path below.
             if (_searchDeviceResult == false)
             {
-                DFTM.Instance.SendMsg(32803, deviceinfo.DeviceID);
+                DFTM.Instance.SendMsg(SettingMsg.MSG_DISCONNECT_DEVICE, deviceinfo.DeviceID);
                 if (searchDeviceWindow != null)
                 {
                     searchDeviceWindow.Close();
@@ -82,7 +83,7 @@ namespace EvtaTix
                         string guid = gi["GUID"] as string;
                         if (guid != deviceinfo.DeviceID)
                         {
-                            DFTM.Instance.SendMsg(32818, guid);
+                            DFTM.Instance.SendMsg(SettingMsg.MSG_UNPAIR_DEVICE, guid);
                         }
                     }
                 }
@@ -288,7 +289,7 @@ namespace EvtaTix
             DeviceInfo info = content.MyDeviceInfo;
             // The device is marked disconnected locally right after the send. The device list is
             // only refreshed when it is the page on screen.
-            DFTM.Instance.SendMsg(32803, info.DeviceID);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_DISCONNECT_DEVICE, info.DeviceID);
             info.IsConnect = false;
             info.IsTransmit = false;
             if ((gridRightContent.Child as UserControl).Name == "DeviceList")
@@ -481,7 +482,7 @@ namespace EvtaTix
                     default:
                         languageCheckedItem = menuitem_enus;
                         ge.Language = "en";
-                        DFTM.Instance.SendMsg(32774, ge);
+                        DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
                         break;
                 }
             }
@@ -543,11 +544,11 @@ namespace EvtaTix
                 //檢查Plugin是否存在
                 if (content.IsPluginExist)
                 {
-                    DFTM.Instance.SendMsg(32772, content.SChInfo);
+                    DFTM.Instance.SendMsg(SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO, content.SChInfo);
                     // ch is whatever msg.aChannel holds right after the 32772 send, so these two
                     // sends must stay in this order.
                     ChannelInfo ch = msg.aChannel;
-                    DFTM.Instance.SendMsg(32892, ch);
+                    DFTM.Instance.SendMsg(UIActionMsg.MSG_DOWNLOAD_CHANNEL, ch);
                     // The Contains check keeps each channel GUID in the download list only once.
                     if (!msg.DownloadingChannelGUID.Contains(content.SChInfo.CHGUID))
                     {
@@ -559,7 +560,7 @@ namespace EvtaTix
             // was queued in this call.
             if (msg.DownloadingChannelGUID.Count > 0)
             {
-                DFTM.Instance.SendMsg(32769, null);
+                DFTM.Instance.SendMsg(SettingMsg.MSG_GET_CHANNEL_INFO, null);
                 tvPhotoLibrary_DisplayDownloading();
                 tvPhotoLibrary_Hearder_DisplayDownloading();
             }
@@ -573,9 +574,9 @@ namespace EvtaTix
                 //檢查Plugin是否存在
                 if (source[i].PluginGUID != null && msg.PluginList.ContainsKey(source[i].PluginGUID))
                 {
-                    DFTM.Instance.SendMsg(32772, source[i]);
+                    DFTM.Instance.SendMsg(SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO, source[i]);
                     ChannelInfo ch = msg.aChannel;
-                    DFTM.Instance.SendMsg(32892, ch);
+                    DFTM.Instance.SendMsg(UIActionMsg.MSG_DOWNLOAD_CHANNEL, ch);
                     if (!msg.DownloadingChannelGUID.Contains(source[i].CHGUID))
                     {
                         msg.DownloadingChannelGUID.Add(source[i].CHGUID);
@@ -584,7 +585,7 @@ namespace EvtaTix
             }
             if (msg.DownloadingChannelGUID.Count > 0)
             {
-                DFTM.Instance.SendMsg(32769, null);
+                DFTM.Instance.SendMsg(SettingMsg.MSG_GET_CHANNEL_INFO, null);
                 tvPhotoLibrary_DisplayDownloading();
                 tvPhotoLibrary_Hearder_DisplayDownloading();
             }
@@ -626,7 +627,7 @@ namespace EvtaTix
                 importfile.ShowDialog();
                 return;
             }
-            DFTM.Instance.SendMsg(32953, path);
+            DFTM.Instance.SendMsg(UIActionMsg.MSG_IMPORT_FILEPATH, path);
         }
 
         private void menuitem_ImportFile_OpenDialog(Hashtable info)
@@ -695,7 +696,7 @@ namespace EvtaTix
             }
 
             msg.GeneralSetting = gs;
-            DFTM.Instance.SendMsg(32774, gs);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, gs);
             if (player != null)
             {
                 player.PlayerGeneralSetting = gs;
@@ -732,7 +733,7 @@ namespace EvtaTix
             }
 
             msg.GeneralSetting = ge;
-            DFTM.Instance.SendMsg(32774, ge);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
         }
         #endregion
 
@@ -769,7 +770,7 @@ namespace EvtaTix
                     ge.ImageInterval = 86400; break;
             }
 
-            DFTM.Instance.SendMsg(32774, ge);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
             msg.GeneralSetting = ge;
 
             if (player != null)
@@ -810,7 +811,7 @@ namespace EvtaTix
             }
 
            
-            DFTM.Instance.SendMsg(32889, modeindex);
+            DFTM.Instance.SendMsg(UIActionMsg.MGS_CHANGE_MODE_API, modeindex);
         }
 
         public void setMenuitemMode(object o)
@@ -872,7 +873,7 @@ namespace EvtaTix
             }
 
             msg.GeneralSetting = ge;
-            DFTM.Instance.SendMsg(32774, ge);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
             if (player != null)
             {
                 player.PlayerGeneralSetting = ge;
@@ -898,7 +899,7 @@ namespace EvtaTix
             }
 
             msg.GeneralSetting = ge;
-            DFTM.Instance.SendMsg(32774, ge);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
             if (player != null)
             {
                 player.menuitem_AutoRotate.IsChecked = menuitem_autoRotate.IsChecked;
@@ -913,7 +914,7 @@ namespace EvtaTix
             GeneralSetting ge = msg.GeneralSetting;
             ge.ShowDateTime = (bool)menuitem_ShowDateTime.IsChecked;
             msg.GeneralSetting = ge;
-            DFTM.Instance.SendMsg(32774, ge);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
             if (player != null)
             {
                 player.PlayerGeneralSetting = msg.GeneralSetting;
@@ -938,7 +939,7 @@ namespace EvtaTix
 
             GeneralSetting ge = msg.GeneralSetting;
             ge.Effect = index;
-            DFTM.Instance.SendMsg(32774, ge);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
             if (player != null)
             {
                 player.SetTransitionsItems(index);
@@ -967,7 +968,7 @@ namespace EvtaTix
             {
                 player.SetMenuitemDateFormat(ge.DateFormat);
             }
-            DFTM.Instance.SendMsg(32774, ge);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
         }
 
         public void SetMenuitemDateFormate(string type)
@@ -1005,7 +1006,7 @@ namespace EvtaTix
             {
                 player.SetMenuitemTimeFormat(ge.TimeFormat);
             }
-            DFTM.Instance.SendMsg(32774, ge);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_SET_GENERAL_SETTING, ge);
         }
 
         public void SetMenuitemTimeFormate(string type)
@@ -1037,7 +1038,7 @@ namespace EvtaTix
             // The flag is set before the search starts. A device reported while this dialog is
             // open then takes the pairing path in AddDeviceItem, which also closes this dialog.
             _searchDeviceResult = true;
-            DFTM.Instance.SendMsg(32791, null);
+            DFTM.Instance.SendMsg(SettingMsg.MSG_GET_DEVICE_LIST, null);
             var search = new SearchDeviceWindow();
             search.Tag = this;
             search.Owner = this;

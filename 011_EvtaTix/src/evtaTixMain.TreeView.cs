@@ -497,23 +497,23 @@ namespace EvtaTix
 
                     switch (errorCode)
                     {
-                        case 33045:
+                        case ErrorMsg.MSG_SYNC_DISK_FIRMWARE_READONLY:
                             syncWindow.textSyncStatus.Text = Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_FIRMWARE_READONLY_1 + "\n\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_FIRMWARE_READONLY_2 + "\n\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_FIRMWARE_READONLY_3 + "\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_FIRMWARE_READONLY_4;
                             break;
-                        case 33043:
+                        case ErrorMsg.MSG_SYNC_DISK_FULL:
                             syncWindow.textSyncStatus.Text = Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_FULL_1 + "\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_FULL_2;
                             break;
-                        case 33044:
+                        case ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR:
                             syncWindow.textSyncStatus.Text = Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_INTERNAL_ERROR_1 + "\n\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_INTERNAL_ERROR_2 + "\n\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_INTERNAL_ERROR_3 + "\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_INTERNAL_ERROR_4;
                             break;
-                        case 33042:
+                        case ErrorMsg.MSG_SYNC_DISK_READONLY:
                             syncWindow.textSyncStatus.Text = Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_READONLY_1 + "\n\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_READONLY_2 + "\n\n"
                                 + Properties.Resources.String_Progressbar_Status_Sync_Fail_DISK_READONLY_3 + "\n\n"

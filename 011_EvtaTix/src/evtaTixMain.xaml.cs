@@ -259,7 +259,7 @@ namespace EvtaTix
                     { IsBackground = true }.Start();
 
                     break;
-                case 32926:
+                case UIActionMsg.MSG_SEND_CHANNEL_IN_USE:
                     ChannelInfo channelInUse = (ChannelInfo)target;
                     UpdateChannelInUse(channelInUse);
                     break;
@@ -310,7 +310,7 @@ namespace EvtaTix
                                         DeleteDeviceItem(deviceInfo, true);
                                         ClearDeviceList();
 
-                                        DFTM.Instance.SendMsg(32818, deviceInfo.DeviceID);
+                                        DFTM.Instance.SendMsg(SettingMsg.MSG_UNPAIR_DEVICE, deviceInfo.DeviceID);
                                     }
                                     else
                                     {
@@ -328,7 +328,7 @@ namespace EvtaTix
                                 DFTM.Instance.SendMsg(SettingMsg.MSG_HARDWARE_CONNECT_CMD, deviceInfoList[0].DeviceID);
                                 searchDeviceWindow.RegisterDeviceGUID = deviceInfoList[0].DeviceID;
                                 searchDeviceWindow.SearchDeviceWindow_StartTimer();
-                                DFTM.Instance.SendMsg(32773, null);
+                                DFTM.Instance.SendMsg(SettingMsg.MSG_GET_GENERAL_SETTING, null);
 
                                 #endregion
 
@@ -366,13 +366,13 @@ namespace EvtaTix
                     }
 
                     break;
-                case 32812://"DeviceIsDeleted"                                        
+                case SettingMsg.MSG_DEVICE_REMOVAL://"DeviceIsDeleted"                                        
 
                     DeviceInfo deleteDeviceInfo = (DeviceInfo)target;
                     DeleteDeviceItem(deleteDeviceInfo, true);
                     break;
 
-                case 32795:
+                case SettingMsg.MSG_SET_DEVICE_INFO:
                 case 32803://"DeviceIsUpdate"                                        
                     UpdateDevice((DeviceInfo)target);
                     break;
@@ -399,7 +399,7 @@ namespace EvtaTix
                         { IsBackground = true }.Start();
                         break;
                     }
-                case 32820:
+                case SettingMsg.MSG_LINK_DEVICE_RES:
                     {
                         Hashtable syncChannels = (Hashtable)target;
                         foreach (DictionaryEntry item in syncChannels)
@@ -422,7 +422,7 @@ namespace EvtaTix
                     menuitem_ImportFile_OpenDialog((Hashtable)target);
                     break;
 
-                case 32940:
+                case UIActionMsg.MSG_FINISH_SYNC:
                     new System.Threading.Thread(
                         new System.Threading.ThreadStart(
                             () =>
@@ -433,7 +433,7 @@ namespace EvtaTix
                     ))
                     { IsBackground = true }.Start();
                     break;
-                case 32943:
+                case UIActionMsg.MSG_CANCEL_SYNC:
                     new System.Threading.Thread(
                         new System.Threading.ThreadStart(
                             () =>
@@ -507,21 +507,21 @@ namespace EvtaTix
                        ))
                     { IsBackground = true }.Start();
                     break;
-                case 33032:
+                case ErrorMsg.MSG_IMPORT_DISK_FULL:
                     // The download path is appended to the error text so the user sees which
                     // location failed. The pending download is then cancelled.
                     MessageBox.Show(Properties.Resources.String_Import_Error_MessageBox_Message_Space_Full + msg.GeneralSetting.DownloadPath,
                         Properties.Resources.String_Import_Error_MessageBox_Caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     CancelDownloadingProcess();
                     break;
-                case 33033:
-                case 33034:
-                case 33035:
+                case ErrorMsg.MSG_IMPORT_DISK_PROTECTED:
+                case ErrorMsg.MSG_IMPORT_DISK_NOT_EXIST:
+                case ErrorMsg.MSG_IMPORT_FAILED:
                     MessageBox.Show(Properties.Resources.String_Import_Error_MessageBox_Message_Access_Fail + msg.GeneralSetting.DownloadPath,
                         Properties.Resources.String_Import_Error_MessageBox_Caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     CancelDownloadingProcess();
                     break;
-                case 32949:
+                case UIActionMsg.MSG_SYNC_FAILED:
                     new System.Threading.Thread(
                        new System.Threading.ThreadStart(
                            () =>
@@ -532,11 +532,11 @@ namespace EvtaTix
                        ))
                     { IsBackground = true }.Start();
                     break;
-                case 33046:
+                case ErrorMsg.MSG_IMPORT_EXPORT_ERROR:
                     int exportResult = (int)target;
                     // On success, only the owned window named ExportFileWindow is marked as
                     // exported and shows its completion grid. The loop stops at the first match.
-                    if (exportResult == 33024)
+                    if (exportResult == ErrorMsg.MSG_OK)
                     {
                         foreach (Window wd in OwnedWindows)
                         {
@@ -602,8 +602,8 @@ namespace EvtaTix
                                 }                           
                             }                        
                         }
-                        DFTM.Instance.SendMsg(32769, null);
-                        DFTM.Instance.SendMsg(32773, null);
+                        DFTM.Instance.SendMsg(SettingMsg.MSG_GET_CHANNEL_INFO, null);
+                        DFTM.Instance.SendMsg(SettingMsg.MSG_GET_GENERAL_SETTING, null);
                     }
                     break;
                 case SettingMsg.MSG_DEVICE_CARD_GALLERY_MOVE_FINISHED:
@@ -679,7 +679,7 @@ namespace EvtaTix
                         // The outdated frame is marked disconnected and refreshed in the list
                         // before the warning is shown. Any open search window is closed and its
                         // result cleared, so a stale pairing cannot continue.
-                        DFTM.Instance.SendMsg(32803, diKaleido.DeviceID);
+                        DFTM.Instance.SendMsg(SettingMsg.MSG_DISCONNECT_DEVICE, diKaleido.DeviceID);
 
                         string kaleidoFirmwareMsg = Properties.Resources.String_OutDate_Kaleido_Firmware_01 + "\n\n" + Properties.Resources.String_OutDate_Kaleido_Firmware_02;
                        

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
+using DigitalFrame.MessageDefine;
 using DigitalFrame.StructureDefine;
 
 namespace EvtaTix
@@ -180,7 +181,7 @@ namespace EvtaTix
             string _filename = _fe.DataContext.ToString();
             System.Console.WriteLine("\n======" + _filename);
 
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32901, _filename);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(UIActionMsg.MSG_CHANGE_SPECIFY_PHOTO, _filename);
             ((evtaTixMain)Tag).OnButtonPlayClick();
 
             // The playing position is set before the player window opens.
@@ -220,7 +221,7 @@ namespace EvtaTix
                 AllMsgData.UpdateChannelGUID.Add(this.Channel.CHGUID);
             }
 
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32893, this.Channel);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(UIActionMsg.MSG_UPDATE_CHANNEL, this.Channel);
         }
 
         private void menuitem_UpdateAlbum_Click(object sender, RoutedEventArgs e)
@@ -259,7 +260,7 @@ namespace EvtaTix
             _currentChannel.Download_AlbumId.Add(this.CurrentAlbumInfo.Id);
             _currentChannel.Download_AlbumPwd.Add(this.CurrentAlbumInfo.Password);
 
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32893, _currentChannel);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(UIActionMsg.MSG_UPDATE_CHANNEL, _currentChannel);
             evtaTixMain _mainWindow = (evtaTixMain)Tag;
             _mainWindow.tvPhotoLibrary_DisplayDownloading();
             _mainWindow.tvPhotoLibrary_Hearder_DisplayDownloading();
@@ -294,7 +295,7 @@ namespace EvtaTix
             }
             // The whole batch goes out in one message only after all the selected items have left
             // the list.
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(32822, _deletephotos);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(SettingMsg.MSG_DELETE_GALLERY_PHOTO, _deletephotos);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 namespace EvtaTix
 {
+    using DigitalFrame.MessageDefine;
     using DigitalFrame.StructureDefine;
     using DigitalFrame.TerminalManager;
     using EvtaTix.Properties;
@@ -42,7 +43,7 @@ namespace EvtaTix
         {
             if (this._isSynchronizing)
             {
-                DFTM.Instance.SendMsg(0x80AF, this._deviceGUID);
+                DFTM.Instance.SendMsg(UIActionMsg.MSG_CANCEL_SYNC, this._deviceGUID);
             }
             // Tag must be a devicesPage whose own Tag is an evtaTixMain, or these casts throw
             // InvalidCastException.
@@ -62,7 +63,7 @@ namespace EvtaTix
             {
                 // 0x80AD is sent before the question is shown. If the user answers No, 0x80AE is
                 // sent instead of stopping.
-                DFTM.Instance.SendMsg(0x80AD, this._deviceGUID);
+                DFTM.Instance.SendMsg(UIActionMsg.MSG_PAUSE_SYNC, this._deviceGUID);
                 string caption = EvtaTix.Properties.Resources.Device_SyncProgress_CancelSync_Caption;
                 string messageBoxText = EvtaTix.Properties.Resources.Device_SyncProgress_CancelSync_Message;
                 if (System.Windows.MessageBox.Show(messageBoxText, caption, MessageBoxButton.YesNo, MessageBoxImage.Exclamation, MessageBoxResult.No) == MessageBoxResult.Yes)
@@ -70,14 +71,14 @@ namespace EvtaTix
                     // Cleared before Close so the Closing handler does not send 0x80AF a second
                     // time.
                     this._isSynchronizing = false;
-                    DFTM.Instance.SendMsg(0x80AF, this._deviceGUID);
+                    DFTM.Instance.SendMsg(UIActionMsg.MSG_CANCEL_SYNC, this._deviceGUID);
                     devicesPage tag = (devicesPage) base.Tag;
                     ((evtaTixMain) tag.Tag).syncWindow = null;
                     base.Close();
                 }
                 else
                 {
-                    DFTM.Instance.SendMsg(0x80AE, this._deviceGUID);
+                    DFTM.Instance.SendMsg(UIActionMsg.MSG_RESUME_SYNC, this._deviceGUID);
                 }
             }
             else
