@@ -19,9 +19,6 @@ namespace EvtaTix
     /// </summary>
     public partial class deviceList : System.Windows.Controls.UserControl
     {
-        private const int TCP_ADD_CLIENT_SERVER = 32793;
-        private const int TCP_ADD_CLIENT_DISCONNECT = 32803;
-
         /// <summary>
         /// Must be set before RefreshList or a connect click, since IsPlaying is read from it for
         /// every row.
@@ -209,7 +206,7 @@ namespace EvtaTix
             // synchronizing and streaming, is treated as a disconnect.
             if (item.DeviceCurrentStatus == DeviceStatus.Offline)
             {
-                DFTM.Instance.SendMsg(TCP_ADD_CLIENT_SERVER, item.DeviceGUID);
+                DFTM.Instance.SendMsg(SettingMsg.MSG_LINK_DEVICE, item.DeviceGUID);
                 IsConnecting = true;
                 _connectingDeviceGUID = item.DeviceGUID;
                 CustomObservableCollection<listviewContent> newOC = new CustomObservableCollection<listviewContent>();
@@ -227,7 +224,7 @@ namespace EvtaTix
                     timer.Dispose();
                     timer = null;
                 }
-                DFTM.Instance.SendMsg(TCP_ADD_CLIENT_DISCONNECT, item.DeviceGUID);
+                DFTM.Instance.SendMsg(SettingMsg.MSG_DISCONNECT_DEVICE, item.DeviceGUID);
                 Console.WriteLine ("***Sam send disconnect @ Line 189, device list");
                 IsConnecting = null;
                 CustomObservableCollection<listviewContent> newOC = new CustomObservableCollection<listviewContent>();

@@ -7,6 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Collections;
 using EvtaTix.Properties;
+using DigitalFrame.MessageDefine;
 using DigitalFrame.StructureDefine;
 using DigitalFrame.TerminalManager;
 namespace EvtaTix
@@ -16,14 +17,6 @@ namespace EvtaTix
 	/// </summary>
 	public partial class devicesPage : System.Windows.Controls.UserControl
 	{
-		/// <summary>
-		/// Message ids passed to DFTM.Instance.SendMsg. The info request carries a DeviceInfo. The
-		/// sync request carries a Hashtable mapping one device id to a
-		/// SimplifyChannelInfoCollection.
-		/// </summary>
-		private const int MSG_TYPE_GET_INFO_BY_UUID = 32814;
-		private const int MSG_TYPE_SYNC_CHANNEL_INFOS = 32938;
-
 		#region 有关于storage的变数
 		private Int64 _totalMemory;
 		/// <summary>
@@ -98,7 +91,7 @@ namespace EvtaTix
 				// next carries the new card.
 				DisplayCardName(value);
 				this.MyDeviceInfo.CardInuse = value;
-				DFTM.Instance.SendMsg(MSG_TYPE_GET_INFO_BY_UUID, MyDeviceInfo);
+				DFTM.Instance.SendMsg(SettingMsg.MSG_MODIFY_DEVICE_INFO, MyDeviceInfo);
 			}
 		}
 
@@ -526,7 +519,7 @@ namespace EvtaTix
 				Hashtable ht = new Hashtable();
 				ht.Add(device_id, selectSChInfos);
 
-				DFTM.Instance.SendMsg(MSG_TYPE_SYNC_CHANNEL_INFOS, ht);
+				DFTM.Instance.SendMsg(UIActionMsg.MSG_SET_SYNC, ht);
 				((evtaTixMain)this.Tag).OpenSyncProgressWindow(this.MyDeviceInfo.DeviceID, SyncDelete.Sync, true);
 				return;
 			}
@@ -564,7 +557,7 @@ namespace EvtaTix
 			this.AllMsgData.SyncCount = selectSChInfos.Count;
 			Hashtable ht2 = new Hashtable();
 			ht2.Add(device_id, selectSChInfos);
-			DFTM.Instance.SendMsg(MSG_TYPE_SYNC_CHANNEL_INFOS, ht2);
+			DFTM.Instance.SendMsg(UIActionMsg.MSG_SET_SYNC, ht2);
 			((evtaTixMain)this.Tag).OpenSyncProgressWindow(this.MyDeviceInfo.DeviceID, SyncDelete.Sync, false);
 		}
 
@@ -604,7 +597,7 @@ namespace EvtaTix
 					Hashtable ht = new Hashtable();
 					ht.Add(device_id, selectSChInfos);
 
-					DFTM.Instance.SendMsg(MSG_TYPE_SYNC_CHANNEL_INFOS, ht);
+					DFTM.Instance.SendMsg(UIActionMsg.MSG_SET_SYNC, ht);
 					return;
 				}
 			}
@@ -629,7 +622,7 @@ namespace EvtaTix
 			this.AllMsgData.SyncCount = selectSChInfos.Count;
 			Hashtable ht2 = new Hashtable();
 			ht2.Add(device_id, selectSChInfos);
-			DFTM.Instance.SendMsg(MSG_TYPE_SYNC_CHANNEL_INFOS, ht2);
+			DFTM.Instance.SendMsg(UIActionMsg.MSG_SET_SYNC, ht2);
 		}
 
 		#endregion
@@ -734,7 +727,7 @@ namespace EvtaTix
 			Hashtable ht = new Hashtable();
 			ht.Add(device_id, selectSChInfos);
 			this.AllMsgData.SyncCount = selectSChInfos.Count;
-			DFTM.Instance.SendMsg(MSG_TYPE_SYNC_CHANNEL_INFOS, ht);
+			DFTM.Instance.SendMsg(UIActionMsg.MSG_SET_SYNC, ht);
 			((evtaTixMain)this.Tag).OpenSyncProgressWindow(MyDeviceInfo.DeviceID, SyncDelete.Delete, false);
 		}
 
