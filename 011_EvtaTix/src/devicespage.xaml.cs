@@ -447,9 +447,7 @@ namespace EvtaTix
 
 				if (existChGuids.Count == 0)
 				{
-					string str1 = Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Caption;
-					string str2 = Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Message;
-					MessageBox.Show(str2, str1);
+					MessageBox.Show(Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Message, Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Caption);
 					return;
 				}
 			}
@@ -660,9 +658,7 @@ namespace EvtaTix
 
 				if (selectSChInfos.Count == 0)
 				{
-					string str1 = Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Caption;
-					string str2 = Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Message;
-					MessageBox.Show(str2, str1);
+					MessageBox.Show(Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Message, Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Caption);
 					return;
 				}
 			}
