@@ -1085,7 +1085,7 @@ namespace EvtaTix
 
             // This is the same list object as AllMsgData.DownloadProgress, so the removals below
             // change the shared progress list.
-            List<DownloadProgress> dpcCopy = AllMsgData.DownloadProgress;
+            List<DownloadProgress> downloadProgress = AllMsgData.DownloadProgress;
 
             for (i = 0; i < selectedItems.Count; i++)
             {
@@ -1106,11 +1106,11 @@ namespace EvtaTix
                     AllMsgData.DownloadingPauseGUID.Remove(ch.SChInfo.CHGUID);
                     AllMsgData.UpdateChannelGUID.Remove(ch.SChInfo.CHGUID);
 
-                    for (int j = 0; j < dpcCopy.Count; j++)
+                    for (int j = 0; j < downloadProgress.Count; j++)
                     {
-                        if (dpcCopy[j].Channel.CHGUID == ch.SChInfo.CHGUID)
+                        if (downloadProgress[j].Channel.CHGUID == ch.SChInfo.CHGUID)
                         {
-                            dpcCopy.RemoveAt(j);
+                            downloadProgress.RemoveAt(j);
                             break;
                         }
                     }
