@@ -140,12 +140,12 @@ namespace EvtaTix
             // The playlist is sent, then recorded as in use, then the channel is set, before
             // playback starts; the album message must follow setChannelInUse.
             CurrentSelect_PlaylistInfo.CurrrentChannelIsDownload = false;
-            DFTM.Instance.SendMsg((int)FunctionList.setPlaylist, CurrentSelect_PlaylistInfo);
+            DFTM.Instance.SendMsg(FunctionList.setPlaylist, CurrentSelect_PlaylistInfo);
             AllMsgData.PlayListInfoInUse = CurrentSelect_PlaylistInfo;
-            DFTM.Instance.SendMsg((int)FunctionList.setChannelInUse, lvContent.SChInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannelInUse, lvContent.SChInfo);
 
             if (lvContent.AlbumInfo != null)
-                DFTM.Instance.SendMsg((int)FunctionList.setChannelAlbum, lvContent.AlbumInfo.Id);
+                DFTM.Instance.SendMsg(FunctionList.setChannelAlbum, lvContent.AlbumInfo.Id);
 
             AllMsgData.CurrentPlayingPosition = PlayingPosition.Channel;
             ((evtaTixMain)this.Tag).OnButtonPlayClick();
@@ -161,13 +161,13 @@ namespace EvtaTix
             listviewContent lvSelectedContent = selectedBn.DataContext as listviewContent;
             if (selectedBn.IsChecked.Value)
             {
-                DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvSelectedContent.SChInfo);
+                DFTM.Instance.SendMsg(FunctionList.setChannel, lvSelectedContent.SChInfo);
                 ChannelInfo chInfo = AllMsgData.aChannel;
                 Hashtable htInfo = new Hashtable();
                 // A new GUID string is the key of the single entry sent with the GetChannelAlbum
                 // request.
                 htInfo.Add(Guid.NewGuid().ToString(), chInfo);
-                DFTM.Instance.SendMsg((int)FunctionList.GetChannelAlbum, htInfo);
+                DFTM.Instance.SendMsg(FunctionList.GetChannelAlbum, htInfo);
             }
             else
             {
@@ -345,7 +345,7 @@ namespace EvtaTix
                 if (sChInfo.CHGUID == targetGUID)
                 {
                     sChInfo.Downloaded = false;
-                    DFTM.Instance.SendMsg((int)FunctionList.setChannel, sChInfo);
+                    DFTM.Instance.SendMsg(FunctionList.setChannel, sChInfo);
                     ChannelInfo chInfo = AllMsgData.aChannel;
                     return chInfo.Download_AlbumId.Count == 0;
                 }
@@ -577,17 +577,17 @@ namespace EvtaTix
         {
             listviewContent lvContent = (e.OriginalSource as System.Windows.Controls.MenuItem).DataContext as listviewContent;
             CurrentSelect_PlaylistInfo.CurrrentChannelIsDownload = false;
-            DFTM.Instance.SendMsg((int)FunctionList.setPlaylist, CurrentSelect_PlaylistInfo);
+            DFTM.Instance.SendMsg(FunctionList.setPlaylist, CurrentSelect_PlaylistInfo);
             AllMsgData.PlayListInfoInUse = CurrentSelect_PlaylistInfo;
-            DFTM.Instance.SendMsg((int)FunctionList.setChannelInUse, lvContent.SChInfo);
-            DFTM.Instance.SendMsg((int)FunctionList.setChannelAlbum, lvContent.AlbumInfo.Id);
+            DFTM.Instance.SendMsg(FunctionList.setChannelInUse, lvContent.SChInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannelAlbum, lvContent.AlbumInfo.Id);
             AllMsgData.CurrentPlayingPosition = PlayingPosition.Channel;
             ((evtaTixMain)this.Tag).OnButtonPlayClick();
         }
         private void menuitem_GotoAlbum_Click(object sender, RoutedEventArgs e)
         {
             listviewContent lvContent = (e.OriginalSource as System.Windows.Controls.MenuItem).DataContext as listviewContent;
-            DFTM.Instance.SendMsg((int)FunctionList.OpenAlbumURL, lvContent.AlbumInfo.AlbumURL);
+            DFTM.Instance.SendMsg(FunctionList.OpenAlbumURL, lvContent.AlbumInfo.AlbumURL);
         }
         /// <summary>
         /// Account, password and id are cleared and filled together, so entry n in each list
@@ -596,7 +596,7 @@ namespace EvtaTix
         private void menuitem_Download_Album(object sender, RoutedEventArgs e)
         {
             listviewContent lvContent = (e.OriginalSource as System.Windows.Controls.MenuItem).DataContext as listviewContent;
-            DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
             ChannelInfo newChInfo = AllMsgData.aChannel;
             newChInfo.Download_AlbumAccount.Clear();
             newChInfo.Download_AlbumId.Clear();
@@ -606,8 +606,8 @@ namespace EvtaTix
             newChInfo.Download_AlbumPwd.Add(lvContent.AlbumInfo.Password);
             newChInfo.Download_AlbumId.Add(lvContent.AlbumInfo.Id);
 
-            DFTM.Instance.SendMsg((int)FunctionList.setDownloadAlbumInfo, newChInfo);
-            DFTM.Instance.SendMsg((int)FunctionList.DownloadCheck, null);
+            DFTM.Instance.SendMsg(FunctionList.setDownloadAlbumInfo, newChInfo);
+            DFTM.Instance.SendMsg(FunctionList.DownloadCheck, null);
 
             // Each GUID appears at most once in DownloadingChannelGUID.
             if (!AllMsgData.DownloadingChannelGUID.Contains(lvContent.SChInfo.CHGUID))
@@ -658,7 +658,7 @@ namespace EvtaTix
                 }
                 else
                 {
-                    DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+                    DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
                     ChannelInfo newChInfo = AllMsgData.aChannel;
                     newChInfo.Download_AlbumAccount.Clear();
                     newChInfo.Download_AlbumId.Clear();
@@ -678,9 +678,9 @@ namespace EvtaTix
 
             // All channel requests are sent before a single DownloadCheck.
             for (int i = 0; i < chList.Count; i++)
-                DFTM.Instance.SendMsg((int)FunctionList.setDownloadAlbumInfo, chList[i]);
+                DFTM.Instance.SendMsg(FunctionList.setDownloadAlbumInfo, chList[i]);
 
-            DFTM.Instance.SendMsg((int)FunctionList.DownloadCheck, null);
+            DFTM.Instance.SendMsg(FunctionList.DownloadCheck, null);
             evtaTixMain win = (evtaTixMain)this.Tag;
             win.tvPhotoLibrary_DisplayDownloading();
             win.tvPhotoLibrary_Hearder_DisplayDownloading();
@@ -698,8 +698,8 @@ namespace EvtaTix
             PlaylistInfo playInfo = CurrentSelect_PlaylistInfo;
             playInfo.Inuse = true;
 
-            DFTM.Instance.SendMsg((int)FunctionList.UpdatePlaylist, playInfo);
-            DFTM.Instance.SendMsg((int)FunctionList.setChannelInfo, (this.listContent.SelectedItem as listviewContent).SChInfo.CHGUID);
+            DFTM.Instance.SendMsg(FunctionList.UpdatePlaylist, playInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannelInfo, (this.listContent.SelectedItem as listviewContent).SChInfo.CHGUID);
             AllMsgData.PlayListInfoInUse = playInfo;
             ((evtaTixMain)this.Tag).OnButtonPlayClick();
         }
@@ -710,8 +710,8 @@ namespace EvtaTix
             listviewContent lvContent = this.listContent.SelectedItem as listviewContent;
             // The GUID is added without a duplicate check.
             group.Channel_Ids.Add(lvContent.SChInfo.CHGUID);
-            DFTM.Instance.SendMsg((int)FunctionList.UpdatePlaylist, group);
-            DFTM.Instance.SendMsg((int)FunctionList.setAllUIStatus, null);
+            DFTM.Instance.SendMsg(FunctionList.UpdatePlaylist, group);
+            DFTM.Instance.SendMsg(FunctionList.setAllUIStatus, null);
         }
 
         private void subItem_Unchecked(object sender, RoutedEventArgs e)
@@ -720,7 +720,7 @@ namespace EvtaTix
             PlaylistInfo group = groupItem.GroupPlaylistInfo;
             listviewContent lvContent = this.listContent.SelectedItem as listviewContent;
             group.Channel_Ids.Remove(lvContent.SChInfo.CHGUID);
-            DFTM.Instance.SendMsg((int)FunctionList.UpdatePlaylist, group);
+            DFTM.Instance.SendMsg(FunctionList.UpdatePlaylist, group);
 
             // The row disappears from this page only when the group being edited is the one shown.
             if (group.Id == CurrentSelect_PlaylistInfo.Id)
@@ -728,7 +728,7 @@ namespace EvtaTix
                 CustomObservableCollection<listviewContent> lvContentList = this.listContent.ItemsSource as CustomObservableCollection<listviewContent>;
                 lvContentList.Remove(lvContent);
             }
-            DFTM.Instance.SendMsg((int)FunctionList.setAllUIStatus, null);
+            DFTM.Instance.SendMsg(FunctionList.setAllUIStatus, null);
         }
 
         /// <summary>
@@ -738,9 +738,9 @@ namespace EvtaTix
         private void gotoItem_Click(object sender, RoutedEventArgs e)
         {
             listviewContent lvContent = this.listContent.SelectedItem as listviewContent;
-            DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
             ChannelInfo newChInfo = AllMsgData.aChannel;
-            DFTM.Instance.SendMsg((int)FunctionList.OpenChannelURL, newChInfo.ChannelURL);
+            DFTM.Instance.SendMsg(FunctionList.OpenChannelURL, newChInfo.ChannelURL);
         }
         
         private void listviewItemRemove_Click(object sender, RoutedEventArgs e)
@@ -778,8 +778,8 @@ namespace EvtaTix
             // Group removal runs before the channels are deleted, and DownloadCheck runs after
             // both.
             ChannelsRemoveFromGroup(deleteList);
-            DFTM.Instance.SendMsg((int)FunctionList.deleteChannels, deleteList);
-            DFTM.Instance.SendMsg((int)FunctionList.DownloadCheck, null);
+            DFTM.Instance.SendMsg(FunctionList.deleteChannels, deleteList);
+            DFTM.Instance.SendMsg(FunctionList.DownloadCheck, null);
         }
         private void menuitem_Remove_Click(object sender, RoutedEventArgs e)
         {
@@ -827,7 +827,7 @@ namespace EvtaTix
                 }
             }
 
-            DFTM.Instance.SendMsg((int)FunctionList.UpdatePlaylist, currentGroup);
+            DFTM.Instance.SendMsg(FunctionList.UpdatePlaylist, currentGroup);
             if (indexOfChannelInUse > -1)
             {
                 if (currentGroup.Channel_Ids.Count > 0)
@@ -841,7 +841,7 @@ namespace EvtaTix
                         if (!deleteKeyList.Contains(lvContentList[i].SChInfo.CHGUID))
                         {
                             isFindChannel = true;
-                            DFTM.Instance.SendMsg((int)FunctionList.setChannelInfo, lvContentList[i].SChInfo.CHGUID);
+                            DFTM.Instance.SendMsg(FunctionList.setChannelInfo, lvContentList[i].SChInfo.CHGUID);
                             break;
                         }
                     }
@@ -851,7 +851,7 @@ namespace EvtaTix
                         {
                             if (!deleteKeyList.Contains(lvContentList[i].SChInfo.CHGUID))
                             {
-                                DFTM.Instance.SendMsg((int)FunctionList.setChannelInfo, lvContentList[i].SChInfo.CHGUID);
+                                DFTM.Instance.SendMsg(FunctionList.setChannelInfo, lvContentList[i].SChInfo.CHGUID);
                                 break;
                             }
                         }
@@ -860,7 +860,7 @@ namespace EvtaTix
                 else
                 {
                     // When the group keeps no channels, nothing is set in use.
-                    DFTM.Instance.SendMsg((int)FunctionList.setChannelInUse, null);
+                    DFTM.Instance.SendMsg(FunctionList.setChannelInUse, null);
                 }
             }
 
@@ -868,29 +868,29 @@ namespace EvtaTix
             {
                 lvContentList.Remove(deleteLvList[i]);
             }
-            DFTM.Instance.SendMsg((int)FunctionList.setAllUIStatus, null);
+            DFTM.Instance.SendMsg(FunctionList.setAllUIStatus, null);
         }
 
         private void listviewItemDownloadChannel_Click(object sender, RoutedEventArgs e)
         {
             listviewContent lvContent = (e.OriginalSource as System.Windows.FrameworkElement).DataContext as listviewContent;
-            DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
             ChannelInfo newChInfo = AllMsgData.aChannel;
 
             // True sends the whole channel for download. Otherwise the album lists are emptied
             // before setDownloadAlbumInfo.
             if (IsDownloaded(lvContent.SChInfo.CHGUID, false))
             {
-                DFTM.Instance.SendMsg((int)FunctionList.setDownloadChannelInfo, newChInfo);
+                DFTM.Instance.SendMsg(FunctionList.setDownloadChannelInfo, newChInfo);
             }
             else
             {
                 newChInfo.Download_AlbumAccount.Clear();
                 newChInfo.Download_AlbumId.Clear();
                 newChInfo.Download_AlbumPwd.Clear();
-                DFTM.Instance.SendMsg((int)FunctionList.setDownloadAlbumInfo, newChInfo);
+                DFTM.Instance.SendMsg(FunctionList.setDownloadAlbumInfo, newChInfo);
             }
-            DFTM.Instance.SendMsg((int)FunctionList.DownloadCheck, null);
+            DFTM.Instance.SendMsg(FunctionList.DownloadCheck, null);
             if (!AllMsgData.DownloadingChannelGUID.Contains(lvContent.SChInfo.CHGUID))
                 AllMsgData.DownloadingChannelGUID.Add(lvContent.SChInfo.CHGUID);
             evtaTixMain win = (evtaTixMain)this.Tag;
@@ -903,7 +903,7 @@ namespace EvtaTix
             listviewContent lvContent = this.listContent.SelectedItem as listviewContent;
             if (lvContent == null) return;
 
-            DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
             // The rename box is found through the same template walk; without a generated
             // container the rename does not start.
             ListViewItem lvItem = this.listContent.ItemContainerGenerator.ContainerFromItem(this.listContent.SelectedItem) as ListViewItem;
@@ -920,12 +920,12 @@ namespace EvtaTix
         private void menuitem_Property_Click(object sender, RoutedEventArgs e)
         {
             listviewContent lvContent = (e.OriginalSource as System.Windows.FrameworkElement).DataContext as listviewContent;
-            DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
             ChannelInfo chInfo = AllMsgData.aChannel;
             Hashtable infoHt = new Hashtable();
             infoHt.Add("ChannelInfo", chInfo);
             infoHt.Add("point", _mousePoint);
-            DFTM.Instance.SendMsg((int)FunctionList.OpenChannelProperty, infoHt);
+            DFTM.Instance.SendMsg(FunctionList.OpenChannelProperty, infoHt);
         }
 
         private void listviewItemDownloadChannels_Click(object sender, RoutedEventArgs e)
@@ -936,18 +936,18 @@ namespace EvtaTix
                 // Channels already marked Downloaded or lacking a plugin are skipped.
                 if (!lvContent.SChInfo.Downloaded && lvContent.IsPluginExist)
                 {
-                    DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+                    DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
                     ChannelInfo newChInfo = AllMsgData.aChannel;
                     if (IsDownloaded(lvContent.SChInfo.CHGUID, false))
                     {
-                        DFTM.Instance.SendMsg((int)FunctionList.setDownloadChannelInfo, newChInfo);
+                        DFTM.Instance.SendMsg(FunctionList.setDownloadChannelInfo, newChInfo);
                     }
                     else
                     {
                         newChInfo.Download_AlbumAccount.Clear();
                         newChInfo.Download_AlbumId.Clear();
                         newChInfo.Download_AlbumPwd.Clear();
-                        DFTM.Instance.SendMsg((int)FunctionList.setDownloadAlbumInfo, newChInfo);
+                        DFTM.Instance.SendMsg(FunctionList.setDownloadAlbumInfo, newChInfo);
                     }
                     if (!AllMsgData.DownloadingChannelGUID.Contains(lvContent.SChInfo.CHGUID))
                         AllMsgData.DownloadingChannelGUID.Add(lvContent.SChInfo.CHGUID);
@@ -960,7 +960,7 @@ namespace EvtaTix
                 evtaTixMain win = (evtaTixMain)this.Tag;
                 win.tvPhotoLibrary_DisplayDownloading();
                 win.tvPhotoLibrary_Hearder_DisplayDownloading();
-                DFTM.Instance.SendMsg((int)FunctionList.DownloadCheck, null);
+                DFTM.Instance.SendMsg(FunctionList.DownloadCheck, null);
             }
         }
 
@@ -977,8 +977,8 @@ namespace EvtaTix
                     group.Channel_Ids.Add(lvContent.SChInfo.CHGUID);
             }
 
-            DFTM.Instance.SendMsg((int)FunctionList.UpdatePlaylist, group);
-            DFTM.Instance.SendMsg((int)FunctionList.setAllUIStatus, null);
+            DFTM.Instance.SendMsg(FunctionList.UpdatePlaylist, group);
+            DFTM.Instance.SendMsg(FunctionList.setAllUIStatus, null);
         }
 
         private void lvItem_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -995,7 +995,7 @@ namespace EvtaTix
                 StackPanel lvItemStackPanel = VisualTreeHelper.GetChild(lvItemContent_2, 0) as StackPanel;
                 Listview_EditBox lvSubText = VisualTreeHelper.GetChild(lvItemStackPanel, 1) as Listview_EditBox;
                 listviewContent lvContent = (sender as ListViewItem).DataContext as listviewContent;
-                DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+                DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
                 ChannelInfo newChInfo = AllMsgData.aChannel;
                 lvSubText.channelInfo = newChInfo;
                 lvSubText.StartEditing(true, lvSubText.Value.ToString());
@@ -1031,9 +1031,9 @@ namespace EvtaTix
         {
             // The flag is set before the UpdateChannel message is sent.
             evtaTixMain._IsSetChannelInfo = true;
-            DFTM.Instance.SendMsg((int)FunctionList.UpdateChannel, chInfo);
-            DFTM.Instance.SendMsg((int)FunctionList.DownloadCheck, null);
-            DFTM.Instance.SendMsg((int)FunctionList.setAllUIStatus, null);
+            DFTM.Instance.SendMsg(FunctionList.UpdateChannel, chInfo);
+            DFTM.Instance.SendMsg(FunctionList.DownloadCheck, null);
+            DFTM.Instance.SendMsg(FunctionList.setAllUIStatus, null);
         }
 
         private void Button_Channel_Goto(object sender, RoutedEventArgs e)
@@ -1043,20 +1043,20 @@ namespace EvtaTix
             // album rows open the album URL directly.
             if (lvContent.BnVisible == Visibility.Visible)
             {
-                DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+                DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
                 ChannelInfo newChInfo = AllMsgData.aChannel;
-                DFTM.Instance.SendMsg((int)FunctionList.OpenChannelURL, newChInfo.ChannelURL);
+                DFTM.Instance.SendMsg(FunctionList.OpenChannelURL, newChInfo.ChannelURL);
             }
             else
             {
-                DFTM.Instance.SendMsg((int)FunctionList.OpenAlbumURL, lvContent.AlbumInfo.AlbumURL);
+                DFTM.Instance.SendMsg(FunctionList.OpenAlbumURL, lvContent.AlbumInfo.AlbumURL);
             }
         }
 
         private void Button_Download_Click(object sender, RoutedEventArgs e)
         {
             listviewContent lvContent = (sender as FrameworkElement).DataContext as listviewContent;
-            DFTM.Instance.SendMsg((int)FunctionList.setChannel, lvContent.SChInfo);
+            DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
             ChannelInfo newChInfo = AllMsgData.aChannel;
 
             // An album row downloads only that album; a channel row downloads the whole channel or
@@ -1069,27 +1069,27 @@ namespace EvtaTix
                 newChInfo.Download_AlbumAccount.Add(lvContent.AlbumInfo.Account);
                 newChInfo.Download_AlbumPwd.Add(lvContent.AlbumInfo.Password);
                 newChInfo.Download_AlbumId.Add(lvContent.AlbumInfo.Id);
-                DFTM.Instance.SendMsg((int)FunctionList.setDownloadAlbumInfo, newChInfo);
+                DFTM.Instance.SendMsg(FunctionList.setDownloadAlbumInfo, newChInfo);
             }
             else
             {
                 if (IsDownloaded(lvContent.SChInfo.CHGUID, false))
                 {
-                    DFTM.Instance.SendMsg((int)FunctionList.setDownloadChannelInfo, newChInfo);
+                    DFTM.Instance.SendMsg(FunctionList.setDownloadChannelInfo, newChInfo);
                 }
                 else
                 {
                     newChInfo.Download_AlbumAccount.Clear();
                     newChInfo.Download_AlbumId.Clear();
                     newChInfo.Download_AlbumPwd.Clear();
-                    DFTM.Instance.SendMsg((int)FunctionList.setDownloadAlbumInfo, newChInfo);
+                    DFTM.Instance.SendMsg(FunctionList.setDownloadAlbumInfo, newChInfo);
                 }
             }
 
             if (!AllMsgData.DownloadingChannelGUID.Contains(lvContent.SChInfo.CHGUID))
                 AllMsgData.DownloadingChannelGUID.Add(lvContent.SChInfo.CHGUID);
 
-            DFTM.Instance.SendMsg((int)FunctionList.DownloadCheck, null);
+            DFTM.Instance.SendMsg(FunctionList.DownloadCheck, null);
             evtaTixMain win = (evtaTixMain)this.Tag;
             win.tvPhotoLibrary_DisplayDownloading();
             win.tvPhotoLibrary_Hearder_DisplayDownloading();

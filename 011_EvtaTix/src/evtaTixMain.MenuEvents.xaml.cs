@@ -163,7 +163,7 @@ namespace EvtaTix
                     }
             }
             // The language choice is saved after the visible pages are refreshed.
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(MAIN_COMMAND.SAVE_GENERALSET, setting);
         }
         #endregion
 
@@ -225,11 +225,11 @@ namespace EvtaTix
                 PhotoLibraryPage.lvPhotoLibrary.ItemsSource = null;
             }
 
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(MAIN_COMMAND.SAVE_GENERALSET, setting);
 
             // The folder sort is sent after the new setting is saved, so it runs against the new
             // location.
-            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SORT_DOWNLOAD_FOLDER, null);
+            DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(MAIN_COMMAND.SORT_DOWNLOAD_FOLDER, null);
         }
         #endregion
 
@@ -413,7 +413,7 @@ namespace EvtaTix
             {
                 // When playing, playback is stopped on the terminal side and the pause state is
                 // updated before the player window is closed.
-                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.STOP_ALL, null);
+                DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(MAIN_COMMAND.STOP_ALL, null);
                 OnButtonPauseClick();
             }
             if (player != null)
@@ -494,7 +494,7 @@ namespace EvtaTix
                         GeneralSetting setting = msg.GeneralSetting;
                         setting.ProvenceID = myProvenceID;
                         msg.GeneralSetting.ProvenceID = myProvenceID;
-                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MAIN_COMMAND.SAVE_GENERALSET, setting);
+                        DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(MAIN_COMMAND.SAVE_GENERALSET, setting);
                         break;
                     }
                 }

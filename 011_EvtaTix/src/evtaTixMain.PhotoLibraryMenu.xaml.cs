@@ -236,8 +236,8 @@ namespace EvtaTix
             plinfo.CurrrentChannelIsDownload = true;
             // The playlist info is sent before the channel selection, so the player receives the
             // download flag before it learns what to play.
-            DFTM.Instance.SendMsg((int)MessageList.SetPlayListInfoEventKey, plinfo);
-            DFTM.Instance.SendMsg((int)MessageList.PlaySelectedPhotoLibraryEventKey, msg.PhotoLibraryChCollection[0]);
+            DFTM.Instance.SendMsg(MessageList.SetPlayListInfoEventKey, plinfo);
+            DFTM.Instance.SendMsg(MessageList.PlaySelectedPhotoLibraryEventKey, msg.PhotoLibraryChCollection[0]);
 
             OnButtonPlayClick();
         }
@@ -278,9 +278,9 @@ namespace EvtaTix
                     // Sending DownloadChannelGUIDEventKey fills msg.aChannel with the full
                     // ChannelInfo. The next line depends on this, so the two lines must stay in
                     // this order.
-                    DFTM.Instance.SendMsg((int)MessageList.DownloadChannelGUIDEventKey, tmp.SChInfo);
+                    DFTM.Instance.SendMsg(MessageList.DownloadChannelGUIDEventKey, tmp.SChInfo);
                     ChannelInfo fullchinfo = msg.aChannel;
-                    DFTM.Instance.SendMsg((int)MessageList.UpdateChannelBlockEventKey, fullchinfo);
+                    DFTM.Instance.SendMsg(MessageList.UpdateChannelBlockEventKey, fullchinfo);
                 }
                 else
                 {
@@ -303,12 +303,12 @@ namespace EvtaTix
             msg.CurrentPlayingPosition = PlayingPosition.PhotoLibrary;
             PlaylistInfo plinfo = msg.GeneralSetting.PlaylistCollection[0];
             plinfo.CurrrentChannelIsDownload = true;
-            DFTM.Instance.SendMsg((int)MessageList.SetPlayListInfoEventKey, plinfo);
+            DFTM.Instance.SendMsg(MessageList.SetPlayListInfoEventKey, plinfo);
 
             // The DataContext of the clicked item is the row's treeviewContent, set when the menu
             // was built.
             treeviewContent ctxTVI = (e.OriginalSource as FrameworkElement).DataContext as treeviewContent;
-            DFTM.Instance.SendMsg((int)MessageList.PlaySelectedPhotoLibraryEventKey, ctxTVI.SimChannel);
+            DFTM.Instance.SendMsg(MessageList.PlaySelectedPhotoLibraryEventKey, ctxTVI.SimChannel);
 
             OnButtonPlayClick();
         }
@@ -395,7 +395,7 @@ namespace EvtaTix
             // The tree row is removed before the delete message is sent. When the last channel
             // goes, the tree root is collapsed.
             channels.Remove(ctxTVI);
-            DFTM.Instance.SendMsg((int)MessageList.DeleteChannelInfo_GUIDdEventKey, deletChannelList);
+            DFTM.Instance.SendMsg(MessageList.DeleteChannelInfo_GUIDdEventKey, deletChannelList);
             if (channels.Count == 0)
                 tvPhotoLibrary.IsExpanded = false;
            
@@ -462,16 +462,16 @@ namespace EvtaTix
             tvPhotoLibrary_DisplayDownloading();
 
             // This must come before reading msg.aChannel, because that message fills it.
-            DFTM.Instance.SendMsg((int)MessageList.DownloadChannelGUIDEventKey, ctxTVI);
+            DFTM.Instance.SendMsg(MessageList.DownloadChannelGUIDEventKey, ctxTVI);
             ChannelInfo fullchinfo = msg.aChannel;
-            DFTM.Instance.SendMsg((int)MessageList.UpdateChannelBlockEventKey, fullchinfo);
+            DFTM.Instance.SendMsg(MessageList.UpdateChannelBlockEventKey, fullchinfo);
         }
         private void menuitem_Play_MyGallery_Album(object sender, RoutedEventArgs e)
         {
             msg.CurrentPlayingPosition = PlayingPosition.PhotoLibrary;
             PlaylistInfo plinfo = msg.GeneralSetting.PlaylistCollection[0];
             plinfo.CurrrentChannelIsDownload = true;
-            DFTM.Instance.SendMsg((int)MessageList.SetPlayListInfoEventKey, plinfo);
+            DFTM.Instance.SendMsg(MessageList.SetPlayListInfoEventKey, plinfo);
 
             treeviewContent ctxTVI = (e.OriginalSource as FrameworkElement).DataContext as treeviewContent;
             // The album's channel object is looked up in PhotoLibraryChCollection by GUID. If none
@@ -480,8 +480,8 @@ namespace EvtaTix
             {
                 if (item.CHGUID == ctxTVI.AlbumChannelInfo.CHGUID)
                 {
-                    DFTM.Instance.SendMsg((int)MessageList.PlaySelectedPhotoLibraryEventKey, item);
-                    DFTM.Instance.SendMsg((int)MessageList.PlaySelectedPhotoLibraryAlbumIdEventKey, ctxTVI.AlbumInfo.Id);
+                    DFTM.Instance.SendMsg(MessageList.PlaySelectedPhotoLibraryEventKey, item);
+                    DFTM.Instance.SendMsg(MessageList.PlaySelectedPhotoLibraryAlbumIdEventKey, ctxTVI.AlbumInfo.Id);
 
 
                     break;
@@ -648,7 +648,7 @@ namespace EvtaTix
                  updateDic[ctxTVI.AlbumChannelInfo.CHGUID] = tempAlbumList;
              }
              this.PhotoLibraryChannelPage.DeleteAlbumCover(chInfo.CHGUID, selectAlnInfo.AlbumGUID);
-               DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)MessageList.UpdateChannelBlockEventKey, chInfo);
+               DigitalFrame.TerminalManager.DFTM.Instance.SendMsg(MessageList.UpdateChannelBlockEventKey, chInfo);
         }
 
         private void gotoItem_Click(object sender, RoutedEventArgs e)
@@ -714,7 +714,7 @@ namespace EvtaTix
             ChannelInfo updatechannel = new ChannelInfo();
             if (ctxTVI.SimChannel != null)
             {
-                DFTM.Instance.SendMsg((int)MessageList.DownloadChannelGUIDEventKey, ctxTVI.SimChannel);
+                DFTM.Instance.SendMsg(MessageList.DownloadChannelGUIDEventKey, ctxTVI.SimChannel);
                 updatechannel = msg.aChannel; 
             }
             else 
@@ -730,7 +730,7 @@ namespace EvtaTix
 
         public static void RenamePhotoLibraryName(ChannelInfo chInfo)
         {
-            DFTM.Instance.SendMsg((int)MessageList.DownloadChannelInfoEventKey, chInfo);
+            DFTM.Instance.SendMsg(MessageList.DownloadChannelInfoEventKey, chInfo);
         }
         /// <summary>
         /// Copies the new name onto the matching channel row. Assigning ItemsSource again with the

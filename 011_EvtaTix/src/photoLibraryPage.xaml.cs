@@ -215,7 +215,7 @@ namespace EvtaTix
         public void RefreshPhotoLibraryList(ChannelInfo channel)
         {
             // A fresh cover is requested before the row is redrawn from PhotoLibraryCovers.
-            DFTM.Instance.SendMsg((int)OPCode.Get_Photo_Library_Channel_Cover, channel.CHGUID);
+            DFTM.Instance.SendMsg(OPCode.Get_Photo_Library_Channel_Cover, channel.CHGUID);
 
             if (photoLibraryList == null)
                 return;
@@ -275,7 +275,7 @@ namespace EvtaTix
                 pluginName = plugin.GetPluginName(language);
             }
 
-            DFTM.Instance.SendMsg((int)OPCode.Get_Photo_Library_Channel_Cover, schannel.CHGUID);
+            DFTM.Instance.SendMsg(OPCode.Get_Photo_Library_Channel_Cover, schannel.CHGUID);
 
             //Draw the cover
             object obj = AllMsgData.PhotoLibraryCovers[schannel.CHGUID];
@@ -620,10 +620,10 @@ namespace EvtaTix
             // AllMsgData.aChannel is read right after this request. The order relies on
             // Get_Channel_Data having filled it for this channel before SendMsg returns; otherwise
             // the pause is sent for a different channel.
-            DFTM.Instance.SendMsg((int)OPCode.Get_Channel_Data, series);
+            DFTM.Instance.SendMsg(OPCode.Get_Channel_Data, series);
 
             ChannelInfo channel = AllMsgData.aChannel;
-            DFTM.Instance.SendMsg((int)OPCode.Photo_Library_Channel_Pause_Download, channel);
+            DFTM.Instance.SendMsg(OPCode.Photo_Library_Channel_Pause_Download, channel);
 
             Button btn = e.OriginalSource as Button;
             Grid grid = VisualTreeHelper.GetParent(btn) as Grid;
@@ -661,10 +661,10 @@ namespace EvtaTix
             listviewContent listContent = ((e.OriginalSource as Button).DataContext as listviewContent);
             SimplifyChannelInfo series = listContent.SChInfo;
 
-            DFTM.Instance.SendMsg((int)OPCode.Get_Channel_Data, series);
+            DFTM.Instance.SendMsg(OPCode.Get_Channel_Data, series);
 
             ChannelInfo channel = AllMsgData.aChannel;
-            DFTM.Instance.SendMsg((int)OPCode.Photo_Library_Channel_Resume_Download, channel);
+            DFTM.Instance.SendMsg(OPCode.Photo_Library_Channel_Resume_Download, channel);
 
             Button btn = e.OriginalSource as Button;
             Grid grid = VisualTreeHelper.GetParent(btn) as Grid;
@@ -693,7 +693,7 @@ namespace EvtaTix
             listviewContent listContent = ((e.OriginalSource as Button).DataContext as listviewContent);
             SimplifyChannelInfo series = listContent.SChInfo;
 
-            DFTM.Instance.SendMsg((int)OPCode.Get_Channel_Data, series);
+            DFTM.Instance.SendMsg(OPCode.Get_Channel_Data, series);
 
             int i;
             // The channel's progress entry is removed before the stop is sent, so a progress pass
@@ -708,7 +708,7 @@ namespace EvtaTix
             }
 
             ChannelInfo channel = AllMsgData.aChannel;
-            DFTM.Instance.SendMsg((int)OPCode.Photo_Library_Channel_Stop_Download, channel);
+            DFTM.Instance.SendMsg(OPCode.Photo_Library_Channel_Stop_Download, channel);
 
             // The handler is attached to the Stop button itself, so the sender is that button. Its
             // parent is the horizontal StackPanel whose Children[0] is the Pause/Resume grid, and
@@ -764,9 +764,9 @@ namespace EvtaTix
             // least one entry.
             PlaylistInfo playlist = AllMsgData.GeneralSetting.PlaylistCollection[0];
             playlist.CurrrentChannelIsDownload = true;
-            DFTM.Instance.SendMsg((int)OPCode.PlayListSettingChanged, playlist);
+            DFTM.Instance.SendMsg(OPCode.PlayListSettingChanged, playlist);
 
-            DFTM.Instance.SendMsg((int)OPCode.Photo_Library_Set_Current_Channel, temp.SChInfo);
+            DFTM.Instance.SendMsg(OPCode.Photo_Library_Set_Current_Channel, temp.SChInfo);
             AllMsgData.CurrentPlayingPosition = PlayingPosition.PhotoLibrary;
 
             ((evtaTixMain)this.Tag).OnButtonPlayClick();
@@ -816,10 +816,10 @@ namespace EvtaTix
                     //if we don't find
                     if (index < 0)
                     {
-                        DFTM.Instance.SendMsg((int)OPCode.Get_Channel_Data, temp.SChInfo);
+                        DFTM.Instance.SendMsg(OPCode.Get_Channel_Data, temp.SChInfo);
 
                         ChannelInfo sendchannel = AllMsgData.aChannel;
-                        DFTM.Instance.SendMsg((int)OPCode.Update_Photo_Library_Channel, sendchannel);
+                        DFTM.Instance.SendMsg(OPCode.Update_Photo_Library_Channel, sendchannel);
                         return;
                     }
 
@@ -843,10 +843,10 @@ namespace EvtaTix
                 // Progress passes then replace it.
                 stateText.Text = Properties.Resources.String_Importing_ProgressBar_Waiting;
 
-                DFTM.Instance.SendMsg((int)OPCode.Get_Channel_Data, temp.SChInfo);
+                DFTM.Instance.SendMsg(OPCode.Get_Channel_Data, temp.SChInfo);
 
                 ChannelInfo channel = AllMsgData.aChannel;
-                DFTM.Instance.SendMsg((int)OPCode.Update_Photo_Library_Channel, channel);
+                DFTM.Instance.SendMsg(OPCode.Update_Photo_Library_Channel, channel);
                 return;
             }
             else
@@ -988,8 +988,8 @@ namespace EvtaTix
             if (temp != null)
             {
                 playlist.CurrrentChannelIsDownload = true;
-                DFTM.Instance.SendMsg((int)OPCode.PlayListSettingChanged, playlist);
-                DFTM.Instance.SendMsg((int)OPCode.Photo_Library_Set_Current_Channel, temp.SChInfo);
+                DFTM.Instance.SendMsg(OPCode.PlayListSettingChanged, playlist);
+                DFTM.Instance.SendMsg(OPCode.Photo_Library_Set_Current_Channel, temp.SChInfo);
             }
             // The playing position is set and play is requested even when no row came through.
             // Only the channel change is skipped.
@@ -1032,10 +1032,10 @@ namespace EvtaTix
                     evtaTixMain _evtaTixMain = this.Tag as evtaTixMain;
                     _evtaTixMain.tvPhotoLibrary_Hearder_DisplayDownloading();
                     _evtaTixMain.tvPhotoLibrary_DisplayDownloading();
-                    DFTM.Instance.SendMsg((int)OPCode.Get_Channel_Data, temp.SChInfo);
+                    DFTM.Instance.SendMsg(OPCode.Get_Channel_Data, temp.SChInfo);
 
                     ChannelInfo channel = AllMsgData.aChannel;
-                    DFTM.Instance.SendMsg((int)OPCode.Update_Photo_Library_Channel, channel);
+                    DFTM.Instance.SendMsg(OPCode.Update_Photo_Library_Channel, channel);
                 }
                 else
                 {
@@ -1148,7 +1148,7 @@ namespace EvtaTix
                 _evtaTixMain.tvPhotoLibrary_Hearder_DisplayDownloading();
             }
 
-            DFTM.Instance.SendMsg((int)OPCode.Delete_Photo_Library_Channel, sendChannelList);
+            DFTM.Instance.SendMsg(OPCode.Delete_Photo_Library_Channel, sendChannelList);
 
         }
 
