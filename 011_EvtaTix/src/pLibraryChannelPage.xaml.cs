@@ -117,7 +117,7 @@ namespace EvtaTix
             Hashtable refreshAlbum = new Hashtable();
             // The key is a fresh GUID, so every refresh request carries exactly one entry.
             refreshAlbum.Add(System.Guid.NewGuid().ToString(), Channel);
-            DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_RefreshImportChannelAlbum, refreshAlbum);
+            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_RefreshImportChannelAlbum, refreshAlbum);
 
             _albums = null;
             foreach (DictionaryEntry data in AllMsgData.PhotoLibraryAlbums)
@@ -156,7 +156,7 @@ namespace EvtaTix
                 albumHashtable = new Dictionary<String, Object>();
                 // The cover stored is whatever AllMsgData.AlbumCoverSingle holds once SendMsg
                 // returns, so this relies on the request filling that field before it comes back.
-                DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_GetAlbumCovers, downloadAlbumPath);
+                DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_GetAlbumCovers, downloadAlbumPath);
                 albumHashtable.Add(album.AlbumGUID, AllMsgData.AlbumCoverSingle);
                 _allChannelAlbumsList.Add(Channel.CHGUID, albumHashtable);
             }
@@ -165,7 +165,7 @@ namespace EvtaTix
                 albumHashtable = _allChannelAlbumsList[Channel.CHGUID];
                 if (!albumHashtable.ContainsKey(album.AlbumGUID))
                 {
-                    DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_GetAlbumCovers, downloadAlbumPath);
+                    DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_GetAlbumCovers, downloadAlbumPath);
                     albumHashtable.Add(album.AlbumGUID, AllMsgData.AlbumCoverSingle);
                     _allChannelAlbumsList[Channel.CHGUID] = albumHashtable;
                 }
@@ -173,7 +173,7 @@ namespace EvtaTix
                 {
                     if (albumHashtable[album.AlbumGUID] == null)
                     {
-                        DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_GetAlbumCovers, downloadAlbumPath);
+                        DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_GetAlbumCovers, downloadAlbumPath);
                         albumHashtable[album.AlbumGUID] = AllMsgData.AlbumCoverSingle;
                         _allChannelAlbumsList[Channel.CHGUID] = albumHashtable;
                     }
@@ -321,7 +321,7 @@ namespace EvtaTix
                                 {
                                     Dictionary<String, Object> albumHashtable = _allChannelAlbumsList[Channel.CHGUID];
                                     String pa = AllMsgData.GeneralSetting.DownloadPath + Channel.CHGUID + "\\" + albumColl[j].AlbumGUID;
-                                    DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_GetAlbumCovers, pa);
+                                    DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_GetAlbumCovers, pa);
                                     if (!albumHashtable.ContainsKey(albumColl[j].AlbumGUID))
                                     {
                                         albumHashtable.Add(albumColl[j].AlbumGUID, AllMsgData.AlbumCoverSingle);
@@ -610,11 +610,11 @@ namespace EvtaTix
             PlaylistInfo pl = AllMsgData.GeneralSetting.PlaylistCollection[0];
             pl.CurrrentChannelIsDownload = true;
             // Playlist, channel and album are sent in that order before playback starts.
-            DFTM.Instance.SendMsg((uint)ProgramController.EyeStage_UI_Send_ChangePlaylist, pl);
-            DFTM.Instance.SendMsg((uint)ProgramController.EyeStage_UI_Send_ChangeChannel, SChannel as DigitalFrame.StructureDefine.SimplifyChannelInfo);
+            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_ChangePlaylist, pl);
+            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_ChangeChannel, SChannel as DigitalFrame.StructureDefine.SimplifyChannelInfo);
 
             listviewContent lvc = (sender as FrameworkElement).DataContext as listviewContent;
-            DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_ChangeAlbum,lvc.AlbumInfo.Id);
+            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_ChangeAlbum,lvc.AlbumInfo.Id);
 
             (this.Tag as evtaTixMain).OnButtonPlayClick();
         }
@@ -693,7 +693,7 @@ namespace EvtaTix
             evtaTixMain parent = (evtaTixMain)this.Tag;
             parent.tvPhotoLibrary_Hearder_DisplayDownloading();
             parent.tvPhotoLibrary_DisplayDownloading();
-            DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_UpdatePhotolibraryAlbums, ci);
+            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_UpdatePhotolibraryAlbums, ci);
         }
 
         void menuitem_Delete_Click(object sender, RoutedEventArgs e)
@@ -713,7 +713,7 @@ namespace EvtaTix
             if (result == MessageBoxResult.No)
                 return;
 
-            DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_TransimitStructure, this.SChannel);
+            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_TransimitStructure, this.SChannel);
 
             // The channel sent just above is read back through AllMsgData.aChannel and used as the
             // key of every delete entry.
@@ -738,7 +738,7 @@ namespace EvtaTix
                 collection.Remove(content);
             }
             (this.Tag as evtaTixMain).PhotoLibraryDeleteAlbums(SChannel, deleteGUIDList);
-            DFTM.Instance.SendMsg((UInt32)ProgramController.EyeStage_UI_Send_DeleteAlbum, deleteList);
+            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_DeleteAlbum, deleteList);
             // When deleting empties a busy channel, its import, pause and update flags are removed
             // along with its progress entry, and the tree is told to refresh.
             if (AllMsgData.DownloadingChannelGUID.Contains(this.SChannel.CHGUID)
