@@ -362,10 +362,6 @@ namespace DPFLite
 			// are copied in order.
 			Int32[] dst2src = {2,0,-2};
 
-			// Byte offset within a device line of the audio slot, which follows the prefix and the
-			// video span.
-			Int32 offset = (Int32) (m_pnlHeader.spiHeader.spPrefixSpan + m_pnlHeader.spiHeader.spVideoSpan);
-
 			if (m_UpsideDown) 
 			{
 				// Upside down: starts at the last visible line of frame fidx, just above the
