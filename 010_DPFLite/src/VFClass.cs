@@ -726,9 +726,9 @@ namespace DPFLite
 			overlapped->hEvent = m_hAudioBufRdyEvts[bidx];
 			PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_AUDIO_REQUEST, (void*) src, (UInt32) m_ABufSize, null, 0, IntPtr.Zero, overlapped);
 			
-			// 997 is ERROR_IO_PENDING, meaning the request was queued. The caller gets this
+			// ERROR_IO_PENDING means the request was queued. The caller gets this
 			// buffer's event to wait on; any other result returns -1.
-			if (PInvoke.GetLastError() == 997) 
+			if (PInvoke.GetLastError() == PInvoke.ERROR_IO_PENDING) 
 			{
 				return m_hAudioBufRdyEvts[bidx];
 			}
@@ -816,7 +816,7 @@ namespace DPFLite
 
 			Boolean done = PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_GET_PANEL_CONFIG, null, 0, (void*) pPanelInfoBuffer, (UInt32) Marshal.SizeOf(m_pnlHeader), IntPtr.Zero, overlapped);
 
-			if (done || PInvoke.GetLastError() == 997) 
+			if (done || PInvoke.GetLastError() == PInvoke.ERROR_IO_PENDING) 
 			{
 				while (PInvoke.WaitForSingleObject(hEvent, 200) != 0) 
 				{
