@@ -21,14 +21,7 @@ namespace DORMETRO.UtilityLibrary
 
             foreach (string supportedType in supportedTypes)
             {
-                try
-                {
-                    files.AddRange(dirInfo.GetFiles(("*" + supportedType), SearchOption.AllDirectories));
-                }
-                catch
-                {
-                    throw;
-                }
+                files.AddRange(dirInfo.GetFiles(("*" + supportedType), SearchOption.AllDirectories));
             }
             for (int i = 0; i < files.Count; i++)
             {
