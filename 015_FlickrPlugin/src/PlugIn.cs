@@ -424,10 +424,8 @@ namespace FlickrPlugin
             {
                 return image;
             }
-            // Despite their names, selectheight holds the output width and selectwidth the output
-            // height; they are passed to Bitmap and DrawImage in that order.
-            int selectheight = (int)size.Width;
-            int selectwidth = (int)size.Height;
+            int newWidth = (int)size.Width;
+            int newHeight = (int)size.Height;
             // The side that overflows most sets the scale. Example: 1600 x 1200 into 800 x 480:
             // 1200*800/1600 = 600 > 480, so the width becomes 1600*480/1200 = 640 and the result
             // is 640 x 480.
@@ -435,18 +433,18 @@ namespace FlickrPlugin
             {
                 // Integer multiply before divide keeps the rounding to a single truncation;
                 // image.Width * 480 stays well inside int range for normal photo sizes.
-                selectheight = image.Width * (int)size.Height / image.Height;
+                newWidth = image.Width * (int)size.Height / image.Height;
             }
             else if (image.Width * size.Height / image.Height > size.Width)
             {
-                selectwidth = image.Height * (int)size.Width / image.Width;
+                newHeight = image.Height * (int)size.Width / image.Width;
             }
-            Bitmap result = new Bitmap(selectheight, selectwidth);
+            Bitmap result = new Bitmap(newWidth, newHeight);
             Graphics g = System.Drawing.Graphics.FromImage(result);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
             g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
-            g.DrawImage(image, 0, 0, selectheight, selectwidth);
+            g.DrawImage(image, 0, 0, newWidth, newHeight);
             g.Dispose();
 
             return result;
@@ -546,22 +544,22 @@ namespace FlickrPlugin
             {
                 return image;
             }
-            int selectheight = (int)size.Width;
-            int selectwidth = (int)size.Height;
+            int newWidth = (int)size.Width;
+            int newHeight = (int)size.Height;
             if (image.Height * size.Width / image.Width > size.Height)
             {
-                selectheight = image.Width * (int)size.Height / image.Height;
+                newWidth = image.Width * (int)size.Height / image.Height;
             }
             else if (image.Width * size.Height / image.Height > size.Width)
             {
-                selectwidth = image.Height * (int)size.Width / image.Width;
+                newHeight = image.Height * (int)size.Width / image.Width;
             }
-            Bitmap result = new Bitmap(selectheight, selectwidth);
+            Bitmap result = new Bitmap(newWidth, newHeight);
             Graphics g = System.Drawing.Graphics.FromImage(result);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
             g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
-            g.DrawImage(image, 0, 0, selectheight, selectwidth);
+            g.DrawImage(image, 0, 0, newWidth, newHeight);
             g.Dispose();
 
             return result;
