@@ -381,17 +381,17 @@ namespace PhotoRSSPlugin
                     photo.PhotoURL = pp.Link;
                     photo.AlbumId = album.Id;
                     photo.Ext = ".jpg";
-                    string tttstr = path.Replace("/", "");
-                    tttstr = tttstr.Replace(":", "");
-                    tttstr = tttstr.Replace(".", "");
-                    tttstr = tttstr.Replace("?", "");
-                    photo.SavePath = "C:\\DORMETRO_DigitalFrame\\" + tttstr + ".jpg";
+                    string fileName = path.Replace("/", "");
+                    fileName = fileName.Replace(":", "");
+                    fileName = fileName.Replace(".", "");
+                    fileName = fileName.Replace("?", "");
+                    photo.SavePath = "C:\\DORMETRO_DigitalFrame\\" + fileName + ".jpg";
                     // The running index is prefixed before hashing so duplicate paths get distinct
                     // Ids. For index 7, "7httphajpg" is hashed and the Id becomes "0007_" plus 32
                     // uppercase hex digits.
-                    tttstr = photos.Count.ToString() + tttstr;//add if has the same file name
+                    fileName = photos.Count.ToString() + fileName;//add if has the same file name
                     System.Security.Cryptography.MD5CryptoServiceProvider md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
-                    byte[] firstHash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(tttstr));
+                    byte[] firstHash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(fileName));
                     String result = BitConverter.ToString(firstHash);
                     result = result.Replace("-", "");
                     photo.Id = String.Format("{0:d4}", photos.Count) +"_" + result;
