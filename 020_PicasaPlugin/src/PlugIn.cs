@@ -285,7 +285,7 @@ namespace PicasaPlugin
         {
             using(MemoryStream memStream = new MemoryStream(photo.Bmp))
             {
-                Size size = new Size((double)width,(double)height);
+                Size size = new Size(width,height);
                 // Loads the image without validating the image data.
                 System.Drawing.Image image = System.Drawing.Image.FromStream(memStream, false, false);
                 System.Drawing.Image copyimage = null;
