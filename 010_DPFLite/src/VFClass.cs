@@ -316,20 +316,20 @@ namespace DPFLite
 			// becomes 2 output bytes.
 			Byte* dst = (Byte*)m_lpAudioBufs[bidx];
 
-			Byte[] ba = new Byte[2];
+			Byte[] sampleBytes = new Byte[2];
 			for (Int32 i = 0;i < size; i += 2) 
 			{
-				Int16 ss = BitConverter.ToInt16(sour, i);
+				Int16 sample = BitConverter.ToInt16(sour, i);
 				// The sample is complemented with bit 0 forced on, scaled, then complemented and
 				// forced odd again. With a multiplier of 0.5, a sample of 100 becomes -101, then
 				// -50, then 49.
-				ss =(Int16)((~ss) | 1);
-				ss = (Int16)(ss * m_adjAudiodb);
-				ss = (Int16)((~ss) | 1);
-				ba = BitConverter.GetBytes(ss);
+				sample =(Int16)((~sample) | 1);
+				sample = (Int16)(sample * m_adjAudiodb);
+				sample = (Int16)((~sample) | 1);
+				sampleBytes = BitConverter.GetBytes(sample);
 
-				*(dst + 1) = ba[0];
-				*(dst) = ba[1];
+				*(dst + 1) = sampleBytes[0];
+				*(dst) = sampleBytes[1];
 				dst += 2;
 			}
 		}
@@ -615,13 +615,13 @@ namespace DPFLite
 			// 20-bit packing keeps the top 7, 6, 6, 5, 4 and 6 bits of successive source bytes,
 			// repeating every 6 bytes. The first output byte gets the same bit 0/bit 6 marking as
 			// the 24-bit path.
-			Byte xx = (Byte) ((psrc[srcIdx] >> 1) & 0x7f);
+			Byte firstByte = (Byte) ((psrc[srcIdx] >> 1) & 0x7f);
 
 			//
 			//  dot 1
 			srcIdx = SrcShuffles[1];
-			xx |= (Byte) ((psrc[1+srcIdx] << 6) & 0x80);
-			pdst[dstIdx++] = (Byte) ((xx|1)&0xbf);
+			firstByte |= (Byte) ((psrc[1+srcIdx] << 6) & 0x80);
+			pdst[dstIdx++] = (Byte) ((firstByte|1)&0xbf);
 			pdst[dstIdx] = (Byte) ((psrc[1+srcIdx] >> 2) & 0x3f);
 			//
 			//  dot 2~
@@ -676,13 +676,13 @@ namespace DPFLite
 			// 18-bit packing keeps the top 6 bits of each source byte, packing 4 source bytes into
 			// 3 output bytes (a cycle of srcIdx1 % 4). The first output byte is marked as in the
 			// 24-bit path.
-			Byte xx = (Byte) ((psrc[srcIdx] >> 2) & 0x3f);
+			Byte firstByte = (Byte) ((psrc[srcIdx] >> 2) & 0x3f);
 
 			//
 			//  dot 1
 			srcIdx = SrcShuffles[1];
-			xx |= (Byte) ((psrc[1+srcIdx] << 4) & 0xc0);
-			pdst[dstIdx++] = (Byte) ((xx|1)&0xbf);
+			firstByte |= (Byte) ((psrc[1+srcIdx] << 4) & 0xc0);
+			pdst[dstIdx++] = (Byte) ((firstByte|1)&0xbf);
 			pdst[dstIdx] = (Byte) ((psrc[1+srcIdx] >> 4) & 0x0f);
 			//
 			//  dot 2~
