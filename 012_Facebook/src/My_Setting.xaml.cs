@@ -132,9 +132,9 @@ namespace Facebook
                 // keeps whatever lists it had.
                 if (isChecked.HasValue && this.rb_PlaySelected.IsChecked.Value)
                 {
-                    List<string> list = new List<string>();
-                    List<string> list2 = new List<string>();
-                    List<string> list3 = new List<string>();
+                    List<string> albumTitles = new List<string>();
+                    List<string> albumIds = new List<string>();
+                    List<string> albumPasswords = new List<string>();
                     for (int i = 0; i < this.listbox_Albums.Items.Count; i++)
                     {
                         // Every item is a CheckBox whose DataContext is an AlbumInfo, as built in
@@ -142,32 +142,32 @@ namespace Facebook
                         CheckBox box = this.listbox_Albums.Items[i] as CheckBox;
                         if (box.IsChecked.Value)
                         {
-                            AlbumInfo info3 = box.DataContext as AlbumInfo;
-                            list.Add(info3.Title);
-                            list2.Add(info3.Id);
+                            AlbumInfo album = box.DataContext as AlbumInfo;
+                            albumTitles.Add(album.Title);
+                            albumIds.Add(album.Id);
                             // A blank is stored for a missing password so AlbumPwd stays
                             // index-aligned with AlbumAccount and AlbumId.
-                            if (info3.Password != null)
+                            if (album.Password != null)
                             {
-                                list3.Add(info3.Password);
+                                albumPasswords.Add(album.Password);
                             }
                             else
                             {
-                                list3.Add(string.Empty);
+                                albumPasswords.Add(string.Empty);
                             }
                         }
                     }
                     // Selected mode with no album ticked is refused, leaving the channel
                     // unchanged.
-                    if (list.Count == 0)
+                    if (albumTitles.Count == 0)
                     {
                         string text = Facebook.Properties.Resources.String_MessageBox_Setting_Album_Empty;
                         MessageBox.Show(text);
                         return;
                     }
-                    info.AlbumAccount = list;
-                    info.AlbumId = list2;
-                    info.AlbumPwd = list3;
+                    info.AlbumAccount = albumTitles;
+                    info.AlbumId = albumIds;
+                    info.AlbumPwd = albumPasswords;
                 }
                 if (this.rb_PlaySequence.IsChecked.Value)
                 {
