@@ -892,15 +892,15 @@ namespace FlickrPlugin
                 // stops once 1200 photos are collected.
                 if (albuminfo.NumberOfPhotos > MaxNumberPerPage)
                 {
-                    int catchcount = 2;
+                    int page = 2;
                     // The loop ends when the count is reached or a page adds no photos; any failed
                     // page returns NOTFOUND_ERROR at once.
                     while (shots.Count < albuminfo.NumberOfPhotos)
                     {
-                        Photoset xread = null;
+                        Photoset pagePhotos = null;
                         try
                         {
-                            xread = flickr.PhotosetsGetPhotos(id, catchcount, MaxNumberPerPage);
+                            pagePhotos = flickr.PhotosetsGetPhotos(id, page, MaxNumberPerPage);
                         }
                         catch (Exception err)
                         {
@@ -908,37 +908,37 @@ namespace FlickrPlugin
                             return nresult;
                         }
                         int before = shots.Count;
-                        if (null != xread) shots.AddRange(xread.PhotoCollection);
+                        if (null != pagePhotos) shots.AddRange(pagePhotos.PhotoCollection);
                         if (shots.Count == before) break;
-                        catchcount += 1;
+                        page += 1;
                     }
                 }
                 PhotoInfoCollection oldphotos = new PhotoInfoCollection();
                 // Snapshot of the current list so removals below do not disturb the iteration.
                 photos.CopyTo(oldphotos);
 
-                foreach (Photo observable in shots)
+                foreach (Photo shot in shots)
                 {
-                    PhotoInfo fotoobj = new PhotoInfo();
+                    PhotoInfo photoInfo = new PhotoInfo();
 
-                    fotoobj.Id = observable.PhotoId;
-                    fotoobj.WebPath = observable.MediumUrl;
-                    fotoobj.Title = observable.Title;
-                    fotoobj.Description = string.Empty;
-                    fotoobj.SavePath = "C:\\DORMETRO_DigitalFrame\\" + observable.PhotoId;
-                    fotoobj.AlbumAccount = account;
-                    fotoobj.AlbumId = id;
-                    fotoobj.Ext = ".jpg";
-                    fotoobj.PhotoURL = observable.WebUrl;
+                    photoInfo.Id = shot.PhotoId;
+                    photoInfo.WebPath = shot.MediumUrl;
+                    photoInfo.Title = shot.Title;
+                    photoInfo.Description = string.Empty;
+                    photoInfo.SavePath = "C:\\DORMETRO_DigitalFrame\\" + shot.PhotoId;
+                    photoInfo.AlbumAccount = account;
+                    photoInfo.AlbumId = id;
+                    photoInfo.Ext = ".jpg";
+                    photoInfo.PhotoURL = shot.WebUrl;
                     foreach (PhotoInfo old in oldphotos)
                     {
                         // A photo already in the list with the same medium URL is replaced, so one
                         // picture found in two albums appears only once, in its latest album.
-                        if (old.WebPath == fotoobj.WebPath)
+                        if (old.WebPath == photoInfo.WebPath)
                             photos.Remove(old);
                     }
 
-                    photos.Add(fotoobj);
+                    photos.Add(photoInfo);
                 }
             }
             else if (id == allphoto.Id)
@@ -975,30 +975,30 @@ namespace FlickrPlugin
                 {
                     photoSearchOptions.Page = i;
                     photoSearchOptions.PerPage = MaxNumberPerPage;
-                    Photos xread = null;
+                    Photos pagePhotos = null;
                     try
                     {
-                        xread = flickr.PhotosSearch(photoSearchOptions);
+                        pagePhotos = flickr.PhotosSearch(photoSearchOptions);
                     }
                     catch (Exception err)
                     {
                     }
-                    if(null != xread) shots.AddRange(xread.PhotoCollection);
+                    if(null != pagePhotos) shots.AddRange(pagePhotos.PhotoCollection);
                 }
 
-                foreach (Photo observable in shots)
+                foreach (Photo shot in shots)
                 {
-                    PhotoInfo fotoobj = new PhotoInfo();
-                    fotoobj.AlbumAccount = account;
-                    fotoobj.Id = observable.PhotoId;
-                    fotoobj.WebPath = observable.MediumUrl;
-                    fotoobj.Title = observable.Title;
-                    fotoobj.Description = "";
-                    fotoobj.AlbumId = allphoto.Id;
-                    fotoobj.SavePath = "C:\\DORMETRO_DigitalFrame\\" + observable.PhotoId;
-                    fotoobj.Ext = ".jpg";
-                    fotoobj.PhotoURL = observable.WebUrl;
-                    photos.Add(fotoobj);
+                    PhotoInfo photoInfo = new PhotoInfo();
+                    photoInfo.AlbumAccount = account;
+                    photoInfo.Id = shot.PhotoId;
+                    photoInfo.WebPath = shot.MediumUrl;
+                    photoInfo.Title = shot.Title;
+                    photoInfo.Description = "";
+                    photoInfo.AlbumId = allphoto.Id;
+                    photoInfo.SavePath = "C:\\DORMETRO_DigitalFrame\\" + shot.PhotoId;
+                    photoInfo.Ext = ".jpg";
+                    photoInfo.PhotoURL = shot.WebUrl;
+                    photos.Add(photoInfo);
                 }
             }
 
@@ -1038,19 +1038,19 @@ namespace FlickrPlugin
                         PhotoCollection shots = new PhotoCollection();
                         shots.AddRange(photos1.PhotoCollection);
 
-                        foreach (Photo observable in shots)
+                        foreach (Photo shot in shots)
                         {
-                            PhotoInfo fotoobj = new PhotoInfo();
-                            fotoobj.Id = observable.PhotoId;
+                            PhotoInfo photoInfo = new PhotoInfo();
+                            photoInfo.Id = shot.PhotoId;
 
-                            fotoobj.WebPath = observable.MediumUrl;
-                            fotoobj.Title = observable.Title;
-                            fotoobj.Description = "";
-                            fotoobj.SavePath = "C:\\DORMETRO_DigitalFrame\\" + observable.PhotoId;
-                            fotoobj.Ext = ".jpg";
-                            fotoobj.PhotoURL = observable.WebUrl;
-                            fotoobj.AlbumId = allphoto.Id;
-                            photos.Add(fotoobj);
+                            photoInfo.WebPath = shot.MediumUrl;
+                            photoInfo.Title = shot.Title;
+                            photoInfo.Description = "";
+                            photoInfo.SavePath = "C:\\DORMETRO_DigitalFrame\\" + shot.PhotoId;
+                            photoInfo.Ext = ".jpg";
+                            photoInfo.PhotoURL = shot.WebUrl;
+                            photoInfo.AlbumId = allphoto.Id;
+                            photos.Add(photoInfo);
                         }
 
                         break;
@@ -1116,7 +1116,7 @@ namespace FlickrPlugin
                         int randomPage = randomNum.Next(1, nphotocount);
                         int initpage = 1;
                         int perpagenum = MaxNumberPerPage;
-                        List<string> typequene = new List<string>();
+                        List<string> addedIds = new List<string>();
                         // Above one page, enough consecutive pages are read to fill the limit, and
                         // the start is drawn so the run fits. Example: limit 1200 gives 1200/500+1
                         // = 3 pages.
@@ -1142,10 +1142,10 @@ namespace FlickrPlugin
 
                             options.Page = page;
                             options.PerPage = perpagenum;
-                            FlickrNet.Photos xread = new Photos();
+                            FlickrNet.Photos pagePhotos = new Photos();
                             for (int i = 0; i < 3; i++)
                             {
-                                try{ xread = flickr.PhotosSearch(options); break; }
+                                try{ pagePhotos = flickr.PhotosSearch(options); break; }
                                 catch (Exception err)
                                 { 
                                 }
@@ -1153,26 +1153,26 @@ namespace FlickrPlugin
                             }
 
                             PhotoCollection shots = new PhotoCollection();
-                            shots.AddRange(xread.PhotoCollection);
-                            foreach (Photo observable in shots)
+                            shots.AddRange(pagePhotos.PhotoCollection);
+                            foreach (Photo shot in shots)
                             {
                                 if (photos.Count == nshowphotocount) break;
                                 // Photo ids are tracked so a photo that shows up on two pages is
                                 // added only once.
-                                if (!typequene.Contains(observable.PhotoId))
+                                if (!addedIds.Contains(shot.PhotoId))
                                 {
-                                    PhotoInfo fotoobj = new PhotoInfo();
-                                    fotoobj.Id = observable.PhotoId;
-                                    fotoobj.WebPath = observable.MediumUrl;
-                                    fotoobj.Title = observable.Title;
-                                    fotoobj.Description = "";
-                                    fotoobj.SavePath = "C:\\DORMETRO_DigitalFrame\\" + observable.PhotoId;
-                                    fotoobj.Ext = ".jpg";
-                                    fotoobj.PhotoURL = observable.WebUrl;
-                                    fotoobj.AlbumId = allphoto.Id;
-                                    typequene.Add(fotoobj.Id);
+                                    PhotoInfo photoInfo = new PhotoInfo();
+                                    photoInfo.Id = shot.PhotoId;
+                                    photoInfo.WebPath = shot.MediumUrl;
+                                    photoInfo.Title = shot.Title;
+                                    photoInfo.Description = "";
+                                    photoInfo.SavePath = "C:\\DORMETRO_DigitalFrame\\" + shot.PhotoId;
+                                    photoInfo.Ext = ".jpg";
+                                    photoInfo.PhotoURL = shot.WebUrl;
+                                    photoInfo.AlbumId = allphoto.Id;
+                                    addedIds.Add(photoInfo.Id);
 
-                                    photos.Add(fotoobj);
+                                    photos.Add(photoInfo);
                                 }
                             }
                         }
