@@ -322,10 +322,10 @@ namespace FlickrPlugin
 
             // A stream is only reached here after a successful download, because every failed path
             // returns inside the loop.
-            Image imag = null;
+            Image image = null;
             try
             {
-            imag = Image.FromStream(stream, false, false);
+            image = Image.FromStream(stream, false, false);
             // Description and date are fetched only when the description is empty, so a photo that
             // already carries one keeps its stored date as well.
             if(string.Empty == photo.Description)
@@ -353,63 +353,63 @@ namespace FlickrPlugin
             {
                 // Downloads are capped at 800 x 480 before being stored; ProcessPhoto later scales
                 // again to the size the host asks for.
-                Image newmg = ScaleImagedown2(imag, new System.Windows.Size(800, 480));
+                Image scaled = ScaleImagedown2(image, new System.Windows.Size(800, 480));
                 // Metadata is copied item by item from the source, since the scaled bitmap starts
                 // with none; any item GDI+ rejects is skipped.
-                foreach (PropertyItem prop in imag.PropertyItems)
-                    try { newmg.SetPropertyItem(prop); } catch (Exception) { }
+                foreach (PropertyItem prop in image.PropertyItems)
+                    try { scaled.SetPropertyItem(prop); } catch (Exception) { }
 
                 // Setting the first item again on itself is wrapped in a try so that an item GDI+
                 // rejects cannot stop the save.
-                if (null != newmg.PropertyItems && 0 < newmg.PropertyItems.Length)
-                { try { newmg.SetPropertyItem(newmg.PropertyItems[0]); } catch (Exception) { } }
+                if (null != scaled.PropertyItems && 0 < scaled.PropertyItems.Length)
+                { try { scaled.SetPropertyItem(scaled.PropertyItems[0]); } catch (Exception) { } }
 
                 // Save fallback chain: plain save first; on failure, trim metadata to the first 40
                 // items and retry; if that is not possible or also fails, drop all metadata and
                 // save once more. A final failure leaves the stream empty, so Bmp becomes a
                 // zero-length array.
-                try { newmg.Save(memorystream, m_imagecodec, m_imagequality); }
+                try { scaled.Save(memorystream, m_imagecodec, m_imagequality); }
                 catch (Exception)
                 {
                     try
                     {
-                        if (null != newmg.PropertyItems && 40 < newmg.PropertyItems.Length)
+                        if (null != scaled.PropertyItems && 40 < scaled.PropertyItems.Length)
                         {
                             // Items are removed from the end toward index 40, so the indexes still
                             // to be visited stay valid as the list shrinks.
-                            for (int i = newmg.PropertyItems.Length - 1; 40 <= i; i--) 
-                                try { newmg.RemovePropertyItem(newmg.PropertyIdList[i]); } catch (Exception) { }
-                            newmg.SetPropertyItem(newmg.PropertyItems[0]);
+                            for (int i = scaled.PropertyItems.Length - 1; 40 <= i; i--) 
+                                try { scaled.RemovePropertyItem(scaled.PropertyIdList[i]); } catch (Exception) { }
+                            scaled.SetPropertyItem(scaled.PropertyItems[0]);
                             memorystream.SetLength(0);
-                            newmg.Save(memorystream, m_imagecodec, m_imagequality);
+                            scaled.Save(memorystream, m_imagecodec, m_imagequality);
                         }
                         else
                         {
-                            if(null != newmg.PropertyItems)
-                                for (int i = newmg.PropertyItems.Length - 1; 0 <= i; i--)
-                                    try { newmg.RemovePropertyItem(newmg.PropertyIdList[i]); } catch (Exception) { }
+                            if(null != scaled.PropertyItems)
+                                for (int i = scaled.PropertyItems.Length - 1; 0 <= i; i--)
+                                    try { scaled.RemovePropertyItem(scaled.PropertyIdList[i]); } catch (Exception) { }
                             memorystream.SetLength(0);
-                            try { newmg.Save(memorystream, m_imagecodec, m_imagequality); } catch (Exception) { }
+                            try { scaled.Save(memorystream, m_imagecodec, m_imagequality); } catch (Exception) { }
                         }
                     }
                     catch (Exception)
                     {
-                        if (null != newmg.PropertyItems)
-                            for (int i = newmg.PropertyItems.Length - 1; 0 <= i; i--)
-                                try { newmg.RemovePropertyItem(newmg.PropertyIdList[i]); } catch (Exception) { }
+                        if (null != scaled.PropertyItems)
+                            for (int i = scaled.PropertyItems.Length - 1; 0 <= i; i--)
+                                try { scaled.RemovePropertyItem(scaled.PropertyIdList[i]); } catch (Exception) { }
                         memorystream.SetLength(0);
-                        try { newmg.Save(memorystream, m_imagecodec, m_imagequality); } catch (Exception) { }
+                        try { scaled.Save(memorystream, m_imagecodec, m_imagequality); } catch (Exception) { }
                     }
                 }
 
                 // ToArray copies the bytes out before the using block disposes the memory stream.
                 photo.Bmp = memorystream.ToArray();
-                if (newmg != imag) newmg.Dispose();
+                if (scaled != image) scaled.Dispose();
             }
             }
             finally
             {
-                if (null != imag) imag.Dispose();
+                if (null != image) image.Dispose();
                 stream.Close();
             }
             return photo;
@@ -462,63 +462,63 @@ namespace FlickrPlugin
                 System.Windows.Size newsize = new System.Windows.Size(width, height);
                 Image image = Image.FromStream(memorystream, false, false);
 
-                Image newimag = null;
+                Image newImage = null;
                 // The clone is rotated so the decoded source keeps its metadata untouched for the
                 // copy below.
-                try { newimag = (System.Drawing.Image)image.Clone(); }
-                catch (Exception) { newimag = image; }
-                if (null == newimag) return photo.Bmp;
+                try { newImage = (System.Drawing.Image)image.Clone(); }
+                catch (Exception) { newImage = image; }
+                if (null == newImage) return photo.Bmp;
 
                 // Rotation comes before scaling so that the fit check runs on the rotated size; a
                 // 90 degree turn of a landscape photo is then measured as portrait.
-                try { newimag.RotateFlip(ConvertIntAngle(angle)); } catch (Exception) { if (newimag != image) newimag.Dispose(); image.Dispose(); return photo.Bmp; }
-                Image rotated = newimag;
-                newimag = ScaleImagedown(newimag, newsize);
-                if (rotated != newimag && rotated != image) rotated.Dispose();
+                try { newImage.RotateFlip(ConvertIntAngle(angle)); } catch (Exception) { if (newImage != image) newImage.Dispose(); image.Dispose(); return photo.Bmp; }
+                Image rotated = newImage;
+                newImage = ScaleImagedown(newImage, newsize);
+                if (rotated != newImage && rotated != image) rotated.Dispose();
                 // Metadata is copied from the unrotated source, so any orientation tag in it no
                 // longer matches the turned pixels.
                 foreach (PropertyItem prop in image.PropertyItems)
-                    try { newimag.SetPropertyItem(prop); } catch (Exception) { }
+                    try { newImage.SetPropertyItem(prop); } catch (Exception) { }
                 using (MemoryStream stream = new MemoryStream())
                 {
-                    if (null != newimag.PropertyItems && 0 < newimag.PropertyItems.Length) 
-                    { try { newimag.SetPropertyItem(newimag.PropertyItems[0]); } catch (Exception) { } }
+                    if (null != newImage.PropertyItems && 0 < newImage.PropertyItems.Length) 
+                    { try { newImage.SetPropertyItem(newImage.PropertyItems[0]); } catch (Exception) { } }
 
                     // Same fallback chain as RetrievePhoto: full metadata, then first 40 items,
                     // then none. Here too a last failure returns an empty array.
-                    try { newimag.Save(stream, m_imagecodec, m_imagequality); }
+                    try { newImage.Save(stream, m_imagecodec, m_imagequality); }
                     catch (Exception)
                     {
                         try
                         {
-                            if (null != newimag.PropertyItems && 40 < newimag.PropertyItems.Length)
+                            if (null != newImage.PropertyItems && 40 < newImage.PropertyItems.Length)
                             {
-                                for (int i = newimag.PropertyItems.Length - 1; 40 <= i; i--)
-                                    try { newimag.RemovePropertyItem(newimag.PropertyIdList[i]); } catch (Exception) { }
-                                newimag.SetPropertyItem(newimag.PropertyItems[0]);
+                                for (int i = newImage.PropertyItems.Length - 1; 40 <= i; i--)
+                                    try { newImage.RemovePropertyItem(newImage.PropertyIdList[i]); } catch (Exception) { }
+                                newImage.SetPropertyItem(newImage.PropertyItems[0]);
                                 stream.SetLength(0);
-                                newimag.Save(stream, m_imagecodec, m_imagequality);
+                                newImage.Save(stream, m_imagecodec, m_imagequality);
                             }
                             else
                             {
-                                if (null != newimag.PropertyItems)
-                                    for (int i = newimag.PropertyItems.Length - 1; 0 <= i; i--)
-                                        try { newimag.RemovePropertyItem(newimag.PropertyIdList[i]); } catch (Exception) { }
+                                if (null != newImage.PropertyItems)
+                                    for (int i = newImage.PropertyItems.Length - 1; 0 <= i; i--)
+                                        try { newImage.RemovePropertyItem(newImage.PropertyIdList[i]); } catch (Exception) { }
                                 stream.SetLength(0);
-                                try { newimag.Save(stream, m_imagecodec, m_imagequality); } catch (Exception) { }
+                                try { newImage.Save(stream, m_imagecodec, m_imagequality); } catch (Exception) { }
                             }
                         }
                         catch (Exception)
                         {
-                            if (null != newimag.PropertyItems)
-                                for (int i = newimag.PropertyItems.Length - 1; 0 <= i; i--)
-                                    try { newimag.RemovePropertyItem(newimag.PropertyIdList[i]); } catch (Exception) { }
+                            if (null != newImage.PropertyItems)
+                                for (int i = newImage.PropertyItems.Length - 1; 0 <= i; i--)
+                                    try { newImage.RemovePropertyItem(newImage.PropertyIdList[i]); } catch (Exception) { }
                             stream.SetLength(0);
-                            try { newimag.Save(stream, m_imagecodec, m_imagequality); } catch (Exception) { }
+                            try { newImage.Save(stream, m_imagecodec, m_imagequality); } catch (Exception) { }
                         }
                     }
                     byte[] result = stream.ToArray();
-                    if (newimag != image) newimag.Dispose();
+                    if (newImage != image) newImage.Dispose();
                     image.Dispose();
                     return result;
                 }
@@ -1211,9 +1211,9 @@ namespace FlickrPlugin
             {
                 return ERRORCODE.NOTFOUND_ERROR;
             }
-            Image imag = Image.FromStream(stream, false, false);
-            Image newimg = ScaleImagedown2(imag, new System.Windows.Size(800, 480));
-            foreach (PropertyItem prop in imag.PropertyItems)
+            Image image = Image.FromStream(stream, false, false);
+            Image newimg = ScaleImagedown2(image, new System.Windows.Size(800, 480));
+            foreach (PropertyItem prop in image.PropertyItems)
                 try { newimg.SetPropertyItem(prop); }
                 catch (Exception) { }
             if (null != newimg.PropertyItems && 0 < newimg.PropertyItems.Length)
@@ -1254,8 +1254,8 @@ namespace FlickrPlugin
                     catch (Exception) { }
                 }
             }
-            if (newimg != imag) newimg.Dispose();
-            imag.Dispose();
+            if (newimg != image) newimg.Dispose();
+            image.Dispose();
             stream.Close();
             return nresult;
         }
