@@ -797,7 +797,7 @@ namespace FlickrPlugin
                 spalbum.Id = albumslist[i].PhotosetId;
                 spalbum.Account = account;
                 spalbum.Description = albumslist[i].Description;
-                spalbum.PhotoCount = (double)albumslist[i].NumberOfPhotos;
+                spalbum.PhotoCount = albumslist[i].NumberOfPhotos;
                 totalcount = totalcount + spalbum.PhotoCount;
                 spalbum.Title = albumslist[i].Title;
                 // The set's secret is kept in the album's Password field.

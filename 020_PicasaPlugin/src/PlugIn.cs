@@ -592,7 +592,7 @@ namespace PicasaPlugin
             {
                 cAlbumInfo = new AlbumInfo();
                 cAlbumInfo.Account = account;
-                cAlbumInfo.AlbumCount = (double)feed.Entries.Count;
+                cAlbumInfo.AlbumCount = feed.Entries.Count;
                 cAlbumInfo.Title = entry.Title.Text;
                 // long.Parse throws if numphotos is missing or not a number. Nothing here catches
                 // that.
