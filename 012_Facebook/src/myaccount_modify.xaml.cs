@@ -413,7 +413,7 @@ namespace Facebook
             }
 
             ChannelInfo channel = null;
-            Hashtable c_h = null;
+            Hashtable customizedData = null;
             if (MyChannel != null)
             {
                 channel = MyChannel;
@@ -425,11 +425,11 @@ namespace Facebook
 
             if (MyChannel != null)
             {
-                c_h = MyChannel.CustomizedData;
+                customizedData = MyChannel.CustomizedData;
             }
             else
             {
-                c_h = new Hashtable();
+                customizedData = new Hashtable();
             }
 
 
@@ -478,7 +478,7 @@ namespace Facebook
                 channel.PlayStyle = PLAYSTYLE.RANDOM;
 
             channel.Name = textChannelName.Text;
-            channel.CustomizedData = c_h;
+            channel.CustomizedData = customizedData;
           
             // rb_PlayAll.IsChecked is assumed non-null here; with neither style picked, PlayStyle
             // keeps its old value.
@@ -500,7 +500,7 @@ namespace Facebook
                 tmp.PlayAll = true;
                 // lastChannel keeps only the uid and session key, in a new table, so later edits
                 // to this channel do not change it.
-                tmp.CustomizedData.Add("logged_uid", c_h["logged_uid"]);
+                tmp.CustomizedData.Add("logged_uid", customizedData["logged_uid"]);
                 tmp.CustomizedData.Add("session_key", channel.CustomizedData["session_key"]);
                 PlugIn.lastChannel = tmp;
 
