@@ -99,13 +99,13 @@ namespace PhotoRSSPlugin
             }
             else if (ch != null)
             {
-                PhotoRss_Modify g = new PhotoRss_Modify();
-                g.setChannel(ch);
-                g.m_plugin = this;
-                g.m_host = Host;
-                g.Left = startX;
-                g.Top = startY;
-                g.ShowDialog();
+                PhotoRss_Modify modifyWin = new PhotoRss_Modify();
+                modifyWin.setChannel(ch);
+                modifyWin.m_plugin = this;
+                modifyWin.m_host = Host;
+                modifyWin.Left = startX;
+                modifyWin.Top = startY;
+                modifyWin.ShowDialog();
             }
         }
 
