@@ -122,7 +122,7 @@ namespace Hub.Tests
         {
             // The settings 007 applied, handed to the task manager ("1": the server keeps them).
             GeneralSetting general = new GeneralSetting();
-            cc.CC.SendMsgExToDFTM((int)UIActionMsg.MSG_CHANGE_GENERAL_SETTING, general, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, "1", null);
+            cc.CC.SendMsgExToDFTM(UIActionMsg.MSG_CHANGE_GENERAL_SETTING, general, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, "1", null);
             SimplifyChannelInfoCollection chosen = new SimplifyChannelInfoCollection();
             hub.SendMsg(32938, new Hashtable { { "frame-1", chosen } });
             hub.SendMsg(32825, new Hashtable { { "DEVICEGUID", "frame-1" }, { "SOURCECARDNAME", "SD" }, { "DESTINATIONCARDNAME", "USB" } });
