@@ -75,7 +75,7 @@ namespace DigitalFrame.ImageModule
                 }
                 else
                 {
-                    this._originalBitmap2 = Bitmap2BitmapSource((System.Drawing.Bitmap)(object)SourceStream2);
+                    this._originalBitmap2 = Bitmap2BitmapSource((System.Drawing.Bitmap)SourceStream2);
                 }
             }
             catch (Exception)
@@ -401,11 +401,11 @@ namespace DigitalFrame.ImageModule
                     if(DisplayMode==LayoutStyle.Mode4)
                         drawingContext.DrawImage(Bitmap2BitmapSource(txtBitmap), new Rect(
                           new System.Windows.Point(0, 0),
-                          new System.Windows.Size((double)txtBitmap.Width, (double)txtBitmap.Height)));
+                          new System.Windows.Size(txtBitmap.Width, txtBitmap.Height)));
                     else
                     drawingContext.DrawImage(Bitmap2BitmapSource(metroTxtBitmap), new Rect(
                           new System.Windows.Point(0, 0),
-                          new System.Windows.Size((double)metroTxtBitmap.Width, (double)metroTxtBitmap.Height)));
+                          new System.Windows.Size(metroTxtBitmap.Width, metroTxtBitmap.Height)));
 
                 }
                 TextEffectDelegate textEffectDelegate;
@@ -586,7 +586,7 @@ namespace DigitalFrame.ImageModule
                 {
                     drawingContext.DrawImage(Bitmap2BitmapSource(metroTxtBitmap), new System.Windows.Rect(
                           new System.Windows.Point(0, 0),
-                         new System.Windows.Size((double)metroTxtBitmap.Width, (double)metroTxtBitmap.Height)));
+                         new System.Windows.Size(metroTxtBitmap.Width, metroTxtBitmap.Height)));
 
                 }
                 TextEffectDelegate textEffectDelegate;
@@ -717,11 +717,11 @@ namespace DigitalFrame.ImageModule
                     if (DisplayMode == LayoutStyle.Mode4)
                         drawingContext.DrawImage(Bitmap2BitmapSource(txtBitmap), new System.Windows.Rect(
                               new System.Windows.Point(0, 0),
-                             new System.Windows.Size((double)txtBitmap.Width, (double)txtBitmap.Height)));
+                             new System.Windows.Size(txtBitmap.Width, txtBitmap.Height)));
                     else
                         drawingContext.DrawImage(Bitmap2BitmapSource(metroTxtBitmap), new System.Windows.Rect(
                               new System.Windows.Point(0, 0),
-                             new System.Windows.Size((double)metroTxtBitmap.Width, (double)metroTxtBitmap.Height)));
+                             new System.Windows.Size(metroTxtBitmap.Width, metroTxtBitmap.Height)));
                     
                 }
                 TextEffectDelegate textEffectDelegate;

@@ -615,7 +615,7 @@ namespace DigitalFrame.ImageModule
             {
                 // Unsupported types are passed back unchanged, so callers get either an Image or
                 // the original object.
-                return (object)(x);
+                return x;
             }
             return a;
         }

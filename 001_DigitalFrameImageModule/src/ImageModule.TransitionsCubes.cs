@@ -27,8 +27,8 @@ namespace DigitalFrame.ImageModule
             
             // The larger render dimension maps to 1.0 in scene units, so the scene spans -0.5..0.5
             // on that axis. For an 800x600 grid, cubeHalfWidth is 0.5 and cubeHalfHeight is 0.375.
-            double cubeHalfWidth = ((double)grid.RenderSize.Width / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height)) / 2;
-            double cubeHalfHeight = ((double)grid.RenderSize.Height / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height)) / 2;
+            double cubeHalfWidth = (grid.RenderSize.Width / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height)) / 2;
+            double cubeHalfHeight = (grid.RenderSize.Height / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height)) / 2;
             // Tiles are as deep as they are wide: for 800x600, distance is 0.1, tile width 0.2,
             // tile height 0.25, depth 0.2.
             double distance = (cubeHalfWidth / height);

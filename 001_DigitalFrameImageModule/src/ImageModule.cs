@@ -341,7 +341,7 @@ namespace DigitalFrame.ImageModule
                 var newSubtitleImage = new DrawingVisual();
                 using (var dc = newSubtitleImage.RenderOpen())
                 {
-                    dc.DrawImage(Bitmap2BitmapSource(bitmap), new System.Windows.Rect(new System.Windows.Point(0, 0), new System.Windows.Size((double)bitmap.Width, (double)bitmap.Height)));
+                    dc.DrawImage(Bitmap2BitmapSource(bitmap), new System.Windows.Rect(new System.Windows.Point(0, 0), new System.Windows.Size(bitmap.Width, bitmap.Height)));
 
 
                 }

@@ -319,7 +319,7 @@ namespace DigitalFrameServer
 						if (result == 33025)
 						{
 							this.SendMsgExToDFTM.Invoke((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
-							PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+							PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 							return;
 						}
 
@@ -344,7 +344,7 @@ namespace DigitalFrameServer
 							DFTM.SyncAction(DeviceId, (int)SyncStatus.SYNCSTATUS_DONE);
 
 
-							PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+							PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 							return;
 						}
 						// 檢查執行緒狀態，如果是暫停，就會將執行緒暫停
@@ -422,7 +422,7 @@ namespace DigitalFrameServer
 							if (result == 33025)
 							{
 								this.SendMsgExToDFTM.Invoke((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
-								PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+								PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 								return;
 							}
 
@@ -448,7 +448,7 @@ namespace DigitalFrameServer
 								DFTM.SyncAction(DeviceId, (int)SyncStatus.SYNCSTATUS_DONE);
 
 
-								PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+								PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 								return;
 							}
 							// 檢查執行緒狀態，如果是暫停，就會將執行緒暫停
@@ -520,7 +520,7 @@ namespace DigitalFrameServer
 								if (result == 33025)
 								{
 									this.SendMsgExToDFTM.Invoke((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
-									PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+									PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 									return;
 								}
 								// 建立Photo描述失敗
@@ -544,7 +544,7 @@ namespace DigitalFrameServer
 									DFTM.SyncAction(DeviceId, (int)SyncStatus.SYNCSTATUS_DONE);
 
 
-									PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+									PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 									return;
 								}
 								for (int i = 0; i < 3; i++)
@@ -559,7 +559,7 @@ namespace DigitalFrameServer
 								if (result == 33025)
 								{
 									this.SendMsgExToDFTM.Invoke((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
-									PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+									PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 									return;
 								}
 								else if (result == 33043 || result == 33044 || result == 33042)
@@ -583,7 +583,7 @@ namespace DigitalFrameServer
 									DFTM.SyncAction(DeviceId, (int)SyncStatus.SYNCSTATUS_DONE);
 
 
-									PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+									PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 									return;
 								}
 
@@ -665,7 +665,7 @@ namespace DigitalFrameServer
 
 				// 回應DFTM移除DFTM內同步的cache list
 				this.SendMsgExToDFTM.Invoke((int)Messages.MSG_FINISH_SYNC_DEVICE, DeviceId, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
-				PostMessage((IntPtr)DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
+				PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 			}
 			else
 			{

@@ -489,9 +489,9 @@ namespace DigitalFrameServer
 				int Angle = 0; Size Res = new Size();
 				DigitalFrameServer.Str2AngleResolution(AngleRes, ref Angle, ref Res);
 
-				ImageModule.Instance2.SourceStream = (System.Drawing.Image)(System.Drawing.Bitmap)bmp;
+				ImageModule.Instance2.SourceStream = (System.Drawing.Bitmap)bmp;
 				this.ProccessImageLayout(Angle, Res);
-				((UIElement)ImageModule.Instance2).UpdateLayout();
+				ImageModule.Instance2.UpdateLayout();
 
 				imghash.Add(AngleRes, ImageModule.Instance2.Snapshot(Res.Width, Res.Height));
 				bmp.Dispose();
