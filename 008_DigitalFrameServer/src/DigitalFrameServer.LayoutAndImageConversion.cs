@@ -217,15 +217,13 @@ namespace DigitalFrameServer
             // blank frame.
             if (array.Length == 0)
             {
-                System.Drawing.Bitmap empty = new Bitmap(800, 480);
-                return empty;
+                return new Bitmap(800, 480);
             }
 
             // GDI+ needs the stream to stay open for as long as the Image built from it is in use,
             // so the stream is not disposed here.
             MemoryStream ms = new MemoryStream(array);
-            System.Drawing.Image org_im = System.Drawing.Image.FromStream(ms, false, false);
-            return org_im;
+            return System.Drawing.Image.FromStream(ms, false, false);
         }
 
         /// <summary>
