@@ -916,14 +916,15 @@ namespace DigitalFrameServer
                     string errorCode = generalInfo.deleteerrorcode;
                     string deletedChannelGuid = generalInfo.deletechannelguid.ToLower();
                     
-                    // Error 30 sends action 0x8112 to the terminal, or 0x8114 when the card in use
-                    // is "favor". It then marks the sync as stopped for the frame.
+                    // Error 30 sends action MSG_SYNC_DISK_READONLY to the terminal, or
+                    // MSG_SYNC_DISK_INTERNAL_ERROR when the card in use is "favor". It then marks
+                    // the sync as stopped for the frame.
                     if (errorCode == 30.ToString())
                     {
-                        int action = 0x8112;
-                        if (((m_deviceid_deviceinfo != null) && (m_deviceid_deviceinfo.Count > 0)) && (m_deviceid_deviceinfo.ContainsKey(key) && (((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse != null)) && ((((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse == "favor") && (action == 0x8112)))
+                        int action = ErrorMsg.MSG_SYNC_DISK_READONLY;
+                        if (((m_deviceid_deviceinfo != null) && (m_deviceid_deviceinfo.Count > 0)) && (m_deviceid_deviceinfo.ContainsKey(key) && (((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse != null)) && ((((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse == "favor") && (action == ErrorMsg.MSG_SYNC_DISK_READONLY)))
                         {
-                            action = 0x8114;
+                            action = ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
                         }
 
                         System.Collections.Hashtable actions = new System.Collections.Hashtable();
@@ -980,10 +981,10 @@ namespace DigitalFrameServer
                     // difference is that the album fields are set.
                     if (errorCode == 30.ToString())
                     {
-                        int action = 0x8112;
-                        if (((m_deviceid_deviceinfo != null) && (m_deviceid_deviceinfo.Count > 0)) && (m_deviceid_deviceinfo.ContainsKey(key) && (((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse != null)) && ((((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse == "favor") && (action == 0x8112)))
+                        int action = ErrorMsg.MSG_SYNC_DISK_READONLY;
+                        if (((m_deviceid_deviceinfo != null) && (m_deviceid_deviceinfo.Count > 0)) && (m_deviceid_deviceinfo.ContainsKey(key) && (((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse != null)) && ((((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse == "favor") && (action == ErrorMsg.MSG_SYNC_DISK_READONLY)))
                         {
-                            action = 0x8114;
+                            action = ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
                         }
                         
                         System.Collections.Hashtable actions = new System.Collections.Hashtable();

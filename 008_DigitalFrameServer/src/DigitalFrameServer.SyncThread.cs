@@ -305,18 +305,18 @@ namespace DigitalFrameServer
 						for (int i = 0; i < 3; i++)
 						{
 							result = DFTM.CreateChannel(DeviceId, DXM.ChannelString);
-							// 33024 is taken as success and ends the retries, as do the three
+							// MSG_OK is taken as success and ends the retries, as do the three
 							// error codes. Any other code is tried again, up to three calls, and
 							// the last result is kept.
-							if (result == 33024 || result == 33043 || result == 33044 || result == 33042)
+							if (result == ErrorMsg.MSG_OK || result == ErrorMsg.MSG_SYNC_DISK_FULL || result == ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR || result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 							{
 								break;
 							}
 						}
 
-						// 33025 ends the whole sync without SyncAction. The two HGlobal strings
+						// MSG_FALSE ends the whole sync without SyncAction. The two HGlobal strings
 						// passed to PostMessage are not freed in this method.
-						if (result == 33025)
+						if (result == ErrorMsg.MSG_FALSE)
 						{
 							this.SendMsgExToDFTM.Invoke((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
 							PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
@@ -324,14 +324,15 @@ namespace DigitalFrameServer
 						}
 
 						// 建立頻道失敗
-						else if (result == 33043 || result == 33044 || result == 33042)
+						else if (result == ErrorMsg.MSG_SYNC_DISK_FULL || result == ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR || result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 						{
-							// On a card whose CardInuse is "favor", 33042 is reported as 33044.
-							// For channel creation, unlike the album and photo steps, a remaining
-							// 33042 is not turned into 33045.
-							if (this.m_deviceid_deviceinfo != null && this.m_deviceid_deviceinfo.Count > 0 && this.m_deviceid_deviceinfo.ContainsKey(DeviceId) && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse != null && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse == "favor" && result == 33042)
+							// On a card whose CardInuse is "favor", MSG_SYNC_DISK_READONLY is reported
+							// as MSG_SYNC_DISK_INTERNAL_ERROR. For channel creation, unlike the album
+							// and photo steps, a remaining MSG_SYNC_DISK_READONLY is not turned into
+							// MSG_SYNC_DISK_FIRMWARE_READONLY.
+							if (this.m_deviceid_deviceinfo != null && this.m_deviceid_deviceinfo.Count > 0 && this.m_deviceid_deviceinfo.ContainsKey(DeviceId) && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse != null && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse == "favor" && result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 							{
-								result = 33044;
+								result = ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
 							}
 							// send message 給client,show 錯誤訊息.
 							Hashtable table = new Hashtable();
@@ -413,13 +414,13 @@ namespace DigitalFrameServer
 							for (int i = 0; i < 3; i++)
 							{
 								result = DFTM.CreateAlbum(DeviceId, ic.CHGUID, DXM.AlbumString);
-								if (result == 33024 || result == 33043 || result == 33044 || result == 33042)
+								if (result == ErrorMsg.MSG_OK || result == ErrorMsg.MSG_SYNC_DISK_FULL || result == ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR || result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 								{
 									break;
 								}
 							}
 
-							if (result == 33025)
+							if (result == ErrorMsg.MSG_FALSE)
 							{
 								this.SendMsgExToDFTM.Invoke((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
 								PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
@@ -427,15 +428,15 @@ namespace DigitalFrameServer
 							}
 
 							// 建立Album失敗
-							else if (result == 33043 || result == 33044 || result == 33042)
+							else if (result == ErrorMsg.MSG_SYNC_DISK_FULL || result == ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR || result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 							{
-								if (this.m_deviceid_deviceinfo != null && this.m_deviceid_deviceinfo.Count > 0 && this.m_deviceid_deviceinfo.ContainsKey(DeviceId) && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse != null && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse == "favor" && result == 33042)
+								if (this.m_deviceid_deviceinfo != null && this.m_deviceid_deviceinfo.Count > 0 && this.m_deviceid_deviceinfo.ContainsKey(DeviceId) && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse != null && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse == "favor" && result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 								{
-									result = 33044;
+									result = ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
 								}
-								if (result == 33042)
+								if (result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 								{
-									result = 33045;
+									result = ErrorMsg.MSG_SYNC_DISK_FIRMWARE_READONLY;
 								}
 
 								// send message 給client,show 錯誤訊息.
@@ -511,28 +512,28 @@ namespace DigitalFrameServer
 									// The description (.INI) is sent before the picture. If it
 									// fails, the picture is never uploaded.
 									result = DFTM.CreatePhotoDescription(DeviceId, ic.CHGUID + @"\" + xmlai.guid + @"\" + xmlpi.id + @".INI", DXM.PhotoString);
-									if (result == 33024 || result == 33043 || result == 33044 || result == 33042)
+									if (result == ErrorMsg.MSG_OK || result == ErrorMsg.MSG_SYNC_DISK_FULL || result == ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR || result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 									{
 										break;
 									}
 								}
 
-								if (result == 33025)
+								if (result == ErrorMsg.MSG_FALSE)
 								{
 									this.SendMsgExToDFTM.Invoke((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
 									PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 									return;
 								}
 								// 建立Photo描述失敗
-								else if (result == 33043 || result == 33044 || result == 33042)
+								else if (result == ErrorMsg.MSG_SYNC_DISK_FULL || result == ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR || result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 								{
-									if (this.m_deviceid_deviceinfo != null && this.m_deviceid_deviceinfo.Count > 0 && this.m_deviceid_deviceinfo.ContainsKey(DeviceId) && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse != null && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse == "favor" && result == 33042)
+									if (this.m_deviceid_deviceinfo != null && this.m_deviceid_deviceinfo.Count > 0 && this.m_deviceid_deviceinfo.ContainsKey(DeviceId) && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse != null && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse == "favor" && result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 									{
-										result = 33044;
+										result = ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
 									}
-									if (result == 33042)
+									if (result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 									{
-										result = 33045;
+										result = ErrorMsg.MSG_SYNC_DISK_FIRMWARE_READONLY;
 									}
 
 									// send message 給client,show 錯誤訊息.
@@ -550,27 +551,27 @@ namespace DigitalFrameServer
 								for (int i = 0; i < 3; i++)
 								{
 									result = DFTM.CreatePhoto(DeviceId, ic.CHGUID + @"\" + xmlai.guid + @"\" + xmlpi.id + @".jpg", thumbfi.FullName);
-									if (result == 33024 || result == 33043 || result == 33044 || result == 33042)
+									if (result == ErrorMsg.MSG_OK || result == ErrorMsg.MSG_SYNC_DISK_FULL || result == ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR || result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 									{
 										break;
 									}
 								}
 
-								if (result == 33025)
+								if (result == ErrorMsg.MSG_FALSE)
 								{
 									this.SendMsgExToDFTM.Invoke((int)Messages.SEND_MSG_PLAY_END_EX, null, (int)MessageType.TO_SERVER, (int)MessageModule.MTM, DeviceId, null);
 									PostMessage(DFTM.ServerHandle, WM_SYNC_PLAY_END, Marshal.StringToHGlobalAuto(DeviceId), Marshal.StringToHGlobalAuto(""));
 									return;
 								}
-								else if (result == 33043 || result == 33044 || result == 33042)
+								else if (result == ErrorMsg.MSG_SYNC_DISK_FULL || result == ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR || result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 								{
-									if (this.m_deviceid_deviceinfo != null && this.m_deviceid_deviceinfo.Count > 0 && this.m_deviceid_deviceinfo.ContainsKey(DeviceId) && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse != null && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse == "favor" && result == 33042)
+									if (this.m_deviceid_deviceinfo != null && this.m_deviceid_deviceinfo.Count > 0 && this.m_deviceid_deviceinfo.ContainsKey(DeviceId) && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse != null && (this.m_deviceid_deviceinfo[DeviceId] as DigitalFrame.StructureDefine.DeviceInfo).CardInuse == "favor" && result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 									{
-										result = 33044;
+										result = ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
 									}
-									if (result == 33042)
+									if (result == ErrorMsg.MSG_SYNC_DISK_READONLY)
 									{
-										result = 33045;
+										result = ErrorMsg.MSG_SYNC_DISK_FIRMWARE_READONLY;
 									}
 
 									// send message 給client,show 錯誤訊息.
