@@ -916,10 +916,10 @@ namespace DigitalFrameServer
                     string errorCode = generalInfo.deleteerrorcode;
                     string deletedChannelGuid = generalInfo.deletechannelguid.ToLower();
                     
-                    // Error 30 sends action MSG_SYNC_DISK_READONLY to the terminal, or
+                    // EROFS sends action MSG_SYNC_DISK_READONLY to the terminal, or
                     // MSG_SYNC_DISK_INTERNAL_ERROR when the card in use is "favor". It then marks
                     // the sync as stopped for the frame.
-                    if (errorCode == 30.ToString())
+                    if (errorCode == DeleteChannelErrorCode.EROFS.ToString())
                     {
                         int action = ErrorMsg.MSG_SYNC_DISK_READONLY;
                         if (((m_deviceid_deviceinfo != null) && (m_deviceid_deviceinfo.Count > 0)) && (m_deviceid_deviceinfo.ContainsKey(key) && (((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse != null)) && ((((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse == "favor") && (action == ErrorMsg.MSG_SYNC_DISK_READONLY)))
@@ -942,9 +942,9 @@ namespace DigitalFrameServer
                         DFTM.SyncAction(key, 2);
                         return;
                     }
-                    // Error 2 still counts the channel as handled by storing it as finished. The
+                    // ENOENT still counts the channel as handled by storing it as finished. The
                     // sync is cancelled only if it was already marked stopped.
-                    if (errorCode == 2.ToString())
+                    if (errorCode == DeleteChannelErrorCode.ENOENT.ToString())
                     {
                         m_finish_delete_channel = deletedChannelGuid;
                         if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
@@ -954,7 +954,7 @@ namespace DigitalFrameServer
                             return;
                         }
                     }
-                    else if (errorCode == 4.ToString())
+                    else if (errorCode == DeleteChannelErrorCode.EINTR.ToString())
                     {
                         m_finish_delete_channel = deletedChannelGuid;
                         SendMsgExToDFTM.Invoke(0x80af, null, 0x812e, 0x812e, key, null);
@@ -979,7 +979,7 @@ namespace DigitalFrameServer
                     
                     // Error codes here are handled the same way as for channel deletion. The only
                     // difference is that the album fields are set.
-                    if (errorCode == 30.ToString())
+                    if (errorCode == DeleteChannelErrorCode.EROFS.ToString())
                     {
                         int action = ErrorMsg.MSG_SYNC_DISK_READONLY;
                         if (((m_deviceid_deviceinfo != null) && (m_deviceid_deviceinfo.Count > 0)) && (m_deviceid_deviceinfo.ContainsKey(key) && (((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse != null)) && ((((DigitalFrame.StructureDefine.DeviceInfo)m_deviceid_deviceinfo[key]).CardInuse == "favor") && (action == ErrorMsg.MSG_SYNC_DISK_READONLY)))
@@ -1002,7 +1002,7 @@ namespace DigitalFrameServer
                         DFTM.SyncAction(key, 2);
                         return;
                     }
-                    if (errorCode == 2.ToString())
+                    if (errorCode == DeleteChannelErrorCode.ENOENT.ToString())
                     {
                         m_finish_delete_album = deletedAlbumGuid;
                         if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
@@ -1014,7 +1014,7 @@ namespace DigitalFrameServer
                     }
                     else
                     {
-                        if (errorCode == 4.ToString())
+                        if (errorCode == DeleteChannelErrorCode.EINTR.ToString())
                         {
                             m_finish_delete_album = deletedAlbumGuid;
                             SendMsgExToDFTM.Invoke(0x80af, null, 0x812e, 0x812e, key, null);
