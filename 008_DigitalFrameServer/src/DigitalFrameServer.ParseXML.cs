@@ -765,13 +765,13 @@ namespace DigitalFrameServer
                     {
                         return;
                     }
-                    // Status 2 marks a sync that was stopped or cancelled for this frame. In that
+                    // Thread_CANCEL marks a sync that was stopped or cancelled for this frame. In that
                     // case no new sync thread is started.
-                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
+                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == SyncThreadStatus.Thread_CANCEL))
                     {
                         return;
                     }
-                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
+                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == SyncThreadStatus.Thread_CANCEL))
                     {
                         return;
                     }
@@ -834,9 +834,9 @@ namespace DigitalFrameServer
                     string deletedChannelGuid = generalInfo.deletechannelguid.ToLower();
                     m_finish_delete_channel = deletedChannelGuid;
                     
-                    // If this frame's sync was stopped (status 2), the stop is passed on to the
+                    // If this frame's sync was stopped (Thread_CANCEL), the stop is passed on to the
                     // terminal and the sync action.
-                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
+                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == SyncThreadStatus.Thread_CANCEL))
                     {
                         SendMsgExToDFTM.Invoke(0x80af, null, 0x812e, 0x812e, key, null);
                         DFTM.SyncAction(key, 2);
@@ -852,7 +852,7 @@ namespace DigitalFrameServer
                     string deletedAlbumGuid = generalInfo.deletealbumguid.ToLower();
                     m_finish_delete_album = deletedAlbumGuid;
                     
-                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
+                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == SyncThreadStatus.Thread_CANCEL))
                     {
                         SendMsgExToDFTM.Invoke(0x80af, null, 0x812e, 0x812e, key, null);
                         DFTM.SyncAction(key, 2);
@@ -869,7 +869,7 @@ namespace DigitalFrameServer
                     // This flag signals the waiting sync code that m_filelist has been filled.
                     m_getfilelistresponse = true;
                     
-                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
+                    if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == SyncThreadStatus.Thread_CANCEL))
                     {
                         SendMsgExToDFTM.Invoke(0x80af, null, 0x812e, 0x812e, key, null);
                         DFTM.SyncAction(key, 2);
@@ -933,11 +933,11 @@ namespace DigitalFrameServer
 
                         if ((m_deviceid_threadstatus.Count == 0) || !m_deviceid_threadstatus.ContainsKey(key))
                         {
-                            m_deviceid_threadstatus.Add(key, 2);
+                            m_deviceid_threadstatus.Add(key, SyncThreadStatus.Thread_CANCEL);
                         }
                         else
                         {
-                            m_deviceid_threadstatus[key] = 2;
+                            m_deviceid_threadstatus[key] = SyncThreadStatus.Thread_CANCEL;
                         }
                         DFTM.SyncAction(key, 2);
                         return;
@@ -947,7 +947,7 @@ namespace DigitalFrameServer
                     if (errorCode == DeleteChannelErrorCode.ENOENT.ToString())
                     {
                         m_finish_delete_channel = deletedChannelGuid;
-                        if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
+                        if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == SyncThreadStatus.Thread_CANCEL))
                         {
                             SendMsgExToDFTM.Invoke(0x80af, null, 0x812e, 0x812e, key, null);
                             DFTM.SyncAction(key, 2);
@@ -993,11 +993,11 @@ namespace DigitalFrameServer
                         
                         if ((m_deviceid_threadstatus.Count == 0) || !m_deviceid_threadstatus.ContainsKey(key))
                         {
-                            m_deviceid_threadstatus.Add(key, 2);
+                            m_deviceid_threadstatus.Add(key, SyncThreadStatus.Thread_CANCEL);
                         }
                         else
                         {
-                            m_deviceid_threadstatus[key] = 2;
+                            m_deviceid_threadstatus[key] = SyncThreadStatus.Thread_CANCEL;
                         }
                         DFTM.SyncAction(key, 2);
                         return;
@@ -1005,7 +1005,7 @@ namespace DigitalFrameServer
                     if (errorCode == DeleteChannelErrorCode.ENOENT.ToString())
                     {
                         m_finish_delete_album = deletedAlbumGuid;
-                        if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == 2))
+                        if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == SyncThreadStatus.Thread_CANCEL))
                         {
                             SendMsgExToDFTM.Invoke(0x80af, null, 0x812e, 0x812e, key, null);
                             DFTM.SyncAction(key, 2);
