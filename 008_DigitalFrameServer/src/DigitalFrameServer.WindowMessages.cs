@@ -710,10 +710,10 @@ namespace DigitalFrameServer
                 // leaves any earlier list for this device in place.
                 if (fram3channels.Count > 0)
                 {
-                    if (!m_deviceid_syncchannels.ContainsKey((object)deviceid))
-                        m_deviceid_syncchannels.Add(deviceid, (object)fram3channels);
+                    if (!m_deviceid_syncchannels.ContainsKey(deviceid))
+                        m_deviceid_syncchannels.Add(deviceid, fram3channels);
                     else
-                        m_deviceid_syncchannels[deviceid] = (object)fram3channels;
+                        m_deviceid_syncchannels[deviceid] = fram3channels;
                 }
                 XMLGeneralInfo temp = new XMLGeneralInfo();
                 temp.syncsize = "0";
@@ -730,10 +730,10 @@ namespace DigitalFrameServer
 
                 // The thread status is reset to 0 for a fresh sync, whether or not an entry
                 // existed.
-                if (!m_deviceid_threadstatus.ContainsKey((object)deviceid))
-                    m_deviceid_threadstatus.Add(deviceid, (object)0);
+                if (!m_deviceid_threadstatus.ContainsKey(deviceid))
+                    m_deviceid_threadstatus.Add(deviceid, 0);
                 else
-                    m_deviceid_threadstatus[deviceid] = (object)0;
+                    m_deviceid_threadstatus[deviceid] = 0;
                 // A finished sync thread's entry is dropped here. MSG_GET_UPDATE_CMD only adds a
                 // thread when the device has no entry, so a stale dead entry would otherwise stay
                 // in the table.
@@ -830,15 +830,15 @@ namespace DigitalFrameServer
                 }));
                 thread.Name = deviceid;
                 thread.IsBackground = true;
-                if (!m_deviceid_threadstatus.ContainsKey((object)deviceid))
-                    m_deviceid_threadstatus.Add(deviceid, (object)0);
+                if (!m_deviceid_threadstatus.ContainsKey(deviceid))
+                    m_deviceid_threadstatus.Add(deviceid, 0);
                 else
-                    m_deviceid_threadstatus[deviceid] = (object)0;
+                    m_deviceid_threadstatus[deviceid] = 0;
                 // An existing entry is kept as it is, so the new thread is started but only
                 // recorded when the device had no thread registered.
-                if (!m_deviceid_thread.ContainsKey((object)deviceid))
-                    m_deviceid_thread.Add(deviceid, (object)thread);
-                thread.Start((object)deviceid);
+                if (!m_deviceid_thread.ContainsKey(deviceid))
+                    m_deviceid_thread.Add(deviceid, thread);
+                thread.Start(deviceid);
             }
             else if (m.Msg == (int)SETTING_MSG.MSG_GET_MONACO_STATUS)
             {
@@ -1077,7 +1077,7 @@ namespace DigitalFrameServer
                 string deviceid = Marshal.PtrToStringAuto(m.WParam);
                 // Only the status flag is changed here. The thread itself is not suspended in this
                 // branch.
-                m_deviceid_threadstatus[deviceid] = (object)(int)THREAD_STATUS.SUSPEND;
+                m_deviceid_threadstatus[deviceid] = (int)THREAD_STATUS.SUSPEND;
             }
             else if (m.Msg == (int)THREAD_COMMAND.REQUEST_RESUME)
             {
@@ -1087,7 +1087,7 @@ namespace DigitalFrameServer
                 // handler.
                 if (m_deviceid_thread.Count != 0 && m_deviceid_thread.ContainsKey(deviceid) && m_deviceid_thread[deviceid] != null)
                 {
-                    m_deviceid_threadstatus[deviceid] = (object)(int)THREAD_STATUS.CONTINUE;
+                    m_deviceid_threadstatus[deviceid] = (int)THREAD_STATUS.CONTINUE;
                     // The status is set to CONTINUE before the thread is resumed, so the resumed
                     // thread reads CONTINUE. Resume is only called when the thread is actually
                     // suspended.
@@ -1107,9 +1107,9 @@ namespace DigitalFrameServer
                 // The status is set to REMOVED before anything else, so a sync thread that checks
                 // m_deviceid_threadstatus sees the removal even if no thread is registered yet.
                 if (m_deviceid_threadstatus.Count == 0 || !m_deviceid_threadstatus.ContainsKey(deviceid))
-                    m_deviceid_threadstatus.Add(deviceid, (object)(int)THREAD_STATUS.REMOVED);
+                    m_deviceid_threadstatus.Add(deviceid, (int)THREAD_STATUS.REMOVED);
                 else
-                    m_deviceid_threadstatus[deviceid] = (object)(int)THREAD_STATUS.REMOVED;
+                    m_deviceid_threadstatus[deviceid] = (int)THREAD_STATUS.REMOVED;
                 // With no registered thread there is nothing to stop, so DFTM is only told the
                 // removal is done.
                 if (m_deviceid_thread.Count == 0 || !m_deviceid_thread.ContainsKey(deviceid) || m_deviceid_thread[deviceid] == null)
@@ -1131,7 +1131,7 @@ namespace DigitalFrameServer
                     // device's lock.
                     while (!DFTM.AcquireDeviceLock(deviceid, int.MaxValue))
                         ;
-                    m_deviceid_threadstatus[deviceid] = (object)(int)THREAD_STATUS.REMOVED;
+                    m_deviceid_threadstatus[deviceid] = (int)THREAD_STATUS.REMOVED;
                     // The thread is resumed before Abort because a suspended thread cannot be
                     // aborted cleanly. Resume is only called when the Suspended flag is set,
                     // because Thread.Resume throws if the thread is not suspended.
@@ -1153,7 +1153,7 @@ namespace DigitalFrameServer
                     PostMessage(DFTM.ServerHandle, (int)THREAD_COMMAND.PREPARE, Marshal.StringToHGlobalAuto(deviceid), Marshal.StringToHGlobalAuto(""));
 
                 }))
-                { IsBackground = true }.Start((object)deviceid);
+                { IsBackground = true }.Start(deviceid);
             }
             else if (m.Msg == (int)THREAD_COMMAND.SYNC_START)
             {
@@ -1161,9 +1161,9 @@ namespace DigitalFrameServer
                 // SYNC_START marks the device as SUSPEND and asks DFTM to suspend.
                 string deviceid = Marshal.PtrToStringAuto(m.WParam);
                 if (m_deviceid_threadstatus.Count == 0 || !m_deviceid_threadstatus.ContainsKey(deviceid))
-                    m_deviceid_threadstatus.Add(deviceid, (object)(int)THREAD_STATUS.SUSPEND);
+                    m_deviceid_threadstatus.Add(deviceid, (int)THREAD_STATUS.SUSPEND);
                 else
-                    m_deviceid_threadstatus[deviceid] = (object)(int)THREAD_STATUS.SUSPEND;
+                    m_deviceid_threadstatus[deviceid] = (int)THREAD_STATUS.SUSPEND;
                 SendMsgExToDFTM((int)THREAD_COMMAND.REQUEST_SUSPEND, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, null);
             }
             else if (m.Msg == (int)THREAD_COMMAND.SYNC_END)
@@ -1173,9 +1173,9 @@ namespace DigitalFrameServer
                 // asks DFTM to resume.
                 string deviceid = Marshal.PtrToStringAuto(m.WParam);
                 if (m_deviceid_threadstatus.Count == 0 || !m_deviceid_threadstatus.ContainsKey(deviceid))
-                    m_deviceid_threadstatus.Add(deviceid, (object)(int)THREAD_STATUS.CONTINUE);
+                    m_deviceid_threadstatus.Add(deviceid, (int)THREAD_STATUS.CONTINUE);
                 else
-                    m_deviceid_threadstatus[deviceid] = (object)(int)THREAD_STATUS.CONTINUE;
+                    m_deviceid_threadstatus[deviceid] = (int)THREAD_STATUS.CONTINUE;
                 // Resume is only called when the Suspended flag is set, because Thread.Resume
                 // throws otherwise.
                 if (m_deviceid_thread.Count > 0 && m_deviceid_thread.ContainsKey(deviceid) && ((((Thread)m_deviceid_thread[deviceid]).ThreadState & ThreadState.Suspended) == (ThreadState.Suspended)))
@@ -1189,9 +1189,9 @@ namespace DigitalFrameServer
                 // background thread so the message loop does not wait for the device lock.
                 string deviceid = Marshal.PtrToStringAuto(m.WParam);
                 if (m_deviceid_threadstatus.Count == 0 || !m_deviceid_threadstatus.ContainsKey(deviceid))
-                    m_deviceid_threadstatus.Add(deviceid, (object)(int)THREAD_STATUS.REMOVED);
+                    m_deviceid_threadstatus.Add(deviceid, (int)THREAD_STATUS.REMOVED);
                 else
-                    m_deviceid_threadstatus[deviceid] = (object)(int)THREAD_STATUS.REMOVED;
+                    m_deviceid_threadstatus[deviceid] = (int)THREAD_STATUS.REMOVED;
                 new Thread((ParameterizedThreadStart)(o =>
                     {
                         if (m_deviceid_thread.Count > 0 && m_deviceid_thread.ContainsKey(deviceid))
@@ -1229,7 +1229,7 @@ namespace DigitalFrameServer
                         SendMsgExToDFTM((int)THREAD_COMMAND.REMOVE_SYNC_THREADS, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, null);
                         PostMessage(DFTM.ServerHandle, (int)THREAD_COMMAND.PREPARE, Marshal.StringToHGlobalAuto(deviceid), Marshal.StringToHGlobalAuto(""));
                     }))
-                { IsBackground = true }.Start((object)deviceid);
+                { IsBackground = true }.Start(deviceid);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_SET_GENERAL_SETTING_REQ))
             {
@@ -1655,7 +1655,7 @@ namespace DigitalFrameServer
                           ;
                       SendMsgExToDFTM((int)(SETTING_MSG.MSG_EMPTY_DEVICE_TASK_RES), o, (int)SENDER.UI, (int)RECEIVER.UI, null, null);
                   }))
-                { IsBackground = true }.Start((object)deviceid);
+                { IsBackground = true }.Start(deviceid);
                 // SendMessage is synchronous, so the device settings request is handled through
                 // this same procedure before this branch finishes.
                 SendMessage(DFTM.ServerHandle, (int)SETTING_MSG.MSG_GET_DEVICE_SETTING_INFO_REQ, Marshal.StringToHGlobalAuto(deviceid), IntPtr.Zero);
