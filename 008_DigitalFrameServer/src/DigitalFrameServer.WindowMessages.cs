@@ -702,18 +702,18 @@ namespace DigitalFrameServer
                 // sent.
                 DFTM.SetSyncStatus(deviceid, true);
 
-                SimplifyChannelInfoCollection fram3channels = (SimplifyChannelInfoCollection)ServerDataFromDFTM((int)(SETTING_MSG.MSG_GET_UPDATE_RES));
+                SimplifyChannelInfoCollection syncChannels = (SimplifyChannelInfoCollection)ServerDataFromDFTM((int)(SETTING_MSG.MSG_GET_UPDATE_RES));
                 // The update notification is sent with a trailing "0" argument, while the Sync
                 // command below carries its own syncsize of "0".
                 SendMsgExToDFTM((int)(DEVICE_MSG.WM_DEVICE_UPDATE_DATA), null, (int)SENDER.UI, deviceid, "0", null);
                 // Sync channels are only stored when the update returned any. An empty result
                 // leaves any earlier list for this device in place.
-                if (fram3channels.Count > 0)
+                if (syncChannels.Count > 0)
                 {
                     if (!m_deviceid_syncchannels.ContainsKey(deviceid))
-                        m_deviceid_syncchannels.Add(deviceid, fram3channels);
+                        m_deviceid_syncchannels.Add(deviceid, syncChannels);
                     else
-                        m_deviceid_syncchannels[deviceid] = fram3channels;
+                        m_deviceid_syncchannels[deviceid] = syncChannels;
                 }
                 XMLGeneralInfo temp = new XMLGeneralInfo();
                 temp.syncsize = "0";
