@@ -728,12 +728,12 @@ namespace DigitalFrameServer
                 DFTM.ExecXML(deviceid, DFXMLModule.Instance2.GeneralString);
                 DFXMLModule.Instance2.PropertyName = "";
 
-                // The thread status is reset to 0 for a fresh sync, whether or not an entry
-                // existed.
+                // The thread status is reset to Thread_PLAY for a fresh sync, whether or not an
+                // entry existed.
                 if (!m_deviceid_threadstatus.ContainsKey(deviceid))
-                    m_deviceid_threadstatus.Add(deviceid, 0);
+                    m_deviceid_threadstatus.Add(deviceid, SyncThreadStatus.Thread_PLAY);
                 else
-                    m_deviceid_threadstatus[deviceid] = 0;
+                    m_deviceid_threadstatus[deviceid] = SyncThreadStatus.Thread_PLAY;
                 // A finished sync thread's entry is dropped here. MSG_GET_UPDATE_CMD only adds a
                 // thread when the device has no entry, so a stale dead entry would otherwise stay
                 // in the table.
@@ -831,9 +831,9 @@ namespace DigitalFrameServer
                 thread.Name = deviceid;
                 thread.IsBackground = true;
                 if (!m_deviceid_threadstatus.ContainsKey(deviceid))
-                    m_deviceid_threadstatus.Add(deviceid, 0);
+                    m_deviceid_threadstatus.Add(deviceid, SyncThreadStatus.Thread_PLAY);
                 else
-                    m_deviceid_threadstatus[deviceid] = 0;
+                    m_deviceid_threadstatus[deviceid] = SyncThreadStatus.Thread_PLAY;
                 // An existing entry is kept as it is, so the new thread is started but only
                 // recorded when the device had no thread registered.
                 if (!m_deviceid_thread.ContainsKey(deviceid))
