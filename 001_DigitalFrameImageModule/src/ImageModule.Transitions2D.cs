@@ -245,24 +245,24 @@ namespace DigitalFrame.ImageModule
             }
             for (int i = 0; i < rgForShutter.Length; i++)
             {
-                RectAnimation foo =new RectAnimation();
+                RectAnimation animForShutter =new RectAnimation();
                 // Each strip keeps its top edge and its height shrinks to 0. For a height of 600
                 // and NumShutters = 10, strip 3 starts at y = 180 with height 60.
-                foo.From = new Rect(new Point(0, (i * grid.RenderSize.Height) / NumShutters), new Size(grid.RenderSize.Width, grid.RenderSize.Height / NumShutters));
-                foo.To = new Rect(new Point(0, (i * grid.RenderSize.Height) / NumShutters), new Size(grid.RenderSize.Width, 0));
-                foo.Duration = TimeSpan.FromSeconds(duration);
-                foo.FillBehavior = FillBehavior.Stop;
+                animForShutter.From = new Rect(new Point(0, (i * grid.RenderSize.Height) / NumShutters), new Size(grid.RenderSize.Width, grid.RenderSize.Height / NumShutters));
+                animForShutter.To = new Rect(new Point(0, (i * grid.RenderSize.Height) / NumShutters), new Size(grid.RenderSize.Width, 0));
+                animForShutter.Duration = TimeSpan.FromSeconds(duration);
+                animForShutter.FillBehavior = FillBehavior.Stop;
                 // The handler runs once per strip, so ProcessFIN is called NumShutters times.
                 // Removing the old image after the first call finds nothing to remove.
-                foo.Completed += (sender, e) =>
+                animForShutter.Completed += (sender, e) =>
                 {
                     grid.Children.Remove(prevImage);
-                    animControllers.Remove(foo);
+                    animControllers.Remove(animForShutter);
                     ProcessFIN(Callbacktrans);
                 };
-                rectAnimationClock[i] = foo.CreateClock();
+                rectAnimationClock[i] = animForShutter.CreateClock();
 
-                animControllers.Add(foo, rectAnimationClock[i].Controller);
+                animControllers.Add(animForShutter, rectAnimationClock[i].Controller);
             }
             prevImage.Clip = ggForShutter;
             for (int i = 0; i < NumShutters; i++)
