@@ -367,23 +367,23 @@ namespace DigitalFrame.ImageModule {
             var ambientLightImage = new AmbientLight(Colors.Transparent);
             imageViewPort.Content = ambientLightImage;
 
-            var somePlace = new MeshGeometry3D();
+            var frontFaceMesh = new MeshGeometry3D();
 
-            somePlace.Positions.Add(new Point3D(-width, height, Z));
-            somePlace.Positions.Add(new Point3D(-width, -height, Z));
-            somePlace.Positions.Add(new Point3D(width, -height, Z));
+            frontFaceMesh.Positions.Add(new Point3D(-width, height, Z));
+            frontFaceMesh.Positions.Add(new Point3D(-width, -height, Z));
+            frontFaceMesh.Positions.Add(new Point3D(width, -height, Z));
 
-            somePlace.Positions.Add(new Point3D(-width, height, Z));
-            somePlace.Positions.Add(new Point3D(width, -height, Z));
-            somePlace.Positions.Add(new Point3D(width, height, Z));
+            frontFaceMesh.Positions.Add(new Point3D(-width, height, Z));
+            frontFaceMesh.Positions.Add(new Point3D(width, -height, Z));
+            frontFaceMesh.Positions.Add(new Point3D(width, height, Z));
 
-            somePlace.TextureCoordinates.Add(new Point(0, 0));
-            somePlace.TextureCoordinates.Add(new Point(0, 1));
-            somePlace.TextureCoordinates.Add(new Point(1, 1));
+            frontFaceMesh.TextureCoordinates.Add(new Point(0, 0));
+            frontFaceMesh.TextureCoordinates.Add(new Point(0, 1));
+            frontFaceMesh.TextureCoordinates.Add(new Point(1, 1));
 
-            somePlace.TextureCoordinates.Add(new Point(0, 0));
-            somePlace.TextureCoordinates.Add(new Point(1, 1));
-            somePlace.TextureCoordinates.Add(new Point(1, 0));
+            frontFaceMesh.TextureCoordinates.Add(new Point(0, 0));
+            frontFaceMesh.TextureCoordinates.Add(new Point(1, 1));
+            frontFaceMesh.TextureCoordinates.Add(new Point(1, 0));
 
             // The front and back materials of each face use the same image, so either side shows
             // the same picture while the box turns.
@@ -392,37 +392,37 @@ namespace DigitalFrame.ImageModule {
 
             GeometryModel3D cubeUp = new GeometryModel3D();
 
-            cubeUp.Geometry = somePlace;
+            cubeUp.Geometry = frontFaceMesh;
             cubeUp.Material = new DiffuseMaterial(frontMaterialForCube);
             cubeUp.BackMaterial = new DiffuseMaterial(backMaterialForCube);
 
-            var somePlace1 = new MeshGeometry3D();
+            var topFaceMesh = new MeshGeometry3D();
 
             // This is the top face, lying in the plane y = height, textured with the new picture.
             // Its texture rows run from the back edge (-Z) to the front edge (+Z), so after the
             // turn the picture reads top to bottom.
-            somePlace1.Positions.Add(new Point3D(-width, height, -Z));
-            somePlace1.Positions.Add(new Point3D(-width, height, Z));
-            somePlace1.Positions.Add(new Point3D(width, height, Z));
+            topFaceMesh.Positions.Add(new Point3D(-width, height, -Z));
+            topFaceMesh.Positions.Add(new Point3D(-width, height, Z));
+            topFaceMesh.Positions.Add(new Point3D(width, height, Z));
 
-            somePlace1.Positions.Add(new Point3D(-width, height, -Z));
-            somePlace1.Positions.Add(new Point3D(width, height, Z));
-            somePlace1.Positions.Add(new Point3D(width, height, -Z));
+            topFaceMesh.Positions.Add(new Point3D(-width, height, -Z));
+            topFaceMesh.Positions.Add(new Point3D(width, height, Z));
+            topFaceMesh.Positions.Add(new Point3D(width, height, -Z));
 
-            somePlace1.TextureCoordinates.Add(new Point(0, 0));
-            somePlace1.TextureCoordinates.Add(new Point(0, 1));
-            somePlace1.TextureCoordinates.Add(new Point(1, 1));
+            topFaceMesh.TextureCoordinates.Add(new Point(0, 0));
+            topFaceMesh.TextureCoordinates.Add(new Point(0, 1));
+            topFaceMesh.TextureCoordinates.Add(new Point(1, 1));
 
-            somePlace1.TextureCoordinates.Add(new Point(0, 0));
-            somePlace1.TextureCoordinates.Add(new Point(1, 1));
-            somePlace1.TextureCoordinates.Add(new Point(1, 0));
+            topFaceMesh.TextureCoordinates.Add(new Point(0, 0));
+            topFaceMesh.TextureCoordinates.Add(new Point(1, 1));
+            topFaceMesh.TextureCoordinates.Add(new Point(1, 0));
 
             var frontMaterialForCube1 = new VisualBrush(currentImage as Visual);
             var backMaterialForCube1 = new VisualBrush(currentImage as Visual);
 
             GeometryModel3D cubeDown = new GeometryModel3D();
 
-            cubeDown.Geometry = somePlace1;
+            cubeDown.Geometry = topFaceMesh;
             cubeDown.Material = new DiffuseMaterial(frontMaterialForCube1);
             cubeDown.BackMaterial = new DiffuseMaterial(backMaterialForCube1);
 
