@@ -151,7 +151,7 @@ namespace DigitalFrameServer
 			// show before any layout or snapshot runs, while staying off screen.
 			this.WPF.Show();
 			this.WPF.Hide();
-			this.ShowMode			= 65536;
+			this.ShowMode			= DigitalFrame.ShowInfoStatus.SHOW_NORMAL_LAYOUT;
 			this.SendPictureTimer.Tick				+= this.OnSendPicture;
 			this.SendPictureTimer.Interval			= new TimeSpan(0, 0, 0, 0, 100);
 			this.AnimationTimer.Tick				+= this.OnAnimation;
