@@ -136,7 +136,7 @@ namespace DigitalFrameServer
         private void OnShowInfoTimedEvent(object s, EventArgs e)
         {
             ShowInfoTimer.Stop();
-            changepic(0, " ");
+            changepic((int)DataConstant.ShowInfoStatusData.NORMAL, " ");
         }
 
         #endregion
