@@ -376,7 +376,8 @@ namespace DigitalFrame.ImageModule
             finally
             {
                 // The glow bitmap is disposed even when the method returns early. orgTextBitmap is
-                // disposed only when the try block completes, so the early return at 284 skips it.
+                // disposed only when the try block completes, so the early return for a null glow
+                // bitmap skips it.
                 if (bitmap != null) { bitmap.Dispose(); }
             }
             orgTextBitmap.Dispose();

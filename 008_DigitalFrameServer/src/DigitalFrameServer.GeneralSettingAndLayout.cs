@@ -27,8 +27,8 @@ namespace DigitalFrameServer
             string deviceid = info as string;
             if (deviceid == null) return;
             byte[] settings;
-            // When the frame returns no settings, every hash.Add below is skipped. The message at
-            // 97 is still sent with an empty hash, and null is stored for this device.
+            // When the frame returns no settings, every hash.Add below is skipped. The message
+            // below is still sent with an empty hash, and null is stored for this device.
             DFTM.GetGeneralSettings(deviceid,out settings);
             DFXMLModule pxml = new DFXMLModule();
             Hashtable hash = new Hashtable();
