@@ -831,8 +831,7 @@ namespace DigitalFrameServer
                     dfxmlModule.GeneralString = value;
                     generalInfo = dfxmlModule.GetGeneralSetting();
                     // The GUID is lower-cased to match how channel GUIDs are stored elsewhere.
-                    string deletedChannelGuid = generalInfo.deletechannelguid.ToLower();
-                    m_finish_delete_channel = deletedChannelGuid;
+                    m_finish_delete_channel = generalInfo.deletechannelguid.ToLower();
                     
                     // If this frame's sync was stopped (Thread_CANCEL), the stop is passed on to the
                     // terminal and the sync action.
@@ -849,8 +848,7 @@ namespace DigitalFrameServer
                     m_deleting = false;
                     dfxmlModule.GeneralString = value;
                     generalInfo = dfxmlModule.GetGeneralSetting();
-                    string deletedAlbumGuid = generalInfo.deletealbumguid.ToLower();
-                    m_finish_delete_album = deletedAlbumGuid;
+                    m_finish_delete_album = generalInfo.deletealbumguid.ToLower();
                     
                     if ((m_deviceid_threadstatus.Count > 0) && m_deviceid_threadstatus.ContainsKey(key) && (((int)m_deviceid_threadstatus[key]) == SyncThreadStatus.Thread_CANCEL))
                     {
@@ -864,8 +862,7 @@ namespace DigitalFrameServer
                     // 处理获取文件列表响应
                     dfxmlModule.GeneralString = value;
                     generalInfo = dfxmlModule.GetGeneralSetting();
-                    string fileList = generalInfo.filelist;
-                    m_filelist = fileList;
+                    m_filelist = generalInfo.filelist;
                     // This flag signals the waiting sync code that m_filelist has been filled.
                     m_getfilelistresponse = true;
                     

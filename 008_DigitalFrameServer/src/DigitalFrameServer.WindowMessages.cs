@@ -1241,8 +1241,7 @@ namespace DigitalFrameServer
                 if (generalsetting != null)
                     originalgec = generalsetting.Clone();
                 string change_language = string.Empty;
-                IntPtr ptr_language = m.WParam;
-                change_language = Marshal.PtrToStringAuto(ptr_language);
+                change_language = Marshal.PtrToStringAuto(m.WParam);
                 generalsetting = (ServerDataFromDFTM((int)SETTING_MSG.MSG_SET_GENERAL_SETTING_REQ) as GeneralSetting).Clone();
                 // The UI culture is switched before the early return below, so a language change
                 // takes effect locally even when nothing is pushed to the frames.
