@@ -41,7 +41,7 @@ namespace DigitalFrameServer
 
             //变换图片
             Bitmap _Image = ImageModule.Instance2.Snapshot(HWResolution.Width, HWResolution.Height);
-            ConvertBitmap(_Image, count);
+            SendBitmap(_Image, count);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace DigitalFrameServer
         /// <summary>
         /// 将图片发到框架
         /// </summary>
-        private void ConvertBitmap(Bitmap bmp, int count)
+        private void SendBitmap(Bitmap bmp, int count)
         {
             DFTM.SendBitmap(bmp, count);
         }
