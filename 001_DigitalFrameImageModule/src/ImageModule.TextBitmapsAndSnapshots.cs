@@ -555,24 +555,24 @@ namespace DigitalFrame.ImageModule
         /// dimensions. Width and Height must be set, because NaN cannot be converted to a pixel
         /// size.
         /// </summary>
-        private static System.Drawing.Bitmap Snapshot(System.Windows.Controls.Image i)
+        private static System.Drawing.Bitmap Snapshot(System.Windows.Controls.Image image)
         {
-            if (i == null)
+            if (image == null)
             {
                 return null;
             }
-            System.Windows.Size s = new System.Windows.Size(i.Width * 96, i.Height * 96);
+            System.Windows.Size s = new System.Windows.Size(image.Width * 96, image.Height * 96);
             // Measure, Arrange and UpdateLayout give the element a layout first, so it can be
             // rendered even when it is not shown on screen.
-            i.Measure(s);
-            i.Arrange(new Rect(s));
-            i.UpdateLayout();
-            RenderTargetBitmap renderTarget = new RenderTargetBitmap(Convert.ToInt32(i.Width), Convert.ToInt32(i.Height), 96, 96, PixelFormats.Default);
+            image.Measure(s);
+            image.Arrange(new Rect(s));
+            image.UpdateLayout();
+            RenderTargetBitmap renderTarget = new RenderTargetBitmap(Convert.ToInt32(image.Width), Convert.ToInt32(image.Height), 96, 96, PixelFormats.Default);
             DrawingVisual drawingVisual = new DrawingVisual();
             DrawingContext drawingContext = drawingVisual.RenderOpen();
             //渲染Image对象
-            Rect bounds = VisualTreeHelper.GetDescendantBounds(i);
-            VisualBrush brush = new VisualBrush(i);
+            Rect bounds = VisualTreeHelper.GetDescendantBounds(image);
+            VisualBrush brush = new VisualBrush(image);
             drawingContext.DrawRectangle(brush, null, new Rect(new System.Windows.Point(0, 0), bounds.Size));
             drawingContext.Close();
             renderTarget.Render(drawingVisual);
@@ -584,9 +584,9 @@ namespace DigitalFrame.ImageModule
         /// Captures a Grid into a bitmap that fits width x height and keeps the grid's aspect ratio
         /// where one side limits it. For example, a 400x300 grid in 800x800 gives 800x600.
         /// </summary>
-        private static System.Drawing.Bitmap Snapshot(Grid i, double width, double height)
+        private static System.Drawing.Bitmap Snapshot(Grid grid, double width, double height)
         {
-            if (i == null)
+            if (grid == null)
             {
                 return null;
             }
@@ -594,13 +594,13 @@ namespace DigitalFrame.ImageModule
             int h = (int)height;
             // The grid is relatively taller than the target, so the full height is kept and the
             // width is reduced.
-            if (i.Height * width / i.Width > height)
+            if (grid.Height * width / grid.Width > height)
             {
-                w = (int)i.Width * (int)height / (int)i.Height;
+                w = (int)grid.Width * (int)height / (int)grid.Height;
             }
-            else if ((int)i.Width * (int)height / (int)i.Height > width)
+            else if ((int)grid.Width * (int)height / (int)grid.Height > width)
             {
-                h = (int)i.Height * (int)width / (int)i.Width;
+                h = (int)grid.Height * (int)width / (int)grid.Width;
             }
             System.Windows.Size s = new System.Windows.Size(w, h);
 
@@ -608,7 +608,7 @@ namespace DigitalFrame.ImageModule
             DrawingVisual drawingVisual = new DrawingVisual();
             using (DrawingContext drawingContext = drawingVisual.RenderOpen())
             {
-                VisualBrush brush = new VisualBrush(i);
+                VisualBrush brush = new VisualBrush(grid);
                 drawingContext.DrawRectangle(brush, null, new Rect(new System.Windows.Point(0, 0), s));
             }
             renderTarget.Render(drawingVisual);
