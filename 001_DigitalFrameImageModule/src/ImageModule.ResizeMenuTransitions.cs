@@ -560,7 +560,7 @@ namespace DigitalFrame.ImageModule
 
         private static object _LoadIcon(object x)
         {
-            Image a = null;
+            Image icon = null;
             BitmapSource bms = null;
             if (x is int)
             {
@@ -570,32 +570,32 @@ namespace DigitalFrame.ImageModule
             else if (x is System.Drawing.Bitmap)
             {
                 bms = ImageModule.Bitmap2BitmapSource(x as System.Drawing.Bitmap);
-                a = new Image();
-                a.Source = bms;
-                a.Width = bms.PixelWidth;
+                icon = new Image();
+                icon.Source = bms;
+                icon.Width = bms.PixelWidth;
                 // The width comes from PixelWidth while the height uses the DIP Height. These
                 // match only at 96 DPI.
-                a.Height = bms.Height;
+                icon.Height = bms.Height;
             }
             else if (x is BitmapSource)
             {
                 bms = x as BitmapSource;
-                a = new Image();
-                a.Source = bms;
-                a.Width = bms.PixelWidth;
-                a.Height = bms.Height;
+                icon = new Image();
+                icon.Source = bms;
+                icon.Width = bms.PixelWidth;
+                icon.Height = bms.Height;
             }
             else if (x is Uri)
             {
                 bms = (new BitmapImage(x as Uri)) as BitmapSource;
-                a = new Image();
-                a.Source = bms;
-                a.Width = bms.PixelWidth;
-                a.Height = bms.Height;
+                icon = new Image();
+                icon.Source = bms;
+                icon.Width = bms.PixelWidth;
+                icon.Height = bms.Height;
             }
             else if (x is FormattedText)
             {
-                a = new Image();
+                icon = new Image();
                 DrawingVisual drawingVisual = new DrawingVisual();
                 using (DrawingContext drawingContext = drawingVisual.RenderOpen())
                 {
@@ -606,7 +606,7 @@ namespace DigitalFrame.ImageModule
                 RenderTargetBitmap bmp = new RenderTargetBitmap(340, 22, 96, 96, PixelFormats.Default);
                       
                 bmp.Render(drawingVisual);
-                a.Source = bmp;
+                icon.Source = bmp;
 
                 // Freezing makes the bitmap read-only.
                 bmp.Freeze();
@@ -617,7 +617,7 @@ namespace DigitalFrame.ImageModule
                 // the original object.
                 return x;
             }
-            return a;
+            return icon;
         }
 
         private static Image _LoadThumbnail(object x)
