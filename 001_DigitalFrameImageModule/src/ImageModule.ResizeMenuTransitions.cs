@@ -587,7 +587,7 @@ namespace DigitalFrame.ImageModule
             }
             else if (x is Uri)
             {
-                bms = (new BitmapImage(x as Uri)) as BitmapSource;
+                bms = new BitmapImage(x as Uri);
                 icon = new Image();
                 icon.Source = bms;
                 icon.Width = bms.PixelWidth;

@@ -79,13 +79,13 @@ namespace DigitalFrame.ImageModule {
                     plane.TextureCoordinates.Add(new Point(1, 1));
                     plane.TextureCoordinates.Add(new Point(1, 0));
 
-                    var backMaterial = new VisualBrush((prevImage as Visual));                  
+                    var backMaterial = new VisualBrush(prevImage);                  
                     // The Viewbox is in relative units, so each tile shows only its own cell of
                     // the picture. Example: j = 2, i = 1 gives (0.4, 0.333, 0.2, 0.333). The front
                     // face uses the same cell of prevImage.
                     backMaterial.Viewbox = new System.Windows.Rect((double)j / columns, (double)i / rows, 1.0 / columns, 1.0 / rows);
                  
-                    var matImage = new VisualBrush((currentImage as Visual));                   
+                    var matImage = new VisualBrush(currentImage);                   
                     var imageTransform = new TransformGroup();
                     matImage.Viewbox = new Rect((double)j / columns, (double)i / rows, 1.0 / columns, 1.0 / rows);
 
@@ -206,7 +206,7 @@ namespace DigitalFrame.ImageModule {
 
             // The viewport is added before the images are removed, so the grid is never left
             // without a child showing a picture.
-            grid.Children.Add(viewPort as UIElement);
+            grid.Children.Add(viewPort);
             grid.Children.Remove(currentImage);
             grid.Children.Remove(prevImage);
             #endregion
@@ -262,9 +262,9 @@ namespace DigitalFrame.ImageModule {
             plane.TextureCoordinates.Add(new Point(1, 1));
             plane.TextureCoordinates.Add(new Point(1, 0));
 
-            var backMaterial = new VisualBrush(prevImage as Visual);
+            var backMaterial = new VisualBrush(prevImage);
 
-            var visualBrush = new VisualBrush(currentImage as Visual);
+            var visualBrush = new VisualBrush(currentImage);
             // Mirrored for the same reason as the tiles: the back face is seen from behind after
             // the 180° turn about the Y axis.
             visualBrush.Transform = new ScaleTransform(-1, 1, 0.5, 0.5);
@@ -325,7 +325,7 @@ namespace DigitalFrame.ImageModule {
             currentImage.Arrange(new System.Windows.Rect(imageSize));
             currentImage.UpdateLayout();
 
-            grid.Children.Add(viewPort as UIElement);
+            grid.Children.Add(viewPort);
             grid.Children.Remove(currentImage);
             grid.Children.Remove(prevImage);
             #endregion
@@ -387,8 +387,8 @@ namespace DigitalFrame.ImageModule {
 
             // The front and back materials of each face use the same image, so either side shows
             // the same picture while the box turns.
-            var frontMaterialForCube = new VisualBrush(prevImage as Visual);
-            var backMaterialForCube = new VisualBrush(prevImage as Visual);
+            var frontMaterialForCube = new VisualBrush(prevImage);
+            var backMaterialForCube = new VisualBrush(prevImage);
 
             GeometryModel3D cubeUp = new GeometryModel3D();
 
@@ -417,8 +417,8 @@ namespace DigitalFrame.ImageModule {
             topFaceMesh.TextureCoordinates.Add(new Point(1, 1));
             topFaceMesh.TextureCoordinates.Add(new Point(1, 0));
 
-            var frontMaterialForCube1 = new VisualBrush(currentImage as Visual);
-            var backMaterialForCube1 = new VisualBrush(currentImage as Visual);
+            var frontMaterialForCube1 = new VisualBrush(currentImage);
+            var backMaterialForCube1 = new VisualBrush(currentImage);
 
             GeometryModel3D cubeDown = new GeometryModel3D();
 
@@ -482,7 +482,7 @@ namespace DigitalFrame.ImageModule {
             currentImage.Arrange(new System.Windows.Rect(imageSize));
             currentImage.UpdateLayout();
 
-            grid.Children.Add(viewPort as UIElement);
+            grid.Children.Add(viewPort);
             grid.Children.Remove(prevImage);
             grid.Children.Remove(currentImage);
             camera.ApplyAnimationClock(ProjectionCamera.PositionProperty, cameraAnimationClock);
