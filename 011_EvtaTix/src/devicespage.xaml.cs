@@ -189,6 +189,22 @@ namespace EvtaTix
 			}
 		}
 
+		/// <summary>
+		/// The container of the item at index i; an item scrolled out of view gets its container
+		/// generated first.
+		/// </summary>
+		private static System.Windows.Controls.ListBoxItem ContainerFromIndex(ListBox listbox, int i)
+		{
+			System.Windows.Controls.ListBoxItem item = listbox.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+			if (item == null)
+			{
+				listbox.ScrollIntoView(listbox.Items[i]);
+				listbox.UpdateLayout();
+				item = listbox.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
+			}
+			return item;
+		}
+
 		private void ConvertStringToLong(CardInfo cardinfo)
 		{
 		}
@@ -423,13 +439,7 @@ namespace EvtaTix
 				for(int i=0;i<this.listbox_Channels.Items.Count;i++)
 				{
 					listviewContent itemContent = this.listbox_Channels.Items[i] as listviewContent;
-					System.Windows.Controls.ListBoxItem item = this.listbox_Channels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
-					if (item == null)
-					{
-						this.listbox_Channels.ScrollIntoView(itemContent);
-						this.listbox_Channels.UpdateLayout();
-						item = this.listbox_Channels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
-					}
+					System.Windows.Controls.ListBoxItem item = ContainerFromIndex(this.listbox_Channels, i);
 					// Every item needs a generated container here, as the CheckBox is reached
 					// through it.
 					Border border = VisualTreeHelper.GetChild(item, 0) as Border;
@@ -529,13 +539,7 @@ namespace EvtaTix
 			for(int i=0;i<this.listbox_Channels.Items.Count;i++)
 			{
 				listviewContent itemContent = this.listbox_Channels.Items[i] as listviewContent;
-				System.Windows.Controls.ListBoxItem item = this.listbox_Channels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
-				if (item == null)
-				{
-					this.listbox_Channels.ScrollIntoView(itemContent);
-					this.listbox_Channels.UpdateLayout();
-					item = this.listbox_Channels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
-				}
+				System.Windows.Controls.ListBoxItem item = ContainerFromIndex(this.listbox_Channels, i);
 				Border border = VisualTreeHelper.GetChild(item, 0) as Border;
 				CheckBox checkbox = border.Child as CheckBox;
 				if (checkbox.IsChecked.Value)
@@ -639,13 +643,7 @@ namespace EvtaTix
 				for(int i = 0;i<this.listbox_DeleteChannels.Items.Count;i++)
 				{
 					listviewContent itemContent = this.listbox_DeleteChannels.Items[i] as listviewContent;
-					System.Windows.Controls.ListBoxItem item = this.listbox_DeleteChannels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
-					if (item == null)
-					{
-						this.listbox_DeleteChannels.ScrollIntoView(itemContent);
-						this.listbox_DeleteChannels.UpdateLayout();
-						item = this.listbox_DeleteChannels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
-					}
+					System.Windows.Controls.ListBoxItem item = ContainerFromIndex(this.listbox_DeleteChannels, i);
 					Border border = VisualTreeHelper.GetChild(item, 0) as Border;
 					CheckBox checkbox = border.Child as CheckBox;
 					if (checkbox.IsChecked.Value)
@@ -699,13 +697,7 @@ namespace EvtaTix
 				for (int i = 0; i < this.listbox_DeleteChannels.Items.Count; i++)
 				{
 					listviewContent itemContent = this.listbox_DeleteChannels.Items[i] as listviewContent;
-					System.Windows.Controls.ListBoxItem item = this.listbox_DeleteChannels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
-					if (item == null)
-					{
-						this.listbox_DeleteChannels.ScrollIntoView(itemContent);
-						this.listbox_DeleteChannels.UpdateLayout();
-						item = this.listbox_DeleteChannels.ItemContainerGenerator.ContainerFromIndex(i) as System.Windows.Controls.ListBoxItem;
-					}
+					System.Windows.Controls.ListBoxItem item = ContainerFromIndex(this.listbox_DeleteChannels, i);
 					Border border = VisualTreeHelper.GetChild(item, 0) as Border;
 					CheckBox checkbox = border.Child as CheckBox;
 					if (checkbox.IsChecked.Value)
