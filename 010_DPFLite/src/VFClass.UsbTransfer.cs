@@ -65,12 +65,7 @@ namespace DPFLite
 
 			fixed (Byte* p = packet) 
 			{
-				if (PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_VENDOR_CONTROL_TRANSFER, (void*) p, (UInt32) packet.Length, (void*) p, (UInt32) packet.Length, IntPtr.Zero, overlapped) || PInvoke.GetLastError() == PInvoke.ERROR_IO_PENDING) 
-				{
-					while (PInvoke.WaitForSingleObject(hEvent, 200) != 0) 
-					{
-					}
-				}
+				WaitForRequest(PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_VENDOR_CONTROL_TRANSFER, (void*) p, (UInt32) packet.Length, (void*) p, (UInt32) packet.Length, IntPtr.Zero, overlapped), hEvent);
 			}
 			if (m_CtrlEndPt.bTarget == 1) 
 			{

@@ -796,6 +796,18 @@ namespace DPFLite
 			return retValue;
 		}
 
+		// Waits until a request that completed at once (done) or was queued (ERROR_IO_PENDING)
+		// has signalled its event; a request that failed is not waited for.
+		private static void WaitForRequest(Boolean done, Int32 hEvent) 
+		{
+			if (done || PInvoke.GetLastError() == PInvoke.ERROR_IO_PENDING) 
+			{
+				while (PInvoke.WaitForSingleObject(hEvent, 200) != 0) 
+				{
+				}
+			}
+		}
+
 		// retrieve the information we will need about the panel
 		private unsafe void GetPanelInfo() 
 		{
@@ -816,12 +828,7 @@ namespace DPFLite
 
 			Boolean done = PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_GET_PANEL_CONFIG, null, 0, (void*) pPanelInfoBuffer, (UInt32) Marshal.SizeOf(m_pnlHeader), IntPtr.Zero, overlapped);
 
-			if (done || PInvoke.GetLastError() == PInvoke.ERROR_IO_PENDING) 
-			{
-				while (PInvoke.WaitForSingleObject(hEvent, 200) != 0) 
-				{
-				}
-			}
+			WaitForRequest(done, hEvent);
 			
 			m_pnlHeader = (PInvoke.tagPANELINFOHEADER) Marshal.PtrToStructure (pPanelInfoBuffer, typeof(PInvoke.tagPANELINFOHEADER));
 			
