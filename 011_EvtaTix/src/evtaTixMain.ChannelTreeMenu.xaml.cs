@@ -456,8 +456,8 @@ namespace EvtaTix
                 {
                     if (_IsEditingGroupName == true)
                     {
-                        // Child 0 of the grid holds the text box here, while the rename handler
-                        // reads child 1; both depend on the item template.
+                        // Child 0 of the grid holds the text box here, as in the rename handler;
+                        // both depend on the item template.
                         ContentPresenter cp = ((cg.Children[0] as StackPanel).Children[2] as ContentPresenter);
                         StackPanel sp_text = System.Windows.Media.VisualTreeHelper.GetChild(cp, 0) as StackPanel;
                         Treeview_EditBox tvib = sp_text.Children[0] as Treeview_EditBox;
