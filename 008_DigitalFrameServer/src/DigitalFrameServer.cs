@@ -374,7 +374,7 @@ namespace DigitalFrameServer
 			Thread ProcessRaw2ImageThread = new Thread(new ParameterizedThreadStart(Raw2Image));
 			ProcessRaw2ImageThread.IsBackground = true;
 			ProcessRaw2ImageThread.Start(this.CopyRawBmpHash());
-			// The thread works from m_rawbmphash, not photo.Bmp, so the photo's own buffer is
+			// The thread works from a copy of m_rawbmphash, not photo.Bmp, so the photo's own buffer is
 			// replaced by an empty array right away.
 			Array.Resize(ref photo.Bmp, 0);
 		}
