@@ -212,16 +212,16 @@ namespace DPFLite
 		/// </summary>
 		public unsafe Int32 PostX(ref System.Drawing.Imaging.BitmapData bmInfo, IntPtr psrc) 
 		{
-			Int32 bufferIdx = m_hDspBufRdyEvts[0];
+			Int32 readyEvent = m_hDspBufRdyEvts[0];
 
 			m_bClrAudioSpan = false;
 			Console.WriteLine("@VFC: PostX()");
 			CopyAndFormatVideo(0, 0, ref bmInfo, psrc);
 			if (PInvoke.WaitForSingleObject(m_hDspBufRdyEvts[0], 0) == 0) 
 			{
-				bufferIdx = TransferFrame(0, 0);
+				readyEvent = TransferFrame(0, 0);
 			}
-			return bufferIdx;
+			return readyEvent;
 		}
 
 		/// <summary>
