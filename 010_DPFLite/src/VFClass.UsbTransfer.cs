@@ -30,7 +30,7 @@ namespace DPFLite
 			overlapped->Offset = 0;
 			overlapped->InternalHigh = 0;
 			overlapped->hEvent = m_hDspBufRdyEvts[bidx];
-			PInvoke.WriteFile(m_devWriteHandle, (void*) src, size, (IntPtr) m_pNumberOfBytesWrittens[bidx], overlapped);
+			PInvoke.WriteFile(m_devWriteHandle, src, size, (IntPtr) m_pNumberOfBytesWrittens[bidx], overlapped);
 
 			if (PInvoke.GetLastError() == PInvoke.ERROR_IO_PENDING) 
 			{
@@ -65,7 +65,7 @@ namespace DPFLite
 
 			fixed (Byte* p = packet) 
 			{
-				WaitForRequest(PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_VENDOR_CONTROL_TRANSFER, (void*) p, (UInt32) packet.Length, (void*) p, (UInt32) packet.Length, IntPtr.Zero, overlapped), hEvent);
+				WaitForRequest(PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_VENDOR_CONTROL_TRANSFER, p, (UInt32) packet.Length, p, (UInt32) packet.Length, IntPtr.Zero, overlapped), hEvent);
 			}
 			if (m_CtrlEndPt.bTarget == 1) 
 			{

@@ -150,13 +150,13 @@ namespace DPFLite
 			Console.WriteLine("@VFC: Close");
 			// The write handle is closed before the device handle, with a 100 ms pause after each
 			// close. Both are reset to -1 so that Open and Close can be repeated.
-			if (m_devWriteHandle != (Int32) (-1)) 
+			if (m_devWriteHandle != -1) 
 			{
 				PInvoke.CloseHandle(m_devWriteHandle);
 				System.Threading.Thread.Sleep(100);
 				m_devWriteHandle = -1;
 			}
-			if (m_devHandle != (Int32) (-1)) 
+			if (m_devHandle != -1) 
 			{
 				PInvoke.CloseHandle(m_devHandle);
 				System.Threading.Thread.Sleep(100);
@@ -250,7 +250,7 @@ namespace DPFLite
 
 		public Int32 Play(int idx) 
 		{
-			Int32 retValue = TransferFrame(idx, (Int32) (-1));
+			Int32 retValue = TransferFrame(idx, -1);
 			return retValue;
 		}
 
@@ -724,7 +724,7 @@ namespace DPFLite
 			overlapped->Offset = 0;
 			overlapped->InternalHigh = 0;
 			overlapped->hEvent = m_hAudioBufRdyEvts[bidx];
-			PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_AUDIO_REQUEST, (void*) src, (UInt32) m_ABufSize, null, 0, IntPtr.Zero, overlapped);
+			PInvoke.DeviceIoControl((IntPtr) m_devHandle, PInvoke.IOCTL_AUDIO_REQUEST, src, (UInt32) m_ABufSize, null, 0, IntPtr.Zero, overlapped);
 			
 			// ERROR_IO_PENDING means the request was queued. The caller gets this
 			// buffer's event to wait on; any other result returns -1.
