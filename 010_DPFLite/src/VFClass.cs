@@ -250,8 +250,7 @@ namespace DPFLite
 
 		public Int32 Play(int idx) 
 		{
-			Int32 retValue = TransferFrame(idx, -1);
-			return retValue;
+			return TransferFrame(idx, -1);
 		}
 
 
