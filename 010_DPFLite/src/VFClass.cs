@@ -124,11 +124,11 @@ namespace DPFLite
 					// Share mode 0x03 allows read and write sharing. Creation disposition 0x03
 					// opens an existing device only. Overlapped mode lets the display and audio
 					// requests run asynchronously.
-					m_devHandle = PInvoke.CreateFile(DevicePathName[0], PInvoke.GENERIC_READ | PInvoke.GENERIC_WRITE, 0x03, ref mySecurityAttributes, 0x03, PInvoke.FILE_FLAG_OVERLAPPED, 0);
+					m_devHandle = PInvoke.CreateFile(DevicePathName[0], PInvoke.GENERIC_READ | PInvoke.GENERIC_WRITE, 0x03, ref mySecurityAttributes, PInvoke.OPEN_EXISTING, PInvoke.FILE_FLAG_OVERLAPPED, 0);
 
 					if (m_devHandle != -1) 
 					{
-						m_devWriteHandle = PInvoke.CreateFile(DevicePathName[0] + "\\pipe00", PInvoke.GENERIC_WRITE, 0x03, ref mySecurityAttributes, 0x03, PInvoke.FILE_FLAG_OVERLAPPED, 0);
+						m_devWriteHandle = PInvoke.CreateFile(DevicePathName[0] + "\\pipe00", PInvoke.GENERIC_WRITE, 0x03, ref mySecurityAttributes, PInvoke.OPEN_EXISTING, PInvoke.FILE_FLAG_OVERLAPPED, 0);
 						Console.WriteLine("@VFC: " + DevicePathName[0] + "\\pipe0");
 						Console.WriteLine("@VFC: WriteHandle = " + m_devWriteHandle);
 						// Must run before InitBuffer, because m_FrameSize is computed in
@@ -217,7 +217,7 @@ namespace DPFLite
 			m_bClrAudioSpan = false;
 			Console.WriteLine("@VFC: PostX()");
 			CopyAndFormatVideo(0, 0, ref bmInfo, psrc);
-			if (PInvoke.WaitForSingleObject(m_hDspBufRdyEvts[0], 0) == 0) 
+			if (PInvoke.WaitForSingleObject(m_hDspBufRdyEvts[0], 0) == PInvoke.WAIT_OBJECT_0) 
 			{
 				readyEvent = TransferFrame(0, 0);
 			}
@@ -801,7 +801,7 @@ namespace DPFLite
 		{
 			if (done || PInvoke.GetLastError() == PInvoke.ERROR_IO_PENDING) 
 			{
-				while (PInvoke.WaitForSingleObject(hEvent, 200) != 0) 
+				while (PInvoke.WaitForSingleObject(hEvent, 200) != PInvoke.WAIT_OBJECT_0) 
 				{
 				}
 			}
