@@ -657,7 +657,7 @@ namespace Provences
                     // SendMessage blocks until the host has handled the PFP query, so the reply
                     // can be produced before this handler returns. The literal two-character text
                     // backslash-t is stripped, not tab characters.
-                    SendMessage(TM_handle, 34952,
+                    SendMessage(TM_handle, (int)DigitalFrame.MessageDefine.SETTING_MSG.MSG_XMLPARSER,
                         Marshal.StringToHGlobalAuto(threaddeviceid),
                         Marshal.StringToHGlobalAuto(cmd.Replace("\\t", string.Empty)));
                 }
@@ -1002,21 +1002,21 @@ namespace Provences
             // at success and reports 0x8100.
             if (ret == Error.PLERROR_DISK_READONLY)
             {
-                return 0x8112;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_READONLY;
             }
             else if (ret == Error.PLERROR_DISK_FULL)
             {
-                return 0x8113;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_FULL;
             }
             else if (ret == Error.PLERROR_DISK_INTERNAL_ERROR)
             {
-                return 0x8114;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
             }
             else if (ret != Error.PLERROR_SUCCESS)
             {
-                return 0x8101;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_FALSE;
             }
-            return 0x8100;
+            return DigitalFrame.MessageDefine.ErrorMsg.MSG_OK;
         }
 
         /// <summary>
@@ -1038,21 +1038,21 @@ namespace Provences
             }
             if (ret == Error.PLERROR_DISK_READONLY)
             {
-                return 0x8112;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_READONLY;
             }
             else if (ret == Error.PLERROR_DISK_FULL)
             {
-                return 0x8113;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_FULL;
             }
             else if (ret == Error.PLERROR_DISK_INTERNAL_ERROR)
             {
-                return 0x8114;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
             }
             else if (ret != Error.PLERROR_SUCCESS)
             {
-                return 0x8101;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_FALSE;
             }
-            return 0x8100;
+            return DigitalFrame.MessageDefine.ErrorMsg.MSG_OK;
         }
 
         /// <summary>
@@ -1074,21 +1074,21 @@ namespace Provences
             }
             if (ret == Error.PLERROR_DISK_READONLY)
             {
-                return 0x8112;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_READONLY;
             }
             else if (ret == Error.PLERROR_DISK_FULL)
             {
-                return 0x8113;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_FULL;
             }
             else if (ret == Error.PLERROR_DISK_INTERNAL_ERROR)
             {
-                return 0x8114;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
             }
             else if (ret != Error.PLERROR_SUCCESS)
             {
-                return 0x8101;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_FALSE;
             }
-            return 0x8100;
+            return DigitalFrame.MessageDefine.ErrorMsg.MSG_OK;
         }
 
         /// <summary>
@@ -1110,21 +1110,21 @@ namespace Provences
             }
             if (ret == Error.PLERROR_DISK_READONLY)
             {
-                return 0x8112;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_READONLY;
             }
             else if (ret == Error.PLERROR_DISK_FULL)
             {
-                return 0x8113;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_FULL;
             }
             else if (ret == Error.PLERROR_DISK_INTERNAL_ERROR)
             {
-                return 0x8114;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_SYNC_DISK_INTERNAL_ERROR;
             }
             else if (ret != Error.PLERROR_SUCCESS)
             {
-                return 0x8101;
+                return DigitalFrame.MessageDefine.ErrorMsg.MSG_FALSE;
             }
-            return 0x8100;
+            return DigitalFrame.MessageDefine.ErrorMsg.MSG_OK;
         }
 
         /// <summary>
