@@ -1974,21 +1974,21 @@ namespace Provences
             Thread th = new Thread(delegate (object o)
             {
                 Error ret = Error.PLERROR_SUCCESS;
-                string g = string.Empty;
-                string p = string.Empty;
+                string deviceGuid = string.Empty;
+                string card = string.Empty;
                 foreach (System.Collections.DictionaryEntry pair in (Hashtable)o)
                 {
-                    g = (string)pair.Key;
-                    p = (string)pair.Value;
+                    deviceGuid = (string)pair.Key;
+                    card = (string)pair.Value;
                 }
 
                 foreach (DeviceInfo info in tmp)
                 {
                     // Only the first matching frame is asked.
-                    if (info.DeviceID.ToString() == g)
+                    if (info.DeviceID.ToString() == deviceGuid)
                     {
                         // Each request gets a fresh random id; only a failure is answered here.
-                        ret = info.Provence_GetGallerySize(p, Guid.NewGuid().ToString());
+                        ret = info.Provence_GetGallerySize(card, Guid.NewGuid().ToString());
                         break;
                     }
                 }
@@ -1998,7 +1998,7 @@ namespace Provences
                 {
                     // mvoe attribute of receving tmsg to UI thread
                     PostMessage(TM_handle, 32826,
-                                    Marshal.StringToHGlobalAuto(g),
+                                    Marshal.StringToHGlobalAuto(deviceGuid),
                                     Marshal.StringToHGlobalAuto("-1"));
                 }
 
@@ -2025,21 +2025,21 @@ namespace Provences
             Thread th = new Thread(delegate (object o)
             {
                 Error ret = Error.PLERROR_SUCCESS;
-                string g = string.Empty;
-                string p = string.Empty;
+                string deviceGuid = string.Empty;
+                string card = string.Empty;
                 foreach (System.Collections.DictionaryEntry pair in (Hashtable)o)
                 {
-                    g = (string)pair.Key;
-                    p = (string)pair.Value;
+                    deviceGuid = (string)pair.Key;
+                    card = (string)pair.Value;
                 }
 
                 foreach (DeviceInfo info in tmp)
                 {
                     // Only the first matching frame is asked.
-                    if (info.DeviceID.ToString() == g)
+                    if (info.DeviceID.ToString() == deviceGuid)
                     {
                         // Each delete request gets a fresh random id.
-                        ret = info.Provence_DeleteGallery(p, Guid.NewGuid().ToString());
+                        ret = info.Provence_DeleteGallery(card, Guid.NewGuid().ToString());
                         break;
                     }
                 }
@@ -2049,7 +2049,7 @@ namespace Provences
                 {
                     // mvoe attribute of receving tmsg to UI thread
                     PostMessage(TM_handle, 32827,
-                                    Marshal.StringToHGlobalAuto(g),
+                                    Marshal.StringToHGlobalAuto(deviceGuid),
                                     Marshal.StringToHGlobalAuto("-1"));
                 }
 
@@ -2076,47 +2076,47 @@ namespace Provences
             Thread th = new Thread(delegate (object o)
             {
                 Error ret = Error.PLERROR_SUCCESS;
-                string g = string.Empty;
-                string s = string.Empty;
-                string d = string.Empty;
+                string deviceGuid = string.Empty;
+                string sourceCard = string.Empty;
+                string destCard = string.Empty;
 
                 // Missing keys end the move with 32828 "-1"; when GUID itself is missing, the id
                 // sent is empty.
                 if ((o as Hashtable).ContainsKey("GUID"))
                 {
-                    g = (string)(o as Hashtable)["GUID"];
+                    deviceGuid = (string)(o as Hashtable)["GUID"];
                 }
                 else
                 {
                     // mvoe attribute of receving tmsg to UI thread
                     PostMessage(TM_handle, 32828,
-                                Marshal.StringToHGlobalAuto(g),
+                                Marshal.StringToHGlobalAuto(deviceGuid),
                                 Marshal.StringToHGlobalAuto("-1"));
                     return;
                 }
 
                 if ((o as Hashtable).ContainsKey("SRC"))
                 {
-                    s = (string)(o as Hashtable)["SRC"];
+                    sourceCard = (string)(o as Hashtable)["SRC"];
                 }
                 else
                 {
                     // mvoe attribute of receving tmsg to UI thread
                     PostMessage(TM_handle, 32828,
-                                Marshal.StringToHGlobalAuto(g),
+                                Marshal.StringToHGlobalAuto(deviceGuid),
                                 Marshal.StringToHGlobalAuto("-1"));
                     return;
                 }
 
                 if ((o as Hashtable).ContainsKey("DES"))
                 {
-                    d = (string)(o as Hashtable)["DES"];
+                    destCard = (string)(o as Hashtable)["DES"];
                 }
                 else
                 {
                     // mvoe attribute of receving tmsg to UI thread
                     PostMessage(TM_handle, 32828,
-                                Marshal.StringToHGlobalAuto(g),
+                                Marshal.StringToHGlobalAuto(deviceGuid),
                                 Marshal.StringToHGlobalAuto("-1"));
                     return;
                 }
@@ -2126,10 +2126,10 @@ namespace Provences
                 foreach (DeviceInfo info in tmp)
                 {
                     // Only the first matching frame copies.
-                    if (info.DeviceID.ToString() == g)
+                    if (info.DeviceID.ToString() == deviceGuid)
                     {
                         // Each copy request gets a fresh random id.
-                        ret = info.Provence_CopyGallery(s, d, Guid.NewGuid().ToString());
+                        ret = info.Provence_CopyGallery(sourceCard, destCard, Guid.NewGuid().ToString());
                         break;
                     }
                 }
@@ -2139,7 +2139,7 @@ namespace Provences
                 {
                     // mvoe attribute of receving tmsg to UI thread
                     PostMessage(TM_handle, 32828,
-                                Marshal.StringToHGlobalAuto(g),
+                                Marshal.StringToHGlobalAuto(deviceGuid),
                                 Marshal.StringToHGlobalAuto("-1"));
                 }
 
