@@ -679,20 +679,20 @@ namespace Provences
                 if (keymsg.mode == (int)DigitalFrame.MessageDefine.KeyDef.KEY_MODE.MODE_SETTING ||
                     keymsg.mode == (int)DigitalFrame.MessageDefine.KeyDef.KEY_MODE.MODE_SLIDESHOW)
                 {
-                    byte[] result = data2 as byte[];
+                    byte[] payload = data2 as byte[];
 
                     string strData = keymsg.key_setvalue.ToString();
-                    if (result != null)
+                    if (payload != null)
                     {
-                        for (int i = 0; i < result.Length; i++)
+                        for (int i = 0; i < payload.Length; i++)
                         {
                             // The hex dump in strData is built here but not sent.
-                            strData += result[i].ToString("X") + ", ";
+                            strData += payload[i].ToString("X") + ", ";
                         }
                     }
                     string str = string.Empty;
-                    if (result != null)
-                        str = System.Text.Encoding.UTF8.GetString(result, 0, result.Length);
+                    if (payload != null)
+                        str = System.Text.Encoding.UTF8.GetString(payload, 0, payload.Length);
 
                     int indexValue;
                     if (!int.TryParse(str, out indexValue))
