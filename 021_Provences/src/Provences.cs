@@ -478,8 +478,7 @@ namespace Provences
         /// </summary>
         public Size GetDimension()
         {
-            Size size = new Size(800, 480);
-            return size;
+            return new Size(800, 480);
         }
         /// <summary>
         /// Returns "Provence" only while m_deviceactive is set.
@@ -503,8 +502,7 @@ namespace Provences
         public void MessageHandler(DeviceInfo device, ProvenceEvent e, object data, object data2)
         {
             // The sender's id as text, used as wParam in most posted messages.
-            Guid receiverid = device.DeviceID;
-            string threaddeviceid = receiverid.ToString();
+            string threaddeviceid = device.DeviceID.ToString();
 
             ItemHead keymsg = new ItemHead();
             // Type message and press key
@@ -895,8 +893,7 @@ namespace Provences
             if (m.Msg == WM_DEVICECHANGE)
             {
                 // Issued when a device is connected or removed.
-                IntPtr flag = m.WParam;
-                if (flag.ToInt32() == DBT_DEVICEARRIVAL)
+                if (m.WParam.ToInt32() == DBT_DEVICEARRIVAL)
                 {
                     return;
                 }
