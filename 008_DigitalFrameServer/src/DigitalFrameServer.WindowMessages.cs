@@ -210,7 +210,7 @@ namespace DigitalFrameServer
                 DFXMLModule.Instance2.PropertyName = "Albums";
                 DFXMLModule.Instance2.Response_ID = id;
                 DFXMLModule.Instance2.SetAlbumCollection();
-                string aaa = DFXMLModule.Instance2.AlbumString;
+                string albumXML = DFXMLModule.Instance2.AlbumString;
                 DFXMLModule.Instance2.GetResponseID();
                 DFXMLModule.Instance2.GetResponseErrorMessage();
                 DFTM.ExecXMLNoThread(Marshal.PtrToStringAuto(m.WParam), DFXMLModule.Instance2.AlbumString);
@@ -219,10 +219,10 @@ namespace DigitalFrameServer
             {
                 // The setting is cloned so later edits do not change the object returned by DFTM.
                 // It is cloned again for generalsetting so the two copies stay independent.
-                GeneralSetting gec = (ServerDataFromDFTM((int)SETTING_MSG.MSG_GET_GENERAL_SETTING_REQ) as GeneralSetting).Clone();
+                GeneralSetting setting = (ServerDataFromDFTM((int)SETTING_MSG.MSG_GET_GENERAL_SETTING_REQ) as GeneralSetting).Clone();
                 XMLGeneralInfo xmlge = new XMLGeneralInfo();
-                xmlge.playinterval = gec.ImageInterval + "";
-                xmlge.name = gec.DownloadPath;
+                xmlge.playinterval = setting.ImageInterval + "";
+                xmlge.name = setting.DownloadPath;
                 // The answer to the frame's GET General (WParam its id, LParam the message id).
                 DFXMLModule.Instance2.GeneralFileName = "";
                 DFXMLModule.Instance2.IsResponse = true;
@@ -241,7 +241,7 @@ namespace DigitalFrameServer
                 DFXMLModule.Instance2.IsSET = false;
                 DFXMLModule.Instance2.SetChannelCollection();
 
-                generalsetting = gec.Clone();
+                generalsetting = setting.Clone();
                 string channelsXML = DFXMLModule.Instance2.ChannelString;
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_GET_GENERAL_INFO_REQ))
@@ -265,7 +265,7 @@ namespace DigitalFrameServer
                 DFXMLModule.Instance2.ResponseErrorCode = "500";
                 DFXMLModule.Instance2.ResponseErrorMsg = "Connection Problem";
                 DFXMLModule.Instance2.PropertyName = "Playing";
-                string what = DFXMLModule.Instance2.GeneralString;
+                string generalXML = DFXMLModule.Instance2.GeneralString;
                 DFXMLModule.Instance2.SetGeneralSetting();
                 DFTM.ExecXML(Marshal.PtrToStringAuto(m.WParam), DFXMLModule.Instance2.GeneralString);
                 // PropertyName is cleared after sending so the next request built on Instance2
@@ -298,19 +298,19 @@ namespace DigitalFrameServer
                 {
                     if (di == null || di.IsFound == true)
                     {
-                        DigitalFrame.StructureDefine.DeviceInfo didi = new DigitalFrame.StructureDefine.DeviceInfo();
-                        didi.DeviceName = di.DeviceName;
-                        didi.DeviceType = di.DeviceType;
-                        didi.IPAddress = di.IPAddress;
-                        didi.IsTransmit = di.IsTransmit;
-                        didi.IsFound = di.IsFound;
-                        didi.IsConnect = di.IsConnect;
-                        didi.Angle = di.Angle.ToString();
-                        didi.Resolution = di.Resolution;
-                        didi.DeviceID = di.Guid;
-                        didi.IsFound = di.IsFound;
-                        didi.FirmwareVersion = di.FirmwareVersion;
-                        ll.Add(didi);
+                        DigitalFrame.StructureDefine.DeviceInfo listEntry = new DigitalFrame.StructureDefine.DeviceInfo();
+                        listEntry.DeviceName = di.DeviceName;
+                        listEntry.DeviceType = di.DeviceType;
+                        listEntry.IPAddress = di.IPAddress;
+                        listEntry.IsTransmit = di.IsTransmit;
+                        listEntry.IsFound = di.IsFound;
+                        listEntry.IsConnect = di.IsConnect;
+                        listEntry.Angle = di.Angle.ToString();
+                        listEntry.Resolution = di.Resolution;
+                        listEntry.DeviceID = di.Guid;
+                        listEntry.IsFound = di.IsFound;
+                        listEntry.FirmwareVersion = di.FirmwareVersion;
+                        ll.Add(listEntry);
                     }
                 }
                 SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_LIST_RES), ll, (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
@@ -1237,9 +1237,9 @@ namespace DigitalFrameServer
                 // The previous settings act as the baseline for detecting changes. On the first
                 // call a default GeneralSetting is used, so every non-default field counts as
                 // changed.
-                GeneralSetting originalgec = new GeneralSetting();
+                GeneralSetting originalSetting = new GeneralSetting();
                 if (generalsetting != null)
-                    originalgec = generalsetting.Clone();
+                    originalSetting = generalsetting.Clone();
                 string change_language = string.Empty;
                 change_language = Marshal.PtrToStringAuto(m.WParam);
                 generalsetting = (ServerDataFromDFTM((int)SETTING_MSG.MSG_SET_GENERAL_SETTING_REQ) as GeneralSetting).Clone();
@@ -1251,42 +1251,42 @@ namespace DigitalFrameServer
                 if (change_language != null && change_language == "1")
                     return;
                 //do not send the setting to device, while change settings in Screen Sever Options
-                XMLGeneralInfo newg = new XMLGeneralInfo();
+                XMLGeneralInfo changedInfo = new XMLGeneralInfo();
                 bool isdifferent = false;
                 // An interval of 0 is never treated as a change and is never sent.
-                if (generalsetting.ImageInterval != 0 && generalsetting.ImageInterval != originalgec.ImageInterval)
+                if (generalsetting.ImageInterval != 0 && generalsetting.ImageInterval != originalSetting.ImageInterval)
                 {
-                    newg.playinterval = generalsetting.ImageInterval + "";
+                    changedInfo.playinterval = generalsetting.ImageInterval + "";
                     isdifferent = true;
                 }
-                if (generalsetting.DownloadPath != null && generalsetting.DownloadPath != string.Empty && generalsetting.DownloadPath != originalgec.DownloadPath)
+                if (generalsetting.DownloadPath != null && generalsetting.DownloadPath != string.Empty && generalsetting.DownloadPath != originalSetting.DownloadPath)
                 {
-                    newg.name = generalsetting.DownloadPath;
+                    changedInfo.name = generalsetting.DownloadPath;
                     isdifferent = true;
                 }
-                // A language change fills newg.language but does not set isdifferent. On its own
+                // A language change fills changedInfo.language but does not set isdifferent. On its own
                 // it therefore does not trigger the push below. Any language other than "en" or
                 // "zh-TW" is sent as "0".
-                if (generalsetting.Language != originalgec.Language)
+                if (generalsetting.Language != originalSetting.Language)
                 {
                     if (generalsetting.Language == "en")
-                        newg.language = "0";
+                        changedInfo.language = "0";
                     else if (generalsetting.Language == "zh-TW")
-                        newg.language = "1";
+                        changedInfo.language = "1";
                     else
-                        newg.language = "0";
+                        changedInfo.language = "0";
                 }
-                if (generalsetting.ChannelRepeat != originalgec.ChannelRepeat)
+                if (generalsetting.ChannelRepeat != originalSetting.ChannelRepeat)
                 {
                     // The encoding is inverted: repeat on is "0" and repeat off is "1". Byte 2 of
                     // the block uses the same mapping.
                     if (generalsetting.ChannelRepeat == true)
-                        newg.channelsrepeat = "0";
+                        changedInfo.channelsrepeat = "0";
                     else
-                        newg.channelsrepeat = "1";
+                        changedInfo.channelsrepeat = "1";
                     isdifferent = true;
                 }
-                if (generalsetting.ChannelInterval != originalgec.ChannelInterval)
+                if (generalsetting.ChannelInterval != originalSetting.ChannelInterval)
                 {
                     // Changing the channel interval to 0 is ignored, matching the image interval
                     // rule above.
@@ -1294,62 +1294,62 @@ namespace DigitalFrameServer
                     { }
                     else
                     {
-                        newg.channelinterval = generalsetting.ChannelInterval + "";
+                        changedInfo.channelinterval = generalsetting.ChannelInterval + "";
                         isdifferent = true;
                     }
                 }
-                if (generalsetting.AutoRotate != originalgec.AutoRotate && generalsetting.AutoRotate != null && generalsetting.AutoRotate != string.Empty)
+                if (generalsetting.AutoRotate != originalSetting.AutoRotate && generalsetting.AutoRotate != null && generalsetting.AutoRotate != string.Empty)
                 {
-                    newg.autorotate = generalsetting.AutoRotate;
+                    changedInfo.autorotate = generalsetting.AutoRotate;
                     isdifferent = true;
                 }
-                if (generalsetting.SmartResize != originalgec.SmartResize)
+                if (generalsetting.SmartResize != originalSetting.SmartResize)
                 {
                     if (generalsetting.SmartResize == true)
-                        newg.zoomfit = "1";
+                        changedInfo.zoomfit = "1";
                     else
-                        newg.zoomfit = "0";
+                        changedInfo.zoomfit = "0";
                     isdifferent = true;
                 }
-                if (generalsetting.ZoomStatus != originalgec.ZoomStatus && generalsetting.ZoomStatus != null && generalsetting.ZoomStatus != string.Empty)
+                if (generalsetting.ZoomStatus != originalSetting.ZoomStatus && generalsetting.ZoomStatus != null && generalsetting.ZoomStatus != string.Empty)
                 {
-                    newg.zoomstatus = generalsetting.ZoomStatus;
+                    changedInfo.zoomstatus = generalsetting.ZoomStatus;
                     isdifferent = true;
                 }
-                if (generalsetting.DateFormat != originalgec.DateFormat && generalsetting.DateFormat != null && generalsetting.DateFormat != string.Empty)
+                if (generalsetting.DateFormat != originalSetting.DateFormat && generalsetting.DateFormat != null && generalsetting.DateFormat != string.Empty)
                 {
-                    newg.dateFormat = generalsetting.DateFormat;
+                    changedInfo.dateFormat = generalsetting.DateFormat;
                     isdifferent = true;
                 }
-                if (generalsetting.TimeFormat != originalgec.TimeFormat && generalsetting.TimeFormat != null && generalsetting.TimeFormat != string.Empty)
+                if (generalsetting.TimeFormat != originalSetting.TimeFormat && generalsetting.TimeFormat != null && generalsetting.TimeFormat != string.Empty)
                 {
-                    newg.timeFormat = generalsetting.TimeFormat;
+                    changedInfo.timeFormat = generalsetting.TimeFormat;
                     isdifferent = true;
                 }
-                if (generalsetting.ShowDateTime != originalgec.ShowDateTime)
+                if (generalsetting.ShowDateTime != originalSetting.ShowDateTime)
                 {
                     // Showing date and time is encoded as "0" and hiding it as "1", the same way
                     // as byte 4 below.
                     if (generalsetting.ShowDateTime == true)
-                        newg.showdateinformation = "0";
+                        changedInfo.showdateinformation = "0";
                     else
-                        newg.showdateinformation = "1";
+                        changedInfo.showdateinformation = "1";
                     isdifferent = true;
                 }
                 // The four layout checks are tried in order, and the first match decides the code.
                 // A mode that matches none of them is sent as the normal layout "0".
-                if (generalsetting.ShowMode != originalgec.ShowMode)
+                if (generalsetting.ShowMode != originalSetting.ShowMode)
                 {
                     if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(generalsetting.ShowMode))
-                        newg.showmode = "0";
+                        changedInfo.showmode = "0";
                     else if (ShowInfoStatus.Instance.IS_SHOW_MODE2_LAYOUT(generalsetting.ShowMode))
-                        newg.showmode = "1";
+                        changedInfo.showmode = "1";
                     else if (ShowInfoStatus.Instance.IS_SHOW_MODE3_LAYOUT(generalsetting.ShowMode))
-                        newg.showmode = "2";
+                        changedInfo.showmode = "2";
                     else if (ShowInfoStatus.Instance.IS_SHOW_MODE4_LAYOUT(generalsetting.ShowMode))
-                        newg.showmode = "3";
+                        changedInfo.showmode = "3";
                     else //use normal when error
-                        newg.showmode = "0";
+                        changedInfo.showmode = "0";
                     isdifferent = true;
                 }
 
