@@ -205,7 +205,7 @@ namespace DigitalFrame.ImageModule
                 ProcessFIN(Callbacktrans);
             };
             AnimationClock clockForLeft = animForLeft.CreateClock();
-            RectangleGeometry rgRighr = new RectangleGeometry();
+            RectangleGeometry rgRight = new RectangleGeometry();
             RectAnimation animForRight = new RectAnimation();
             animForRight.From = new Rect(new Point(grid.RenderSize.Width / 2, 0), new Size(grid.RenderSize.Width / 2, grid.RenderSize.Height));
             // The right door moves its left edge out to the right border while its width reaches
@@ -223,13 +223,13 @@ namespace DigitalFrame.ImageModule
             AnimationClock clockForRight = animForRight.CreateClock();
 
             ggForBarn.Children.Add(rgLeft);
-            ggForBarn.Children.Add(rgRighr);
+            ggForBarn.Children.Add(rgRight);
             // The clip is set before the clocks are applied. An empty RectangleGeometry clips
             // everything, so setting it the other way round could flash the new image.
             prevImage.Clip = ggForBarn;
             rgLeft.ApplyAnimationClock(RectangleGeometry.RectProperty, clockForLeft);
             animControllers.Add(animForLeft, clockForLeft.Controller);
-            rgRighr.ApplyAnimationClock(RectangleGeometry.RectProperty, clockForRight);
+            rgRight.ApplyAnimationClock(RectangleGeometry.RectProperty, clockForRight);
             animControllers.Add(animForRight, clockForRight.Controller);
         }
 
@@ -384,7 +384,7 @@ namespace DigitalFrame.ImageModule
             double radius = Math.Sqrt(Math.Pow(grid.RenderSize.Width / 2, 2) + Math.Pow(grid.RenderSize.Height / 2, 2));
             Point center = new Point(grid.RenderSize.Width / 2, grid.RenderSize.Height / 2);
             int sectorNumber = Convert.ToInt32(12);
-            PathGeometry pgForRadiaiton = new PathGeometry();
+            PathGeometry pgForRadiation = new PathGeometry();
             AnimationClock[] arcAnimationClock = new AnimationClock[sectorNumber];
             for (int i = 0; i < sectorNumber; i++)
             {
@@ -404,7 +404,7 @@ namespace DigitalFrame.ImageModule
                 ArcSegment arcForRadiation = new ArcSegment(secondPointOnCircle, new Size(radius, radius), rotateAngle, false, SweepDirection.Counterclockwise, false);
                 pfForRadiation.Segments.Add(lsForRadiation);
                 pfForRadiation.Segments.Add(arcForRadiation);
-                pgForRadiaiton.Figures.Add(pfForRadiation);
+                pgForRadiation.Figures.Add(pfForRadiation);
 
                 // The arc end moves from the sector's far edge back to its start point, so the
                 // sweep shrinks to zero and the sector closes.
@@ -420,12 +420,12 @@ namespace DigitalFrame.ImageModule
                 animControllers.Add(arcAnimation, arcAnimationClock[i].Controller);
                 
             }
-            prevImage.Clip = pgForRadiaiton;
+            prevImage.Clip = pgForRadiation;
             for (int i = 0; i < sectorNumber; i++)
             {
                 // Segments[1] is the arc added after the line segment. If the order changes, this
                 // cast gives null.
-                PathFigure pf = pgForRadiaiton.Figures[i];
+                PathFigure pf = pgForRadiation.Figures[i];
                 ArcSegment arc = pf.Segments[1] as ArcSegment;
                 arc.ApplyAnimationClock(ArcSegment.PointProperty, arcAnimationClock[i]);
             }
