@@ -229,12 +229,10 @@ namespace DigitalFrameServer
                 // 600-pixel title. A photo without an image gets the full width.
                 if (photo.Bmp != null && photo.Bmp.Length > 0)
                 {
-                    System.Windows.Size _size = ImageModule.Instance2.OutputSize;
-                    size = new System.Drawing.Size(((int)(_size.Width) * 3 / 4), (int)(ImageModule.Instance2.OutputSize.Height));
+                    size = new System.Drawing.Size(((int)(ImageModule.Instance2.OutputSize.Width) * 3 / 4), (int)(ImageModule.Instance2.OutputSize.Height));
                 }
                 else {
-                   System.Windows.Size _size = ImageModule.Instance2.OutputSize;
-                    size = new System.Drawing.Size((int)(_size.Width) , (int)(ImageModule.Instance2.OutputSize.Height));
+                    size = new System.Drawing.Size((int)(ImageModule.Instance2.OutputSize.Width) , (int)(ImageModule.Instance2.OutputSize.Height));
                 }
                 
 
