@@ -1083,26 +1083,26 @@ namespace DigitalFrame
                     break;
                 case UIActionMsg.MSG_MODIFY_CHANNEL_BY_DOWNLOAD:
 
-                    ChannelInfo cib = new ChannelInfo();
+                    ChannelInfo changedChannel = new ChannelInfo();
                     PlaylistInfo pl = new PlaylistInfo();
                     // A single-entry hashtable whose key is a playlist and whose value is the
                     // changed channel.
                     foreach (DictionaryEntry DE in (Hashtable)target)
                     {
                         pl = (PlaylistInfo)DE.Key;
-                        cib = ((ChannelInfo)DE.Value).Clone();
+                        changedChannel = ((ChannelInfo)DE.Value).Clone();
                     }
 
-                    DFSM.ModifyChannelInfo(cib);
+                    DFSM.ModifyChannelInfo(changedChannel);
 
                     //刪除並且同步到檔案去
 
-                    ChannelInfo ccc = new ChannelInfo();
+                    ChannelInfo changedTwin = new ChannelInfo();
                     // The twin with the other Downloaded value gets the same edit, so both entries
                     // stay in step.
-                    ccc = cib.Clone();
-                    ccc.Downloaded = !ccc.Downloaded;
-                    DFSM.ModifyChannelInfo(ccc);
+                    changedTwin = changedChannel.Clone();
+                    changedTwin.Downloaded = !changedTwin.Downloaded;
+                    DFSM.ModifyChannelInfo(changedTwin);
                     DFSM.GetAllChannelInfo(ref allchannelinfo);
 
                     // channels.xml is rewritten only when the download folder can be used.
@@ -1127,11 +1127,11 @@ namespace DigitalFrame
                                     xci.name = ci.Name;
                                     xci.description = ci.Description;
                                     xci.pluginguid = ci.PluginGUID;
-                                    if (xci.id == cib.CHGUID)
+                                    if (xci.id == changedChannel.CHGUID)
                                     {
-                                        xci.name = cib.Name;
-                                        xci.description = cib.Description;
-                                        xci.modenumber = cib.ModeNumber.ToString();
+                                        xci.name = changedChannel.Name;
+                                        xci.description = changedChannel.Description;
+                                        xci.modenumber = changedChannel.ModeNumber.ToString();
                                     }
                                     else if (ci.PluginGUID != null && Plugins.ContainsKey(ci.PluginGUID))
                                     {
@@ -1201,10 +1201,10 @@ namespace DigitalFrame
                             }
 
                             // The playing channel takes the edited copy when it is the same entry.
-                            if (channel != null && cib != null && cib.CHGUID == this.channel.CHGUID
-                                && cib.Downloaded == this.channel.Downloaded)
+                            if (channel != null && changedChannel != null && changedChannel.CHGUID == this.channel.CHGUID
+                                && changedChannel.Downloaded == this.channel.Downloaded)
                             {
-                                this.channel = cib.Clone();
+                                this.channel = changedChannel.Clone();
                             }
                             break;
 
@@ -1219,22 +1219,22 @@ namespace DigitalFrame
 
                     DFSM.ModifyChannelInfo((target as ChannelInfo).Clone());
 
-                    ChannelInfo ccd = (target as ChannelInfo).Clone();
-                    ChannelInfo cdd = new ChannelInfo(); 
-                    cdd = ccd.Clone();
+                    ChannelInfo editedChannel = (target as ChannelInfo).Clone();
+                    ChannelInfo editedTwin = new ChannelInfo(); 
+                    editedTwin = editedChannel.Clone();
                     // Saves the same edit to the twin with the other Downloaded value.
-                    cdd.Downloaded = !cdd.Downloaded;
-                    DFSM.ModifyChannelInfo(cdd);
+                    editedTwin.Downloaded = !editedTwin.Downloaded;
+                    DFSM.ModifyChannelInfo(editedTwin);
                     if (this.channel != null)
                     {
-                        if (ccd.CHGUID == this.channel.CHGUID && ccd.Downloaded == this.channel.Downloaded)
+                        if (editedChannel.CHGUID == this.channel.CHGUID && editedChannel.Downloaded == this.channel.Downloaded)
                         {
-                            this.channel.Name = ccd.Name;
+                            this.channel.Name = editedChannel.Name;
                         }
                     }
                     // Playlist order may depend on channel names, so it is sorted again after a
                     // rename.
-                    DFSM.SortPlaylistChannelids(ccd);
+                    DFSM.SortPlaylistChannelids(editedChannel);
                     DFSM.GetAllChannelInfo(ref allchannelinfo);
 
                     int downloadPathStatus = DFGeneralFunction.CheckDirectory(general.DownloadPath);
@@ -1257,11 +1257,11 @@ namespace DigitalFrame
                                     xci.name = ci.Name;
                                     xci.description = ci.Description;
                                     xci.pluginguid = ci.PluginGUID;
-                                    if (xci.id == ccd.CHGUID)
+                                    if (xci.id == editedChannel.CHGUID)
                                     {
-                                        xci.name = ccd.Name;
-                                        xci.description = ccd.Description;
-                                        xci.modenumber = ccd.ModeNumber.ToString();
+                                        xci.name = editedChannel.Name;
+                                        xci.description = editedChannel.Description;
+                                        xci.modenumber = editedChannel.ModeNumber.ToString();
                                     }
                                     else if (ci.PluginGUID != null && Plugins.ContainsKey(ci.PluginGUID))
                                     {
