@@ -1685,15 +1685,15 @@ namespace DigitalFrame
                         //没有内容时返回空Result
                         if (id == "" || id == "0")
                         {
-                            Hashtable ximi = new Hashtable();
-                            ximi.Add(new DigitalFrame.StructureDefine.ChannelInfo(), new DigitalFrame.StructureDefine.AlbumInfoCollection());
+                            Hashtable emptyAlbumReply = new Hashtable();
+                            emptyAlbumReply.Add(new DigitalFrame.StructureDefine.ChannelInfo(), new DigitalFrame.StructureDefine.AlbumInfoCollection());
                             if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                             {
-                                this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ximi, from, to, param2, null);
+                                this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, emptyAlbumReply, from, to, param2, null);
                             }
                             else
                             {
-                                this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ximi, from, to, null, null);
+                                this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, emptyAlbumReply, from, to, null, null);
                             }
                             break;
                         }
@@ -1747,7 +1747,7 @@ namespace DigitalFrame
                     // Lists for downloaded channels are read from albums.xml below.
                     if (info.Downloaded == false)
                     {
-                        bool txtest = true;
+                        bool notQueued = true;
                         // A channel that is already waiting is not queued again.
                         foreach (Hashtable listht in GetAlbumListHashList)
                         {
@@ -1755,11 +1755,11 @@ namespace DigitalFrame
                             {
                                 if ((dd.Value as ChannelInfo).CHGUID == info.CHGUID && (dd.Value as ChannelInfo).Downloaded == info.Downloaded)
                                 {
-                                    txtest = false;
+                                    notQueued = false;
                                 }
                             }
                         }
-                        if (txtest)
+                        if (notQueued)
                         {
 
                             if (channel != null && info.CHGUID == channel.CHGUID && info.Downloaded == channel.Downloaded)
@@ -1843,16 +1843,16 @@ namespace DigitalFrame
                     }
 
 
-                    Hashtable ht_ximi = new Hashtable();
-                    ht_ximi.Add(info, alist);
+                    Hashtable albumListReply = new Hashtable();
+                    albumListReply.Add(info, alist);
                     if (from.ToString() == DFWinMsg.DFTaskMgr + "")
                     {
-                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ht_ximi, from, to, param2, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, albumListReply, from, to, param2, null);
 
                     }
                     else
                     {
-                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, ht_ximi, from, to, null, null);
+                        this.SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_ALBUM_LIST, albumListReply, from, to, null, null);
                     }
                     GetAlbumListTimer.Start();
                     break;
