@@ -2865,11 +2865,11 @@ namespace DigitalFrame
                     MainTimer.Stop();
                     //search filepath in whole photoinfocollection
                     int photoindex = -1;
-                    for (int qq = 0; qq < photoinfocollection.Length; qq++)
+                    for (int i = 0; i < photoinfocollection.Length; i++)
                     {
-                        if (photoinfocollection[qq].SavePath == PhotoPath)
+                        if (photoinfocollection[i].SavePath == PhotoPath)
                         {
-                            photoindex = qq;
+                            photoindex = i;
                             break;
                         }
                     }
