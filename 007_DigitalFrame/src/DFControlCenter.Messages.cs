@@ -2520,16 +2520,16 @@ namespace DigitalFrame
 
                     // Flag 128 is set through the dispatcher, in the same way as at start-up.
                     DispatcherTimer tt = new DispatcherTimer();
-                    Thread Y = new Thread((object o) =>
+                    Thread refreshThread = new Thread((object o) =>
                     {
                         tt.Dispatcher.BeginInvoke(
                            System.Windows.Threading.DispatcherPriority.Normal,
                            (ParamUIAction)(SetShowModeDispacher), o);
                     });
-                    Hashtable at = new Hashtable();
-                    at.Add(ShowInfoStatus.SHOW_REFREASH, 0);
-                    Y.IsBackground = true;
-                    Y.Start(at);
+                    Hashtable refreshMode = new Hashtable();
+                    refreshMode.Add(ShowInfoStatus.SHOW_REFREASH, 0);
+                    refreshThread.IsBackground = true;
+                    refreshThread.Start(refreshMode);
                     switch (channel.Resource)
                     {
 
@@ -2537,15 +2537,15 @@ namespace DigitalFrame
                         case PhotoResource.Flickr:
                             change_album = true;
                             double start_index1 = 0;
-                            // X1 counts how many times the album list has wrapped. Moving past (X1
+                            // wrapCount counts how many times the album list has wrapped. Moving past (wrapCount
                             // + 1) * count means the channel is finished, and the next channel is
                             // requested.
-                            int X1 = channel.CurrentAlbum / albuminfocollection.Count;
+                            int wrapCount = channel.CurrentAlbum / albuminfocollection.Count;
                             start_index1 = DFSM.ChangeAlbum(ref channel, albuminfocollection, photoinfocollection[pic_count]);
 
-                            if (channel.CurrentAlbum >= (X1 + 1) * albuminfocollection.Count || start_index1 >= photoinfocollection.Length)//说明是下一个
+                            if (channel.CurrentAlbum >= (wrapCount + 1) * albuminfocollection.Count || start_index1 >= photoinfocollection.Length)//说明是下一个
                             {
-                                channel.CurrentAlbum = (X1 + 1) * albuminfocollection.Count;
+                                channel.CurrentAlbum = (wrapCount + 1) * albuminfocollection.Count;
                                 // Clears the temporary image folder before the photo range is
                                 // reloaded.
                                 DigitalFrame.GeneralFunction.DFGeneralFunction.DeleteDirectory("C:\\DORMETRO_DigitalFrame\\");
