@@ -3275,44 +3275,44 @@ namespace DigitalFrame
 
                     break;
                 case UIActionMsg.MSG_PLUGIN_SETTING:
-                    Hashtable Pp = (Hashtable)target;
-                    DFPlugin a = Pp["plugin"] as DFPlugin;
-                    System.Windows.Point ppv = (System.Windows.Point)Pp["point"];
-                    a.Show(null, general.Language, ppv.X, ppv.Y);
+                    Hashtable settingRequest = (Hashtable)target;
+                    DFPlugin settingPlugin = settingRequest["plugin"] as DFPlugin;
+                    System.Windows.Point settingPoint = (System.Windows.Point)settingRequest["point"];
+                    settingPlugin.Show(null, general.Language, settingPoint.X, settingPoint.Y);
 
                     break;
                 case UIActionMsg.MSG_PLUGIN_READYCHANNELSETTING:
-                    Hashtable Ip = (Hashtable)target;
-                    ChannelInfo readyinfo = Ip["ChannelInfo"] as ChannelInfo;
-                    System.Windows.Point point = (System.Windows.Point)Ip["point"];
+                    Hashtable readyRequest = (Hashtable)target;
+                    ChannelInfo readyinfo = readyRequest["ChannelInfo"] as ChannelInfo;
+                    System.Windows.Point point = (System.Windows.Point)readyRequest["point"];
                     Plugins = DigitalFrame.HostPluginModule.DFPluginModule.Instance.GetAllPlugIn();
                     foreach (DictionaryEntry DE in Plugins)
                     {
                         if ((string)DE.Key == readyinfo.PluginGUID)
                         {
-                            DFPlugin bb = (DFPlugin)DE.Value;
-                            bb.Show(readyinfo, general.Language, point.X, point.Y);
+                            DFPlugin readyPlugin = (DFPlugin)DE.Value;
+                            readyPlugin.Show(readyinfo, general.Language, point.X, point.Y);
                             break;
                         }
                     }
 
                     break;
                 case UIActionMsg.MSG_PLUGIN_NEWCHANNELINFO:
-                    Hashtable I = (Hashtable)target;
-                    ChannelInfo cii = new ChannelInfo();
-                    string ppi = string.Empty;
+                    Hashtable newChannelRequest = (Hashtable)target;
+                    ChannelInfo checkedChannel = new ChannelInfo();
+                    string checkedAlbumId = string.Empty;
 
-                    foreach (DictionaryEntry p in I)
+                    foreach (DictionaryEntry p in newChannelRequest)
                     {
-                        cii = (ChannelInfo)p.Key;
-                        ppi = p.Value as string;
+                        checkedChannel = (ChannelInfo)p.Key;
+                        checkedAlbumId = p.Value as string;
                     }
-                    DFSM.ChangeCheckedAlbum(ref cii, ppi);
+                    DFSM.ChangeCheckedAlbum(ref checkedChannel, checkedAlbumId);
                     // Replaces the playing channel when its album choice changes. channel must not
                     // be null here.
-                    if (cii.Id == channel.Id)
+                    if (checkedChannel.Id == channel.Id)
                     {
-                        channel = cii;
+                        channel = checkedChannel;
                     }
 
                     break;
