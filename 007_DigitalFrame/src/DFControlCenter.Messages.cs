@@ -3740,19 +3740,19 @@ namespace DigitalFrame
                 #endregion // Playlist & channel info
 
                 case UIActionMsg.MSG_GET_CHANNELS_LONG_INFO:
-                    Hashtable hht = new Hashtable();
+                    Hashtable longInfo = new Hashtable();
                     DFSM.GetGeneralSetting(ref general);
                     general.Size = general_size;
-                    SimplifyChannelInfoCollection sii = new SimplifyChannelInfoCollection();
+                    SimplifyChannelInfoCollection downloadedChannels = new SimplifyChannelInfoCollection();
                     foreach (ChannelInfo ici in allchannelinfo)
                     {
                         if (ici.Downloaded == true)
                         {
                             // The shared size counter is reset before each folder is measured.
                             DigitalFrame.GeneralFunction.DFGeneralFunction.DirPathSize = 0;
-                            System.IO.DirectoryInfo mydri = new System.IO.DirectoryInfo(general.DownloadPath + ici.CHGUID);
+                            System.IO.DirectoryInfo channelFolder = new System.IO.DirectoryInfo(general.DownloadPath + ici.CHGUID);
 
-                            ici.Size = DigitalFrame.GeneralFunction.DFGeneralFunction.getDirectorySize(mydri).ToString();
+                            ici.Size = DigitalFrame.GeneralFunction.DFGeneralFunction.getDirectorySize(channelFolder).ToString();
                             SimplifyChannelInfo li = new SimplifyChannelInfo();
                             li.CHGUID = ici.CHGUID;
                             li.Description = ici.Description;
@@ -3760,11 +3760,11 @@ namespace DigitalFrame
                             li.Name = ici.Name;
                             li.Size = ici.Size;
 
-                            sii.Add(li);
+                            downloadedChannels.Add(li);
                         }
                     }
-                    hht.Add(sii, general);
-                    SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_CHANNELS_LONG_INFO, hht, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, param1, param2);
+                    longInfo.Add(downloadedChannels, general);
+                    SendMsgExToDFTM(UIActionMsg.MSG_SEND_GET_CHANNELS_LONG_INFO, longInfo, DFWinMsg.FROM_CC, DFWinMsg.DFTaskMgr, param1, param2);
 
                     break;
 
