@@ -1467,11 +1467,11 @@ namespace DigitalFrame
                         DFXMLModule.Instance.AlbumFileName = general.DownloadPath + ci.CHGUID + "\\" + "albums.xml";
 
                         List<XMLAlbumInfo> XML = new List<XMLAlbumInfo>();
-                        List<XMLAlbumInfo> ctar = DFXMLModule.Instance.GetAlbumCollection();
-                        XML.AddRange(ctar.ToArray());
-                        for (int i = 0; i < ctar.Count; i++)
+                        List<XMLAlbumInfo> savedAlbums = DFXMLModule.Instance.GetAlbumCollection();
+                        XML.AddRange(savedAlbums.ToArray());
+                        for (int i = 0; i < savedAlbums.Count; i++)
                         {
-                            if (ctar[i].guid == ai.AlbumGUID)
+                            if (savedAlbums[i].guid == ai.AlbumGUID)
                             {
                                 XML.RemoveAt(i);
                                 break;
