@@ -69,7 +69,7 @@ namespace DigitalFrame
                         string make = "";
                         string model = "";
                         string exposure = "";
-                        string sos = "";
+                        string isoLine = "";
                         string fnumber = "";
                         string fl = "";
                         string res = "";
@@ -193,7 +193,7 @@ namespace DigitalFrame
                                 UInt16 iso = 0;
                                 iso = Convert.ToUInt16((vl[1] << 8) | vl[0]);
                                 string strIso = iso.ToString();
-                                sos = "ISO: " + strIso + "\n";
+                                isoLine = "ISO: " + strIso + "\n";
                             }
                             else if (pi.Type == 5 && pi.Id == 0x9204)
                             {
@@ -370,9 +370,9 @@ namespace DigitalFrame
                         {
                             fl = "Focal Length: N/A\n";
                         }
-                        if (sos.Length == 0)
+                        if (isoLine.Length == 0)
                         {
-                            sos = "ISO: N/A\n";
+                            isoLine = "ISO: N/A\n";
                         }
                         if (bias.Length == 0)
                         {
@@ -386,7 +386,7 @@ namespace DigitalFrame
                         photoinfocollection[index].ExifData = photoinfocollection[index].Title + "\n" + camera + res +
                             exposure +
                             fnumber +
-                            sos;
+                            isoLine;
                         // A date already held on the entry takes precedence over the one read from
                         // the image metadata.
                         if (photoinfocollection[index].DateTime == null || photoinfocollection[index].DateTime == string.Empty)
@@ -417,7 +417,7 @@ namespace DigitalFrame
                 string make = "";
                 string model = "";
                 string exposure = "";
-                string sos = "";
+                string isoLine = "";
                 string fnumber = "";
                 string fl = "";
                 string res = "";
@@ -526,7 +526,7 @@ namespace DigitalFrame
                         string strIso = isoSpeed.ToString();
                         // This branch labels the value "ISO Speed", unlike the matched branch,
                         // which uses "ISO". Any text parsing the caption must accept both.
-                        sos = "ISO Speed: " + strIso + "\n";
+                        isoLine = "ISO Speed: " + strIso + "\n";
                     }
                     else if (pi.Type == 5 && pi.Id == 0x9204)
                     {
@@ -690,9 +690,9 @@ namespace DigitalFrame
                 {
                     fl = "Focal Length: N/A\n";
                 }
-                if (sos.Length == 0)
+                if (isoLine.Length == 0)
                 {
-                    sos = "ISO Speed: N/A\n";
+                    isoLine = "ISO Speed: N/A\n";
                 }
                 if (bias.Length == 0)
                 {
@@ -712,7 +712,7 @@ namespace DigitalFrame
                 photoinfocollection[index].ExifData = photoinfocollection[index].Title + "\n" + camera + res +
                     exposure +
                     fnumber +
-                    sos;
+                    isoLine;
                 if (photoinfocollection[index].DateTime == null || photoinfocollection[index].DateTime == string.Empty)
                 {
                     photoinfocollection[index].ExifDateTime = GetEXIFDateTime(photoinfocollection[index].Bmp);
