@@ -69,7 +69,7 @@ namespace DigitalFrame
 
                         if (item == null)
                         {
-                            SendMsgExToDFTM(MessageDefine.InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN, (object)channel, MessageDefine.InternalMessage.TAG_NO_ERROR, null, null, null);
+                            SendMsgExToDFTM(MessageDefine.InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN, channel, MessageDefine.InternalMessage.TAG_NO_ERROR, null, null, null);
                             return;
                         }
 
@@ -97,7 +97,7 @@ namespace DigitalFrame
                 {
                     SendMsgExToDFTM(
                         MessageDefine.InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX
-                        ,(object)hashtable, MessageDefine.InternalMessage.TAG_DORMETRO_GMS_GET_ALBUMLIST
+                        ,hashtable, MessageDefine.InternalMessage.TAG_DORMETRO_GMS_GET_ALBUMLIST
                         , (string)channel.CustomizedData["IPEVOSERVER-" + channel.CHGUID]
                          , (string)channel.CustomizedData["IPEVOMSGID-" + channel.CHGUID],null);
                 }
@@ -105,7 +105,7 @@ namespace DigitalFrame
                 {
                     SendMsgExToDFTM(
                         MessageDefine.InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX
-                        , (object)hashtable, MessageDefine.InternalMessage.TAG_NO_ERROR
+                        , hashtable, MessageDefine.InternalMessage.TAG_NO_ERROR
                         ,null,null,null);
                 }
 
@@ -154,7 +154,7 @@ namespace DigitalFrame
 
                     if (item == null)
                     {
-                        SendMsgExToDFTM(MessageDefine.InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN, (object)channel, MessageDefine.InternalMessage.TAG_NO_ERROR, null, null, null);
+                        SendMsgExToDFTM(MessageDefine.InternalMessage.REQUEST_GET_ALBUMLIST_NO_PLUGIN, channel, MessageDefine.InternalMessage.TAG_NO_ERROR, null, null, null);
                         return;
                     }
 
@@ -180,7 +180,7 @@ namespace DigitalFrame
             {
                 SendMsgExToDFTM(
                     MessageDefine.InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX
-                    , (object)hashtable, MessageDefine.InternalMessage.TAG_DORMETRO_GMS_GET_ALBUMLIST
+                    , hashtable, MessageDefine.InternalMessage.TAG_DORMETRO_GMS_GET_ALBUMLIST
                     , (string)channel.CustomizedData["IPEVOSERVER-" + channel.CHGUID]
                      , (string)channel.CustomizedData["IPEVOMSGID-" + channel.CHGUID], null);
             }
@@ -188,7 +188,7 @@ namespace DigitalFrame
             {
                 SendMsgExToDFTM(
                     MessageDefine.InternalMessage.REQUEST_REFRESH_CHANNEL_LIST_EX
-                    , (object)hashtable
+                    , hashtable
                     , MessageDefine.InternalMessage.TAG_NO_ERROR, null, null, null);
             }
         }

@@ -480,7 +480,7 @@ namespace DigitalFrame
 						// 800x480, whatever size the device requested.
 						if(channel.Downloaded) {
 							//20120427修改轉檔Bug
-							byteArray = bmp2jpg(image2array(DFGeneralFunction.RotatebyAngle((RotateFlipType)DFGeneralFunction.ConvertAngle2String(false, (object)angle.ToString()), photoinfocollection[now_pic_count].SavePath))
+							byteArray = bmp2jpg(image2array(DFGeneralFunction.RotatebyAngle((RotateFlipType)DFGeneralFunction.ConvertAngle2String(false, angle.ToString()), photoinfocollection[now_pic_count].SavePath))
 								, new System.Windows.Size(800, 480), false, false, false);
 						}
 						else {
