@@ -273,8 +273,8 @@ namespace DigitalFrame
                             }
                             lastalbumcount += alu.PhotoCount;
                         }
-                        double dreststr = now_pic_count - lastalbumcount + 2;
-                        return dreststr.ToString() + "/" + nextalbumcount;
+                        double positionInAlbum = now_pic_count - lastalbumcount + 2;
+                        return positionInAlbum.ToString() + "/" + nextalbumcount;
                     }
                 }
             }
@@ -309,8 +309,8 @@ namespace DigitalFrame
                     // This is the position of the previous photo: its index is now_pic_count - 2,
                     // counted from 1, so it is now_pic_count - 1 - lastalbumcount, which comes to
                     // now_pic_count - lastalbumcount.
-                    double dreststr = now_pic_count - lastalbumcount;
-                    return dreststr.ToString() + "/" + nextalbumcount;
+                    double positionInAlbum = now_pic_count - lastalbumcount;
+                    return positionInAlbum.ToString() + "/" + nextalbumcount;
                 }
                 else if (now_pic_count - 1 == 0)
                 {
