@@ -76,8 +76,8 @@ namespace DigitalFrame
 								System.IO.FileInfo fi = new FileInfo(info.SavePath);
 								if(fi.Exists)
 								{
-									string  uin = fi.FullName.Replace(".jpg", "_V.jpg");
-									System.IO.FileInfo ft = new FileInfo(uin);
+									string  siblingPath = fi.FullName.Replace(".jpg", "_V.jpg");
+									System.IO.FileInfo ft = new FileInfo(siblingPath);
 									if(ft.Exists)
 									{
 								
