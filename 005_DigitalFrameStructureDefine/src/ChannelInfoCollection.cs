@@ -95,8 +95,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public void SortByChannelName()
         {
-            IComparer localNameSortHelper = new NameSortHelper();
-            InnerList.Sort(localNameSortHelper);
+            InnerList.Sort(new NameSortHelper());
         }
 
         class NameSortHelper : IComparer

@@ -352,8 +352,7 @@ namespace DigitalFrame.StructureDefine
         /// </summary>
         public void SortByPlaylistName()
         {
-            IComparer localNameSortHelper = new NameSortHelper();
-            InnerList.Sort(localNameSortHelper);
+            InnerList.Sort(new NameSortHelper());
         }
 
         class NameSortHelper : IComparer
