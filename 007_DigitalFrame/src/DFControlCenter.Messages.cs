@@ -1106,8 +1106,8 @@ namespace DigitalFrame
                     DFSM.GetAllChannelInfo(ref allchannelinfo);
 
                     // channels.xml is rewritten only when the download folder can be used.
-                    int R = DFGeneralFunction.CheckDirectory(general.DownloadPath);
-                    switch (R)
+                    int folderStatus = DFGeneralFunction.CheckDirectory(general.DownloadPath);
+                    switch (folderStatus)
                     {
                         case DFResult.DFR_GF_OK:
                             DFXMLModule.Instance.ChannelFileName = general.DownloadPath + "channels.xml";
@@ -1174,14 +1174,14 @@ namespace DigitalFrame
                                 }
                                 else
                                 {
-                                    R = DFGeneralFunction.CheckDirectory(general.DownloadPath);
-                                    if (R != DFResult.DFR_GF_OK)
+                                    folderStatus = DFGeneralFunction.CheckDirectory(general.DownloadPath);
+                                    if (folderStatus != DFResult.DFR_GF_OK)
                                     {
-                                        if (R == DFResult.DFR_GF_CardNotExist)
+                                        if (folderStatus == DFResult.DFR_GF_CardNotExist)
                                         {
                                             this.SendMsgExToDFTM(UIActionMsg.MSG_STORAGE_NOT_EXIST, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
-                                        else if (R == DFResult.DFR_GF_ReadOnly)
+                                        else if (folderStatus == DFResult.DFR_GF_ReadOnly)
                                         {
                                             this.SendMsgExToDFTM(UIActionMsg.MSG_CHANNEL_CANNOT_WRITE, null, DFWinMsg.FROM_CC, DFWinMsg.FROM_UI, null, null);
                                         }
