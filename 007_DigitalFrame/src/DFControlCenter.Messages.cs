@@ -529,7 +529,7 @@ namespace DigitalFrame
 
                     if (allchannelinfo.Count > 0)
                     {
-                        List<ChannelInfo> mIs = new List<ChannelInfo>();
+                        List<ChannelInfo> clearedChannels = new List<ChannelInfo>();
                         foreach (ChannelInfo ci in allchannelinfo)
                         {
                             // Clears the album selections of non-downloaded channels that have no
@@ -550,13 +550,13 @@ namespace DigitalFrame
                                     ci.Download_AlbumAccount.Clear();
                                     ci.Download_AlbumId.Clear();
                                     ci.Download_AlbumPwd.Clear();
-                                    mIs.Add(ci);
+                                    clearedChannels.Add(ci);
                                 }
                             }
                         }
-                        if (mIs.Count > 0)
+                        if (clearedChannels.Count > 0)
                         {
-                            DFSM.ModifyChannelInfo(mIs);
+                            DFSM.ModifyChannelInfo(clearedChannels);
                         }
                     }
 
@@ -1415,16 +1415,16 @@ namespace DigitalFrame
                                     {
                                         for (int k = j + 1; k < channelinfocollection.Count; k++)
                                         {
-                                            bool istrue = false;
+                                            bool isDeleted = false;
                                             foreach (SimplifyChannelInfo sicd in delchannels)
                                             {
                                                 if (sicd.CHGUID == channelinfocollection[k].CHGUID && sicd.Downloaded == channelinfocollection[k].Downloaded)
                                                 {
-                                                    istrue = true;
+                                                    isDeleted = true;
                                                     break;
                                                 }
                                             }
-                                            if (istrue == false && channelinfocollection[k].Downloaded == sdic.Downloaded)
+                                            if (isDeleted == false && channelinfocollection[k].Downloaded == sdic.Downloaded)
                                             {
                                                 SimplifyChannelInfo remainingChannel = new SimplifyChannelInfo();
                                                 remainingChannel.CHGUID = channelinfocollection[k].CHGUID;
