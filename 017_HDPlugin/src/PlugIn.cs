@@ -527,8 +527,8 @@ namespace HDPlugin
                     uint v1 = 0, v2 = 0;
                     v2 = System.Convert.ToUInt32(value[7] << 24 | value[6] << 16 | value[5] << 8 | value[4]);
                     v1 = System.Convert.ToUInt32(value[3] << 24 | value[2] << 16 | value[1] << 8 | value[0]);
-                    string stringfocal = v1.ToString() + "/" + v2.ToString();
-                    string stringsubject = "Subject: " + stringfocal + "\n";
+                    string stringdistance = v1.ToString() + "/" + v2.ToString();
+                    string stringsubject = "Subject: " + stringdistance + "\n";
                 }
                 else if (propertyItem.Type == 5 && propertyItem.Id == 0x829D)
                 {
@@ -543,7 +543,7 @@ namespace HDPlugin
                     v1 = System.Convert.ToUInt32(value[3] << 24 | value[2] << 16 | value[1] << 8 | value[0]);
 
                     float f = (float)v1 / (float)v2;
-                    string stringfocal = "F-Number: " + f.ToString() + "\n";
+                    string stringfnumber = "F-Number: " + f.ToString() + "\n";
                 }
                 else if (propertyItem.Type == 5 && propertyItem.Id == 0x9203)
                 {
@@ -559,7 +559,7 @@ namespace HDPlugin
                     v1 = System.Convert.ToUInt32(value[3] << 24 | value[2] << 16 | value[1] << 8 | value[0]);
 
                     float f = (float)v1 / (float)v2;
-                    string stringfocal = "Brightness: " + f.ToString() + "\n";
+                    string stringbrightness = "Brightness: " + f.ToString() + "\n";
                 }
 
                 if (propertyItem.Type == 2 && propertyItem.Id == 0x8298)
@@ -571,15 +571,15 @@ namespace HDPlugin
                 }
                 if (propertyItem.Type == 2 && propertyItem.Id == 0x0131)
                 {
-                    string copyright = System.Text.Encoding.ASCII.GetString(propertyItem.Value);
-                    copyright = copyright.Trim('\0');
-                    string stringcopyr = "Software: " + copyright + "\n";
+                    string software = System.Text.Encoding.ASCII.GetString(propertyItem.Value);
+                    software = software.Trim('\0');
+                    string stringsoftware = "Software: " + software + "\n";
                 }
                 if (propertyItem.Type == 2 && propertyItem.Id == 0x0007)
                 {
-                    string copyright = System.Text.Encoding.ASCII.GetString(propertyItem.Value);
-                    copyright = copyright.Trim('\0');
-                    string stringcopyr = "Firmware: v" + copyright + "\n";
+                    string firmware = System.Text.Encoding.ASCII.GetString(propertyItem.Value);
+                    firmware = firmware.Trim('\0');
+                    string stringfirmware = "Firmware: v" + firmware + "\n";
 
                 }
 
