@@ -1162,7 +1162,7 @@ namespace HDPlugin
                     finally
                     {
                         if (ms != null)
-                            ((IDisposable)ms).Dispose();
+                            ms.Dispose();
                         if (final != oBitMapImage) final.Dispose();
                         oBitMapImage.Dispose();
                     }
