@@ -1278,7 +1278,7 @@ namespace HDPlugin
         /// </summary>
         private int ProcessPhoto(ChannelInfo channel, ref PhotoInfoCollection photos)
         {
-            int playid = 33024;
+            int result = 33024;
             switch (channel.PlayStyle)
             {
                 case PLAYSTYLE.RANDOM:
@@ -1306,7 +1306,7 @@ namespace HDPlugin
                 default:
                     break;
             }
-            return playid;
+            return result;
         }
 
         #endregion
