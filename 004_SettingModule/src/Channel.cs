@@ -295,8 +295,8 @@ namespace SettingModule
         /// <param name="index">position of arry of albums</param>
         public void deleteAlbum(int index)
         {
-            Album ch = _ac[index];
-            _ac.Remove(ch);
+            Album album = _ac[index];
+            _ac.Remove(album);
             _albums = _ac.ToAlbumArray();
         }
         #endregion

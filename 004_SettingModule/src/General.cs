@@ -206,8 +206,8 @@ namespace SettingModule
         /// <param name="index">position of the playlist at the array of playlists</param>
         public void deletePlaylist(int index)
         {
-            Playlist ch = _pc[index];
-            _pc.Remove(ch);
+            Playlist playlist = _pc[index];
+            _pc.Remove(playlist);
 
             _playlists = _pc.ToPlaylistArray();
         }
