@@ -1988,7 +1988,7 @@ namespace DigitalFrame.SettingManager
 
             channels.CopyTo(allch);
 
-            ChannelInfo ch_insue = FindInUseChannel(channels);
+            ChannelInfo ch_inuse = FindInUseChannel(channels);
 
             foreach (PlaylistInfo playlist in generalsettings.PlaylistCollection)
             {
@@ -2003,7 +2003,7 @@ namespace DigitalFrame.SettingManager
                         }
                         else
                         {
-                            if (ch_insue != null)
+                            if (ch_inuse != null)
                             {
                                     //當前正在播放非下載但不属於該播放列表了，則停止
                                     if (ch.Downloaded != playlist.CurrrentChannelIsDownload)
@@ -2014,7 +2014,7 @@ namespace DigitalFrame.SettingManager
                             else
                             {
 
-                                if ((ch_insue == null) && (string)ch.Choosed[playlist.Id] == "0")
+                                if ((ch_inuse == null) && (string)ch.Choosed[playlist.Id] == "0")
                                 {
                                     allch.Remove(ch);
                                 }
@@ -2244,24 +2244,24 @@ namespace DigitalFrame.SettingManager
             photos.CopyTo(orgphotos);
             photos.Clear();
             string noalbumguid = "DORMETRO-Untitled-Album";
-            foreach (PhotoInfo phto in orgphotos)
+            foreach (PhotoInfo photo in orgphotos)
             {
-                if (phto.AlbumId == null)
+                if (photo.AlbumId == null)
                 {
-                    phto.AlbumGUID = noalbumguid;
-                    phto.SavePath = this.generalsettings.DownloadPath + ch.CHGUID + @"\" + noalbumguid + @"\";
-                    photos.Add(phto);
-                    DFGeneralFunction.CheckDirectory(phto.SavePath);
+                    photo.AlbumGUID = noalbumguid;
+                    photo.SavePath = this.generalsettings.DownloadPath + ch.CHGUID + @"\" + noalbumguid + @"\";
+                    photos.Add(photo);
+                    DFGeneralFunction.CheckDirectory(photo.SavePath);
                     continue;
                 }
                 foreach (AlbumInfo album in albums)
                 {
-                    if (album.Id == phto.AlbumId)
+                    if (album.Id == photo.AlbumId)
                     {
-                        phto.AlbumGUID = album.AlbumGUID;
-                        phto.SavePath = this.generalsettings.DownloadPath + ch.CHGUID + @"\" + phto.AlbumGUID + @"\";
-                        photos.Add(phto);
-                        DFGeneralFunction.CheckDirectory(phto.SavePath);
+                        photo.AlbumGUID = album.AlbumGUID;
+                        photo.SavePath = this.generalsettings.DownloadPath + ch.CHGUID + @"\" + photo.AlbumGUID + @"\";
+                        photos.Add(photo);
+                        DFGeneralFunction.CheckDirectory(photo.SavePath);
                         break;
                     }
                 }
@@ -2315,7 +2315,7 @@ namespace DigitalFrame.SettingManager
 
 
 
-            ChannelInfoCollection chDonwload = new ChannelInfoCollection();
+            ChannelInfoCollection chDownload = new ChannelInfoCollection();
 
             foreach (ChannelInfo ch in allch)
             {
@@ -2332,7 +2332,7 @@ namespace DigitalFrame.SettingManager
                     }
                     if (!bremove)
                     {
-                        chDonwload.Add(ch);
+                        chDownload.Add(ch);
                     }
                 }
             }
@@ -2343,7 +2343,7 @@ namespace DigitalFrame.SettingManager
 
             DFXMLModule.Instance.ChannelFileName = generalsettings.DownloadPath + "channels.xml";
             List<XMLChannelInfo> xmlchs = new List<XMLChannelInfo>();
-            foreach (ChannelInfo ch in chDonwload)
+            foreach (ChannelInfo ch in chDownload)
             {
                 XMLChannelInfo xmlch = new XMLChannelInfo();
                 xmlch.id = ch.CHGUID;
@@ -2469,7 +2469,7 @@ namespace DigitalFrame.SettingManager
 
 
 
-            ChannelInfoCollection chDonwload = new ChannelInfoCollection();
+            ChannelInfoCollection chDownload = new ChannelInfoCollection();
 
             foreach (ChannelInfo ch in allch)
             {
@@ -2487,7 +2487,7 @@ namespace DigitalFrame.SettingManager
                     }
                     if (!bremove)
                     {
-                        chDonwload.Add(ch);
+                        chDownload.Add(ch);
                     }
                 }
             }
@@ -2499,7 +2499,7 @@ namespace DigitalFrame.SettingManager
 
             DFXMLModule.Instance.ChannelFileName = generalsettings.DownloadPath + "channels.xml";
             List<XMLChannelInfo> xmlchs = new List<XMLChannelInfo>();
-            foreach (ChannelInfo ch in chDonwload)
+            foreach (ChannelInfo ch in chDownload)
             {
                 XMLChannelInfo xmlch = new XMLChannelInfo();
                 xmlch.id = ch.CHGUID;
