@@ -52,7 +52,7 @@ namespace DigitalFrame.SettingManager
             
             if (general.Language == null || general.Language == String.Empty)
             {
-                String Language = CultureInfo.CurrentCulture.Name; generalsetting.Language = Language;
+                generalsetting.Language = CultureInfo.CurrentCulture.Name;
                 bresetsetting = true;
             }
             else { generalsetting.Language = general.Language; }
