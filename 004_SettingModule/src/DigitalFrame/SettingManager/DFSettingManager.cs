@@ -2300,11 +2300,11 @@ namespace DigitalFrame.SettingManager
             {
                 if (delch.Downloaded)
                 {
-                    foreach (int ch in channelid)
+                    foreach (int cid in channelid)
                     {
 
 
-                        if (delch.Id == ch)
+                        if (delch.Id == cid)
                         {
                             DFGeneralFunction.DeleteDirectory(generalsettings.DownloadPath + delch.CHGUID);
                         }
