@@ -124,10 +124,10 @@ namespace SettingModule
         /// <summary>
         /// Function to remove channel id from the channel id array.
         /// </summary>
-        /// <param name="index">A string value specifying the channel id.</param>
-        public void deleteChannelId(string index)
+        /// <param name="guid">A string value specifying the channel id.</param>
+        public void deleteChannelId(string guid)
         {
-            _channel_guid_list.Remove(index);
+            _channel_guid_list.Remove(guid);
             _channel_guids = _channel_guid_list.ToArray();
         }
         
