@@ -218,13 +218,13 @@ namespace DigitalFrame.XMLModule
                 // reference produced during serialization does, and that is what gets stripped.
                 if ((element7.InnerXml.IndexOf("&#") != -1))
                 {
-                    element7.InnerXml = this.ParseXMLIlleageChar(element7.InnerXml);
+                    element7.InnerXml = this.ParseXMLIllegalChar(element7.InnerXml);
                 }
                 XmlElement element8 = document.CreateElement("Description");
                 element8.InnerText = info.description;
                 if ((element8.InnerXml.IndexOf("&#") != -1))
                 {
-                    element8.InnerXml = this.ParseXMLIlleageChar(element8.InnerXml);
+                    element8.InnerXml = this.ParseXMLIllegalChar(element8.InnerXml);
                 }
                 element6.AppendChild(element7);
                 element6.AppendChild(element8);
@@ -528,7 +528,7 @@ namespace DigitalFrame.XMLModule
                 }
                 if ((element7.InnerXml.IndexOf("&#") != -1))
                 {
-                    element7.InnerXml = this.ParseXMLIlleageChar(element7.InnerXml);
+                    element7.InnerXml = this.ParseXMLIllegalChar(element7.InnerXml);
                 }
                 // After index 6, element7 is the last CardPhotoLibrary attribute and is already in
                 // the tree. AppendChild on a node already in the tree moves it rather than copying
@@ -742,7 +742,7 @@ namespace DigitalFrame.XMLModule
         /// rest is already escaped, so it is returned as it stands. Worked example: "a&amp;#x1;b"
         /// loses "&amp;#x1;" and becomes "ab". Callers reach this only when the text holds "&amp;#".
         /// </summary>
-        private string ParseXMLIlleageChar(string xmltext)
+        private string ParseXMLIllegalChar(string xmltext)
         {
             // The pattern is lazy, so each match stops at the first ";" after "&#". In "&#65;x;"
             // only "&#65;" matches. Multiline has no effect because the pattern has no anchors,
@@ -874,7 +874,7 @@ namespace DigitalFrame.XMLModule
                     element7.AppendChild(element8);
                     if ((element8.InnerXml.IndexOf("&#") != -1))
                     {
-                        element8.InnerXml = this.ParseXMLIlleageChar(element8.InnerXml);
+                        element8.InnerXml = this.ParseXMLIllegalChar(element8.InnerXml);
                     }
                 }
                 if (((info.name != null) && (info.name != "")))
@@ -884,7 +884,7 @@ namespace DigitalFrame.XMLModule
                     element7.AppendChild(element9);
                     if ((element9.InnerXml.IndexOf("&#") != -1))
                     {
-                        element9.InnerXml = this.ParseXMLIlleageChar(element9.InnerXml);
+                        element9.InnerXml = this.ParseXMLIllegalChar(element9.InnerXml);
                     }
                 }
                 if (((info.resource != null) && (info.resource != "")))
@@ -894,7 +894,7 @@ namespace DigitalFrame.XMLModule
                     element7.AppendChild(element10);
                     if ((element10.InnerXml.IndexOf("&#") != -1))
                     {
-                        element10.InnerXml = this.ParseXMLIlleageChar(element10.InnerXml);
+                        element10.InnerXml = this.ParseXMLIllegalChar(element10.InnerXml);
                     }
                 }
                 if (((info.imagepath != null) && (info.imagepath != "")))
@@ -904,7 +904,7 @@ namespace DigitalFrame.XMLModule
                     element7.AppendChild(element11);
                     if ((element11.InnerXml.IndexOf("&#") != -1))
                     {
-                        element11.InnerXml = this.ParseXMLIlleageChar(element11.InnerXml);
+                        element11.InnerXml = this.ParseXMLIllegalChar(element11.InnerXml);
                     }
                 }
                 if (((info.pluginguid != null) && (info.pluginguid != "")))
@@ -926,7 +926,7 @@ namespace DigitalFrame.XMLModule
                     element7.AppendChild(element14);
                     if ((element14.InnerXml.IndexOf("&#") != -1))
                     {
-                        element14.InnerXml = this.ParseXMLIlleageChar(element14.InnerXml);
+                        element14.InnerXml = this.ParseXMLIllegalChar(element14.InnerXml);
                     }
                 }
                 if (((info.albummode != null) && (info.albummode != "")))
@@ -954,7 +954,7 @@ namespace DigitalFrame.XMLModule
                     element7.AppendChild(element18);
                     if ((element18.InnerXml.IndexOf("&#") != -1))
                     {
-                        element18.InnerXml = this.ParseXMLIlleageChar(element18.InnerXml);
+                        element18.InnerXml = this.ParseXMLIllegalChar(element18.InnerXml);
                     }
                 }
                 if (((info.customizeddata != null) && (info.customizeddata != "")))
@@ -999,7 +999,7 @@ namespace DigitalFrame.XMLModule
                     element7.AppendChild(element24);
                     if ((element24.InnerXml.IndexOf("&#") != -1))
                     {
-                        element24.InnerXml = this.ParseXMLIlleageChar(element24.InnerXml);
+                        element24.InnerXml = this.ParseXMLIllegalChar(element24.InnerXml);
                     }
                 }
                 if (((info.modenumber != null) && (info.modenumber != "")))
@@ -1229,13 +1229,13 @@ namespace DigitalFrame.XMLModule
                 element8.InnerText = info.name;
                 if ((element8.InnerXml.IndexOf("&#") != -1))
                 {
-                    element8.InnerXml = this.ParseXMLIlleageChar(element8.InnerXml);
+                    element8.InnerXml = this.ParseXMLIllegalChar(element8.InnerXml);
                 }
                 XmlElement element9 = document.CreateElement("Description");
                 element9.InnerText = info.description;
                 if ((element9.InnerXml.IndexOf("&#") != -1))
                 {
-                    element9.InnerXml = this.ParseXMLIlleageChar(element9.InnerXml);
+                    element9.InnerXml = this.ParseXMLIllegalChar(element9.InnerXml);
                 }
                 element7.AppendChild(element8);
                 // A null description is not equal to "", so it still gets a Description element.
@@ -1430,13 +1430,13 @@ namespace DigitalFrame.XMLModule
                 element7.InnerText = info.name;
                 if ((element7.InnerXml.IndexOf("&#") != -1))
                 {
-                    element7.InnerXml = this.ParseXMLIlleageChar(element7.InnerXml);
+                    element7.InnerXml = this.ParseXMLIllegalChar(element7.InnerXml);
                 }
                 XmlElement element8 = document.CreateElement("Description");
                 element8.InnerText = info.description;
                 if ((element8.InnerXml.IndexOf("&#") != -1))
                 {
-                    element8.InnerXml = this.ParseXMLIlleageChar(element8.InnerXml);
+                    element8.InnerXml = this.ParseXMLIllegalChar(element8.InnerXml);
                 }
                 element6.AppendChild(element8);
                 if (((info.orientation != null) && (info.orientation != string.Empty)))
@@ -1445,7 +1445,7 @@ namespace DigitalFrame.XMLModule
                     element9.InnerText = info.orientation;
                     if ((element9.InnerXml.IndexOf("&#") != -1))
                     {
-                        element9.InnerXml = this.ParseXMLIlleageChar(element9.InnerXml);
+                        element9.InnerXml = this.ParseXMLIllegalChar(element9.InnerXml);
                     }
                     element6.AppendChild(element9);
                 }
@@ -1876,7 +1876,7 @@ namespace DigitalFrame.XMLModule
                 }
                 if ((element6.InnerXml.IndexOf("&#") != -1))
                 {
-                    element6.InnerXml = this.ParseXMLIlleageChar(element6.InnerXml);
+                    element6.InnerXml = this.ParseXMLIllegalChar(element6.InnerXml);
                 }
                 if ((this.IsResponse || this.IsCommand))
                 {
@@ -2741,7 +2741,7 @@ namespace DigitalFrame.XMLModule
                 }
                 if ((element6.InnerXml.IndexOf("&#") != -1))
                 {
-                    element6.InnerXml = this.ParseXMLIlleageChar(element6.InnerXml);
+                    element6.InnerXml = this.ParseXMLIllegalChar(element6.InnerXml);
                 }
                 // After index 5, element6 is the last Card attribute and is already in the tree.
                 // Appending it again only moves it, so it is not duplicated.
