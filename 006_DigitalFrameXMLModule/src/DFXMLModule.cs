@@ -727,10 +727,10 @@ namespace DigitalFrame.XMLModule
         /// Reads from the stream's current position to its end. Disposing the reader also closes
         /// the given stream, so the caller cannot use it afterwards.
         /// </summary>
-        private string Stream2String(Stream str)
+        private string Stream2String(Stream stream)
         {
             string str2 = string.Empty;
-            using (StreamReader reader = new StreamReader(str))
+            using (StreamReader reader = new StreamReader(stream))
             {
                 str2 = reader.ReadToEnd();
             }
