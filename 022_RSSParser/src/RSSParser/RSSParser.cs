@@ -141,70 +141,70 @@ namespace RSSParser
             {
                 Photo photo = new Photo();
 
-                Dictionary<string, string> items1 = new Dictionary<string, string>();
+                Dictionary<string, string> channelInfo = new Dictionary<string, string>();
                 if (rootNode.Name == "rss")
                 {
-                    items1 = RSSHelper.FilterRSSChannelInfo(channel);
+                    channelInfo = RSSHelper.FilterRSSChannelInfo(channel);
                 }
                 else if (rootNode.Name == "feed")
                 {
-                    items1 = RSSHelper.FilterAtomFeedInfo(channel);
+                    channelInfo = RSSHelper.FilterAtomFeedInfo(channel);
                 }
                 else if (rootNode.Name == "rdf:rdf")
                 {
-                    items1 = RSSHelper.FilterRDFChannelInfo(channel);
+                    channelInfo = RSSHelper.FilterRDFChannelInfo(channel);
                 }
 
-                if (items1.ContainsKey("title"))
+                if (channelInfo.ContainsKey("title"))
                 {
-                    photo.Title = items1["title"];
+                    photo.Title = channelInfo["title"];
                 }
-                else if (items1.ContainsKey("subtitle"))
+                else if (channelInfo.ContainsKey("subtitle"))
                 {
-                    photo.Title = items1["subtitle"];
-                }
-
-                if (items1.ContainsKey("description"))
-                {
-                    photo.Desc.Add(items1["description"]);
-                }
-                else if (items1.ContainsKey("content:encoded"))
-                {
-                    photo.Desc.Add(items1["content:encoded"]);
-                }
-                else if (items1.ContainsKey("content"))
-                {
-                    photo.Desc.Add(items1["content"]);
-                }
-                else if (items1.ContainsKey("summary"))
-                {
-                    photo.Desc.Add(items1["summary"]);
+                    photo.Title = channelInfo["subtitle"];
                 }
 
-                if (items1.ContainsKey("link"))
+                if (channelInfo.ContainsKey("description"))
                 {
-                    photo.Link = items1["link"];
+                    photo.Desc.Add(channelInfo["description"]);
+                }
+                else if (channelInfo.ContainsKey("content:encoded"))
+                {
+                    photo.Desc.Add(channelInfo["content:encoded"]);
+                }
+                else if (channelInfo.ContainsKey("content"))
+                {
+                    photo.Desc.Add(channelInfo["content"]);
+                }
+                else if (channelInfo.ContainsKey("summary"))
+                {
+                    photo.Desc.Add(channelInfo["summary"]);
                 }
 
-                if (items1.ContainsKey("image"))
+                if (channelInfo.ContainsKey("link"))
                 {
-                    Uri image = RSSHelper.TryCreateAbsoluteURI(items1["image"], this.feed);
+                    photo.Link = channelInfo["link"];
+                }
+
+                if (channelInfo.ContainsKey("image"))
+                {
+                    Uri image = RSSHelper.TryCreateAbsoluteURI(channelInfo["image"], this.feed);
                     if (image != null)
                     {
                         photo.WebPath.Add(image.AbsoluteUri);
                     }
                 }
-                else if (items1.ContainsKey("logo"))
+                else if (channelInfo.ContainsKey("logo"))
                 {
-                    Uri logo = RSSHelper.TryCreateAbsoluteURI(items1["logo"], this.feed);
+                    Uri logo = RSSHelper.TryCreateAbsoluteURI(channelInfo["logo"], this.feed);
                     if (logo != null)
                     {
                         photo.WebPath.Add(logo.AbsoluteUri);
                     }
                 }
-                else if (items1.ContainsKey("icon"))
+                else if (channelInfo.ContainsKey("icon"))
                 {
-                    Uri icon = RSSHelper.TryCreateAbsoluteURI(items1["icon"], this.feed);
+                    Uri icon = RSSHelper.TryCreateAbsoluteURI(channelInfo["icon"], this.feed);
                     if (icon != null)
                     {
                         photo.WebPath.Add(icon.AbsoluteUri);
@@ -252,73 +252,73 @@ namespace RSSParser
             {
                 Photo photo = new Photo();
 
-                Dictionary<string, object> items1 = new Dictionary<string, object>();
+                Dictionary<string, object> itemInfo = new Dictionary<string, object>();
                 if (rootNode.Name == "rss")
                 {
-                    items1 = RSSHelper.FilterRSSItemInfo(itemXNode);
+                    itemInfo = RSSHelper.FilterRSSItemInfo(itemXNode);
                 }
                 else if (rootNode.Name == "feed")
                 {
-                    items1 = RSSHelper.FilterAtomEntryInfo(itemXNode);
+                    itemInfo = RSSHelper.FilterAtomEntryInfo(itemXNode);
                 }
                 else if (rootNode.Name == "rdf:rdf")
                 {
-                    items1 = RSSHelper.FilterRDFItemInfo(itemXNode);
+                    itemInfo = RSSHelper.FilterRDFItemInfo(itemXNode);
                 }
 
 
-                if (items1.ContainsKey("title"))
+                if (itemInfo.ContainsKey("title"))
                 {
-                    photo.Title = items1["title"] as string;
+                    photo.Title = itemInfo["title"] as string;
                 }
 
-                if (items1.ContainsKey("description"))
+                if (itemInfo.ContainsKey("description"))
                 {
-                    photo.Desc.Add(items1["description"] as string);
+                    photo.Desc.Add(itemInfo["description"] as string);
                 }
-                else if (items1.ContainsKey("content:encoded"))
+                else if (itemInfo.ContainsKey("content:encoded"))
                 {
-                    photo.Desc.Add(items1["content:encoded"] as string);
+                    photo.Desc.Add(itemInfo["content:encoded"] as string);
                 }
-                else if (items1.ContainsKey("content"))
+                else if (itemInfo.ContainsKey("content"))
                 {
-                    photo.Desc.Add(items1["content"] as string);
+                    photo.Desc.Add(itemInfo["content"] as string);
                 }
-                else if (items1.ContainsKey("summary"))
+                else if (itemInfo.ContainsKey("summary"))
                 {
-                    photo.Desc.Add(items1["summary"] as string);
-                }
-
-                if (items1.ContainsKey("lastbuilddate"))
-                {
-                    photo.PubDate = items1["lastbuilddate"] as string;
-                }
-                else if (items1.ContainsKey("pubdate"))
-                {
-                    photo.PubDate = items1["pubdate"] as string;
-                }
-                else if (items1.ContainsKey("updated"))
-                {
-                    photo.PubDate = items1["updated"] as string;
-                }
-                else if (items1.ContainsKey("modified"))
-                {
-                    photo.PubDate = items1["modified"] as string;
-                }
-                else if (items1.ContainsKey("dc:date"))
-                {
-                    photo.PubDate = items1["dc:date"] as string;
+                    photo.Desc.Add(itemInfo["summary"] as string);
                 }
 
-                if (items1.ContainsKey("link"))
+                if (itemInfo.ContainsKey("lastbuilddate"))
                 {
-                    photo.Link = items1["link"] as string;
+                    photo.PubDate = itemInfo["lastbuilddate"] as string;
+                }
+                else if (itemInfo.ContainsKey("pubdate"))
+                {
+                    photo.PubDate = itemInfo["pubdate"] as string;
+                }
+                else if (itemInfo.ContainsKey("updated"))
+                {
+                    photo.PubDate = itemInfo["updated"] as string;
+                }
+                else if (itemInfo.ContainsKey("modified"))
+                {
+                    photo.PubDate = itemInfo["modified"] as string;
+                }
+                else if (itemInfo.ContainsKey("dc:date"))
+                {
+                    photo.PubDate = itemInfo["dc:date"] as string;
+                }
+
+                if (itemInfo.ContainsKey("link"))
+                {
+                    photo.Link = itemInfo["link"] as string;
                 }
 
                 // Safe to cast: every Filter*ItemInfo or EntryInfo method adds "image".
-                if((items1["image"] as List<string>).Count > 0)
+                if((itemInfo["image"] as List<string>).Count > 0)
                 {
-                    foreach (string pp1 in items1["image"] as List<string>)
+                    foreach (string pp1 in itemInfo["image"] as List<string>)
                     {
                         Uri img = RSSHelper.TryCreateAbsoluteURI(pp1, this.feed);
                         if (img != null)
