@@ -318,16 +318,16 @@ namespace RSSParser
                 // Safe to cast: every Filter*ItemInfo or EntryInfo method adds "image".
                 if((itemInfo["image"] as List<string>).Count > 0)
                 {
-                    foreach (string pp1 in itemInfo["image"] as List<string>)
+                    foreach (string imageUrl in itemInfo["image"] as List<string>)
                     {
-                        Uri img = RSSHelper.TryCreateAbsoluteURI(pp1, this.feed);
+                        Uri img = RSSHelper.TryCreateAbsoluteURI(imageUrl, this.feed);
                         if (img != null)
                         {
                             photo.WebPath.Add(img.AbsoluteUri);
                         }
                         else
                         {
-                            MessageBox.Show("error image:" + pp1);
+                            MessageBox.Show("error image:" + imageUrl);
                         }
                     }
                     
