@@ -147,7 +147,7 @@ namespace DORMETRO.UtilityLibrary
                     response = (HttpWebResponse)request.GetResponse();
                     BufferSize = 1024;
                     base.InputStream = response.GetResponseStream();
-                    contentLength = (long)response.ContentLength;
+                    contentLength = response.ContentLength;
                 }
             }
 
