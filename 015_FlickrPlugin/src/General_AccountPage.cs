@@ -184,17 +184,17 @@ namespace FlickrPlugin
         /// treated as a page address and resolved through the plugin. Input in which '/' is the
         /// only non-space character also counts as an address.
         /// </summary>
-        private string getFlickrAccount(string userIputString)
+        private string getFlickrAccount(string userInputString)
         {
-            string[] urlParts = userIputString.Split('/');
+            string[] urlParts = userInputString.Split('/');
             if (urlParts.Length == 1)
             {
-                return userIputString.Trim();
+                return userInputString.Trim();
             }
             else
             {
                 // wait to get the channel name by the user's url
-                return ((PlugIn)m_plugin).GetUserNameByURL(userIputString);
+                return ((PlugIn)m_plugin).GetUserNameByURL(userInputString);
             }
         }
 

@@ -139,8 +139,8 @@ namespace FlickrPlugin
         /// </summary>
         private void checkValid()
         {
-            int resoult = (this.m_plugin as PlugIn).CheckValid(channel);
-            switch (resoult)
+            int result = (this.m_plugin as PlugIn).CheckValid(channel);
+            switch (result)
             {
                 case 33024:
                     {
