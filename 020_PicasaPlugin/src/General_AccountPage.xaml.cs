@@ -172,13 +172,13 @@ namespace PicasaPlugin
 			textGeneralAccount.Focus();
 		}
 
-		private string getPicasaAccount(string userIputString)
+		private string getPicasaAccount(string userInputString)
 		{
-			string[] temp = userIputString.Split('/');
+			string[] temp = userInputString.Split('/');
 			string validURL = "picasaweb.google.com";
 
 			if (temp.Length == 1)
-				return userIputString.Trim();
+				return userInputString.Trim();
 
 			if (temp[0].Trim() == "http:")
 			{

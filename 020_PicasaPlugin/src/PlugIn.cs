@@ -937,17 +937,17 @@ namespace PicasaPlugin
             if (!DFGeneralFunction.CheckImageExist(photo.SavePath))
             {
                 FileStream fs = null;
-                Stream reder = null;
+                Stream reader = null;
                 try
                 {
-                    reder = picasaservice.Query(new Uri(photo.WebPath));
+                    reader = picasaservice.Query(new Uri(photo.WebPath));
                     // OpenOrCreate does not truncate an existing file, so a shorter download would
                     // leave old bytes at the end.
                     fs = new FileStream(photo.SavePath, FileMode.OpenOrCreate);
                 }
                 catch (Exception exp)
                 {
-                    if (reder != null) reder.Close();
+                    if (reader != null) reader.Close();
                     return result;
                 }
                 BinaryWriter w = new BinaryWriter(fs);
@@ -957,12 +957,12 @@ namespace PicasaPlugin
                 int total = 0;
                 try
                 {
-                    while ((size = reder.Read(buf, 0, 1024)) > 0)
+                    while ((size = reader.Read(buf, 0, 1024)) > 0)
                     {
                         w.Write(buf, 0, size);
                         total += size;
                     }
-                    reder.Close();
+                    reader.Close();
                     w.Close();
                     fs.Close();
                 }
@@ -970,7 +970,7 @@ namespace PicasaPlugin
                 {
                     w.Close();
                     fs.Close();
-                    if (reder != null) reder.Close();
+                    if (reader != null) reader.Close();
                     // A partly written file is deleted when the copy fails.
                     DFGeneralFunction.DeleteFile(photo.SavePath);
                 }
