@@ -917,25 +917,25 @@ namespace NewsRSSPlugin
             // That also avoids a division by zero below.
             if ((image.Height <= size.Height && image.Width <= size.Width) || (size.Height == 0 || size.Width == 0))
                 return image;
-            int canculateWidth = (int)size.Width;
-            int canculateHeight = (int)size.Height;
+            int calculateWidth = (int)size.Width;
+            int calculateHeight = (int)size.Height;
             // Only the overflowing side is reduced, keeping the aspect ratio. Example: an 800x600
             // image into 400x400 gives 800*400/600 ≈ 533 > 400, so the height becomes 600*400/800
             // = 300, giving 400x300.
             if ((image.Height * size.Width / image.Width) > size.Height)
             {
-                canculateWidth = image.Width * (int)(size.Height) / image.Height;
+                calculateWidth = image.Width * (int)(size.Height) / image.Height;
             }
             else if ((image.Width * size.Height / image.Height) > size.Width)
             {
-                canculateHeight = image.Height * (int)(size.Width) / image.Width;
+                calculateHeight = image.Height * (int)(size.Width) / image.Width;
             }
             // A new bitmap is returned only when scaling happened. The caller then owns both the
             // original and the new image.
-            Bitmap newbitmap = new Bitmap(canculateWidth, canculateHeight);
+            Bitmap newbitmap = new Bitmap(calculateWidth, calculateHeight);
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(newbitmap);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBilinear;
-            g.DrawImage(image, 0, 0, canculateWidth, canculateHeight);
+            g.DrawImage(image, 0, 0, calculateWidth, calculateHeight);
             g.Dispose();
             return newbitmap;
         }
