@@ -362,23 +362,23 @@ namespace PhotoRSSPlugin
             {
                 return 33025;
             }
-            foreach (RSS.Structure.Photo pp in items)
+            foreach (RSS.Structure.Photo item in items)
             {                
                 // Description fragments are joined with no separator.
                 string desc = "";
-                foreach (string str in pp.Desc)
+                foreach (string str in item.Desc)
                 {
                     desc = desc + str;
                 }                
-                foreach(string path in pp.WebPath){
+                foreach(string path in item.WebPath){
                     PhotoInfo photo = new PhotoInfo();
                     // HtmlDecode runs first, so double-encoded text also resolves: "&amp;#233;"
                     // becomes "&#233;" and then "é".
-                    photo.Title = UnicodeDecode(HttpUtility.HtmlDecode(pp.Title));
+                    photo.Title = UnicodeDecode(HttpUtility.HtmlDecode(item.Title));
                     photo.WebPath = path;
                     photo.Description = UnicodeDecode(HttpUtility.HtmlDecode(desc));
-                    photo.Tag = pp.Link;
-                    photo.PhotoURL = pp.Link;
+                    photo.Tag = item.Link;
+                    photo.PhotoURL = item.Link;
                     photo.AlbumId = album.Id;
                     photo.Ext = ".jpg";
                     string fileName = path.Replace("/", "");
