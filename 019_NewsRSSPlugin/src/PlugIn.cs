@@ -1048,8 +1048,7 @@ namespace NewsRSSPlugin
             {
                 // An unknown culture name is ignored, and the previously set culture is used to
                 // look up the name.
-                System.Globalization.CultureInfo cul = new System.Globalization.CultureInfo(language);
-                NewsRSSPlugin.Properties.Resources.Culture = cul;
+                NewsRSSPlugin.Properties.Resources.Culture = new System.Globalization.CultureInfo(language);
             }
             catch
             {
@@ -1067,8 +1066,7 @@ namespace NewsRSSPlugin
             try
             {
                 // As in GetPluginName, an invalid language keeps the current resource culture.
-                System.Globalization.CultureInfo cul = new System.Globalization.CultureInfo(language);
-                NewsRSSPlugin.Properties.Resources.Culture = cul;
+                NewsRSSPlugin.Properties.Resources.Culture = new System.Globalization.CultureInfo(language);
             }
             catch
             {
