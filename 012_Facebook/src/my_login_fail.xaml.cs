@@ -41,8 +41,8 @@ namespace Facebook
         {
             // Pressing anywhere except on a button drags the dialog, so a click on Retry still
             // reaches its Click handler.
-            var ul = e.Source as Button;
-            if (ul == null)
+            var button = e.Source as Button;
+            if (button == null)
             {
                 this.DragMove();
             }

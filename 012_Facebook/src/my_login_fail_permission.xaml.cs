@@ -63,8 +63,8 @@ namespace Facebook
         {
             // Clicks that start on the button are left alone so they still raise Click; a press
             // anywhere else drags the borderless window.
-            Button con = e.Source as Button;
-            if (con == null)
+            Button button = e.Source as Button;
+            if (button == null)
                 this.DragMove();
         }
 
