@@ -517,7 +517,7 @@ namespace EvtaTix
             hashtable.Add(ctxTVI.AlbumChannelInfo, ctxTVI.AlbumInfo);
             deleteList.Add(hashtable);
 
-            DFTM.Instance.SendMsg((Int32)MessageList.DeleteMypublicMyGallery, deleteList);
+            DFTM.Instance.SendMsg(MessageList.DeleteMypublicMyGallery, deleteList);
 
 
             for (int i = 0; i < channels.Count; i++)
