@@ -38,7 +38,7 @@ namespace EvtaTix
 
             // Flags are NOSIZE, NOMOVE, NOACTIVATE and SHOWWINDOW, so only the z-order changes:
             // this window goes directly behind the player's window without taking activation.
-            SetWindowPos(helperThis.Handle, helper.Handle, 0, 0, 0, 0, (0x0001 | 0x0002 | 0x0010 | 0x0040));
+            SetWindowPos(helperThis.Handle, helper.Handle, 0, 0, 0, 0, (uint)(PlayerWindow.SetWindowPosFlag.SWP_NOSIZE | PlayerWindow.SetWindowPosFlag.SWP_NOMOVE | PlayerWindow.SetWindowPosFlag.SWP_NOACTIVATE | PlayerWindow.SetWindowPosFlag.SWP_SHOWWINDOW));
         }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)

@@ -42,7 +42,7 @@ namespace EvtaTix
 
     public partial class PlayerWindow
     {
-        /// <summary>SetWindowPos flags (BoxPanelWindow passes the same numbers).</summary>
+        /// <summary>SetWindowPos flags (the box and control panel windows pass them).</summary>
         public enum SetWindowPosFlag : uint
         {
             SWP_NOSIZE = 0x0001,
