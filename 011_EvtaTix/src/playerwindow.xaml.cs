@@ -1403,8 +1403,8 @@ public partial class PlayerWindow : Window
     private void ExecuteScreenRotate(object sender, ExecutedRoutedEventArgs e)
     {
         e.Handled = true;
-        // Toggles ScreenMode between ordinals 0 and 1.
-        this.ScreenMode = (ScreenMode)((int)this.ScreenMode == 0 ? 1 : 0);
+        // Toggles ScreenMode between LandScape and Portrait.
+        this.ScreenMode = this.ScreenMode == ScreenMode.LandScape ? ScreenMode.Portrait : ScreenMode.LandScape;
     }
 
     private void CanExecuteScreenRotate(object sender, CanExecuteRoutedEventArgs e)
