@@ -532,12 +532,12 @@ namespace EvtaTix
         {
             if (lvPhotoLibrary.ItemContainerGenerator.Status == GeneratorStatus.ContainersGenerated)
             {
-                CustomObservableCollection<listviewContent> loConverter = lvPhotoLibrary.ItemsSource as CustomObservableCollection<listviewContent>;
-                for (int i = 0; i < loConverter.Count; i++)
+                CustomObservableCollection<listviewContent> rows = lvPhotoLibrary.ItemsSource as CustomObservableCollection<listviewContent>;
+                for (int i = 0; i < rows.Count; i++)
                 {
-                    if (loConverter[i].SChInfo.CHGUID == finishedChannel.CHGUID)
+                    if (rows[i].SChInfo.CHGUID == finishedChannel.CHGUID)
                     {
-                        ListViewItem lvItem = lvPhotoLibrary.ItemContainerGenerator.ContainerFromItem(loConverter[i]) as ListViewItem;
+                        ListViewItem lvItem = lvPhotoLibrary.ItemContainerGenerator.ContainerFromItem(rows[i]) as ListViewItem;
 
                         if (lvItem != null)
                         {
@@ -797,16 +797,16 @@ namespace EvtaTix
                 _evtaTixMain.tvPhotoLibrary_Hearder_DisplayDownloading();
                 _evtaTixMain.tvPhotoLibrary_DisplayDownloading();
 
-                CustomObservableCollection<listviewContent> loConverter = lvPhotoLibrary.ItemsSource as CustomObservableCollection<listviewContent>;
+                CustomObservableCollection<listviewContent> rows = lvPhotoLibrary.ItemsSource as CustomObservableCollection<listviewContent>;
                 // The row is looked up by item first, then by GUID. If no row is found, the update
                 // is still sent but no row shows progress.
-                int index = loConverter.IndexOf(temp);
+                int index = rows.IndexOf(temp);
 
                 if (index < 0)
                 {
-                    for (int i = 0; i < loConverter.Count; i++)
+                    for (int i = 0; i < rows.Count; i++)
                     {
-                        if (loConverter[i].SChInfo.CHGUID == temp.SChInfo.CHGUID)
+                        if (rows[i].SChInfo.CHGUID == temp.SChInfo.CHGUID)
                         {
                             index = i;
                             break;
@@ -1008,7 +1008,7 @@ namespace EvtaTix
             }
             // The notice is shown once after the loop if any selected channel is not in
             // ChannelChCollection. The channels that can update are still updated.
-            bool test = false;
+            bool missingLiveChannel = false;
             for (int i = 0; i < lvPhotoLibrary.SelectedItems.Count; i++)
             {
                 listviewContent temp = lvPhotoLibrary.SelectedItems[i] as listviewContent;
@@ -1039,11 +1039,11 @@ namespace EvtaTix
                 }
                 else
                 {
-                    test = true;
+                    missingLiveChannel = true;
                 }
 
             }
-            if (test)
+            if (missingLiveChannel)
             {
                 string strCaption = Properties.Resources.String_Update_MessageBox_Caption;
                 string msg = Properties.Resources.String_Update_MessageBox_Message;
@@ -1071,7 +1071,7 @@ namespace EvtaTix
             }
             List<listviewContent> selectedItems = new List<listviewContent>();
             List<SimplifyChannelInfo> sendChannelList = new List<SimplifyChannelInfo>();
-            CustomObservableCollection<listviewContent> loConverter = lvPhotoLibrary.ItemsSource as CustomObservableCollection<listviewContent>;
+            CustomObservableCollection<listviewContent> rows = lvPhotoLibrary.ItemsSource as CustomObservableCollection<listviewContent>;
 
             evtaTixMain _evtaTixMain = this.Tag as evtaTixMain;
 
@@ -1099,7 +1099,7 @@ namespace EvtaTix
                     sendChannelList.Add(ch.SChInfo);
                     //Capture the channel content and guid
 
-                    loConverter.Remove(ch);
+                    rows.Remove(ch);
                     AllMsgData.PhotoLibraryChCollection.Remove(ch.SChInfo);
 
                     AllMsgData.DownloadingChannelGUID.Remove(ch.SChInfo.CHGUID);
@@ -1118,7 +1118,7 @@ namespace EvtaTix
                 else
                 {
                     //Capture the channel content and guid
-                    loConverter.Remove(ch);
+                    rows.Remove(ch);
                     AllMsgData.PhotoLibraryChCollection.Remove(ch.SChInfo);
                     sendChannelList.Add(ch.SChInfo);
                 }
