@@ -934,20 +934,20 @@ namespace EvtaTix
             // Selected and Delete act on all selected rows, not only the clicked one.
             ContextMenu contextMenu = new ContextMenu();
 
-            MenuItem menutiem_Continue = new MenuItem();
+            MenuItem menuitem_Play = new MenuItem();
 
-            menutiem_Continue.Header = Properties.Resources.Menuitem_ContextMenu_Play;
-            menutiem_Continue.DataContext = temp;
-            menutiem_Continue.Click += new RoutedEventHandler(menutiem_Play_Click);
-            contextMenu.Items.Add(menutiem_Continue);
+            menuitem_Play.Header = Properties.Resources.Menuitem_ContextMenu_Play;
+            menuitem_Play.DataContext = temp;
+            menuitem_Play.Click += new RoutedEventHandler(menuitem_Play_Click);
+            contextMenu.Items.Add(menuitem_Play);
 
             Separator sp = new Separator();
             contextMenu.Items.Add(sp);
 
-            MenuItem menutiem_UpdateSelect = new MenuItem();
-            menutiem_UpdateSelect.Header = Properties.Resources.Menuitem_ContextMenu_Update_Selected_Channels;
-            menutiem_UpdateSelect.Click += new RoutedEventHandler(menuitem_UpdateSelect_Click);
-            contextMenu.Items.Add(menutiem_UpdateSelect);
+            MenuItem menuitem_UpdateSelect = new MenuItem();
+            menuitem_UpdateSelect.Header = Properties.Resources.Menuitem_ContextMenu_Update_Selected_Channels;
+            menuitem_UpdateSelect.Click += new RoutedEventHandler(menuitem_UpdateSelect_Click);
+            contextMenu.Items.Add(menuitem_UpdateSelect);
 
             MenuItem menuitem_UpdateAll = new MenuItem();
             menuitem_UpdateAll.Header = Properties.Resources.Menuitem_ContextMenu_Update_All_Channels;
@@ -979,7 +979,7 @@ namespace EvtaTix
 
         }
 
-        private void menutiem_Play_Click(object sender, RoutedEventArgs e)
+        private void menuitem_Play_Click(object sender, RoutedEventArgs e)
         {
             // The original source is the MenuItem, whose DataContext was set to the row when the
             // menu was built.
