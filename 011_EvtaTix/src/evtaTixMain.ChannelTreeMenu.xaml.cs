@@ -404,12 +404,12 @@ namespace EvtaTix
                 item_Delete.Click += new RoutedEventHandler(menuitem_Delete_Group);
                 cm.Items.Add(item_Delete);
 
-                TreeViewItem AL = tvChannels.ItemContainerGenerator.ContainerFromItem(tvc) as TreeViewItem;
+                TreeViewItem groupItem = tvChannels.ItemContainerGenerator.ContainerFromItem(tvc) as TreeViewItem;
 
-                cm.DataContext = AL;
-                // AL is null if the group's container has not been generated, and this line then
+                cm.DataContext = groupItem;
+                // groupItem is null if the group's container has not been generated, and this line then
                 // throws.
-                AL.ContextMenu = cm;
+                groupItem.ContextMenu = cm;
             }
         }
         private void tvChannels_contextMenuOpened(object sender, RoutedEventArgs e)
@@ -701,9 +701,9 @@ namespace EvtaTix
             CustomObservableCollection<treeviewContent> customList = tvPhotoLibrary.ItemsSource as CustomObservableCollection<treeviewContent>;
 
 
-            for (int mincount = 0; mincount < msg.PhotoLibraryChCollection.Count; mincount++)
+            for (int channelIndex = 0; channelIndex < msg.PhotoLibraryChCollection.Count; channelIndex++)
             {
-                SimplifyChannelInfo tempChannel = msg.PhotoLibraryChCollection[mincount];
+                SimplifyChannelInfo tempChannel = msg.PhotoLibraryChCollection[channelIndex];
 
                 DFTM.Instance.SendMsg(SettingMsg.MSG_GET_SINGLE_CHANNEL_INFO, tempChannel);
 
@@ -728,10 +728,10 @@ namespace EvtaTix
                     AlbumInfoCollection AlbumCollection_Info = ch_Albums[de.Key] as AlbumInfoCollection;
                     foreach (AlbumInfo a in AlbumCollection_Info)
                     {
-                        // customList is indexed by mincount, so this assumes the tree's item order
+                        // customList is indexed by channelIndex, so this assumes the tree's item order
                         // and count match msg.PhotoLibraryChCollection one to one; a shorter tree
                         // list throws here.
-                        customList[mincount].TreeMenu.Add(new treeviewContent("    ", a.Title, c_info, a));
+                        customList[channelIndex].TreeMenu.Add(new treeviewContent("    ", a.Title, c_info, a));
                     }
                 }
             }
