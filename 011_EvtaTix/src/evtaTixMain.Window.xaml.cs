@@ -517,7 +517,7 @@ namespace EvtaTix
 				// The GET_ACTIVED_PLUGIN_LIST reply is expected to be handled before
 				// UpdateChannelGUID is read.
 				DFTM.Instance.SendMsg(DFMSG_TYPE.GET_ACTIVED_PLUGIN_LIST, null);
-				List<string> ListViewCHInfo = msg.UpdateChannelGUID;
+				List<string> updateChannelGUIDs = msg.UpdateChannelGUID;
 				// The library tree's ItemsSource must be this collection type, or list is null and
 				// the loop throws.
 				CustomObservableCollection<treeviewContent> list = tvPhotoLibrary.ItemsSource as CustomObservableCollection<treeviewContent>;
@@ -528,9 +528,9 @@ namespace EvtaTix
 					if (allChannelGUIDList.Contains(list[i].SimChannel.CHGUID))
 					{
 						isEmptySubscribed = false;
-						if (!ListViewCHInfo.Contains(list[i].SimChannel.CHGUID))
+						if (!updateChannelGUIDs.Contains(list[i].SimChannel.CHGUID))
 						{
-							ListViewCHInfo.Add(list[i].SimChannel.CHGUID);
+							updateChannelGUIDs.Add(list[i].SimChannel.CHGUID);
 						}
 					}
 				}
@@ -543,7 +543,7 @@ namespace EvtaTix
 					return;
 				}
 				else
-					msg.UpdateChannelGUID = ListViewCHInfo;
+					msg.UpdateChannelGUID = updateChannelGUIDs;
 				PhotoLibraryPage.PhotoLibraryPage_DownloadProgress(msg.DownloadProgress);
 				PhotoLibraryChannelPage.ProgressBarProgress(msg.DownloadProgress);
 				DFTM.Instance.SendMsg(DFMSG_TYPE.UPDATE_ALL_CHANNEL, null);
