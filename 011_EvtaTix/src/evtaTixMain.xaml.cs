@@ -209,21 +209,21 @@ namespace EvtaTix
                     SimplifyChannelInfoCollection channelChCollection = new SimplifyChannelInfoCollection();
                     // Channels are split by Downloaded. Downloaded ones go to the photo library
                     // list and the rest go to the live channel list. Either list may end up empty.
-                    foreach (SimplifyChannelInfo vchannelInfoCollections in channelInfoCollections)
+                    foreach (SimplifyChannelInfo channelInfo in channelInfoCollections)
                     {
-                        if (!vchannelInfoCollections.Downloaded)
+                        if (!channelInfo.Downloaded)
                         {                            
-                            channelChCollection.Add(vchannelInfoCollections);
+                            channelChCollection.Add(channelInfo);
                         }
                         else
                         {
-                            photoLibraryChCollection.Add(vchannelInfoCollections);
+                            photoLibraryChCollection.Add(channelInfo);
                             // A cover is requested only for library channels with no cached cover.
                             // This avoids a repeat request on every channel list refresh, and the
                             // reply later arrives as a cover list message.
-                            if (!msg.PhotoLibraryCovers.ContainsKey(vchannelInfoCollections.CHGUID))
+                            if (!msg.PhotoLibraryCovers.ContainsKey(channelInfo.CHGUID))
                             {
-                                DFTM.Instance.SendMsg(SettingMsg.MSG_CONTROL_COVER_GET, vchannelInfoCollections.CHGUID);
+                                DFTM.Instance.SendMsg(SettingMsg.MSG_CONTROL_COVER_GET, channelInfo.CHGUID);
                             }
                         }
                     }
