@@ -302,8 +302,8 @@ namespace EvtaTix
                                 if (tvDevice.Items.Count != 0)
                                 {
                                     string warningTitle = Properties.Resources.SearchDeviceWindow_String_MessageBox_Already_Pair_Caption;
-                                    string msgTitle = Properties.Resources.SearchDeviceWindow_String_MessageBox_Already_Pair_Message;
-                                    MessageBoxResult dialogResult = MessageBox.Show(msgTitle, warningTitle, MessageBoxButton.YesNo, MessageBoxImage.Asterisk, MessageBoxResult.Yes);
+                                    string msgText = Properties.Resources.SearchDeviceWindow_String_MessageBox_Already_Pair_Message;
+                                    MessageBoxResult dialogResult = MessageBox.Show(msgText, warningTitle, MessageBoxButton.YesNo, MessageBoxImage.Asterisk, MessageBoxResult.Yes);
                                     if (dialogResult == MessageBoxResult.Yes)
                                     {
                                         DeviceInfo deviceInfo = ((tvDevice.Items[0] as treeviewContent)).MyDeviceInfo;
