@@ -366,8 +366,8 @@ namespace EvtaTix
 
         private void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)
         {
-            ItemContainerGenerator container = sender as ItemContainerGenerator;
-            if (container.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
+            ItemContainerGenerator generator = sender as ItemContainerGenerator;
+            if (generator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
             {
                 // Deferred through the dispatcher so the refresh runs after the generator
                 // finishes, not inside its StatusChanged notification. Each pass through the early
