@@ -1234,20 +1234,20 @@ namespace EvtaTix
             Thumb thumb = e.OriginalSource as Thumb;
             if (thumb == null) return;
 
-            GridViewColumnHeader column = thumb.TemplatedParent as GridViewColumnHeader;
+            GridViewColumnHeader header = thumb.TemplatedParent as GridViewColumnHeader;
 
-            if (column == null || column.Column == null) return;
+            if (header == null || header.Column == null) return;
 
             // Columns are matched by comparing header content with the named columns' headers.
             // Name and Source cannot shrink below 100, and Action cannot shrink below 94, its
             // width in the XAML.
-            if (column.Content == this.gvcName.Header || column.Content == this.gvcSource.Header)
+            if (header.Content == this.gvcName.Header || header.Content == this.gvcSource.Header)
             {
-                if (column.Column.ActualWidth < 100) column.Column.Width = 100;
+                if (header.Column.ActualWidth < 100) header.Column.Width = 100;
             }
-            else if (column.Content == this.gvcAction.Header)
+            else if (header.Content == this.gvcAction.Header)
             {
-                if (column.Column.ActualWidth < 94) column.Column.Width = 94;
+                if (header.Column.ActualWidth < 94) header.Column.Width = 94;
             }
         }
         #endregion
