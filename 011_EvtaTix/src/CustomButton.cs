@@ -37,10 +37,10 @@ namespace EvtaTix
         /// </summary>
         public void UpdateTemplate()
         {
-            FrameworkElementFactory Viewbox = new FrameworkElementFactory(typeof(Canvas));
+            FrameworkElementFactory canvas = new FrameworkElementFactory(typeof(Canvas));
             // Background is copied into the template as a value, not bound, so every change to
             // Background needs a rebuild.
-            Viewbox.SetValue(Canvas.BackgroundProperty, Background);
+            canvas.SetValue(Canvas.BackgroundProperty, Background);
 
             BitmapImage currentBitmap = null;
             if (m_onClick)
@@ -72,8 +72,8 @@ namespace EvtaTix
                 Width = 36;
                 Height = 20;
             }
-            Viewbox.SetValue(FrameworkElement.WidthProperty, Width);
-            Viewbox.SetValue(FrameworkElement.HeightProperty, Height);
+            canvas.SetValue(FrameworkElement.WidthProperty, Width);
+            canvas.SetValue(FrameworkElement.HeightProperty, Height);
 
             FrameworkElementFactory Image = new FrameworkElementFactory(typeof(Image));
             Image.SetValue(System.Windows.Controls.Image.SourceProperty, currentBitmap);
@@ -84,7 +84,7 @@ namespace EvtaTix
             Image.SetValue(Canvas.LeftProperty, (Width - currentBitmap.PixelWidth) / 2);
             Image.SetValue(Canvas.TopProperty, (Height - currentBitmap.PixelHeight) / 2); 
 
-            Viewbox.AppendChild(Image);
+            canvas.AppendChild(Image);
 
             // decorate the Button with Rectangles
             if (ShowLeftSplitter)
@@ -96,7 +96,7 @@ namespace EvtaTix
                 Sep0.SetValue(FrameworkElement.HeightProperty, Height * 0.7);
                 Sep0.SetValue(Rectangle.FillProperty, new SolidColorBrush(Color.FromArgb(64, 255, 255, 255)));
                 Sep0.SetValue(Canvas.TopProperty, Height * 0.15);
-                Viewbox.AppendChild(Sep0);
+                canvas.AppendChild(Sep0);
             }
 
             if (ShowTopSplitter)
@@ -105,11 +105,11 @@ namespace EvtaTix
                 Sep1.SetValue(FrameworkElement.WidthProperty, Width);
                 Sep1.SetValue(FrameworkElement.HeightProperty, 1.0);
                 Sep1.SetValue(Rectangle.FillProperty, new SolidColorBrush(Color.FromArgb(64, 255, 255, 255)));
-                Viewbox.AppendChild(Sep1);
+                canvas.AppendChild(Sep1);
             }
 
             ControlTemplate newTemplate = new ControlTemplate(typeof(CustomButton));
-            newTemplate.VisualTree = Viewbox;
+            newTemplate.VisualTree = canvas;
             newTemplate.Seal();
 
             Template = newTemplate;
