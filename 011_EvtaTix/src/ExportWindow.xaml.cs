@@ -339,9 +339,9 @@ namespace EvtaTix
                 {
                     // The item is read from Items by index; the destination handler below goes
                     // through the generated container instead.
-                    List<string> playlist = (this.ListBox_Source.Items[this.ListBox_Source.SelectedIndex] as ExportItem).ChannelNameList;
+                    List<string> channels = (this.ListBox_Source.Items[this.ListBox_Source.SelectedIndex] as ExportItem).ChannelNameList;
                     
-                    foreach (string chname in playlist)
+                    foreach (string chname in channels)
                     {
                         TextBlock txt = new TextBlock();
                         txt.Text = chname;
@@ -365,8 +365,8 @@ namespace EvtaTix
                     ListBoxItem lst = this.ListBox_Destination.ItemContainerGenerator.ContainerFromIndex(this.ListBox_Destination.SelectedIndex) as ListBoxItem;
                     if (lst != null)
                     {
-                        List<string> playlist = (lst.DataContext as ExportItem).ChannelNameList;
-                        foreach (string chname in playlist)
+                        List<string> channels = (lst.DataContext as ExportItem).ChannelNameList;
+                        foreach (string chname in channels)
                         {
                             TextBlock txt = new TextBlock();
                             txt.Text = chname;
