@@ -855,10 +855,10 @@ namespace EvtaTix
                 {
                     // The item is read through its container, which is null when the row has not
                     // been generated yet; the preview then stays empty.
-                    ListBoxItem imimportitem = ListBox_Destination.ItemContainerGenerator.ContainerFromIndex(ListBox_Destination.SelectedIndex) as ListBoxItem;
-                    if (imimportitem != null)
+                    ListBoxItem selectedItem = ListBox_Destination.ItemContainerGenerator.ContainerFromIndex(ListBox_Destination.SelectedIndex) as ListBoxItem;
+                    if (selectedItem != null)
                     {
-                        List<string> channels = (imimportitem.DataContext as ImportItem).ChannelNameList;
+                        List<string> channels = (selectedItem.DataContext as ImportItem).ChannelNameList;
                         foreach (string channelName in channels)
                         {
                             TextBlock tbChannelName = new TextBlock();
