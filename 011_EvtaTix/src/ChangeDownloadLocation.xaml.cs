@@ -187,25 +187,25 @@ namespace EvtaTix
                         // "D:\A\G\DORMETRO_EyeStage\" give "G\DORMETRO_EyeStage\", which splits
                         // into "G", "DORMETRO_EyeStage" and "". Index 0 names the folder at the
                         // same level as the shorter path's contents.
-                        string[] absoluteRelantivePath = null;
+                        string[] relativePathParts = null;
                         if (newPath.Length > _oldPath.Length)
                         {
-                            absoluteRelantivePath = newPath.Remove(0, _oldPath.Length).Split('\\');
+                            relativePathParts = newPath.Remove(0, _oldPath.Length).Split('\\');
                         }
                         else
                         {
-                            absoluteRelantivePath = _oldPath.Remove(0, newPath.Length).Split('\\');
+                            relativePathParts = _oldPath.Remove(0, newPath.Length).Split('\\');
                         }
 
-                        string dirNameInSameLevel = absoluteRelantivePath[0];
+                        string dirNameInSameLevel = relativePathParts[0];
                         string dirNameInNextLevel = null;
 
                         // Index 1 equals the default folder name when the longer path ends just
                         // below one subfolder. Any other value names a second level that also has
                         // to be kept apart from the moved content.
-                        if (absoluteRelantivePath[1] != _defaultDirectoryName)
+                        if (relativePathParts[1] != _defaultDirectoryName)
                         {
-                            dirNameInNextLevel = absoluteRelantivePath[1];
+                            dirNameInNextLevel = relativePathParts[1];
                         }
 
                         DirectoryInfo[] dis = oldDirInfo.GetDirectories();
