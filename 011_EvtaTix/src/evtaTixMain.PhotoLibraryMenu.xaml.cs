@@ -435,7 +435,7 @@ namespace EvtaTix
         /// </summary>
         private void menuitem_UpdateSelectChannel_Click(object sender, RoutedEventArgs e)
         {
-            SimplifyChannelInfo ctxTVI = (sender as MenuItem).DataContext as SimplifyChannelInfo;
+            SimplifyChannelInfo channel = (sender as MenuItem).DataContext as SimplifyChannelInfo;
             List<string> networkchGuids = new List<string>();
             SimplifyChannelInfoCollection netchCols = msg.ChannelChCollection;
             for (int index = 0; index < netchCols.Count; index++)
@@ -443,26 +443,26 @@ namespace EvtaTix
                 networkchGuids.Add(netchCols[index].CHGUID);
             }
 
-            if (!networkchGuids.Contains(ctxTVI.CHGUID))
+            if (!networkchGuids.Contains(channel.CHGUID))
             {
                 MessageBox.Show(Properties.Resources.String_Update_MessageBox_Message, Properties.Resources.String_Update_MessageBox_Caption, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
-            if (!msg.UpdateChannelGUID.Contains(ctxTVI.CHGUID))
+            if (!msg.UpdateChannelGUID.Contains(channel.CHGUID))
             {
-                msg.UpdateChannelGUID.Add(ctxTVI.CHGUID);
+                msg.UpdateChannelGUID.Add(channel.CHGUID);
             }
-            if (msg.PhotoLibraryCovers.ContainsKey(ctxTVI.CHGUID))
+            if (msg.PhotoLibraryCovers.ContainsKey(channel.CHGUID))
             {
-                msg.PhotoLibraryCovers[ctxTVI.CHGUID] = null;
+                msg.PhotoLibraryCovers[channel.CHGUID] = null;
             }
             PhotoLibraryPage.PhotoLibraryPage_DownloadProgress(msg.DownloadProgress);
             tvPhotoLibrary_Hearder_DisplayDownloading();
             tvPhotoLibrary_DisplayDownloading();
 
             // This must come before reading msg.aChannel, because that message fills it.
-            DFTM.Instance.SendMsg(MessageList.DownloadChannelGUIDEventKey, ctxTVI);
+            DFTM.Instance.SendMsg(MessageList.DownloadChannelGUIDEventKey, channel);
             ChannelInfo fullchinfo = msg.aChannel;
             DFTM.Instance.SendMsg(MessageList.UpdateChannelBlockEventKey, fullchinfo);
         }
