@@ -758,11 +758,11 @@ namespace EvtaTix
         /// UpdateLayout after each expand creates the child containers, so ContainerFromIndex can
         /// find them. An albumIndex of -1 or less selects the channel itself.
         /// </summary>
-        public void tvPhotoLibrary_MyGallery_Select(int channelndex, int albumIndex)
+        public void tvPhotoLibrary_MyGallery_Select(int channelIndex, int albumIndex)
         {
             tvPhotoLibrary.IsExpanded = true;
             tvPhotoLibrary.UpdateLayout();
-            TreeViewItem selectedChannel = tvPhotoLibrary.ItemContainerGenerator.ContainerFromIndex(channelndex) as TreeViewItem;
+            TreeViewItem selectedChannel = tvPhotoLibrary.ItemContainerGenerator.ContainerFromIndex(channelIndex) as TreeViewItem;
 
             if (albumIndex > -1)
             {
