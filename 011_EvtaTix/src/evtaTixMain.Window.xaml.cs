@@ -163,8 +163,7 @@ namespace EvtaTix
 			notifyIconContextMenu.Popup += notifyIconContextMenu_Popup;
 			m_notifyIcon.ContextMenu = notifyIconContextMenu;
 			// A fresh channels page is shown at startup, not the ChannelsPage field.
-			channelsPage tmpPage = new channelsPage();
-			gridRightContent.Child = tmpPage;
+			gridRightContent.Child = new channelsPage();
 			try
 			{
 				// The delegate is registered before the update messages are sent so their replies
@@ -466,8 +465,7 @@ namespace EvtaTix
 			else
 				_addCHPlaylistID = "0";
 			List<DFPlugin> plugList = new List<DFPlugin>();
-			Hashtable tmList = msg.PluginList;
-			foreach (DictionaryEntry de in tmList)
+			foreach (DictionaryEntry de in msg.PluginList)
 			{
 				plugList.Add(de.Value as DFPlugin);
 			}
@@ -493,9 +491,8 @@ namespace EvtaTix
 			// Kept so the new group can be found after the playlist update.
 			strNewGroupGUID = pl.Id;
 			string strTitleTmp = Properties.Resources.String_NewGroup;
-			PlaylistInfoCollection strCol = msg.GeneralSetting.PlaylistCollection;
 			// Produces a group name not already used in the playlist collection.
-			allMsgCenter.GetPlaylistName(strTitleTmp, strCol, out strTitleTmp);
+			allMsgCenter.GetPlaylistName(strTitleTmp, msg.GeneralSetting.PlaylistCollection, out strTitleTmp);
 			pl.Name = strTitleTmp;
 			DFTM.Instance.SendMsg(DFMSG_TYPE.ADD_PLAYLIST, pl);
 			DFTM.Instance.SendMsg(DFMSG_TYPE.UPDATE_PLAYLIST, null);
