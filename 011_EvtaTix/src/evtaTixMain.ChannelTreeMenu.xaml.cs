@@ -229,8 +229,7 @@ namespace EvtaTix
                                 dInfo = tvc.MyDeviceInfo;
                             }
 
-                            SimplifyChannelInfoCollection scicc = getExistPhotoLibraryChannels();
-                            foreach (SimplifyChannelInfo sCh in scicc)
+                            foreach (SimplifyChannelInfo sCh in getExistPhotoLibraryChannels())
                             {
                                 List.Add(new listviewContent(sCh, 0, filecount));
                             }
@@ -269,10 +268,8 @@ namespace EvtaTix
                             // top-level channel node that owns it.
                             if (tmpContent.SimChannel.CHGUID == tree_Content.AlbumChannelInfo.CHGUID)
                             {
-                                ChannelInfo currentPosition_Ch = tree_Content.AlbumChannelInfo;
-
                                 // only when same channel reserving cache, load
-                                PhotoLibraryChannelPage.Channel = currentPosition_Ch;
+                                PhotoLibraryChannelPage.Channel = tree_Content.AlbumChannelInfo;
 
                                 TreeViewItem currentItem = tvPhotoLibrary.ItemContainerGenerator.ContainerFromItem(tmpContent) as TreeViewItem;
                                 int currentIndex = tvPhotoLibrary.ItemContainerGenerator.IndexFromContainer(currentItem);
