@@ -18,9 +18,9 @@ namespace EvtaTix
 
             if (File.Exists(strValue))
             {
-                byte[] UrlBytes = File.ReadAllBytes(strValue);
+                byte[] fileBytes = File.ReadAllBytes(strValue);
 
-                if (UrlBytes.Length > 0)
+                if (fileBytes.Length > 0)
                 {
                     try
                     {
