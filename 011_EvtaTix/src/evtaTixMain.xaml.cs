@@ -373,7 +373,7 @@ namespace EvtaTix
                     break;
 
                 case SettingMsg.MSG_SET_DEVICE_INFO:
-                case 32803://"DeviceIsUpdate"                                        
+                case (int)DEVICE_MSG.DEVICE_STATUS_CHANGED://"DeviceIsUpdate"                                        
                     UpdateDevice((DeviceInfo)target);
                     break;
 
