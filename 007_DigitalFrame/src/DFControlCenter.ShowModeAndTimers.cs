@@ -123,9 +123,9 @@ namespace DigitalFrame
         private void FillAlbumInfo()
         {
 
-            // In random album mode the album index is wrapped with a modulo; CurrentAlbum 7 with 5
-            // albums shows album 2. Otherwise the index must be in range and the current photo
-            // must carry an AlbumId.
+            // When the channel plays at random the album index is wrapped with a modulo;
+            // CurrentAlbum 7 with 5 albums shows album 2. Otherwise the index must be in range and
+            // the current photo must carry an AlbumId.
             if (albuminfocollection.Count > 0 && this.channel.PlayStyle == PLAYSTYLE.RANDOM)
             {
                 DigitalFrame.ImageModule.ImageModule.Instance.AlbumNameText = albuminfocollection[this.channel.CurrentAlbum % albuminfocollection.Count].Title;

@@ -818,7 +818,7 @@ namespace NewsRSSPlugin
         private int ProcessPhoto(ChannelInfo channel, ref PhotoInfoCollection photos)
         {
             int iresult = 33024;
-            // Only the random style reorders the list. The "since" and "sort" styles keep the feed
+            // Only the random style reorders the list. The latest and sequence styles keep the feed
             // order.
             switch (channel.PlayStyle)
             {
