@@ -1240,15 +1240,15 @@ namespace DigitalFrameServer
                 GeneralSetting originalSetting = new GeneralSetting();
                 if (generalsetting != null)
                     originalSetting = generalsetting.Clone();
-                string change_language = string.Empty;
-                change_language = Marshal.PtrToStringAuto(m.WParam);
+                string fromScreenSaverOptions = string.Empty;
+                fromScreenSaverOptions = Marshal.PtrToStringAuto(m.WParam);
                 generalsetting = (ServerDataFromDFTM((int)SETTING_MSG.MSG_SET_GENERAL_SETTING_REQ) as GeneralSetting).Clone();
                 // The UI culture is switched before the early return below, so a language change
                 // takes effect locally even when nothing is pushed to the frames.
                 global::DigitalFrameServer.Properties.Resources.Culture = new CultureInfo(generalsetting.Language);
                 // A WParam of "1" means the change came from the screen saver options, so the new
                 // settings are stored but not sent to any device.
-                if (change_language != null && change_language == "1")
+                if (fromScreenSaverOptions != null && fromScreenSaverOptions == "1")
                     return;
                 //do not send the setting to device, while change settings in Screen Sever Options
                 XMLGeneralInfo changedInfo = new XMLGeneralInfo();
