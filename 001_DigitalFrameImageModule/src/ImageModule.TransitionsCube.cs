@@ -23,12 +23,12 @@ namespace DigitalFrame.ImageModule
             //以下为构造立体模型的代码
             //此处代码为简单的底图的旋转90度
             #region
-            var height = grid.RenderSize.Width / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
+            var halfWidth = grid.RenderSize.Width / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
             // The mesh is sized in units of the grid's larger side, so the longer face edge spans
-            // 1 and the shorter is scaled by aspect ratio; for an 800x600 grid, height is 0.5 and
-            // width is 0.375.
-            var width = grid.RenderSize.Height / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
-            var width1 = width;
+            // 1 and the shorter is scaled by aspect ratio; for an 800x600 grid, halfWidth is 0.5 and
+            // halfHeight is 0.375.
+            var halfHeight = grid.RenderSize.Height / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
+            var halfDepth = halfHeight;
             // This size is the grid size times 96 and is passed to Measure and Arrange on both
             // images before they are used as VisualBrush sources, so each brush has a laid-out
             // visual to paint from.
@@ -43,15 +43,15 @@ namespace DigitalFrame.ImageModule
             var visual = new ModelVisual3D();
             visual.Content = new AmbientLight(Colors.Transparent);
             var meshGeometry3D = new MeshGeometry3D();
-            // The front face sits at z = width1; here width1 equals width, so for a vertical turn
+            // The front face sits at z = halfDepth; here halfDepth equals halfHeight, so for a vertical turn
             // the cube depth matches the face's vertical extent and the second face can meet it at
             // a right angle along the bottom edge.
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, width, width1));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, halfHeight, halfDepth));
             // Texture coordinates map (0,0) to the top-left of the image, so the six vertices as
             // two triangles show the picture upright and unmirrored when seen from the camera at
             // positive z.
@@ -70,15 +70,15 @@ namespace DigitalFrame.ImageModule
             model1.Material = new DiffuseMaterial(brush1);
             model1.BackMaterial = new DiffuseMaterial(brush2);
             meshGeometry3D = new MeshGeometry3D();
-            // The second face lies in the plane y = -width, joining the bottom edge of the front
+            // The second face lies in the plane y = -halfHeight, joining the bottom edge of the front
             // face; rotating the group by -90 degrees about the x axis brings this face round to
             // face the camera.
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, -width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, -width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, -width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, width1));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, -halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, -halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, -halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, halfDepth));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 0));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 1));
             meshGeometry3D.TextureCoordinates.Add(new Point(1, 1));
@@ -174,11 +174,11 @@ namespace DigitalFrame.ImageModule
             Grid grid, Image prevImage, Image currentImage, double duration,
             Dictionary<Animatable, ClockController> animControllers)
         {
-            var height = grid.RenderSize.Width / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
-            var width = grid.RenderSize.Height / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
-            // For horizontal turns width1 equals height, so the cube depth matches the face's
+            var halfWidth = grid.RenderSize.Width / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
+            var halfHeight = grid.RenderSize.Height / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
+            // For horizontal turns halfDepth equals halfWidth, so the cube depth matches the face's
             // horizontal extent and the side face can meet the front face at a right angle.
-            var width1 = height;
+            var halfDepth = halfWidth;
             var renderSize = new Size(grid.RenderSize.Width * 96, grid.RenderSize.Height * 96);
             var animForFlip = new DoubleAnimationUsingKeyFrames();
             var animForCamera = new Point3DAnimationUsingKeyFrames();
@@ -192,12 +192,12 @@ namespace DigitalFrame.ImageModule
             var visual = new ModelVisual3D();
             visual.Content = new AmbientLight(Colors.Transparent);
             var meshGeometry3D = new MeshGeometry3D();
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, width, width1));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, halfHeight, halfDepth));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 0));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 1));
             meshGeometry3D.TextureCoordinates.Add(new Point(1, 1));
@@ -211,14 +211,14 @@ namespace DigitalFrame.ImageModule
             model1.Material = new DiffuseMaterial(brush1);
             model1.BackMaterial = new DiffuseMaterial(brush2);
             meshGeometry3D = new MeshGeometry3D();
-            // The second face lies in the plane x = width1, joining the right edge of the front
+            // The second face lies in the plane x = halfDepth, joining the right edge of the front
             // face; a -90 degree turn about y brings it round to face the camera.
-            meshGeometry3D.Positions.Add(new Point3D(width1, width, height));
-            meshGeometry3D.Positions.Add(new Point3D(width1, -width, height));
-            meshGeometry3D.Positions.Add(new Point3D(width1, -width, -height));
-            meshGeometry3D.Positions.Add(new Point3D(width1, width, height));
-            meshGeometry3D.Positions.Add(new Point3D(width1, -width, -height));
-            meshGeometry3D.Positions.Add(new Point3D(width1, width, -height));
+            meshGeometry3D.Positions.Add(new Point3D(halfDepth, halfHeight, halfWidth));
+            meshGeometry3D.Positions.Add(new Point3D(halfDepth, -halfHeight, halfWidth));
+            meshGeometry3D.Positions.Add(new Point3D(halfDepth, -halfHeight, -halfWidth));
+            meshGeometry3D.Positions.Add(new Point3D(halfDepth, halfHeight, halfWidth));
+            meshGeometry3D.Positions.Add(new Point3D(halfDepth, -halfHeight, -halfWidth));
+            meshGeometry3D.Positions.Add(new Point3D(halfDepth, halfHeight, -halfWidth));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 0));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 1));
             meshGeometry3D.TextureCoordinates.Add(new Point(1, 1));
@@ -290,9 +290,9 @@ namespace DigitalFrame.ImageModule
             Grid grid, Image prevImage, Image currentImage, double duration,
             Dictionary<Animatable, ClockController> animControllers)
         {
-            var height = grid.RenderSize.Width / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
-            var width = grid.RenderSize.Height / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
-            var width1 = height;
+            var halfWidth = grid.RenderSize.Width / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
+            var halfHeight = grid.RenderSize.Height / Math.Max(grid.RenderSize.Width, grid.RenderSize.Height) / 2;
+            var halfDepth = halfWidth;
             var renderSize = new Size(grid.RenderSize.Width * 96, grid.RenderSize.Height * 96);
             var animForFlip = new DoubleAnimationUsingKeyFrames();
             var animForCamera = new Point3DAnimationUsingKeyFrames();
@@ -304,12 +304,12 @@ namespace DigitalFrame.ImageModule
             var visual = new ModelVisual3D();
             visual.Content = new AmbientLight(Colors.Transparent);
             var meshGeometry3D = new MeshGeometry3D();
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(height, width, width1));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(halfWidth, halfHeight, halfDepth));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 0));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 1));
             meshGeometry3D.TextureCoordinates.Add(new Point(1, 1));
@@ -323,14 +323,14 @@ namespace DigitalFrame.ImageModule
             model1.Material = new DiffuseMaterial(brush1);
             model1.BackMaterial = new DiffuseMaterial(brush2);
             meshGeometry3D = new MeshGeometry3D();
-            // The second face lies in the plane x = -height, joining the left edge of the front
+            // The second face lies in the plane x = -halfWidth, joining the left edge of the front
             // face; this is why this variant turns to +90 degrees instead of -90.
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, -width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, -width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, -width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, -width, width1));
-            meshGeometry3D.Positions.Add(new Point3D(-height, width, width1));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, -halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, -halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, -halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, -halfHeight, halfDepth));
+            meshGeometry3D.Positions.Add(new Point3D(-halfWidth, halfHeight, halfDepth));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 0));
             meshGeometry3D.TextureCoordinates.Add(new Point(0, 1));
             meshGeometry3D.TextureCoordinates.Add(new Point(1, 1));
