@@ -374,7 +374,7 @@ namespace DigitalFrame.ImageModule
                     // The delegate returns the animated brush and records its clocks in
                     // _messageAnimControllers. That dictionary is how a later
                     // FinishMessageTransition reaches them.
-                    lastfog.Background = (System.Windows.Media.Brush)teDelegate(layout, txtDV, MessageDurationPerLine, MessageLinesShownOnce, MessageRepeatBehavior, _messageAnimControllers);
+                    lastfog.Background = teDelegate(layout, txtDV, MessageDurationPerLine, MessageLinesShownOnce, MessageRepeatBehavior, _messageAnimControllers);
                 }
 
                 _fog.Content = lastfog;
