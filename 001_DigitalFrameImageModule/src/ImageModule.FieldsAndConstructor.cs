@@ -328,7 +328,7 @@ namespace DigitalFrame.ImageModule
                 // A value of -1 means "all lines", so the count comes from the layout. Because the
                 // layout always holds exactly one rectangle, the result is 1 for -1 and the
                 // configured value otherwise.
-                int currentIndex = MessageLinesShownOnce == -1 ? layout.Count : MessageLinesShownOnce;
+                int linesShown = MessageLinesShownOnce == -1 ? layout.Count : MessageLinesShownOnce;
                 DrawingVisual txtDV = new DrawingVisual();
                 using (DrawingContext dc = txtDV.RenderOpen())
                 {
@@ -369,7 +369,7 @@ namespace DigitalFrame.ImageModule
                 {
                     // The label is as tall as the visible lines stacked. With one line of 480 it
                     // is 480; with MessageLinesShownOnce set to 2 it would be 960.
-                    lastfog.Height = currentIndex * layout[0].Height;
+                    lastfog.Height = linesShown * layout[0].Height;
                     lastfog.Width = layout[0].Width;
                     // The delegate returns the animated brush and records its clocks in
                     // _messageAnimControllers. That dictionary is how a later
