@@ -383,7 +383,7 @@ namespace DigitalFrame.ImageModule
             // that gives √(400² + 300²) = 500.
             double radius = Math.Sqrt(Math.Pow(grid.RenderSize.Width / 2, 2) + Math.Pow(grid.RenderSize.Height / 2, 2));
             Point center = new Point(grid.RenderSize.Width / 2, grid.RenderSize.Height / 2);
-            int sectorNumber = Convert.ToInt32(12);
+            int sectorNumber = 12;
             PathGeometry pgForRadiation = new PathGeometry();
             AnimationClock[] arcAnimationClock = new AnimationClock[sectorNumber];
             for (int i = 0; i < sectorNumber; i++)
