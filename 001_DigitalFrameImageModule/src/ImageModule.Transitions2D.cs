@@ -391,7 +391,7 @@ namespace DigitalFrame.ImageModule
                 // Degrees are converted to radians for Math.Cos and Math.Sin.
                 double startAngle = (i * StepAngle / 180 * Math.PI);
                 // Each sector spans 30 degrees.
-                double rotateAngle = Math.PI * (30 / 180.0);
+                double rotateAngle = Math.PI * (StepAngle / 180.0);
                 PathFigure pfForRadiation = new PathFigure();
                 pfForRadiation.StartPoint = center;
                 // Y is subtracted because screen coordinates grow downward, which makes positive
