@@ -247,7 +247,7 @@ namespace DigitalFrame.ImageModule
             {
                 RectAnimation animForShutter =new RectAnimation();
                 // Each strip keeps its top edge and its height shrinks to 0. For a height of 600
-                // and NumShutters = 10, strip 3 starts at y = 180 with height 60.
+                // and NumShutters = 20, strip 3 starts at y = 90 with height 30.
                 animForShutter.From = new Rect(new Point(0, (i * grid.RenderSize.Height) / NumShutters), new Size(grid.RenderSize.Width, grid.RenderSize.Height / NumShutters));
                 animForShutter.To = new Rect(new Point(0, (i * grid.RenderSize.Height) / NumShutters), new Size(grid.RenderSize.Width, 0));
                 animForShutter.Duration = TimeSpan.FromSeconds(duration);
@@ -293,10 +293,10 @@ namespace DigitalFrame.ImageModule
                 {
                     RectAnimation animForShrink = new RectAnimation();
                     // Cell (i, j) is column j and row i. For an 800 by 600 grid and NumShutters =
-                    // 10, cell (2, 3) spans x 160..240 and y 180..240.
+                    // 20, cell (3, 2) spans x 80..120 and y 90..120.
                     animForShrink.From = new Rect(new Point(j * (grid.RenderSize.Width / NumShutters), i * (grid.RenderSize.Height / NumShutters)), new Size(grid.RenderSize.Width / NumShutters, grid.RenderSize.Height / NumShutters));
-                    // Each cell collapses to its own centre point, for example (200, 210) for cell
-                    // (2, 3) above.
+                    // Each cell collapses to its own centre point, for example (100, 105) for cell
+                    // (3, 2) above.
                     animForShrink.To = new Rect(new Point((j * (grid.RenderSize.Width / NumShutters) + grid.RenderSize.Width / NumShutters / 2), (i * (grid.RenderSize.Height / NumShutters)) + grid.RenderSize.Height / NumShutters / 2), new Size(0, 0));  //每个图层渐变结束点为每个正方形的中点
                     animForShrink.Duration = TimeSpan.FromSeconds(duration);
                     animForShrink.FillBehavior = FillBehavior.Stop;
