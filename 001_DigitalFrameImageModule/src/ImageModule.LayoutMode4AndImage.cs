@@ -36,24 +36,24 @@ namespace DigitalFrame.ImageModule
             // indicator above and the EXIF time below; every other cell spans both.
             Mode4Layout.RowDefinitions.Add(new RowDefinition());
             Mode4Layout.RowDefinitions.Add(new RowDefinition());
-            // There are six fixed columns: 40 + 124 + 43 + 29 + 44 + 520 = 800 px. Whatever the
-            // variable names say, column 1 holds the description, 2 the source, 3 the album title,
-            // 4 the author name and 5 the picture.
-            ColumnDefinition tempLeftColmnDefinition = new ColumnDefinition();
-            tempLeftColmnDefinition.Width = new GridLength(40, GridUnitType.Pixel);
-            Mode4Layout.ColumnDefinitions.Add(tempLeftColmnDefinition);
-            ColumnDefinition channelNameColumnDefinition = new ColumnDefinition();
-            channelNameColumnDefinition.Width = new GridLength(124, GridUnitType.Pixel);
-            Mode4Layout.ColumnDefinitions.Add(channelNameColumnDefinition);
+            // There are six fixed columns: 40 + 124 + 43 + 29 + 44 + 520 = 800 px. Column 1 holds
+            // the description, 2 the source, 3 the album title, 4 the author name and 5 the
+            // picture.
+            ColumnDefinition indicatorColumnDefinition = new ColumnDefinition();
+            indicatorColumnDefinition.Width = new GridLength(40, GridUnitType.Pixel);
+            Mode4Layout.ColumnDefinitions.Add(indicatorColumnDefinition);
             ColumnDefinition descriptionColumnDefinition = new ColumnDefinition();
-            descriptionColumnDefinition.Width = new GridLength(43, GridUnitType.Pixel);
+            descriptionColumnDefinition.Width = new GridLength(124, GridUnitType.Pixel);
             Mode4Layout.ColumnDefinitions.Add(descriptionColumnDefinition);
-            ColumnDefinition resourceColomnDefinition = new ColumnDefinition();
-            resourceColomnDefinition.Width = new GridLength(29, GridUnitType.Pixel);
-            Mode4Layout.ColumnDefinitions.Add(resourceColomnDefinition);
-            ColumnDefinition albumnNameColumnDefinition = new ColumnDefinition();
-            albumnNameColumnDefinition.Width = new GridLength(44, GridUnitType.Pixel);
-            Mode4Layout.ColumnDefinitions.Add(albumnNameColumnDefinition);
+            ColumnDefinition resourceColumnDefinition = new ColumnDefinition();
+            resourceColumnDefinition.Width = new GridLength(43, GridUnitType.Pixel);
+            Mode4Layout.ColumnDefinitions.Add(resourceColumnDefinition);
+            ColumnDefinition albumNameColumnDefinition = new ColumnDefinition();
+            albumNameColumnDefinition.Width = new GridLength(29, GridUnitType.Pixel);
+            Mode4Layout.ColumnDefinitions.Add(albumNameColumnDefinition);
+            ColumnDefinition channelNameColumnDefinition = new ColumnDefinition();
+            channelNameColumnDefinition.Width = new GridLength(44, GridUnitType.Pixel);
+            Mode4Layout.ColumnDefinitions.Add(channelNameColumnDefinition);
             ColumnDefinition imageColumnDefinition = new ColumnDefinition();
             imageColumnDefinition.Width = new GridLength(520, GridUnitType.Pixel);
             Mode4Layout.ColumnDefinitions.Add(imageColumnDefinition);
