@@ -535,8 +535,8 @@ namespace DigitalFrame.ImageModule {
 						ResourceRepeatBehavior, _resourceAnimControllers);
 					// The label is never larger than the output size, even if a line or block of
 					// lines is wider or taller.
-					_resource.Width = Math.Min((float)maxSize.Width, lines[0].Width);
-					_resource.Height = Math.Min((float)maxSize.Height, linesShown * lines[0].Height);
+					_resource.Width = Math.Min(maxSize.Width, lines[0].Width);
+					_resource.Height = Math.Min(maxSize.Height, linesShown * lines[0].Height);
 				}
 				_resource.Content = l;
 			}
