@@ -724,7 +724,7 @@ namespace DigitalFrame.ImageModule
 
             TranslateTransform ttForPrev = new TranslateTransform();
             ((currentImage.RenderTransform as TransformGroup)).Children.Add(ttForCurrent);
-            ((prevImage.RenderTransform as TransformGroup)).Children.Add((Transform)ttForPrev);
+            ((prevImage.RenderTransform as TransformGroup)).Children.Add(ttForPrev);
 
             ttForCurrent.ApplyAnimationClock(TranslateTransform.XProperty, clockForCurrent);
             // Controllers are keyed by the animation, so each animation instance must be added
