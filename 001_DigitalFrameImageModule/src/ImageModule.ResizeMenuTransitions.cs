@@ -651,8 +651,7 @@ namespace DigitalFrame.ImageModule
                             }
                             // The conversion runs before t_size is disposed at the end of the
                             // using block.
-                            BitmapSource thumbnailHolder = ImageModule.Bitmap2BitmapSource(t_size);
-                            thumbnail.Source = thumbnailHolder;
+                            thumbnail.Source = ImageModule.Bitmap2BitmapSource(t_size);
                         }
                     }
                 }
