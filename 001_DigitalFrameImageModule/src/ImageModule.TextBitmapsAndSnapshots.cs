@@ -604,7 +604,7 @@ namespace DigitalFrame.ImageModule
             }
             System.Windows.Size s = new System.Windows.Size(w, h);
 
-            RenderTargetBitmap renderTarget = new RenderTargetBitmap(Convert.ToInt32(w), Convert.ToInt32(h), 96, 96, PixelFormats.Pbgra32);
+            RenderTargetBitmap renderTarget = new RenderTargetBitmap(w, h, 96, 96, PixelFormats.Pbgra32);
             DrawingVisual drawingVisual = new DrawingVisual();
             using (DrawingContext drawingContext = drawingVisual.RenderOpen())
             {
