@@ -58,9 +58,9 @@ namespace DigitalFrame.ImageModule
 
             // This image is built before the next picture is loaded, so it holds the picture that
             // was shown until now. It is added to the container last, which puts it on top.
-            Image newImg = new Image();
-            newImg.Source = ScaleBitmap(_originalBitmap2, OutputSize2, BgBrush2);
-            newImg.RenderTransform = new TransformGroup();
+            Image prevImage = new Image();
+            prevImage.Source = ScaleBitmap(_originalBitmap2, OutputSize2, BgBrush2);
+            prevImage.RenderTransform = new TransformGroup();
 
             // If loading fails, the method returns before the container is touched, so the
             // previous picture stays on screen. The rotation baked in above and the angle reset
@@ -85,12 +85,12 @@ namespace DigitalFrame.ImageModule
 
             // This image holds the newly loaded picture. It is added first, so it lies under the
             // previous one while the transition effect runs.
-            Image oldImg = new Image();
-            oldImg.Source = ScaleBitmap(_originalBitmap2, OutputSize2, BgBrush2);
-            oldImg.RenderTransform = new TransformGroup();
+            Image nextImage = new Image();
+            nextImage.Source = ScaleBitmap(_originalBitmap2, OutputSize2, BgBrush2);
+            nextImage.RenderTransform = new TransformGroup();
             _ImageContainer2.Children.Clear();
-            _ImageContainer2.Children.Add(oldImg);
-            _ImageContainer2.Children.Add(newImg);
+            _ImageContainer2.Children.Add(nextImage);
+            _ImageContainer2.Children.Add(prevImage);
 
             EffectDelegate effectDelegate;
             Random rnd = new Random();
@@ -163,7 +163,7 @@ namespace DigitalFrame.ImageModule
             }
             // Every effect gets the container, both images and the controller dictionary, so
             // FinishTransition2 can later stop the animations it starts.
-            effectDelegate(this._ImageContainer2, newImg, oldImg, TransitionDuration2, _transitionAnimControllers2);
+            effectDelegate(this._ImageContainer2, prevImage, nextImage, TransitionDuration2, _transitionAnimControllers2);
         }
 
         /// <summary>
