@@ -36,20 +36,20 @@ namespace DigitalFrame.ImageModule
             // returns early, so a failed render still leaves no old animation running.
             FinishTitleTransition3();
 
-            List<System.Drawing.RectangleF> charSzs;
+            List<System.Drawing.RectangleF> lineRects;
             Bitmap textBmp = null;
             TextTransitionEffect effect = TitleEffect3;
             // The marquee case renders a cascaded bitmap and every other case a plain one. In
-            // both, charSzs receives one rectangle per line, and its count and first entry drive
+            // both, lineRects receives one rectangle per line, and its count and first entry drive
             // all the sizing below.
             switch (effect)
             {
                 case TextTransitionEffect.MARQUEE:
                     textBmp = Text2CascadedBitmap(TitleText3, _titleSize3, TitleFont3,
-                        TitleFgColor3, Color.Transparent, StringAlignment.Center, out charSzs);
+                        TitleFgColor3, Color.Transparent, StringAlignment.Center, out lineRects);
                     break;
                 default:
-                    textBmp = Text2Bitmap(TitleText3, _titleSize3, TitleFont3, TitleFgColor3, Color.Transparent, StringAlignment.Center, out charSzs);
+                    textBmp = Text2Bitmap(TitleText3, _titleSize3, TitleFont3, TitleFgColor3, Color.Transparent, StringAlignment.Center, out lineRects);
                     break;
             }
             // Nothing was rendered, so the title content stays as it was. The old animation has
@@ -71,13 +71,13 @@ namespace DigitalFrame.ImageModule
                 // A value of -1 means all rendered lines are shown at once. For example, 5
                 // rendered lines with -1 gives 5, while a setting of 2 shows 2 lines at a time and
                 // lets the effect move through the rest.
-                int linesToBeShown = TitleLinesShownOnce3 == -1 ? charSzs.Count : TitleLinesShownOnce3;
+                int linesToBeShown = TitleLinesShownOnce3 == -1 ? lineRects.Count : TitleLinesShownOnce3;
 
                 DrawingVisual dv = new DrawingVisual();
                 using (DrawingContext dc = dv.RenderOpen())
                 {
                     // The glow bitmap is drawn at its own pixel size from the origin. The line
-                    // rectangles in charSzs then map directly onto the drawing the effect
+                    // rectangles in lineRects then map directly onto the drawing the effect
                     // animates.
                     dc.DrawImage(Bitmap2BitmapSource(glowBmp), new Rect(new Point(0, 0), new System.Windows.Size(glowBmp.Width, glowBmp.Height)));
                 }
@@ -102,10 +102,10 @@ namespace DigitalFrame.ImageModule
 
                 Label container = new Label();
                 // The width comes from the first line only. Every line is assumed to share the
-                // width and height of charSzs[0].
-                container.Width = charSzs[0].Width;
+                // width and height of lineRects[0].
+                container.Width = lineRects[0].Width;
                 // With 3 lines shown and a line height of 20, the container is 60 high.
-                container.Height = linesToBeShown * charSzs[0].Height;
+                container.Height = linesToBeShown * lineRects[0].Height;
                 // Zero padding keeps the brush aligned with the container edges so line offsets
                 // are not shifted.
                 container.Padding = new Thickness(0, 0, 0, 0);
@@ -113,7 +113,7 @@ namespace DigitalFrame.ImageModule
                 // The effect receives the per-line duration, the line count, the repeat behavior
                 // and _titleAnimControllers3. That map is the one IsTitleOnTransition3 checks and
                 // the pause, resume and finish methods walk.
-                container.Background = func(charSzs, dv, TitleDurationPerLine3, linesToBeShown, TitleRepeatBehavior3, _titleAnimControllers3);
+                container.Background = func(lineRects, dv, TitleDurationPerLine3, linesToBeShown, TitleRepeatBehavior3, _titleAnimControllers3);
 
                 _title3.Content = container;
 
@@ -121,7 +121,7 @@ namespace DigitalFrame.ImageModule
                 // A 10-unit margin is added to the stacked line height and the result is capped at
                 // the title area height. With 3 lines of 20 that gives 70, but with a title height
                 // of 60 it gives 60.
-                _title3.Height = Math.Min(_titleSize3.Height, 10 + linesToBeShown * charSzs[0].Height);
+                _title3.Height = Math.Min(_titleSize3.Height, 10 + linesToBeShown * lineRects[0].Height);
 
                 // dispose used resource
                 textBmp.Dispose();
@@ -147,17 +147,17 @@ namespace DigitalFrame.ImageModule
             // not keep IsTitleOnTransition2 true.
             FinishTitleTransition2();
 
-            List<System.Drawing.RectangleF> charSzs;
+            List<System.Drawing.RectangleF> lineRects;
             Bitmap textBmp = null;
             TextTransitionEffect effect = TitleEffect2;
             switch (effect)
             {
                 case TextTransitionEffect.MARQUEE:
                     textBmp = Text2CascadedBitmap(TitleText2, _titleSize2, TitleFont2,
-                        TitleFgColor2, Color.Transparent, StringAlignment.Center, out charSzs);
+                        TitleFgColor2, Color.Transparent, StringAlignment.Center, out lineRects);
                     break;
                 default:
-                    textBmp = Text2Bitmap(TitleText2, _titleSize2, TitleFont2, TitleFgColor2, Color.Transparent, StringAlignment.Center, out charSzs);
+                    textBmp = Text2Bitmap(TitleText2, _titleSize2, TitleFont2, TitleFgColor2, Color.Transparent, StringAlignment.Center, out lineRects);
                     break;
             }
             if (textBmp == null) return;
@@ -172,7 +172,7 @@ namespace DigitalFrame.ImageModule
 
                 // -1 shows every rendered line. Any other value is the number of lines visible at
                 // a time.
-                int linesToBeShown = TitleLinesShownOnce2 == -1 ? charSzs.Count : TitleLinesShownOnce2;
+                int linesToBeShown = TitleLinesShownOnce2 == -1 ? lineRects.Count : TitleLinesShownOnce2;
 
                 DrawingVisual dv = new DrawingVisual();
                 using (DrawingContext dc = dv.RenderOpen())
@@ -198,22 +198,22 @@ namespace DigitalFrame.ImageModule
                 }
 
                 Label container = new Label();
-                container.Width = charSzs[0].Width;
+                container.Width = lineRects[0].Width;
                 // Height is the line count times the first line's height, for example 4 lines of
                 // 18 gives 72.
-                container.Height = linesToBeShown * charSzs[0].Height;
+                container.Height = linesToBeShown * lineRects[0].Height;
                 container.Padding = new Thickness(0, 0, 0, 0);
 
                 // The map passed here is the one PauseTitleTransition2, ResumeTitleTransition2 and
                 // FinishTitleTransition2 iterate.
-                container.Background = func(charSzs, dv, TitleDurationPerLine2, linesToBeShown, TitleRepeatBehavior2, _titleAnimControllers2);
+                container.Background = func(lineRects, dv, TitleDurationPerLine2, linesToBeShown, TitleRepeatBehavior2, _titleAnimControllers2);
 
                 _title2.Content = container;
 
                 _title2.Width = _titleSize2.Width;
                 // The title height is the stacked line height plus 10, capped at the title area
                 // height.
-                _title2.Height = Math.Min(_titleSize2.Height, 10 + linesToBeShown * charSzs[0].Height);
+                _title2.Height = Math.Min(_titleSize2.Height, 10 + linesToBeShown * lineRects[0].Height);
 
                 // dispose used resource
                 textBmp.Dispose();
