@@ -40,7 +40,7 @@ namespace Facebook
         private RadioButton rb_PlayRandom_byAlbum = new RadioButton();
         private RadioButton rb_PlaySelected = new RadioButton();
         private RadioButton rb_PlaySequence = new RadioButton();
-        private StackPanel stackpanel_Friends = new StackPanel();
+        private StackPanel stackpanel_Albums = new StackPanel();
         private StackPanel stackpanel_PlayStyle = new StackPanel();
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace Facebook
         /// </summary>
         public void setAlbumInformation(AlbumInfoCollection albums)
         {
-            this.stackpanel_Friends.Orientation = Orientation.Vertical;
+            this.stackpanel_Albums.Orientation = Orientation.Vertical;
             this.listbox_Albums.Height = 75.0;
             this.listbox_Albums.BorderBrush = new SolidColorBrush(Color.FromArgb(0xff, 0x55, 0x55, 0x61));
             this.listbox_Albums.Margin = new Thickness(10.0, 2.0, 0.0, 0.0);
@@ -260,9 +260,9 @@ namespace Facebook
             this.rb_PlaySelected.FocusVisualStyle = null;
             this.rb_PlaySelected.GroupName = "Albums";
             this.rb_PlaySelected.Margin = new Thickness(0.0, 5.0, 0.0, 3.0);
-            this.stackpanel_Friends.Children.Add(this.rb_PlayAll);
-            this.stackpanel_Friends.Children.Add(this.rb_PlaySelected);
-            this.stackpanel_Friends.Children.Add(this.listbox_Albums);
+            this.stackpanel_Albums.Children.Add(this.rb_PlayAll);
+            this.stackpanel_Albums.Children.Add(this.rb_PlaySelected);
+            this.stackpanel_Albums.Children.Add(this.listbox_Albums);
             this.rb_PlaySequence.GroupName = "PlayStyle";
             this.rb_PlayRandom_byAlbum.GroupName = "PlayStyle";
             this.rb_PlaySequence.Margin = new Thickness(0.0, 3.0, 0.0, 2.0);
@@ -270,9 +270,9 @@ namespace Facebook
             this.rb_PlaySequence.IsChecked = true;
             this.stackpanel_PlayStyle.Children.Add(this.rb_PlaySequence);
             this.stackpanel_PlayStyle.Children.Add(this.rb_PlayRandom_byAlbum);
-            this.stackpanel_Friends.Margin = new Thickness(0.0, 5.0, 0.0, 0.0);
+            this.stackpanel_Albums.Margin = new Thickness(0.0, 5.0, 0.0, 0.0);
             this.stackpanel_PlayStyle.Margin = new Thickness(0.0, 5.0, 0.0, 0.0);
-            this.group_Album.Content = this.stackpanel_Friends;
+            this.group_Album.Content = this.stackpanel_Albums;
             this.group_PlayStyle.Content = this.stackpanel_PlayStyle;
             this.group_Album.Margin = new Thickness(0.0, 14.0, 0.0, 0.0);
             this.group_PlayStyle.Margin = new Thickness(0.0, 14.0, 0.0, 0.0);
