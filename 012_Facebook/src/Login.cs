@@ -62,8 +62,7 @@ namespace Facebook
                     {"generate_session_secret", "false"}
                 }
             );
-            auth.getSession gs = XMLHelper.GetSession(result);
-            return gs;
+            return XMLHelper.GetSession(result);
         }
     }
 }

@@ -115,8 +115,7 @@ namespace Facebook
             parameters["method"] = "facebook.Users.getLoggedInUser";
             parameters["session_key"] = this.sessionInfo.session_key;
             string resp = Web.SendCallToFacebook(parameters);
-            string strData = XMLHelper.GetLoggedUid(resp);
-            return strData;
+            return XMLHelper.GetLoggedUid(resp);
         }
 
         public System.Collections.ArrayList GetFriendList()
@@ -839,12 +838,11 @@ namespace Facebook
         {
             // Asks whether the offline_access permission is granted, and returns the value
             // XMLHelper reads from the reply.
-            string response = XMLHelper.IsInfiniteSession(Web.SendCallToFacebook(new SortedDictionary<string, string>() 
+            return XMLHelper.IsInfiniteSession(Web.SendCallToFacebook(new SortedDictionary<string, string>() 
             {   { "method", "facebook.Users.hasAppPermission" },
                     { "ext_perm", "offline_access" },
                      { "session_key", this.sessionInfo.session_key }
             }));
-            return response;
         }
         #endregion
     }

@@ -462,8 +462,7 @@ namespace Facebook
                 // without any album.
                 if (_list_account.Count == 0)
                 {
-                     string lbSetting = Properties.Resources.String_MessageBox_Setting_Album_Empty;
-                     MessageBox.Show(lbSetting);         
+                     MessageBox.Show(Properties.Resources.String_MessageBox_Setting_Album_Empty);         
                      return;
                 }
                 channel.AlbumAccount = _list_account;
