@@ -746,19 +746,19 @@ namespace Facebook
         /// </summary>
         private RotateFlipType ConvertIntAngle(int angle)
         {
-            if (angle == 0)
+            if (angle == (int)ANGLE.U)
             {
                 return RotateFlipType.RotateNoneFlipNone;
             }
-            else if (angle == 90)
+            else if (angle == (int)ANGLE.R)
             {
                 return RotateFlipType.Rotate90FlipNone;
             }
-            else if (angle == 180)
+            else if (angle == (int)ANGLE.D)
             {
                 return RotateFlipType.Rotate180FlipNone;
             }
-            else if (angle == 270)
+            else if (angle == (int)ANGLE.L)
             {
                 return RotateFlipType.Rotate270FlipNone;
             }

@@ -512,19 +512,19 @@ namespace PhotoRSSPlugin
         /// </summary>
         private System.Drawing.RotateFlipType ConvertIntAngle(int angle)
         {
-            if (angle == 0)
+            if (angle == (int)ANGLE.U)
             {
                 return System.Drawing.RotateFlipType.RotateNoneFlipNone;
             }
-            else if (angle == 90)
+            else if (angle == (int)ANGLE.R)
             {
                 return System.Drawing.RotateFlipType.Rotate90FlipNone;
             }
-            else if (angle == 180)
+            else if (angle == (int)ANGLE.D)
             {
                 return System.Drawing.RotateFlipType.Rotate180FlipNone;
             }
-            else if (angle == 270)
+            else if (angle == (int)ANGLE.L)
             {
                 return System.Drawing.RotateFlipType.Rotate270FlipNone;
             }

@@ -353,11 +353,11 @@ namespace NewsRSSPlugin
         public byte[] ProcessPhoto(ChannelInfo ch, int angle, int width, int height , PhotoInfo photo)
         {
             //將傳進來照片做轉動，目前只處理90度，然後回傳新的影像資料。
-            if (angle != 90)
+            if (angle != (int)ANGLE.R)
             {
                 return photo.Bmp;
             }
-            if (angle == 90)
+            if (angle == (int)ANGLE.R)
             {
                 //現在是寫死要轉正
                 BitmapImage source = null;
@@ -893,16 +893,16 @@ namespace NewsRSSPlugin
         {
             switch (angle)
             {
-                case 0:
+                case (int)ANGLE.U:
                     return System.Drawing.RotateFlipType.RotateNoneFlipNone;
 
-                case 90:
+                case (int)ANGLE.R:
                     return System.Drawing.RotateFlipType.Rotate90FlipNone;
 
-                case 180:
+                case (int)ANGLE.D:
                     return System.Drawing.RotateFlipType.Rotate180FlipNone;
 
-                case 270:
+                case (int)ANGLE.L:
                     return System.Drawing.RotateFlipType.Rotate270FlipNone;
 
                 default:

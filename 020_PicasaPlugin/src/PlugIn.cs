@@ -1103,10 +1103,10 @@ namespace PicasaPlugin
         #region Global function
         private System.Drawing.RotateFlipType ConvertIntAngle(int angle)
         {
-            if (angle == 0) return System.Drawing.RotateFlipType.RotateNoneFlipNone;
-            else if (angle == 90) return System.Drawing.RotateFlipType.Rotate90FlipNone;
-            else if (angle == 180) return System.Drawing.RotateFlipType.Rotate180FlipNone;
-            else if (angle == 270) return System.Drawing.RotateFlipType.Rotate270FlipNone;
+            if (angle == (int)DigitalFrame.PluginInterface.ANGLE.U) return System.Drawing.RotateFlipType.RotateNoneFlipNone;
+            else if (angle == (int)DigitalFrame.PluginInterface.ANGLE.R) return System.Drawing.RotateFlipType.Rotate90FlipNone;
+            else if (angle == (int)DigitalFrame.PluginInterface.ANGLE.D) return System.Drawing.RotateFlipType.Rotate180FlipNone;
+            else if (angle == (int)DigitalFrame.PluginInterface.ANGLE.L) return System.Drawing.RotateFlipType.Rotate270FlipNone;
             else return System.Drawing.RotateFlipType.RotateNoneFlipNone;
         }
         public static System.Drawing.Image ScaleImagedown(System.Drawing.Image image, Size size)
