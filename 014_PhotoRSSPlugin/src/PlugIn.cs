@@ -157,7 +157,7 @@ namespace PhotoRSSPlugin
             }
             // Feed paths may carry HTML entities, e.g. "a.jpg?x=1&amp;y=2" becomes "a.jpg?x=1&y=2"
             // before the request.
-            string strTemp = HttpUtility.HtmlDecode(photo.WebPath);
+            string photoUrl = HttpUtility.HtmlDecode(photo.WebPath);
 
             // Up to three attempts. If all three throw, webresponse stays null and the photo is
             // returned with Bmp unchanged.
@@ -166,10 +166,10 @@ namespace PhotoRSSPlugin
                 try
                 {
                     // Create request.
-                    webrequest = (HttpWebRequest)System.Net.WebRequest.Create(strTemp);
+                    webrequest = (HttpWebRequest)System.Net.WebRequest.Create(photoUrl);
                     webrequest.Timeout = 20 * 1000; //Timeout 20 seconds.
                     webrequest.KeepAlive = false;
-                    webrequest.Referer = strTemp;
+                    webrequest.Referer = photoUrl;
 
                     // Get a server response.
                     webresponse = (HttpWebResponse)webrequest.GetResponse();
