@@ -183,8 +183,8 @@ namespace FlickrPlugin
                             // only the progress bar is hidden.
                             this.bnNext.IsEnabled = false;
 
-                            string caption = (string)Properties.Resources.MyAccount_String_LoginFail_Caption;
-                            string messageBoxText = (string)Properties.Resources.MyAccount_String_LoginFail_Message;
+                            string caption = Properties.Resources.MyAccount_String_LoginFail_Caption;
+                            string messageBoxText = Properties.Resources.MyAccount_String_LoginFail_Message;
 
                             MessageBox.Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         });

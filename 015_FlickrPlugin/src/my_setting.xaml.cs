@@ -389,8 +389,8 @@ namespace FlickrPlugin
             if (textChannelName.Text.Length == 0)
             {
                 // This checks only for an empty name. A name made of spaces passes.
-                string caption = (string)Properties.Resources.String_MessageBox_ChannelName_Caption;
-                string messageBoxText = (string)Properties.Resources.String_MessageBox_ChannelName_Message;
+                string caption = Properties.Resources.String_MessageBox_ChannelName_Caption;
+                string messageBoxText = Properties.Resources.String_MessageBox_ChannelName_Message;
                 MessageBox.Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.Question);
                 return;
             }
