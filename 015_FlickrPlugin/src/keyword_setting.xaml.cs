@@ -205,17 +205,17 @@ namespace FlickrPlugin
         {
             if (textChannelName.Text.Length == 0)
             {
-                string text = Properties.Resources.String_MessageBox_ChannelName_Caption;
-                string title = Properties.Resources.String_MessageBox_ChannelName_Message;
-                MessageBox.Show(title, text, MessageBoxButton.OK, MessageBoxImage.Question);
+                string caption = Properties.Resources.String_MessageBox_ChannelName_Caption;
+                string message = Properties.Resources.String_MessageBox_ChannelName_Message;
+                MessageBox.Show(message, caption, MessageBoxButton.OK, MessageBoxImage.Question);
             }
             else
             {
                 int downloadInt = 0;
                 // Text that is not a number, or a value outside 1–3000 (for example "0" or
                 // "5000"), is rejected before any channel field is changed.
-                bool a = int.TryParse(textbox_DownloadLimit.Text, out downloadInt);
-                if (!a || downloadInt > 3000 || downloadInt < 1)
+                bool parsed = int.TryParse(textbox_DownloadLimit.Text, out downloadInt);
+                if (!parsed || downloadInt > 3000 || downloadInt < 1)
                 {
                     string message = Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Caption
                         + "\n" + Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Message;
