@@ -64,10 +64,10 @@ namespace FlickrPlugin
 			// Only an empty string is rejected here; whitespace-only keywords go on to CheckValid.
 			if (this.textKeyword.Text.Length == 0)
 			{
-				string msgString, msgCationString;
+				string msgString, msgCaptionString;
 				msgString = Properties.Resources.Keyword_MessageBox_EmptyKeyword_Message;
-				msgCationString = Properties.Resources.Keyword_MessageBox_EmptyKeyword_Caption;
-				MessageBox.Show(msgString, msgCationString, MessageBoxButton.OK, MessageBoxImage.Question);
+				msgCaptionString = Properties.Resources.Keyword_MessageBox_EmptyKeyword_Caption;
+				MessageBox.Show(msgString, msgCaptionString, MessageBoxButton.OK, MessageBoxImage.Question);
 				return;
 			}
 
