@@ -126,8 +126,8 @@ namespace FlickrPlugin
 
             // Background so an unfinished check does not keep the process alive after the window
             // closes.
-            ThreadStart MSDImageStart = () => checkAccount();
-            checkAccountThread = new Thread(MSDImageStart);
+            ThreadStart checkAccountStart = () => checkAccount();
+            checkAccountThread = new Thread(checkAccountStart);
             checkAccountThread.IsBackground = true;
             checkAccountThread.Start();
         }
