@@ -105,9 +105,9 @@ namespace FlickrPlugin
 		/// </summary>
 		public void ListAlbum(ChannelInfo ch)
 		{
-			int flag = ((PlugIn)m_plugin).CheckValid(ch);
+			int checkResult = ((PlugIn)m_plugin).CheckValid(ch);
 
-			switch (flag)
+			switch (checkResult)
 			{
 				// 33024 means the account checked out: any open re-authorization window is closed
 				// as accepted and the new token is stored before the albums are listed.
