@@ -224,8 +224,7 @@ namespace FlickrPlugin
 			ChannelInfo ch = this.MyChannel;
 			List<string> aId = ch.AlbumId;
 			ChannelInfo channel = ch;
-			PLAYSTYLE playStyle = channel.PlayStyle;
-			switch (playStyle)
+			switch (channel.PlayStyle)
 			{
 				case PLAYSTYLE.SEQUENCE:
 					this.rbSequence.IsChecked = true;
