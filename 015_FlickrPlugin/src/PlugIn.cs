@@ -452,8 +452,8 @@ namespace FlickrPlugin
 
         /// <summary>
         /// Rotates, then scales to width x height, keeping aspect ratio, and re-encodes as JPEG at
-        /// quality 95. Bmp must hold a decodable image; if cloning or rotating fails, the original
-        /// bytes come back untouched.
+        /// quality 95. Bmp must hold a decodable image; if the clone is null or rotating fails, the
+        /// original bytes come back untouched (a clone that throws falls back to the decoded image).
         /// </summary>
         public byte[] ProcessPhoto(ChannelInfo ch, int angle, int width, int height, PhotoInfo photo)
         {
