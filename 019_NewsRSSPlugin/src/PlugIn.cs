@@ -941,8 +941,8 @@ namespace NewsRSSPlugin
         }
         public string getChannelTitle(string url)
         {
-            RSSParser.RSSParser channel = new RSSParser.RSSParser(url);
-            RSS.Structure.PhotoCollection channelTemp = channel.GetChannelsInfo();
+            RSSParser.RSSParser parser = new RSSParser.RSSParser(url);
+            RSS.Structure.PhotoCollection channelTemp = parser.GetChannelsInfo();
             if (channelTemp !=null
                 && channelTemp.Count!=0)
             {

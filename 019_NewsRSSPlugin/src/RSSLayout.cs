@@ -1972,9 +1972,9 @@ namespace NewsRSSPlugin
             FormattedText ft = new FormattedText(pubDate, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, emSize, System.Windows.Media.Brushes.Gray);
             ft.MaxTextHeight = ChannelInfoMaxHeight - 7;
             Rect ftRect = MeasureStringRect(ft, typeface, emSize);
-            Rect withdrawRect = new Rect(p.X - ftRect.Width, p.Y, ftRect.Width, ChannelInfoMaxHeight);
+            Rect drawnRect = new Rect(p.X - ftRect.Width, p.Y, ftRect.Width, ChannelInfoMaxHeight);
             dc.DrawText(ft, new Point(p.X - ftRect.Width - ftRect.X, p.Y + (ChannelInfoMaxHeight - ftRect.Height) / 2 - ftRect.Y));
-            return withdrawRect;
+            return drawnRect;
         }
 
         /// <summary>
