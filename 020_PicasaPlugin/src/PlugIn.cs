@@ -630,12 +630,12 @@ namespace PicasaPlugin
                     // length and in the same order.
                     for (int n = 0; n < channel.AlbumId.Count; n++)
                     {
-                        PhotoInfoCollection converlist = new PhotoInfoCollection();
+                        PhotoInfoCollection albumPhotos = new PhotoInfoCollection();
                         // Only the result of the last album is returned; errors from earlier
                         // albums are overwritten.
-                        result = GetPhotoList(channel.Resource,null,channel.AlbumAccount[n], channel.AlbumId[n],ref converlist);
-                        ProcessPhoto(channel, ref converlist);
-                        converlist.CopyTo(photos);
+                        result = GetPhotoList(channel.Resource,null,channel.AlbumAccount[n], channel.AlbumId[n],ref albumPhotos);
+                        ProcessPhoto(channel, ref albumPhotos);
+                        albumPhotos.CopyTo(photos);
                     }
                     break;
                 case ALBUMMODE.ALBUMCLASS:
@@ -796,7 +796,7 @@ namespace PicasaPlugin
                 else if (HitCount < 1000) From = rnd.Next(1, HitCount - count);
                 else From = rnd.Next(1, 1000 - count);
                 int numbersearch = 1;
-                int numbersinonearc = count;
+                int lastPageSize = count;
                 // Requests are split into pages of at most MaxNumberPerPage entries. For example,
                 // count 1200 with a page size of 500 gives 3 requests of 500, 500 and 200.
                 if (count > MaxNumberPerPage)
@@ -806,12 +806,12 @@ namespace PicasaPlugin
                     {
                         // This is the size of the last, partial page. It equals count %
                         // MaxNumberPerPage, for example 1200 - 2*500 = 200.
-                        numbersinonearc = count - numbersearch * MaxNumberPerPage;
+                        lastPageSize = count - numbersearch * MaxNumberPerPage;
                         numbersearch++;
                     }
                     else
                     {
-                        numbersinonearc = MaxNumberPerPage;
+                        lastPageSize = MaxNumberPerPage;
                     }
                 }
 
@@ -819,8 +819,8 @@ namespace PicasaPlugin
                 {
                     // Only the final page uses the remainder size; every earlier page asks for a
                     // full page.
-                    if ((m == (numbersearch - 1)) && (numbersinonearc != 0))
-                        qPhoto.NumberToRetrieve = numbersinonearc;
+                    if ((m == (numbersearch - 1)) && (lastPageSize != 0))
+                        qPhoto.NumberToRetrieve = lastPageSize;
                     else qPhoto.NumberToRetrieve = MaxNumberPerPage;
                     // StartIndex is 1-based and advances by one full page each time, so pages
                     // follow each other without overlap.
