@@ -359,8 +359,8 @@ namespace EvtaTix
 
 		public void GetCardGalleryResponse(Hashtable galleryInfo)
 		{
-			// The response is keyed by device id, and a missing key gives a null card id.
-			string cardid = galleryInfo[this.MyDeviceInfo.DeviceID] as string;
+			// The response is keyed by device id, and a missing key gives a null size.
+			string gallerySize = galleryInfo[this.MyDeviceInfo.DeviceID] as string;
 
 			if (this._slotwindow != null)
 			{
@@ -374,7 +374,7 @@ namespace EvtaTix
 					return;
 				}
 
-				_slotwindow.GetGallerySize(cardid);
+				_slotwindow.GetGallerySize(gallerySize);
 
 			}
 		}
