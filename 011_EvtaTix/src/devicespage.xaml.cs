@@ -728,8 +728,7 @@ namespace EvtaTix
 			// Tag must hold the evtaTixMain window, which becomes both owner and Tag of the rename
 			// dialog.
 			evtaTixMain main = (evtaTixMain)this.Tag; 
-			DigitalFrame.StructureDefine.DeviceInfo deviceinfo = this.MyDeviceInfo;
-			deviceRenameWindow renamewindow = new deviceRenameWindow(deviceinfo, this.AllMsgData.GeneralSetting);
+			deviceRenameWindow renamewindow = new deviceRenameWindow(this.MyDeviceInfo, this.AllMsgData.GeneralSetting);
 			renamewindow.Owner = main;
 			renamewindow.Tag = main;
 			renamewindow.ShowDialog();
