@@ -433,7 +433,7 @@ namespace EvtaTix
 			// opens the progress window directly.
 			if (radioBn_SelecteChannels.IsChecked == true)
 			{
-				List<string> existChGuids = new List<string>();
+				List<string> selectChGuids = new List<string>();
 				#region add selected items.
 
 				for(int i=0;i<this.listbox_Channels.Items.Count;i++)
@@ -446,7 +446,7 @@ namespace EvtaTix
 					CheckBox checkbox = border.Child as CheckBox;
 					if (checkbox.IsChecked.Value)
 					{
-						existChGuids.Add(itemContent.SChInfo.CHGUID);
+						selectChGuids.Add(itemContent.SChInfo.CHGUID);
 						// The flag is set on the shared channel object, so it stays set after this
 						// method returns.
 						itemContent.SChInfo.IsSyncToDevice = true;
@@ -455,7 +455,7 @@ namespace EvtaTix
 				}
 				#endregion
 
-				if (existChGuids.Count == 0)
+				if (selectChGuids.Count == 0)
 				{
 					MessageBox.Show(Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Message, Properties.Resources.DevicePage_String_MessageBox_Empty_Channels_Caption);
 					return;
