@@ -267,7 +267,7 @@ namespace EvtaTix
                     // ContainerFromIndex returns null for rows that have no generated container
                     // (for example rows scrolled out under virtualization), so those rows are
                     // skipped.
-                    ListViewItem listViewItem = (ListViewItem)(this.lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i)) as ListViewItem;
+                    ListViewItem listViewItem = (ListViewItem)(this.lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i));
                     if (listViewItem != null)
                     {
                         Border brd = VisualTreeHelper.GetChild(listViewItem, 0) as Border;
@@ -355,7 +355,7 @@ namespace EvtaTix
                                     this.lvPhotoLibraryChannel.UpdateLayout();
                                 }
 
-                                ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i)) as ListViewItem;
+                                ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i));
                                 if (listViewItem != null)
                                 {
                                     Border brd = VisualTreeHelper.GetChild(listViewItem, 0) as Border;
@@ -423,7 +423,7 @@ namespace EvtaTix
                 {
                     if (collection[i].AlbumInfo.AlbumGUID == albumGUID)
                     {
-                        ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i)) as ListViewItem;
+                        ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i));
                         if (listViewItem == null)
                             return;
 
@@ -455,7 +455,7 @@ namespace EvtaTix
             {
                 for (int i = 0; i < lvPhotoLibraryChannel.Items.Count; i++)
                 {
-                    ListViewItem listViewItem = (ListViewItem)(this.lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i)) as ListViewItem;
+                    ListViewItem listViewItem = (ListViewItem)(this.lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i));
                     if (listViewItem != null)
                     {
                         Border brd = VisualTreeHelper.GetChild(listViewItem, 0) as Border;
@@ -519,7 +519,7 @@ namespace EvtaTix
                 lvPhotoLibraryChannel.UpdateLayout();
                 for (int i = 0; i < collection.Count; i++)
                 {
-                    ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i)) as ListViewItem;
+                    ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromIndex(i));
                     if (listViewItem != null)
                     {
                         Border brd = VisualTreeHelper.GetChild(listViewItem, 0) as Border;
@@ -671,7 +671,7 @@ namespace EvtaTix
                     updateAlbums.Add(lc.AlbumInfo.AlbumGUID);
                 // Clearing the cached cover makes the next load or progress pass fetch it again.
                 DeleteAlbumCover(Channel.CHGUID, lc.AlbumInfo.AlbumGUID);
-                ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromItem(lc)) as ListViewItem;
+                ListViewItem listViewItem = (ListViewItem)(lvPhotoLibraryChannel.ItemContainerGenerator.ContainerFromItem(lc));
                 if (listViewItem == null)
                     continue;
 
