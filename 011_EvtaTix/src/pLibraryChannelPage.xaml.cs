@@ -611,7 +611,7 @@ namespace EvtaTix
             pl.CurrrentChannelIsDownload = true;
             // Playlist, channel and album are sent in that order before playback starts.
             DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_ChangePlaylist, pl);
-            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_ChangeChannel, SChannel as DigitalFrame.StructureDefine.SimplifyChannelInfo);
+            DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_ChangeChannel, SChannel);
 
             listviewContent lvc = (sender as FrameworkElement).DataContext as listviewContent;
             DFTM.Instance.SendMsg(ProgramController.EyeStage_UI_Send_ChangeAlbum,lvc.AlbumInfo.Id);
