@@ -333,8 +333,7 @@ namespace EvtaTix
                                     _allChannelAlbumsList[Channel.CHGUID] = albumHashtable;
                                     if (albumHashtable[albumColl[j].AlbumGUID] != null)
                                     {
-                                        Object tmpObj = AllMsgData.AlbumCoverSingle;
-                                        Bitmap tmpBitmap = tmpObj as Bitmap;
+                                        Bitmap tmpBitmap = AllMsgData.AlbumCoverSingle as Bitmap;
                                         IntPtr ip = tmpBitmap.GetHbitmap(System.Drawing.Color.Black);
                                         BitmapSource coverSource = Imaging.CreateBitmapSourceFromHBitmap(
                                                         ip,
