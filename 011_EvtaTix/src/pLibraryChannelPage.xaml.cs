@@ -187,7 +187,7 @@ namespace EvtaTix
             // This property is true only when the channel is neither updating nor importing. Only
             // then is the count read from the album folder; otherwise the photo count text stays
             // null.
-            if (this.IsDownloading)
+            if (this.IsIdle)
                 photoCountStr = listviewContent.PhotoCount(downloadAlbumPath).ToString() + " Photos";
             if (albumHashtable[album.AlbumGUID] != null)
             {
@@ -837,7 +837,7 @@ namespace EvtaTix
         /// True only when SChannel's GUID is in neither UpdateChannelGUID nor
         /// DownloadingChannelGUID. Requires SChannel to be set.
         /// </summary>
-        private Boolean IsDownloading
+        private Boolean IsIdle
         {
             get
             {
