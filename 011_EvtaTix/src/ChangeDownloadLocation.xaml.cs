@@ -429,11 +429,11 @@ namespace EvtaTix
         /// gives 173, and a 90-character longest file name then gives 173 + 90 + 4 = 267, which
         /// exceeds 260 (248 + 12).
         /// </summary>
-        public bool CheckPathValid(string newPah)
+        public bool CheckPathValid(string newPath)
         {
             const int maxPathLength = 248;
 
-            int basicPathLength = newPah.Length + 73;
+            int basicPathLength = newPath.Length + 73;
 
             if ((basicPathLength) > maxPathLength)
                 return false;
