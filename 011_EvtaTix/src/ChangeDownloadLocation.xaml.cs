@@ -440,12 +440,12 @@ namespace EvtaTix
 
             string oldPath = _oldPath;
 
-            // This resets the running maximum that SearchLonestFile updates across its recursion.
+            // This resets the running maximum that SearchLongestFile updates across its recursion.
             longestFileNameLength = 0;
             if (Directory.Exists(oldPath))
             {
                 int
-                    longestLength = SearchLonestFile(new DirectoryInfo(oldPath));
+                    longestLength = SearchLongestFile(new DirectoryInfo(oldPath));
 
                 if ((basicPathLength + longestLength + 4) > (maxPathLength + 12))
                 {   //[12] for file extension
@@ -461,7 +461,7 @@ namespace EvtaTix
         /// File names are measured only in folders that have no subfolders. The return value is the
         /// largest length found so far over the whole walk, not just below dirInfo.
         /// </summary>
-        private int SearchLonestFile(DirectoryInfo dirInfo)
+        private int SearchLongestFile(DirectoryInfo dirInfo)
         {
             if (dirInfo.GetDirectories().Length > 0) //內含資料夾
             {
@@ -469,7 +469,7 @@ namespace EvtaTix
                 for (int i = 0; i < subDirInfo.Length; i++)
                 {
                     int
-                       childLongestLength = SearchLonestFile(subDirInfo[i]);
+                       childLongestLength = SearchLongestFile(subDirInfo[i]);
                     if (longestFileNameLength < childLongestLength)
                         longestFileNameLength = childLongestLength;
                 }
