@@ -768,8 +768,7 @@ public partial class PlayerWindow : Window
             {
                 // DragMove returns only when the button is released. An unchanged RestoreBounds
                 // corner means the press was a click, not a move.
-                Point restoreBoundsTopLeft = this.RestoreBounds.TopLeft;
-                _dragMoveOrigin = restoreBoundsTopLeft;
+                _dragMoveOrigin = this.RestoreBounds.TopLeft;
                 DragMove();
 
                 if (_dragMoveOrigin != this.RestoreBounds.TopLeft)
