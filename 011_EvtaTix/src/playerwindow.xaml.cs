@@ -701,8 +701,8 @@ public partial class PlayerWindow : Window
     private void OnClosed(object sender, EventArgs e)
     {
         this.OnClosing();
-        Size minPlayerSize = new Size(600, 360);
-        DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, minPlayerSize);
+        Size playerSize = new Size(600, 360);
+        DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, playerSize);
     }
 
     private void OnClosePanelButtonClick(object sender, RoutedEventArgs e)
@@ -1422,18 +1422,18 @@ public partial class PlayerWindow : Window
         if (e.Parameter != null && e.Parameter as string == "FromESC" || this.WindowState == WindowState.Maximized)
         {
             this.WindowState = WindowState.Normal;
-            Size minPlayerSize = new Size(this.Width, this.Height);
+            Size playerSize = new Size(this.Width, this.Height);
             // On restore the window's own size is reported. On maximize the primary screen's
             // bounds, in pixels, are reported instead.
-            DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, minPlayerSize);
+            DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, playerSize);
         }
         else if (this.WindowState == WindowState.Normal)
         {
             this.WindowState = WindowState.Maximized;
-            Size minPlayerSize;
+            Size playerSize;
             System.Drawing.Rectangle resolution = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-            minPlayerSize = new Size(resolution.Width, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height);
-            DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, minPlayerSize);
+            playerSize = new Size(resolution.Width, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height);
+            DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, playerSize);
         }
     }
 
@@ -1705,8 +1705,8 @@ public partial class PlayerWindow : Window
 
         DigitalFrame.TerminalManager.DFTM.Instance.SendMsg((int)DigitalFrame.StructureDefine.MSG.Command_ScreenRotate, null);
 
-        Size minPlayerSize = new Size(this.Width, this.Height);
-        DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, minPlayerSize);
+        Size playerSize = new Size(this.Width, this.Height);
+        DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, playerSize);
     }
 
     /// <summary>
@@ -2175,8 +2175,8 @@ public partial class PlayerWindow : Window
 
         (sender as UIElement).ReleaseMouseCapture();
 
-        Size minPlayerSize = new Size(this.Width, this.Height);
+        Size playerSize = new Size(this.Width, this.Height);
         // The final size is reported to the frame manager once per drag, not on every delta.
-        DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, minPlayerSize);
+        DFTM.Instance.SendMsg((int)MSG.Player_Window_Size_Change, playerSize);
     }
 }
