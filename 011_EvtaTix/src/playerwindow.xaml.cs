@@ -1448,7 +1448,7 @@ public partial class PlayerWindow : Window
     {
         // Minimizing the owner minimizes every window it owns.
         e.Handled = true;
-        (Owner as Window).WindowState = WindowState.Minimized;
+        Owner.WindowState = WindowState.Minimized;
     }
 
     private void CanExecuteMinimize(object sender, CanExecuteRoutedEventArgs e)
@@ -1461,7 +1461,7 @@ public partial class PlayerWindow : Window
     private void ExecuteClose(object sender, ExecutedRoutedEventArgs e)
     {
         e.Handled = true;
-        (Owner as Window).Close();
+        Owner.Close();
     }
 
     private void CanExecuteClose(object sender, CanExecuteRoutedEventArgs e)
@@ -1919,7 +1919,7 @@ public partial class PlayerWindow : Window
         e.Cancel = true;
 
         // We trigger Owner's Close method, so we can have the Owner close all popup windows & itself.
-        (this.Owner as Window).Close();
+        this.Owner.Close();
     }
 
     private void Menuitem_DateFormate_Click(object sender, RoutedEventArgs e)
