@@ -54,10 +54,10 @@ public partial class PlayerWindow : Window
     /// </summary>
     private double _MinWidth = 216;
     private double _MinHeight = 129.6;
-    private Point _MouseRelativePlayerContainer = new Point();
+    private Point _resizeOrigin = new Point();
     private Size _playerContainerSize = new Size();
-    private double _xDelta;
-    private double _yDelta;
+    private double _resizeOriginX;
+    private double _resizeOriginY;
     private DispatcherTimer _hideMouseCursorTimer;
 
     // Commands
@@ -2037,10 +2037,10 @@ public partial class PlayerWindow : Window
 
         // The start point and size are captured in screen coordinates. Capturing the mouse keeps
         // delta events coming when the cursor leaves the 4-pixel thumb.
-        _MouseRelativePlayerContainer = this.PointToScreen(Mouse.GetPosition(this));
+        _resizeOrigin = this.PointToScreen(Mouse.GetPosition(this));
         _playerContainerSize = this.RenderSize;
-        this._xDelta = _MouseRelativePlayerContainer.X;
-        this._yDelta = _MouseRelativePlayerContainer.Y;
+        this._resizeOriginX = _resizeOrigin.X;
+        this._resizeOriginY = _resizeOrigin.Y;
 
         (sender as UIElement).CaptureMouse();
     }
@@ -2063,8 +2063,8 @@ public partial class PlayerWindow : Window
         double newHeight = 0;
 
         Point positionScreen = this.PointToScreen(Mouse.GetPosition(this));
-        double mouseDeltaX = positionScreen.X - this._xDelta;
-        double mouseDeltaY = positionScreen.Y - this._yDelta;
+        double mouseDeltaX = positionScreen.X - this._resizeOriginX;
+        double mouseDeltaY = positionScreen.Y - this._resizeOriginY;
         if (sender == this.BottomResizer)
         {
             newHeight = (this._playerContainerSize.Height + mouseDeltaY);
@@ -2161,8 +2161,8 @@ public partial class PlayerWindow : Window
 
         // The reference point is reset to the drag origin on every delta. Offsets therefore add to
         // the size captured at drag start rather than building up step by step.
-        this._xDelta = _MouseRelativePlayerContainer.X;
-        this._yDelta = _MouseRelativePlayerContainer.Y;
+        this._resizeOriginX = _resizeOrigin.X;
+        this._resizeOriginY = _resizeOrigin.Y;
     }
 
     private void OnResizeComplete(object sender, DragCompletedEventArgs e)
