@@ -24,10 +24,10 @@ namespace DigitalFrame.ImageModule
             RSSSingleBrowserLayout.ShowGridLines = true;
             // Star values are relative weights. Columns 5:2:1 give 5/8, 2/8 and 1/8 of the width;
             // on 800 px that is 500, 200 and 100. Rows 3:1 give 3/4 and 1/4 of the height.
-            GridLength over13 = new GridLength(1, GridUnitType.Star);
-            GridLength over23 = new GridLength(2, GridUnitType.Star);
-            GridLength over56 = new GridLength(5, GridUnitType.Star);
-            GridLength over36 = new GridLength(3, GridUnitType.Star);
+            GridLength oneStar = new GridLength(1, GridUnitType.Star);
+            GridLength twoStars = new GridLength(2, GridUnitType.Star);
+            GridLength fiveStars = new GridLength(5, GridUnitType.Star);
+            GridLength threeStars = new GridLength(3, GridUnitType.Star);
             // Thickness is a struct, so Margin receives a copy and later edits to magData do not
             // reach the grid.
             Thickness magData = new Thickness();//img显示的margin属性
@@ -41,9 +41,9 @@ namespace DigitalFrame.ImageModule
             ColumnDefinition col2OverFive = new ColumnDefinition();
             ColumnDefinition col2OverThreee = new ColumnDefinition();
             ColumnDefinition col2OverOne = new ColumnDefinition();
-            col2OverFive.Width = over56;
-            col2OverThreee.Width = over23;
-            col2OverOne.Width = over13;
+            col2OverFive.Width = fiveStars;
+            col2OverThreee.Width = twoStars;
+            col2OverOne.Width = oneStar;
             RSSSingleBrowserLayout.ColumnDefinitions.Add(col2OverFive);
             RSSSingleBrowserLayout.ColumnDefinitions.Add(col2OverThreee);
             RSSSingleBrowserLayout.ColumnDefinitions.Add(col2OverOne);
@@ -52,8 +52,8 @@ namespace DigitalFrame.ImageModule
             RowDefinition row2OverThree = new RowDefinition();
             RowDefinition row2OverOne = new RowDefinition();
 
-            row2OverThree.Height = over36;
-            row2OverOne.Height = over13;
+            row2OverThree.Height = threeStars;
+            row2OverOne.Height = oneStar;
             RSSSingleBrowserLayout.RowDefinitions.Add(row2OverThree);
             RSSSingleBrowserLayout.RowDefinitions.Add(row2OverOne);
 
