@@ -38,24 +38,24 @@ namespace DigitalFrame.ImageModule
             Thickness magData2 = new Thickness();//描述折行margin属性
             magData2.Top = magData2.Bottom = 0;
 
-            ColumnDefinition col2OverFive = new ColumnDefinition();
-            ColumnDefinition col2OverThreee = new ColumnDefinition();
-            ColumnDefinition col2OverOne = new ColumnDefinition();
-            col2OverFive.Width = fiveStars;
-            col2OverThreee.Width = twoStars;
-            col2OverOne.Width = oneStar;
-            RSSSingleBrowserLayout.ColumnDefinitions.Add(col2OverFive);
-            RSSSingleBrowserLayout.ColumnDefinitions.Add(col2OverThreee);
-            RSSSingleBrowserLayout.ColumnDefinitions.Add(col2OverOne);
+            ColumnDefinition leftColumn = new ColumnDefinition();
+            ColumnDefinition middleColumn = new ColumnDefinition();
+            ColumnDefinition rightColumn = new ColumnDefinition();
+            leftColumn.Width = fiveStars;
+            middleColumn.Width = twoStars;
+            rightColumn.Width = oneStar;
+            RSSSingleBrowserLayout.ColumnDefinitions.Add(leftColumn);
+            RSSSingleBrowserLayout.ColumnDefinitions.Add(middleColumn);
+            RSSSingleBrowserLayout.ColumnDefinitions.Add(rightColumn);
 
 
-            RowDefinition row2OverThree = new RowDefinition();
-            RowDefinition row2OverOne = new RowDefinition();
+            RowDefinition upperRow = new RowDefinition();
+            RowDefinition lowerRow = new RowDefinition();
 
-            row2OverThree.Height = threeStars;
-            row2OverOne.Height = oneStar;
-            RSSSingleBrowserLayout.RowDefinitions.Add(row2OverThree);
-            RSSSingleBrowserLayout.RowDefinitions.Add(row2OverOne);
+            upperRow.Height = threeStars;
+            lowerRow.Height = oneStar;
+            RSSSingleBrowserLayout.RowDefinitions.Add(upperRow);
+            RSSSingleBrowserLayout.RowDefinitions.Add(lowerRow);
 
             //背景
             Grid BackgroundGrid = new Grid();
