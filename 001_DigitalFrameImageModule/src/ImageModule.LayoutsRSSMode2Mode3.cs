@@ -144,8 +144,8 @@ namespace DigitalFrame.ImageModule
             row2Over1.Height = over2;
             Mode2Layout.RowDefinitions.Add(row2Over1);
 
-            ColumnDefinition col2 = new ColumnDefinition();
-            Mode2Layout.ColumnDefinitions.Add(col2);
+            ColumnDefinition col0 = new ColumnDefinition();
+            Mode2Layout.ColumnDefinitions.Add(col0);
             ColumnDefinition col1 = new ColumnDefinition();
             Mode2Layout.ColumnDefinitions.Add(col1);
 
@@ -328,20 +328,20 @@ namespace DigitalFrame.ImageModule
           
 
 
-            ColumnDefinition col2 = new ColumnDefinition();
+            ColumnDefinition col0 = new ColumnDefinition();
             GridLength over2 = new GridLength(55, GridUnitType.Pixel);
-            col2.Width = over2;
-            Mode2Layout.ColumnDefinitions.Add(col2);
+            col0.Width = over2;
+            Mode2Layout.ColumnDefinitions.Add(col0);
 
             ColumnDefinition col1 = new ColumnDefinition();
             GridLength over3 = new GridLength(58, GridUnitType.Pixel);
             col1.Width = over3;
             Mode2Layout.ColumnDefinitions.Add(col1);
 
-            ColumnDefinition col0 = new ColumnDefinition();
+            ColumnDefinition col2 = new ColumnDefinition();
             GridLength over4 = new GridLength(687, GridUnitType.Pixel);
-            col0.Width = over4;
-            Mode2Layout.ColumnDefinitions.Add(col0);
+            col2.Width = over4;
+            Mode2Layout.ColumnDefinitions.Add(col2);
 
             //image
             Grid.SetColumn(Mode2ImageGrid, 0);
