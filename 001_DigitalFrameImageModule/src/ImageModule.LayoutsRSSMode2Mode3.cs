@@ -124,10 +124,10 @@ namespace DigitalFrame.ImageModule
 
             GridLength over0 = new GridLength(403, GridUnitType.Pixel);
 
-            RowDefinition row0OverThreeSeven = new RowDefinition();
+            RowDefinition row0 = new RowDefinition();
 
-            row0OverThreeSeven.Height =over0;
-            Mode2Layout.RowDefinitions.Add(row0OverThreeSeven);
+            row0.Height =over0;
+            Mode2Layout.RowDefinitions.Add(row0);
 
             //------------------------------
             GridLength over1 = new GridLength(36, GridUnitType.Pixel);
@@ -139,10 +139,10 @@ namespace DigitalFrame.ImageModule
             //------------------------------
             GridLength over2 = new GridLength(41, GridUnitType.Pixel);
 
-            RowDefinition row2Over1 = new RowDefinition();
+            RowDefinition row2 = new RowDefinition();
 
-            row2Over1.Height = over2;
-            Mode2Layout.RowDefinitions.Add(row2Over1);
+            row2.Height = over2;
+            Mode2Layout.RowDefinitions.Add(row2);
 
             ColumnDefinition col0 = new ColumnDefinition();
             Mode2Layout.ColumnDefinitions.Add(col0);
@@ -314,10 +314,10 @@ namespace DigitalFrame.ImageModule
             Mode2Layout.ShowGridLines = false;
 
 
-            RowDefinition row0OverThreeSeven = new RowDefinition();
+            RowDefinition row0 = new RowDefinition();
 
 
-            Mode2Layout.RowDefinitions.Add(row0OverThreeSeven);
+            Mode2Layout.RowDefinitions.Add(row0);
 
          
 
@@ -510,20 +510,20 @@ namespace DigitalFrame.ImageModule
            
             Mode3Layout.ShowGridLines = false;
 
-            RowDefinition row0OverThreeSeven = new RowDefinition();
+            RowDefinition row0 = new RowDefinition();
             GridLength over0=new GridLength(377,GridUnitType.Pixel);
-            row0OverThreeSeven.Height=over0;  
-            Mode3Layout.RowDefinitions.Add(row0OverThreeSeven);
+            row0.Height=over0;  
+            Mode3Layout.RowDefinitions.Add(row0);
 
             RowDefinition row1 = new RowDefinition();
             GridLength over1 = new GridLength(62, GridUnitType.Pixel);
             row1.Height = over1;
             Mode3Layout.RowDefinitions.Add(row1);
 
-            RowDefinition row2Over1 = new RowDefinition();
+            RowDefinition row2 = new RowDefinition();
             GridLength over2 = new GridLength(41, GridUnitType.Pixel);
-            row2Over1.Height = over2;
-            Mode3Layout.RowDefinitions.Add(row2Over1);
+            row2.Height = over2;
+            Mode3Layout.RowDefinitions.Add(row2);
 
             ColumnDefinition col0 = new ColumnDefinition();
             Mode3Layout.ColumnDefinitions.Add(col0);
