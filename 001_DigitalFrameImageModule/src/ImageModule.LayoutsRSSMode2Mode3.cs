@@ -122,26 +122,20 @@ namespace DigitalFrame.ImageModule
         {
             Mode2Layout.ShowGridLines = false;
 
-            GridLength over0 = new GridLength(403, GridUnitType.Pixel);
-
             RowDefinition row0 = new RowDefinition();
 
-            row0.Height =over0;
+            row0.Height =new GridLength(403, GridUnitType.Pixel);
             Mode2Layout.RowDefinitions.Add(row0);
 
             //------------------------------
-            GridLength over1 = new GridLength(36, GridUnitType.Pixel);
-
             RowDefinition row1 = new RowDefinition();
 
-            row1.Height = over1;
+            row1.Height = new GridLength(36, GridUnitType.Pixel);
             Mode2Layout.RowDefinitions.Add(row1);
             //------------------------------
-            GridLength over2 = new GridLength(41, GridUnitType.Pixel);
-
             RowDefinition row2 = new RowDefinition();
 
-            row2.Height = over2;
+            row2.Height = new GridLength(41, GridUnitType.Pixel);
             Mode2Layout.RowDefinitions.Add(row2);
 
             ColumnDefinition col0 = new ColumnDefinition();
@@ -329,18 +323,15 @@ namespace DigitalFrame.ImageModule
 
 
             ColumnDefinition col0 = new ColumnDefinition();
-            GridLength over2 = new GridLength(55, GridUnitType.Pixel);
-            col0.Width = over2;
+            col0.Width = new GridLength(55, GridUnitType.Pixel);
             Mode2Layout.ColumnDefinitions.Add(col0);
 
             ColumnDefinition col1 = new ColumnDefinition();
-            GridLength over3 = new GridLength(58, GridUnitType.Pixel);
-            col1.Width = over3;
+            col1.Width = new GridLength(58, GridUnitType.Pixel);
             Mode2Layout.ColumnDefinitions.Add(col1);
 
             ColumnDefinition col2 = new ColumnDefinition();
-            GridLength over4 = new GridLength(687, GridUnitType.Pixel);
-            col2.Width = over4;
+            col2.Width = new GridLength(687, GridUnitType.Pixel);
             Mode2Layout.ColumnDefinitions.Add(col2);
 
             //image
@@ -511,18 +502,15 @@ namespace DigitalFrame.ImageModule
             Mode3Layout.ShowGridLines = false;
 
             RowDefinition row0 = new RowDefinition();
-            GridLength over0=new GridLength(377,GridUnitType.Pixel);
-            row0.Height=over0;  
+            row0.Height=new GridLength(377,GridUnitType.Pixel);  
             Mode3Layout.RowDefinitions.Add(row0);
 
             RowDefinition row1 = new RowDefinition();
-            GridLength over1 = new GridLength(62, GridUnitType.Pixel);
-            row1.Height = over1;
+            row1.Height = new GridLength(62, GridUnitType.Pixel);
             Mode3Layout.RowDefinitions.Add(row1);
 
             RowDefinition row2 = new RowDefinition();
-            GridLength over2 = new GridLength(41, GridUnitType.Pixel);
-            row2.Height = over2;
+            row2.Height = new GridLength(41, GridUnitType.Pixel);
             Mode3Layout.RowDefinitions.Add(row2);
 
             ColumnDefinition col0 = new ColumnDefinition();
