@@ -85,7 +85,7 @@ namespace DigitalFrame.ImageModule
             Grid.SetColumn(RSSSingleBrowserTitleGrid, 1);
             Grid.SetRow(RSSSingleBrowserTitleGrid, 0);
             Grid.SetRowSpan(RSSSingleBrowserTitleGrid, 2);
-            // ZIndex 2 keeps the title above the image, which shares the same column and rows.
+            // ZIndex 2 keeps the title above the image, which shares its column and lower row.
             Panel.SetZIndex(RSSSingleBrowserTitleGrid, 2);
 
             _TDContainer.Children.Clear();
