@@ -222,7 +222,8 @@ namespace DigitalFrame.ImageModule {
 
 			Grid.SetRowSpan(this._fog, 2);
 			Grid.SetColumnSpan(this._fog, 2);
-			// Z-index 1 keeps the fog layer above the image and the time label.
+			// Z-index 1 keeps the fog layer above the image inside the image grid. The time label
+			// is in a separate grid added after it, so it still draws over the fog.
 			Panel.SetZIndex(this._fog, 1);
 			this._NormalImageGrid.Children.Add(this._fog);
 
@@ -564,7 +565,8 @@ namespace DigitalFrame.ImageModule {
 			BrowserLayout.Children.Add(BrowserTextGrid2);
 			BrowserLayout.Children.Add(BrowserTextGrid3);
 
-            // The fog is added last so that it covers every other child.
+            // The fog is added last, so it covers the separators and text grids. The image grids
+            // have ZIndex 1 and still draw above it while the fog keeps the default ZIndex of 0.
             BrowserLayout.Children.Add(this._fog);
 
 			return BrowserLayout;
