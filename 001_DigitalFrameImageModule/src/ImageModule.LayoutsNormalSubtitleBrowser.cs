@@ -580,13 +580,13 @@ namespace DigitalFrame.ImageModule {
 		private Grid _SetRSSSingleBrowserLayout()
 		{
             //版面格線寬度設定
-            GridLength ColumnGridLength0 = new GridLength(1, GridUnitType.Star);
+            GridLength OneStar = new GridLength(1, GridUnitType.Star);
 			// The rows split 1:2:5, eight parts in all. The title band takes two eighths of the
 			// height and the description five eighths.
-			GridLength ColumnGridLength2 = new GridLength(2, GridUnitType.Star);
-			GridLength ColumnGridLength1 = new GridLength(5, GridUnitType.Star);
+			GridLength TwoStars = new GridLength(2, GridUnitType.Star);
+			GridLength FiveStars = new GridLength(5, GridUnitType.Star);
 			// The columns split 3:1, which puts the image in the right quarter of the blue band.
-			GridLength ColumnGridLength5 = new GridLength(3, GridUnitType.Star);
+			GridLength ThreeStars = new GridLength(3, GridUnitType.Star);
 
 			Thickness ImageMarginSetting = new Thickness();
 
@@ -602,9 +602,9 @@ namespace DigitalFrame.ImageModule {
             RowDefinition RowGrid0 = new RowDefinition();
             RowDefinition RowGrid1 = new RowDefinition();
             RowDefinition RowGrid2 = new RowDefinition();
-            RowGrid0.Height = ColumnGridLength0;
-            RowGrid1.Height = ColumnGridLength2;
-            RowGrid2.Height = ColumnGridLength1;
+            RowGrid0.Height = OneStar;
+            RowGrid1.Height = TwoStars;
+            RowGrid2.Height = FiveStars;
 
 
             this.RSSSingleBrowserLayout.RowDefinitions.Add(RowGrid0);
@@ -613,8 +613,8 @@ namespace DigitalFrame.ImageModule {
 
             ColumnDefinition ColumnGrid0 = new ColumnDefinition();
 			ColumnDefinition ColumnGrid1 = new ColumnDefinition();
-			ColumnGrid0.Width = ColumnGridLength5;
-			ColumnGrid1.Width = ColumnGridLength0;
+			ColumnGrid0.Width = ThreeStars;
+			ColumnGrid1.Width = OneStar;
 
 			this.RSSSingleBrowserLayout.ColumnDefinitions.Add(ColumnGrid0);
 			this.RSSSingleBrowserLayout.ColumnDefinitions.Add(ColumnGrid1);
