@@ -235,7 +235,7 @@ namespace DigitalFrame.ImageModule
             Mode2Layout.Children.Add(Mode2LineGrid);
 
       
-            //Photo description
+            //Album name
             _albumName.HorizontalAlignment = HorizontalAlignment.Left;
             _albumName.Padding = new Thickness(0, 0, 0, 0);
 
@@ -424,7 +424,7 @@ namespace DigitalFrame.ImageModule
             Mode2Layout.Children.Add(Mode2LineGrid);
 
 
-            //Photo description
+            //Album name
             _albumName.HorizontalAlignment = HorizontalAlignment.Left;
             _albumName.Padding = new Thickness(0, 0, 0, 0);
 
