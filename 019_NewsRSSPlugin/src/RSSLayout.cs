@@ -1845,8 +1845,7 @@ namespace NewsRSSPlugin
             double newwidth = (Text.Width - (Text.OverhangTrailing > 0 ? Text.OverhangTrailing : 0));
             // Math.Max keeps width and height at zero or more when overhangs exceed the text size,
             // as they can for blank or whitespace-only text.
-            Rect rect = new Rect(newx, vPos, Math.Max(newwidth - newx + 1, 0), Math.Max(newheight - vPos + 1, 0));
-            return rect;
+            return new Rect(newx, vPos, Math.Max(newwidth - newx + 1, 0), Math.Max(newheight - vPos + 1, 0));
         }
 
         /// <summary>
@@ -2088,8 +2087,7 @@ namespace NewsRSSPlugin
                 // example, 2 lines at 45 give 134, and a third line would need 135.
                 TextEffect.MaxTextHeight = (maxLineCount + 1) * lineHeight - 1;
                 Rect rect = MeasureStringRect(TextEffect, fontFace, emSize);
-                Point p = new Point(availRect.X - rect.X, availRect.Y + (availRect.Height - rect.Height) / 2 - rect.Y);
-                dc.DrawText(TextEffect, p);
+                dc.DrawText(TextEffect, new Point(availRect.X - rect.X, availRect.Y + (availRect.Height - rect.Height) / 2 - rect.Y));
             }
         }
 
@@ -2121,8 +2119,7 @@ namespace NewsRSSPlugin
                 // line would need 330.
                 TextEffect.MaxTextHeight = (maxLineCount + 1) * lineHeight - 1;
                 Rect rect = MeasureStringRect(TextEffect, fontFace, emSize);
-                Point p = new Point(availRect.X - rect.X, availRect.Y - rect.Y);
-                dc.DrawText(TextEffect, p);
+                dc.DrawText(TextEffect, new Point(availRect.X - rect.X, availRect.Y - rect.Y));
             }
         }
 
