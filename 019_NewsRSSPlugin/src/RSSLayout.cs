@@ -1886,9 +1886,9 @@ namespace NewsRSSPlugin
         }
 
         /// <summary>
-        /// 在指定区域内画TV台标和发布时间
+        /// 在指定区域内画频道标题和发布时间
         /// </summary>
-        /// <param name="chTitle">台标</param>
+        /// <param name="chTitle">频道标题</param>
         /// <param name="pubDate">发布时间</param>
         /// <param name="boundRect">框界</param>
         /// <param name="dc">DrawingContex</param>
@@ -1977,9 +1977,9 @@ namespace NewsRSSPlugin
         }
 
         /// <summary>
-        /// 绘制TV台标
+        /// 绘制频道标题
         /// </summary>
-        /// <param name="chTitle">台标</param>
+        /// <param name="chTitle">频道标题</param>
         /// <param name="boundRect">框界</param>
         /// <param name="dc">DrawingContext</param>
         public void DrawChannelTitle(string chTitle, Rect boundRect, DrawingContext dc)
@@ -2039,7 +2039,7 @@ namespace NewsRSSPlugin
         /// 在指定区域内绘制图片
         /// </summary>
         /// <param name="image">图片</param>
-        /// <param name="boundRect">允许搜索的图片空白矩形</param>
+        /// <param name="boundRect">图片可渲染区域</param>
         /// <param name="dc">drawingContext for drawing</param>
         public void DrawIllustration(BitmapSource image, Rect boundRect, DrawingContext dc)
         {
