@@ -209,8 +209,8 @@ namespace PicasaPlugin
             {
                 ((MainWindow)this.Tag).Height = 450;
                 textAdvance.Text = Properties.Resources.String_Advance_BackNormal;
-                // Indexes 4 and 5 put the groups straight after the advanced link, the fourth
-                // child of MainStackPanel.
+                // Indexes 4 and 5 put the groups straight before the advanced link, the fifth
+                // child (index 4) of MainStackPanel, which moves down to index 6.
                 MainStackPanel.Children.Insert(4, group_Album);
                 MainStackPanel.Children.Insert(5, group_PlayStyle);
             }
@@ -219,7 +219,7 @@ namespace PicasaPlugin
                 ((MainWindow)this.Tag).Height = 300;
                 textAdvance.Text = Properties.Resources.String_Advance;
                 // Index 5 is removed before 4, because removing 4 first would shift
-                // group_PlayStyle down and RemoveAt(5) would then fail.
+                // group_PlayStyle down and RemoveAt(5) would then remove the advanced link.
                 MainStackPanel.Children.RemoveAt(5);
                 MainStackPanel.Children.RemoveAt(4);
             }

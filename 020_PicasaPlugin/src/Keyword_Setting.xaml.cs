@@ -144,8 +144,8 @@ namespace PicasaPlugin
             {
                 textAdvance.Text = Properties.Resources.String_Advance_BackNormal;
                 (Tag as MainWindow).Height = 350;
-                // Indices 4 and 5 land the play-style group and the download-limit row right after
-                // the Advance link, which is child 3 of MainStackPanel, and before the button row.
+                // Indices 4 and 5 land the play-style group and the download-limit row right before
+                // the Advance link, which is child 4 of MainStackPanel, so above the button row.
                 MainStackPanel.Children.Insert(4, group_PlayStyle);
                 MainStackPanel.Children.Insert(5, stackpanel_DownloadLimit);
             }
@@ -154,7 +154,7 @@ namespace PicasaPlugin
                 (Tag as MainWindow).Height = 300;
                 textAdvance.Text = Properties.Resources.String_Advance;
                 // Remove index 5 before index 4; removing 4 first would shift the download-limit
-                // row down to 4 and RemoveAt(5) would then hit the button row.
+                // row down to 4 and RemoveAt(5) would then hit the Advance link.
                 MainStackPanel.Children.RemoveAt(5);
                 MainStackPanel.Children.RemoveAt(4);
             }

@@ -262,7 +262,7 @@ namespace PicasaPlugin
                 (this.Tag as MainWindow).Height = 300;
                 textAdvance.Text = Properties.Resources.String_Advance;
                 // Remove index 4 before index 3. Removing 3 first would shift the play-style group
-                // down to 3 and the buttons row would be removed instead.
+                // down to 3 and the advanced link would be removed instead.
                 MainStackPanel.Children.RemoveAt(4);
                 MainStackPanel.Children.RemoveAt(3);
             }
