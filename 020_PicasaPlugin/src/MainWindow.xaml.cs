@@ -168,25 +168,25 @@ namespace PicasaPlugin
 		{
 			this.Height = 300;
 
-			General_Setting my_Setting = new General_Setting();
-			my_Setting.Tag = this;
-			my_Setting.m_host = m_host;
-			my_Setting.m_plugin = m_plugin;
-			my_Setting.MyChannel = channel;
-			my_Setting.setAlbumInfo(albumcollection);
+			General_Setting generalSetting = new General_Setting();
+			generalSetting.Tag = this;
+			generalSetting.m_host = m_host;
+			generalSetting.m_plugin = m_plugin;
+			generalSetting.MyChannel = channel;
+			generalSetting.setAlbumInfo(albumcollection);
 			gridMainContent.Children.Clear();
-			gridMainContent.Children.Add(my_Setting);
+			gridMainContent.Children.Add(generalSetting);
 		}
 
 		public void Keyword_NextSetting(ChannelInfo channel)
 		{
-			Keyword_Setting my_Setting = new Keyword_Setting();
-			my_Setting.Tag = this;
-			my_Setting.m_host = m_host;
-			my_Setting.m_plugin = m_plugin;
-			my_Setting.MyChannel = channel;
+			Keyword_Setting keywordSetting = new Keyword_Setting();
+			keywordSetting.Tag = this;
+			keywordSetting.m_host = m_host;
+			keywordSetting.m_plugin = m_plugin;
+			keywordSetting.MyChannel = channel;
 			gridMainContent.Children.Clear();
-			gridMainContent.Children.Add(my_Setting);
+			gridMainContent.Children.Add(keywordSetting);
 		}
 
 		public void Keyword_PreviousInput()
