@@ -165,7 +165,7 @@ namespace PicasaPlugin
                             chk.Content = item.Title;
                             // The AlbumInfo is kept on the checkbox so the Done handler can read
                             // back its account, ID and password.
-                            chk.DataContext = item as AlbumInfo;
+                            chk.DataContext = item;
                             chk.IsChecked = tempAlbumID.Contains(item.Id);
                             listbox_Ablums.Items.Add(chk);
                         }
