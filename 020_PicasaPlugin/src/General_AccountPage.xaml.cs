@@ -99,8 +99,7 @@ namespace PicasaPlugin
 
 			// The check runs on a background thread so the UI stays responsive. IsBackground lets
 			// the process exit without waiting for it.
-			ThreadStart ts = new ThreadStart(() => { checkAccount(); });
-			checkAccountThread = new Thread(ts);
+			checkAccountThread = new Thread(new ThreadStart(() => { checkAccount(); }));
 			checkAccountThread.IsBackground = true;
 			checkAccountThread.Start();
 		}

@@ -98,11 +98,10 @@ namespace PicasaPlugin
             // The account check and album listing run off the UI thread so the window stays
             // responsive; the thread is a background thread, so closing the app does not wait for
             // it.
-            ThreadStart start = new ThreadStart(() =>
+            checkAccountThread = new Thread(new ThreadStart(() =>
                 {
                     ListAlbum(this.MyChannel);
-                });
-            checkAccountThread = new Thread(start);
+                }));
             checkAccountThread.IsBackground = true;
             checkAccountThread.Start();
             

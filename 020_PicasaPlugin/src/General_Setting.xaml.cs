@@ -229,8 +229,7 @@ namespace PicasaPlugin
 
         private void OnButtonPreviousClick(object sender, RoutedEventArgs e)
         {
-            MainWindow win = (MainWindow)this.Tag;
-            win.General_PreviousAccount();
+            ((MainWindow)this.Tag).General_PreviousAccount();
         }
 
         private void OnButtonDoneClick(object sender, RoutedEventArgs e)
@@ -312,8 +311,7 @@ namespace PicasaPlugin
 
         private void OnButtonCancelClick(object sender, RoutedEventArgs e)
         {
-            MainWindow win = (MainWindow)this.Tag;
-            win.Close();
+            ((MainWindow)this.Tag).Close();
         }
     }
 }

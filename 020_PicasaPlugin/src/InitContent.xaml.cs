@@ -55,8 +55,7 @@ namespace PicasaPlugin
         private void OnButtonCancelClick(object sender, RoutedEventArgs e)
         {
             // Cancel closes the whole wizard window; no settings are handed back.
-            MainWindow win = (MainWindow)this.Tag;
-            win.Close();
+            ((MainWindow)this.Tag).Close();
         }
     }
 }
