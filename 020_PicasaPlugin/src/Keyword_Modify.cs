@@ -113,15 +113,15 @@ namespace PicasaPlugin
 
             
 
-            int temp = 0;
+            int downloadLimit = 0;
 
             // TryParse rejects empty input, text and values outside the Int32 range; it also sets
-            // temp to 0 on failure, which the range test would reject as well.
-            bool r2 = Int32.TryParse(this.textbox_DownloadLimit.Text, out temp);
+            // downloadLimit to 0 on failure, which the range test would reject as well.
+            bool parsed = Int32.TryParse(this.textbox_DownloadLimit.Text, out downloadLimit);
 
             // The accepted range is 1 to 1000 inclusive: "0" and "1001" are rejected, "1000" is
             // accepted.
-            if (!r2 || temp > 1000 || temp < 1)
+            if (!parsed || downloadLimit > 1000 || downloadLimit < 1)
             {
 
                 String str = Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Caption + "\n" + Properties.Resources.Keyword_String_Maximun_Search_ErrorMessage_Message;
@@ -135,27 +135,27 @@ namespace PicasaPlugin
 
             // This refers to the caller's object itself, so the assignments below change the
             // caller's channel before the host is notified.
-            ChannelInfo tempInfo = this.MyChannel;
+            ChannelInfo channel = this.MyChannel;
 
 
             // If neither radio button is checked, the stored PlayStyle is left unchanged.
             if ((bool)rb_PlaySequence.IsChecked)
             {
-                tempInfo.PlayStyle = PLAYSTYLE.SEQUENCE;
+                channel.PlayStyle = PLAYSTYLE.SEQUENCE;
             }
 
             if ((bool)rb_PlayRandom_byAlbum.IsChecked)
             {
-                tempInfo.PlayStyle = PLAYSTYLE.RANDOM;
+                channel.PlayStyle = PLAYSTYLE.RANDOM;
             }
 
-            tempInfo.DownloadLimit = temp;
+            channel.DownloadLimit = downloadLimit;
 
-            tempInfo.Name = textChannelName.Text;
+            channel.Name = textChannelName.Text;
 
             // Saving happens only after both validations pass; an early return leaves the channel
             // untouched.
-            this.m_host.SetChannelData(this.m_plugin, tempInfo);
+            this.m_host.SetChannelData(this.m_plugin, channel);
              
             this.Close();
         }
