@@ -118,12 +118,12 @@ namespace PicasaPlugin
         {
             // A fresh ChannelInfo carrying only the account, album mode and resource is checked,
             // so the check does not depend on the edited channel's other fields.
-            ChannelInfo myChannel = new ChannelInfo();
-            myChannel.AlbumMode = ALBUMMODE.GENERALACCOUNT;
-            myChannel.Resource = PhotoResource.Picasa;
-            myChannel.Account = ch.Account;
+            ChannelInfo probeChannel = new ChannelInfo();
+            probeChannel.AlbumMode = ALBUMMODE.GENERALACCOUNT;
+            probeChannel.Resource = PhotoResource.Picasa;
+            probeChannel.Account = ch.Account;
 
-            int r = (this.m_plugin as PlugIn).CheckValid(myChannel);
+            int r = (this.m_plugin as PlugIn).CheckValid(probeChannel);
 
             switch (r)
             {
@@ -139,7 +139,7 @@ namespace PicasaPlugin
                         
                         // The album list is fetched inside the dispatcher callback, so this
                         // network call runs on the UI thread.
-                        AlbumInfoCollection temp = this.m_plugin.RetrieveAlbumList(myChannel);
+                        AlbumInfoCollection albumCollection = this.m_plugin.RetrieveAlbumList(probeChannel);
 
                         // The previously saved album IDs decide which checkboxes start ticked. If
                         // AlbumId is null, Contains below throws.
@@ -156,7 +156,7 @@ namespace PicasaPlugin
                                 break;
                         }
 
-                        foreach (AlbumInfo item in temp)
+                        foreach (AlbumInfo item in albumCollection)
                         {
                             CheckBox chk = new CheckBox();
                             chk.FocusVisualStyle = null;
@@ -226,17 +226,17 @@ namespace PicasaPlugin
 
             // This is the same object the caller passed in, not a copy, so the changes below alter
             // the caller's ChannelInfo directly.
-            ChannelInfo tempInfo = this.MyChannel;
+            ChannelInfo channel = this.MyChannel;
 
 
             // IsChecked is a nullable bool; comparing it to true treats null as unchecked.
             if (rb_Play_All.IsChecked == true)
             {
-                tempInfo.PlayAll = true;
+                channel.PlayAll = true;
             }
             else
             {
-                tempInfo.PlayAll = false;
+                channel.PlayAll = false;
 
                 // The three lists are filled in step, so index i in each describes the same album.
                 List<String> tAccounts = new List<string>();
@@ -266,32 +266,32 @@ namespace PicasaPlugin
                     return;
                 }
 
-                tempInfo.AlbumAccount = tAccounts;
-                tempInfo.AlbumId = tAlbums;
-                tempInfo.AlbumPwd = tPwds;
+                channel.AlbumAccount = tAccounts;
+                channel.AlbumId = tAlbums;
+                channel.AlbumPwd = tPwds;
             }
 
-            tempInfo.ChannelURL = "http://picasaweb.google.com/" + tempInfo.Account;
-            tempInfo.Name = textChannelName.Text;
-            tempInfo.Resource = PhotoResource.Picasa;
-            tempInfo.Source = "Picasa";
+            channel.ChannelURL = "http://picasaweb.google.com/" + channel.Account;
+            channel.Name = textChannelName.Text;
+            channel.Resource = PhotoResource.Picasa;
+            channel.Source = "Picasa";
 
            
 
             // If neither play style is checked, PlayStyle keeps its previous value.
             if ((bool)rb_PlaySequence.IsChecked)
             {
-                tempInfo.PlayStyle = PLAYSTYLE.SEQUENCE;
+                channel.PlayStyle = PLAYSTYLE.SEQUENCE;
             }
 
             if ((bool)rb_PlayRandom_byAlbum.IsChecked)
             {
-                tempInfo.PlayStyle = PLAYSTYLE.RANDOM;
+                channel.PlayStyle = PLAYSTYLE.RANDOM;
             }
 
             // The host is notified before Close, and only on this path; Cancel closes without
             // saving.
-            this.m_host.SetChannelData(this.m_plugin, tempInfo);
+            this.m_host.SetChannelData(this.m_plugin, channel);
              
             this.Close();
         }
