@@ -174,15 +174,15 @@ namespace PicasaPlugin
                         {
                             return;
                         }
-                        My_LoginFail listDialog = new My_LoginFail();
-                        listDialog.Owner = this;
-                        listDialog.m_plugin = this.m_plugin;
-                        listDialog.setInformation(ch);
-                        listDialog.Tag = this;
+                        My_LoginFail loginFailDialog = new My_LoginFail();
+                        loginFailDialog.Owner = this;
+                        loginFailDialog.m_plugin = this.m_plugin;
+                        loginFailDialog.setInformation(ch);
+                        loginFailDialog.Tag = this;
                         // ShowDialog returns bool?, and the cast treats a null result as an
                         // exception. A false result closes this window, a true one goes on to list
                         // the albums.
-                        if (!(bool)listDialog.ShowDialog())
+                        if (!(bool)loginFailDialog.ShowDialog())
                         {
                             this.Close();
                         }
