@@ -310,14 +310,14 @@ namespace PicasaPlugin
 
             //以現有的channel 宣告channelinfo
             ChannelInfo channel = null;
-            Hashtable tb = null;
+            Hashtable customizedData = null;
             // An existing channel is changed in place rather than copied, and its CustomizedData
             // is carried over unchanged.
             if (MyChannel != null) channel = MyChannel;
             else channel = new ChannelInfo();
 
-            if (MyChannel != null) tb = MyChannel.CustomizedData;
-            else tb = new Hashtable();
+            if (MyChannel != null) customizedData = MyChannel.CustomizedData;
+            else customizedData = new Hashtable();
 
             //播放型態
             if (rb_PlayAll.IsChecked == true) channel.PlayAll = true;
@@ -374,7 +374,7 @@ namespace PicasaPlugin
             // a new ChannelInfo holds.
             channel.ChannelURL = "http://picasaweb.google.com/" + channel.Account;
             channel.Name = textChannelName.Text;
-            channel.CustomizedData = tb;
+            channel.CustomizedData = customizedData;
             // The host is given the channel before the window closes. If this call throws, the
             // window stays open.
             m_host.SetChannelData(m_plugin, channel);
