@@ -40,8 +40,7 @@ namespace DigitalFrameServer
             HWResolution = DFTM.MaxSize;
 
             //变换图片
-            Bitmap _Image = ImageModule.Instance2.Snapshot(HWResolution.Width, HWResolution.Height);
-            SendBitmap(_Image, count);
+            SendBitmap(ImageModule.Instance2.Snapshot(HWResolution.Width, HWResolution.Height), count);
         }
 
         /// <summary>
