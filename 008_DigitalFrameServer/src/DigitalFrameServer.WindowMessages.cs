@@ -107,7 +107,7 @@ namespace DigitalFrameServer
                 }
                 else
                 {
-                    SendMsgExToDFTM(0x80C8, m.Msg, (int)SENDER.UI, (int)RECEIVER.DFTM, m.WParam.ToInt32(), null);
+                    SendMsgExToDFTM(UIActionMsg.MSG_KEY_EVENT, m.Msg, (int)SENDER.UI, (int)RECEIVER.DFTM, m.WParam.ToInt32(), null);
                 }
             }
             else if (m.Msg == (int)(SETTING_MSG.GET_CHANNEL_INFO_REQ))
