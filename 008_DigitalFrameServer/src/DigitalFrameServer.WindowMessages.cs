@@ -1040,18 +1040,18 @@ namespace DigitalFrameServer
             else if (m.Msg == DigitalFrame.MessageDefine.KeyEvent.WM_DEVICE_REMOVAL)
             {
 
-                string ip = Marshal.PtrToStringAuto(m.LParam);
-                string guid = Marshal.PtrToStringAuto(m.WParam);
-                SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_DISCONNECT_DFMC_REQ, null, (int)SENDER.UI, (int)RECEIVER.DFTM, ip, guid);
+                string deviceid = Marshal.PtrToStringAuto(m.LParam);
+                string deviceType = Marshal.PtrToStringAuto(m.WParam);
+                SendMsgExToDFTM((int)DEVICE_MSG.DEVICE_DISCONNECT_DFMC_REQ, null, (int)SENDER.UI, (int)RECEIVER.DFTM, deviceid, deviceType);
                 movingGallery = false;
                 // The LParam string is used as the device key for the thread table and the device
                 // list lookup below.
-                if (m_deviceid_thread.Count > 0 && m_deviceid_thread.ContainsKey(ip) && ((Thread)(m_deviceid_thread[ip])).IsAlive == true)
-                    PostMessage(DFTM.ServerHandle, (int)THREAD_COMMAND.REMOVE_SYNC_THREAD, Marshal.StringToHGlobalAuto(ip), IntPtr.Zero);
+                if (m_deviceid_thread.Count > 0 && m_deviceid_thread.ContainsKey(deviceid) && ((Thread)(m_deviceid_thread[deviceid])).IsAlive == true)
+                    PostMessage(DFTM.ServerHandle, (int)THREAD_COMMAND.REMOVE_SYNC_THREAD, Marshal.StringToHGlobalAuto(deviceid), IntPtr.Zero);
                 // Only the first entry with a matching Guid is removed.
                 for (int i = 0; i < DFTM.DeviceInfoList.Count; i++)
                 {
-                    if (DFTM.DeviceInfoList[i].Guid == ip)
+                    if (DFTM.DeviceInfoList[i].Guid == deviceid)
                     {
                         DFTM.DeviceInfoList.RemoveAt(i);
                         break;
@@ -1060,13 +1060,13 @@ namespace DigitalFrameServer
                 Hashtable cardcmds = (Hashtable)m_cardcmd_deviceid.Clone();
                 foreach (DictionaryEntry key in cardcmds)
                 {
-                    if ((string)key.Value == ip)
+                    if ((string)key.Value == deviceid)
                         m_cardcmd_deviceid.Remove(key.Key);
                 }
                 Hashtable channelids = (Hashtable)m_channelcmdid_deviceid.Clone();
                 foreach (DictionaryEntry key in channelids)
                 {
-                    if ((string)key.Value == ip)
+                    if ((string)key.Value == deviceid)
                         m_channelcmdid_deviceid.Remove(key.Key);
                 }
 
