@@ -246,16 +246,16 @@ namespace DigitalFrameServer
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_GET_GENERAL_INFO_REQ))
             {
-                Hashtable albums = (Hashtable)ServerDataFromDFTM((int)SETTING_MSG.MSG_GET_GENERAL_INFO_REQ);//取得目前Play的channel和album而已，千萬不要回傳當前的generalsettings，當前general sytting另有協議使用。
+                Hashtable nowPlaying = (Hashtable)ServerDataFromDFTM((int)SETTING_MSG.MSG_GET_GENERAL_INFO_REQ);//取得目前Play的channel和album而已，千萬不要回傳當前的generalsettings，當前general sytting另有協議使用。
                 Marshal.PtrToStringAuto(m.WParam);
                 string message_id = Marshal.PtrToStringAuto(m.LParam);
                 XMLGeneralInfo xmlge = new XMLGeneralInfo();
-                xmlge.playlistid = (string)albums["PlaylistID"];
-                xmlge.playlistname = (string)albums["PlaylistName"];
-                xmlge.channelid = (string)albums["ChannelID"];
-                xmlge.channelname = (string)albums["ChannelName"];
-                xmlge.albumid = (string)albums["AlbumID"];
-                xmlge.albumname = (string)albums["AlbumName"];
+                xmlge.playlistid = (string)nowPlaying["PlaylistID"];
+                xmlge.playlistname = (string)nowPlaying["PlaylistName"];
+                xmlge.channelid = (string)nowPlaying["ChannelID"];
+                xmlge.channelname = (string)nowPlaying["ChannelName"];
+                xmlge.albumid = (string)nowPlaying["AlbumID"];
+                xmlge.albumname = (string)nowPlaying["AlbumName"];
                 DFXMLModule.Instance2.GeneralFileName = "";
                 DFXMLModule.Instance2.GeneralInfo = xmlge;
                 DFXMLModule.Instance2.IsCommand = false;
