@@ -1361,68 +1361,68 @@ namespace DigitalFrameServer
                 // and 9 come from the shared settings, and bytes 1, 7 and 8 are copied per device
                 // from m_deviceid_bytesSettings. For example, ImageInterval 600 gives byte 0 = 4,
                 // while an interval not in the list, such as 15, falls back to 0.
-                byte[] temp_clock = new byte[10];
+                byte[] settingsBlock = new byte[10];
                 switch (generalsetting.ImageInterval)
                 {
                     case 5:
-                        temp_clock[0] = Convert.ToByte(0);
+                        settingsBlock[0] = Convert.ToByte(0);
                         break;
                     case 10:
-                        temp_clock[0] = Convert.ToByte(1);
+                        settingsBlock[0] = Convert.ToByte(1);
                         break;
                     case 30:
-                        temp_clock[0] = Convert.ToByte(2);
+                        settingsBlock[0] = Convert.ToByte(2);
                         break;
                     case 60:
-                        temp_clock[0] = Convert.ToByte(3);
+                        settingsBlock[0] = Convert.ToByte(3);
                         break;
                     case 600:
-                        temp_clock[0] = Convert.ToByte(4);
+                        settingsBlock[0] = Convert.ToByte(4);
                         break;
                     case 3600:
-                        temp_clock[0] = Convert.ToByte(5);
+                        settingsBlock[0] = Convert.ToByte(5);
                         break;
                     case 86400:
-                        temp_clock[0] = Convert.ToByte(6);
+                        settingsBlock[0] = Convert.ToByte(6);
                         break;
                     default:
-                        temp_clock[0] = Convert.ToByte(0);
+                        settingsBlock[0] = Convert.ToByte(0);
                         break;
                 }
                 if (generalsetting.ChannelRepeat == true)
-                    temp_clock[2] = Convert.ToByte(0);
+                    settingsBlock[2] = Convert.ToByte(0);
                 else
-                    temp_clock[2] = Convert.ToByte(1);
+                    settingsBlock[2] = Convert.ToByte(1);
                 if (generalsetting.ZoomStatus == "0")
-                    temp_clock[3] = Convert.ToByte(0);
+                    settingsBlock[3] = Convert.ToByte(0);
                 else if (generalsetting.ZoomStatus == "1")
-                    temp_clock[3] = Convert.ToByte(1);
+                    settingsBlock[3] = Convert.ToByte(1);
                 else
-                    temp_clock[3] = Convert.ToByte(2);
+                    settingsBlock[3] = Convert.ToByte(2);
                 if (generalsetting.ShowDateTime == true)
-                    temp_clock[4] = Convert.ToByte(0);
+                    settingsBlock[4] = Convert.ToByte(0);
                 else
-                    temp_clock[4] = Convert.ToByte(1);
+                    settingsBlock[4] = Convert.ToByte(1);
                 if (generalsetting.DateFormat == "0")
-                    temp_clock[5] = Convert.ToByte(0);
+                    settingsBlock[5] = Convert.ToByte(0);
                 else if (generalsetting.DateFormat == "1")
-                    temp_clock[5] = Convert.ToByte(1);
+                    settingsBlock[5] = Convert.ToByte(1);
                 else
-                    temp_clock[5] = Convert.ToByte(2);
+                    settingsBlock[5] = Convert.ToByte(2);
                 if (generalsetting.TimeFormat == "0")
-                    temp_clock[6] = Convert.ToByte(0);
+                    settingsBlock[6] = Convert.ToByte(0);
                 else
-                    temp_clock[6] = Convert.ToByte(1);
+                    settingsBlock[6] = Convert.ToByte(1);
                 if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(generalsetting.ShowMode))
-                    temp_clock[9] = Convert.ToByte(0);
+                    settingsBlock[9] = Convert.ToByte(0);
                 else if (ShowInfoStatus.Instance.IS_SHOW_MODE2_LAYOUT(generalsetting.ShowMode))
-                    temp_clock[9] = Convert.ToByte(1);
+                    settingsBlock[9] = Convert.ToByte(1);
                 else if (ShowInfoStatus.Instance.IS_SHOW_MODE3_LAYOUT(generalsetting.ShowMode))
-                    temp_clock[9] = Convert.ToByte(2);
+                    settingsBlock[9] = Convert.ToByte(2);
                 else if (ShowInfoStatus.Instance.IS_SHOW_MODE4_LAYOUT(generalsetting.ShowMode))
-                    temp_clock[9] = Convert.ToByte(3);
+                    settingsBlock[9] = Convert.ToByte(3);
                 else //use normal when error
-                    temp_clock[9] = Convert.ToByte(0);
+                    settingsBlock[9] = Convert.ToByte(0);
                 // Iterates a snapshot of the device list, so devices added or removed while the
                 // threads start do not disturb the loop.
                 List<DeviceInfo> l = new List<DeviceInfo>();
@@ -1430,15 +1430,15 @@ namespace DigitalFrameServer
                 foreach (DeviceInfo dd in l)
                 {
                     // Bytes 1, 7 and 8 are only overwritten when the device has stored bytes.
-                    // Because temp_clock is one array reused across the loop, a device without an
+                    // Because settingsBlock is one array reused across the loop, a device without an
                     // entry keeps the values written for the previous device, or zeros for the
                     // first one.
                     if (m_deviceid_bytesSettings.ContainsKey(dd.Guid))
-                        temp_clock[1] = (m_deviceid_bytesSettings[dd.Guid] as byte[])[1];
+                        settingsBlock[1] = (m_deviceid_bytesSettings[dd.Guid] as byte[])[1];
                     if (m_deviceid_bytesSettings.ContainsKey(dd.Guid))
-                        temp_clock[7] = (m_deviceid_bytesSettings[dd.Guid] as byte[])[7];
+                        settingsBlock[7] = (m_deviceid_bytesSettings[dd.Guid] as byte[])[7];
                     if (m_deviceid_bytesSettings.ContainsKey(dd.Guid))
-                        temp_clock[8] = (m_deviceid_bytesSettings[dd.Guid] as byte[])[8];
+                        settingsBlock[8] = (m_deviceid_bytesSettings[dd.Guid] as byte[])[8];
                     // The timer is created but never started.
                     DispatcherTimer timer = new DispatcherTimer();
                     new Thread(new ParameterizedThreadStart(o =>
@@ -1447,7 +1447,7 @@ namespace DigitalFrameServer
                         }))
                     {
                         IsBackground = true
-                    }.Start(temp_clock.Clone());
+                    }.Start(settingsBlock.Clone());
                 }
 
             }
