@@ -1503,8 +1503,8 @@ namespace DigitalFrameServer
             else if (m.Msg == (int)DEVICE_MSG.DEVICE_INFO_SET)
             {
 
-                string oldDevice = "";
-                string oldPhoto = "";
+                string oldDeviceName = "";
+                string oldPhotoLibLocation = "";
                 DigitalFrame.StructureDefine.DeviceInfo di = (DigitalFrame.StructureDefine.DeviceInfo)ServerDataFromDFTM((int)DEVICE_MSG.DEVICE_INFO_SET);
                 // This is the live device list, not a copy. Name and library location are changed
                 // in place on the matching entry.
@@ -1515,8 +1515,8 @@ namespace DigitalFrameServer
                     {
                         /*Check whether the device name or photolibLocation has been changed or if rename, 
                          * check whether the name user entered is dupilcated with another device, we should change name*/
-                        oldDevice = dd.DeviceName;
-                        oldPhoto = dd.PhotoLibLocation;
+                        oldDeviceName = dd.DeviceName;
+                        oldPhotoLibLocation = dd.PhotoLibLocation;
                         dd.DeviceName = di.DeviceName;
                         dd.PhotoLibLocation = di.CardInuse;
                         DFTM.SetDeviceInfoFromServer(dd);
@@ -1536,17 +1536,17 @@ namespace DigitalFrameServer
                 DFXMLModule.Instance2.IsSET = true;
                 DFXMLModule.Instance2.SetDeviceSetting();
                 // The name command is only sent when the name actually changed. If no device
-                // matched, oldDevice stays "" and any non-empty name counts as changed.
-                if (oldDevice != di.DeviceName)
+                // matched, oldDeviceName stays "" and any non-empty name counts as changed.
+                if (oldDeviceName != di.DeviceName)
                 {
                     //Send device name setting command
                     DFTM.SetDeviceName(di.DeviceID, di.DeviceName);
 
                 }
                 // Changing the library location also posts PREPARE so the device gallery is
-                // prepared again. With no matching device, oldPhoto stays "" and any non-empty
+                // prepared again. With no matching device, oldPhotoLibLocation stays "" and any non-empty
                 // location counts as changed.
-                if (oldPhoto != di.CardInuse)
+                if (oldPhotoLibLocation != di.CardInuse)
                 {
                     //Send ActiveCard command
                     DFTM.SetDeviceGalleryLocation(di.DeviceID, di.CardInuse);
