@@ -291,7 +291,7 @@ namespace DigitalFrameServer
             else if (m.Msg == DigitalFrame.MessageDefine.KeyEvent.WM_LIST_DEVICE_RES)
             {
                 ;
-                List<DigitalFrame.StructureDefine.DeviceInfo> ll = new List<DigitalFrame.StructureDefine.DeviceInfo>();
+                List<DigitalFrame.StructureDefine.DeviceInfo> deviceList = new List<DigitalFrame.StructureDefine.DeviceInfo>();
                 List<DigitalFrameTerminal.DeviceInfo> l = new List<DigitalFrameTerminal.DeviceInfo>();
                 l.AddRange(DFTM.DeviceInfoList.ToArray());
                 foreach (DigitalFrameTerminal.DeviceInfo di in l)
@@ -310,10 +310,10 @@ namespace DigitalFrameServer
                         listEntry.DeviceID = di.Guid;
                         listEntry.IsFound = di.IsFound;
                         listEntry.FirmwareVersion = di.FirmwareVersion;
-                        ll.Add(listEntry);
+                        deviceList.Add(listEntry);
                     }
                 }
-                SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_LIST_RES), ll, (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
+                SendMsgExToDFTM((int)(DEVICE_MSG.DEVICE_LIST_RES), deviceList, (int)SENDER.UI, (int)RECEIVER.DFTM, null, null);
             }
             else if (m.Msg == (int)(SETTING_MSG.MSG_CONNECT_DEVICE_REQ))
             {
