@@ -674,7 +674,6 @@ namespace DigitalFrameServer
                         version_status = "Unknown Message!";
                         break;
                 }
-                string result = version_status;
                 DFXMLModule.Instance2.GeneralFileName = "";
                 DFXMLModule.Instance2.PropertyName = "Playing";
                 DFXMLModule.Instance2.IsCommand = false;
@@ -683,7 +682,7 @@ namespace DigitalFrameServer
                 // A new Guid is used as the response id, so this reply is not tied to any request.
                 DFXMLModule.Instance2.Response_ID = Guid.NewGuid().ToString();
                 DFXMLModule.Instance2.ResponseErrorCode = version + "";
-                DFXMLModule.Instance2.ResponseErrorMsg = result;
+                DFXMLModule.Instance2.ResponseErrorMsg = version_status;
                 DFXMLModule.Instance2.SetGeneralSetting();
                 DFTM.ExecXML(Marshal.PtrToStringAuto(m.WParam), DFXMLModule.Instance2.GeneralString);
                 DFXMLModule.Instance2.PropertyName = "";
