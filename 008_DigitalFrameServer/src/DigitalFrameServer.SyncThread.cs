@@ -242,7 +242,7 @@ namespace DigitalFrameServer
 				// 同步圖片數，即使不成功，也還是要跳下一張
 				int currentPhotoCount = 0;
 
-				bool IsOnlyXML = false;
+				bool hasPhotos = false;
 
 				// 取得頻道XML路徑
 				DXM.AlbumFileName = @generalsetting.DownloadPath + ic.CHGUID + @"\" + "albums.xml";
@@ -266,11 +266,11 @@ namespace DigitalFrameServer
 						FileInfo[] photofiles = dir.GetFiles("*.jpg");
 						if (photofiles.Length > 0)
 						{
-							IsOnlyXML = true;
+							hasPhotos = true;
 							break;
 						}
 					}
-					if (IsOnlyXML == false)
+					if (hasPhotos == false)
 					{
 						ic.DownloadCurrentPhoto = currentPhotoCount;
 						// 對疊代表{ DeviceId, ic }
