@@ -259,15 +259,15 @@ namespace DigitalFrameServer
         {
             ImageModule.Instance2.TransitionEffect = TransitionEffect.NONE;
             ImageModule.Instance2.LayoutAngle = angle.ToString();
-            // Every overlay is hidden first, and each layout branch then turns on only the ones it
-            // uses. A layout that sets nothing therefore shows no overlays.
+            // These five overlays are hidden first, and each layout branch then turns on only the
+            // ones it uses. A layout that sets nothing therefore shows none of them.
             ImageModule.Instance2.AlbumNameVisibility = System.Windows.Visibility.Hidden;
             ImageModule.Instance2.ChannelNameVisibility = System.Windows.Visibility.Hidden;
             ImageModule.Instance2.DescriptionVisibility = System.Windows.Visibility.Hidden;
             ImageModule.Instance2.EXIFTimeVisibility = System.Windows.Visibility.Hidden;
             ImageModule.Instance2.PhotoIndicatorVisibility = System.Windows.Visibility.Hidden;
             // ShowMode is tested in this order. The first matching layout wins, and the final else
-            // falls back to NORMAL1.
+            // falls back to LayoutStyle.Normal.
             if (ShowInfoStatus.Instance.IS_SHOW_NORMAL_LAYOUT(ShowMode))
             {
                 ImageModule.Instance2.OutputSize = size;
@@ -475,8 +475,8 @@ namespace DigitalFrameServer
             else if (ShowInfoStatus.Instance.IS_SHOW_MODE4_LAYOUT(ShowMode))
             {
                 ImageModule.Instance2.OutputSize = size;
-                // This sets the title line count only. The title stays hidden because the reset
-                // above leaves it unchanged.
+                // This sets the title line count only. Neither this branch nor the reset above
+                // touches the title's visibility, so it stays as the previous layout left it.
                 ImageModule.Instance2.TitleLinesShownOnce = 1;
                 ImageModule.Instance2.DisplayMode = LayoutStyle.Mode4;
 
