@@ -235,8 +235,8 @@ namespace DigitalFrameServer
 			// 開始下傳新增的頻道資料
 			m_deleting = false;
 			// A channel is uploaded only when its albums.xml exists and at least one album folder
-			// holds a .jpg. Otherwise only a refresh with zero progress is sent, and no channel is
-			// created.
+			// holds a .jpg. With albums.xml but no .jpg only a refresh with zero progress is sent;
+			// without albums.xml nothing is sent. No channel is created in either case.
 			foreach (SimplifyChannelInfo ic in dontDeleteChannelInfo)
 			{
 				// 同步圖片數，即使不成功，也還是要跳下一張
