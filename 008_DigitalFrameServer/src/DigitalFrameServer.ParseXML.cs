@@ -805,8 +805,8 @@ namespace DigitalFrameServer
                     generalInfo = dfxmlModule.GetGeneralSetting();
                     string gallerySize = generalInfo.gallerysize;
                     System.Collections.Hashtable result = new System.Collections.Hashtable();
-                    // Gallery results are keyed by frame. In the FAILED branch, "0" means success
-                    // and "-1" means failure.
+                    // Gallery results are keyed by frame: this reply carries the size, the delete
+                    // and copy replies below "0", and the FAILED branch "-1" for all three.
                     result.Add(key, gallerySize);
                     SendMsgExToDFTM.Invoke(0x803a, result, 0x812e, 0x812f, null, null);
                 }
