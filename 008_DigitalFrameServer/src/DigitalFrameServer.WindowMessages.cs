@@ -1512,8 +1512,8 @@ namespace DigitalFrameServer
                 {
                     if (dd.Guid == di.DeviceID)
                     {
-                        /*Check whether the device name or photolibLocation has been changed or if rename, 
-                         * check whether the name user entered is dupilcated with another device, we should change name*/
+                        /*Keep the old device name and photolibLocation, so the checks below can tell whether
+                         * either has changed; the new name is not checked against other devices*/
                         oldDeviceName = dd.DeviceName;
                         oldPhotoLibLocation = dd.PhotoLibLocation;
                         dd.DeviceName = di.DeviceName;
