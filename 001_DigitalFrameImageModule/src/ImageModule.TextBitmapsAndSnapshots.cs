@@ -419,7 +419,7 @@ namespace DigitalFrame.ImageModule
                                 }
                             }
                             #endregion
-                            else if (lstLines.Count == 2 && lstLines[1].Substring(0, 7) == "Camera:" && i == 2)    //换行写机型
+                            else if (lstLines.Count == 2 && lstLines[1].Length >= 7 && lstLines[1].Substring(0, 7) == "Camera:" && i == 2)    //换行写机型
                             {
                                 lstLines[1] += " ";
                                 lstLines[1] += fetch;
