@@ -36,11 +36,13 @@ namespace DigitalFrame.ImageModule
             // example, a height of 200 with a 20 px font gives 10.
             int LineNum = size.Height / (int)font.GetHeight();
             int LineMargin = 5;
-            // This pass counts the gap too. At 20 px plus 5 px margin, j = 9 gives 225 > 200, so
-            // LineNum drops to 9. When it is lowered, the loop bound shrinks and the loop ends.
+            // This pass uses the row spacing of the drawing below (font height + 3 + margin) and
+            // keeps only rows whose text ends inside the height. At 20 px, row j = 7 starts at 196
+            // and ends at 216 > 200, so LineNum drops to 7. When it is lowered, the loop bound
+            // shrinks and the loop ends.
             for (int j = 0; j < LineNum; j++)
             {
-                if (size.Height < j * (LineMargin + font.GetHeight()))
+                if (size.Height < j * (LineMargin + font.GetHeight() + 3) + font.GetHeight())
                 {
                     LineNum = j;
                 }
