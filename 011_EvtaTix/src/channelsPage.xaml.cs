@@ -54,8 +54,12 @@ namespace EvtaTix
         #region Function
         private CustomObservableCollection<listviewContent> _channelList;
         private SimplifyChannelInfoCollection _channelCollection;
+        private System.Windows.Threading.DispatcherOperation _loadOperation;
         public void LoadChannelList()
         {
+            // A chain still pending from an earlier load would index the new collection: it stops
+            // here.
+            if (_loadOperation != null) _loadOperation.Abort();
             _channelCollection = new SimplifyChannelInfoCollection();
             List<string> selectList = CurrentSelect_PlaylistInfo.Channel_Ids;
             SimplifyChannelInfoCollection _allChannelList = AllMsgData.ChannelChCollection;
@@ -76,7 +80,7 @@ namespace EvtaTix
             {
                 // Rows are added one per dispatcher call at Background priority; each call queues
                 // the next index. Input and rendering can run between rows of a long list.
-                this.Dispatcher.BeginInvoke(
+                _loadOperation = this.Dispatcher.BeginInvoke(
                     System.Windows.Threading.DispatcherPriority.Background,
                     new ChannelListDelegate(LoadLiveChannelDelegate),
                     0);
@@ -112,7 +116,7 @@ namespace EvtaTix
 
             if (index < _channelCollection.Count - 1)
             {
-                this.Dispatcher.BeginInvoke(
+                _loadOperation = this.Dispatcher.BeginInvoke(
                     System.Windows.Threading.DispatcherPriority.Background,
                     new ChannelListDelegate(LoadLiveChannelDelegate),
                     ++index);
