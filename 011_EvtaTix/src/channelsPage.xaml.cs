@@ -998,6 +998,9 @@ namespace EvtaTix
                 ContentPresenter lvItemContent_2 = VisualTreeHelper.GetChild(lvItemPresenter, 1) as ContentPresenter;
                 StackPanel lvItemStackPanel = VisualTreeHelper.GetChild(lvItemContent_2, 0) as StackPanel;
                 Listview_EditBox lvSubText = VisualTreeHelper.GetChild(lvItemStackPanel, 1) as Listview_EditBox;
+                // An expanded album row holds a TextBlock there instead (getResponseAlbumList):
+                // albums are not renamed.
+                if (lvSubText == null) return;
                 listviewContent lvContent = (sender as ListViewItem).DataContext as listviewContent;
                 DFTM.Instance.SendMsg(FunctionList.setChannel, lvContent.SChInfo);
                 ChannelInfo newChInfo = AllMsgData.aChannel;
