@@ -771,12 +771,10 @@ namespace EvtaTix
             PlaylistInfo currentGroup = CurrentSelect_PlaylistInfo;
             for (int i = 0; i < counts; i++)
             {
-                // Index 0 is used on every pass because removing an item from the source also
-                // drops it from SelectedItems. The count is read before the loop for the same
-                // reason; for example, 3 selected rows give 3 passes over SelectedItems[0].
-                listviewContent lvContent = this.listContent.SelectedItems[0] as listviewContent;
+                // The rows stay selected: ChannelsRemoveFromGroup reads them from SelectedItems,
+                // takes them out of the group and the playing channel, and removes them at its end.
+                listviewContent lvContent = this.listContent.SelectedItems[i] as listviewContent;
                 deleteList.Add(lvContent.SChInfo);
-                lvContentList.Remove(lvContent);
             }
 
             // Group removal runs before the channels are deleted, and DownloadCheck runs after
