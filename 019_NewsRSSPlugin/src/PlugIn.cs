@@ -431,9 +431,9 @@ namespace NewsRSSPlugin
                     {
                         Thread.Sleep(0);
                     }
-                    // The page is decoded from LayoutMS before that stream is disposed below.
-                    // Disposing first would leave nothing to decode.
-                    Image image = Image.FromStream(LayoutMS, false, false);                        
+                    // The page is decoded from a copy of LayoutMS: the image needs its stream for as
+                    // long as it lives, and LayoutMS is disposed below, before the save.
+                    Image image = Image.FromStream(new System.IO.MemoryStream(LayoutMS.ToArray()), false, false);                        
                     try
                     {
                         image.RotateFlip(this.ConvertIntAngle(angle));
