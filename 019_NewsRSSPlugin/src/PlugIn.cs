@@ -441,8 +441,10 @@ namespace NewsRSSPlugin
                     catch (Exception ex)
                     {                            
                         // If rotation fails, the previously rendered landscape bytes are returned
-                        // unchanged. The lock is still held on this path.
-                        return photo.Bmp;
+                        // unchanged; the catch below releases the lock and the picture's stream.
+                        image.Dispose();
+                        LayoutMS.Dispose();
+                        throw;
                     }
                     LayoutMS.Dispose();
                     m_layout.Clear();
