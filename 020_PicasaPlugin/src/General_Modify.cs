@@ -134,13 +134,12 @@ namespace PicasaPlugin
 
 
                     #region 検証成功の処理
+                    // The album list is fetched here on the worker thread, before the dispatcher
+                    // callback, so this network call does not block the UI thread.
+                    AlbumInfoCollection albumCollection = this.m_plugin.RetrieveAlbumList(probeChannel);
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Threading.ThreadStart(() =>
                     {
                         
-                        // The album list is fetched inside the dispatcher callback, so this
-                        // network call runs on the UI thread.
-                        AlbumInfoCollection albumCollection = this.m_plugin.RetrieveAlbumList(probeChannel);
-
                         // The previously saved album IDs decide which checkboxes start ticked. If
                         // AlbumId is null, Contains below throws.
                         List<string> tempAlbumID = ch.AlbumId;
