@@ -24,10 +24,12 @@ namespace PicasaPlugin
         }
 
         private Thread checkAccountThread = null;
+        private bool windowClosed;
 
         public My_LoginFail()
         {
             InitializeComponent();
+            this.Closed += delegate { windowClosed = true; };
         }
 
         //讓視窗可以往上拖
@@ -88,6 +90,11 @@ namespace PicasaPlugin
                     // on the UI thread, so each result is applied through the Dispatcher.
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (ThreadStart)delegate()
                     {
+                        // A check that ends after Cancel closed the dialog changes nothing.
+                        if (windowClosed)
+                        {
+                            return;
+                        }
                         progressBar.Visibility = Visibility.Collapsed;
                         ((My_Modify)this.Tag).MyChannel.Password = textPassword.Password;
                         // Tag must hold the calling My_Modify. Setting DialogResult works only
