@@ -68,6 +68,8 @@ namespace PicasaPlugin
 
             //進行確認
             progressBar.Visibility = Visibility.Visible;
+            // Next stays disabled until the result comes back, so only one check runs at a time.
+            bnNext.IsEnabled = false;
             ThreadStart checkAccountThread_func = delegate() { checkAccount(channel); };
             checkAccountThread = new Thread(checkAccountThread_func);
             // As a background thread, a pending check does not keep the process alive after the
@@ -109,6 +111,7 @@ namespace PicasaPlugin
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (ThreadStart)delegate()
                     {
                         progressBar.Visibility = Visibility.Collapsed;
+                        bnNext.IsEnabled = true;
                         // Only the password is cleared on a rejected login. The account stays for
                         // the next try.
                         textPassword.Password = null;
@@ -120,6 +123,7 @@ namespace PicasaPlugin
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (ThreadStart)delegate()
                     {
                         progressBar.Visibility = Visibility.Collapsed;
+                        bnNext.IsEnabled = true;
                         string msgCaption = Properties.Resources.String_MessageBox_Connect_Fail_Caption;
                         string msgMessage = Properties.Resources.String_MessageBox_Connect_Fail_Message;
                         MessageBox.Show(msgMessage, msgCaption, MessageBoxButton.OK, MessageBoxImage.Error);
