@@ -83,14 +83,16 @@ namespace PicasaPlugin
         #region UI handlers
         /// <summary>
         /// Writes the form into a channel and hands it to the host. A channel given to setChannel
-        /// is edited in place and passed back as the same instance.
+        /// is edited through a copy, copied back only after every check passes, and passed back
+        /// as the same instance.
         /// </summary>
         private void bnDone_Click( object sender, RoutedEventArgs e )
         {
             ChannelInfo ch = null;
             if ( myCh != null )
             {
-                ch = myCh;
+                ch = new ChannelInfo();
+                CopyChannelFields( myCh, ch );
             }
             else
             {
@@ -167,6 +169,11 @@ namespace PicasaPlugin
                 ch.PlayStyle = PLAYSTYLE.SEQUENCE;
             }
             ch.CustomizedData = customizedData;
+            if ( myCh != null )
+            {
+                CopyChannelFields( ch, myCh );
+                ch = myCh;
+            }
             // m_host and m_plugin must be set before Done is clicked.
             m_host.SetChannelData( m_plugin, ch );
             this.Close();
@@ -175,6 +182,21 @@ namespace PicasaPlugin
         private void bnCancel_Click( object sender, RoutedEventArgs e )
         {
             this.Close();
+        }
+
+        private static void CopyChannelFields( ChannelInfo source, ChannelInfo target )
+        {
+            target.Name = source.Name;
+            target.Resource = source.Resource;
+            target.Source = source.Source;
+            target.AlbumMode = source.AlbumMode;
+            target.AlbumClass = source.AlbumClass;
+            target.Account = source.Account;
+            target.Password = source.Password;
+            target.Keyword = source.Keyword;
+            target.ChannelURL = source.ChannelURL;
+            target.PlayStyle = source.PlayStyle;
+            target.CustomizedData = source.CustomizedData;
         }
         #endregion
 
