@@ -235,8 +235,6 @@ namespace PicasaPlugin
             }
             else
             {
-                channel.PlayAll = false;
-
                 // The three lists are filled in step, so index i in each describes the same album.
                 List<String> tAccounts = new List<string>();
                 List<String> tAlbums = new List<string>();
@@ -265,6 +263,7 @@ namespace PicasaPlugin
                     return;
                 }
 
+                channel.PlayAll = false;
                 channel.AlbumAccount = tAccounts;
                 channel.AlbumId = tAlbums;
                 channel.AlbumPwd = tPwds;
