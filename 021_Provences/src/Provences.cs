@@ -277,9 +277,9 @@ namespace Provences
 
             }
 
-            // Scan results replace matching control entries; devices never seen before are
-            // appended. Control entries missing from this scan stay in the list with IsFound
-            // false.
+            // Scan results replace matching control entries that are not connected; devices
+            // never seen before are appended. Control entries missing from this scan stay in the
+            // list with IsFound false.
             for (int i = 0; i < deviceinfo.Count; i++)
             {
                 bool hasfound = false;
@@ -290,6 +290,15 @@ namespace Provences
                         //update id and status
 
                         m_ControlDeviceInfo[j].Id = deviceinfo[i].Id;
+
+                        // A connected entry holds the frame's link, so it is kept and only marked
+                        // found.
+                        if (m_ControlDeviceInfo[j].IsConnect)
+                        {
+                            m_ControlDeviceInfo[j].IsFound = true;
+                            hasfound = true;
+                            break;
+                        }
 
                         bool status = false;
                         string devname = "";
@@ -304,11 +313,11 @@ namespace Provences
                         if (m_ControlDeviceInfo[j].IsDisconnectByMonaco)
                             discstat = m_ControlDeviceInfo[j].IsDisconnectByMonaco;
 
-                        // The known entry is swapped for the fresh scan result rather than updated
-                        // in place. IsTransmit, DeviceName and IsDisconnectByMonaco are read first
-                        // and copied onto the new object. Any other state on the old object is
-                        // lost. The break right after RemoveAt(j) keeps the shifted index from
-                        // being used.
+                        // A known entry that is not connected is swapped for the fresh scan result
+                        // rather than updated in place. IsTransmit, DeviceName and
+                        // IsDisconnectByMonaco are read first and copied onto the new object. Any
+                        // other state on the old object is lost. The break right after RemoveAt(j)
+                        // keeps the shifted index from being used.
                         Error err = m_ControlDeviceInfo[j].Provence_Disconnect();
                         m_ControlDeviceInfo.RemoveAt(j);
 

@@ -100,6 +100,20 @@ namespace Provences.Tests
         }
 
         [Fact]
+        public void EnumerationKeepsALinkedFrameConnected()
+        {
+            StandInFrame frame = Frame(Pair_Status.MATCH);
+            Discover();
+            Assert.Equal(0, m_provences.LinkDevice(frame.Id.ToString(), false));
+            Entry(frame).IsTransmit = true;
+
+            Discover();
+
+            Assert.True(m_provences.GetLinkStatus(frame.Id.ToString()));
+            Assert.Empty(frame.Calls("Provence_Disconnect"));
+        }
+
+        [Fact]
         public void PostSendsThePictureToEachLinkedTransmittingFrame()
         {
             StandInFrame a = Frame(Pair_Status.MATCH);
