@@ -109,7 +109,7 @@ namespace DORMETRO.UtilityLibrary
         private ProgressReporter reporter;
         private long bytesTransmitted = 0;
         private long totalBytes = 0;
-        private int bufferSize = 0;
+        private int bufferSize = 4096;
 
         // delegate
         public delegate void ProgressReporter(int count, FileRetriever This);

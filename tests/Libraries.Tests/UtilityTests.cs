@@ -33,6 +33,18 @@ namespace Libraries.Tests
         }
 
         [Fact]
+        public void FileDownloaderCopiesBetweenStreamsTheCallerGives()
+        {
+            byte[] content = Encoding.ASCII.GetBytes(new string('y', 3000));
+            var output = new MemoryStream();
+            using (var down = new FileDownloader { InputStream = new MemoryStream(content), OutputStream = output })
+            {
+                while (down.Transmit() > 0) { }
+            }
+            Assert.Equal(content, output.ToArray());
+        }
+
+        [Fact]
         public void LocalDirListParserListsImagesOnly()
         {
             string dir = TempDir();
