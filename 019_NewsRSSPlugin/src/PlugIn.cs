@@ -441,10 +441,12 @@ namespace NewsRSSPlugin
                     catch (Exception ex)
                     {                            
                         // If rotation fails, the previously rendered landscape bytes are returned
-                        // unchanged; the catch below releases the lock and the picture's stream.
+                        // unchanged, after the image and the rendered page are freed and the lock
+                        // is released.
                         image.Dispose();
                         LayoutMS.Dispose();
-                        throw;
+                        Monitor.Exit(m_layout);
+                        return photo.Bmp;
                     }
                     LayoutMS.Dispose();
                     m_layout.Clear();
