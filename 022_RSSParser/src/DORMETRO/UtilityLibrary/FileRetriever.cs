@@ -5,7 +5,7 @@ namespace DORMETRO.UtilityLibrary
 {
 	/// <summary>
 	/// Copies one buffer per Transmit call from InputStream to OutputStream. The caller loops until
-	/// it returns 0. BufferSize must be set above 0 first, or each call reads nothing.
+	/// it returns 0. BufferSize starts at 4096; Open in FileDownloader sets its own.
 	/// </summary>
 	public class FileRetriever
 	{
@@ -17,7 +17,7 @@ namespace DORMETRO.UtilityLibrary
 		 private long bytesTransmitted;
 		 private long totalBytes;
 		 
-		 private int bufferSize;
+		 private int bufferSize = 4096;
 		
 		public virtual Stream InputStream {
 			get{
