@@ -459,8 +459,8 @@ namespace DigitalFrame.ImageModule
                             {
                                 // Portrait grid: entries 0 and 1 are full-width rows. Entry 2 goes
                                 // in the right half of row 2 and entry 3 in the left half. Entry 4
-                                // goes left and entries 5 and 6 go right in row 3. Entry 7 goes
-                                // right in row 4, and later entries are not drawn. Row y is row *
+                                // goes left and entry 5 right in row 3. Entry 6 goes left and entry
+                                // 7 right in row 4, and later entries are not drawn. Row y is row *
                                 // font height + row * 7, with no extra 3 px.
                                 LineMargin = 7;
                                 if (i == 0)
@@ -490,7 +490,7 @@ namespace DigitalFrame.ImageModule
                                 }
                                 else if (i == 6)
                                 {
-                                    g.DrawString(lstLines[i], font, new SolidBrush(textColor), new RectangleF(size.Width / 2, System.Convert.ToInt16((font.GetHeight()) * 3) + 3 * LineMargin, size.Width / 2, System.Convert.ToInt16(font.GetHeight() + 3)), stringFormat);
+                                    g.DrawString(lstLines[i], font, new SolidBrush(textColor), new RectangleF(0, System.Convert.ToInt16((font.GetHeight()) * 4) + 4 * LineMargin, size.Width / 2, System.Convert.ToInt16(font.GetHeight() + 3)), stringFormat);
                                 }
                                 else if (i == 7)
                                 {
