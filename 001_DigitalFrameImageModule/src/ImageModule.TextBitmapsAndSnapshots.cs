@@ -762,6 +762,7 @@ namespace DigitalFrame.ImageModule
             g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
             g.DrawImage(image, 0, 0, towidth, toheight);
             g.Dispose();
+            image.Dispose();
             return bi;
 
         }
@@ -817,6 +818,7 @@ namespace DigitalFrame.ImageModule
             g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
             g.DrawImage(image, 0, 0, towidth, toheight);
             g.Dispose();
+            image.Dispose();
 
             // Copies each metadata item from the original onto the new bitmap. A failure on one
             // item is skipped so the rest are still copied, and a failure reading the list leaves
