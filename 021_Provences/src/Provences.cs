@@ -314,19 +314,18 @@ namespace Provences
                             discstat = m_ControlDeviceInfo[j].IsDisconnectByMonaco;
 
                         // A known entry that is not connected is swapped for the fresh scan result
-                        // rather than updated in place. IsTransmit, DeviceName and
+                        // at its own index, so threads reading the list by index meanwhile see
+                        // neither a shorter list nor shifted entries. IsTransmit, DeviceName and
                         // IsDisconnectByMonaco are read first and copied onto the new object. Any
-                        // other state on the old object is lost. The break right after RemoveAt(j)
-                        // keeps the shifted index from being used.
+                        // other state on the old object is lost.
                         Error err = m_ControlDeviceInfo[j].Provence_Disconnect();
-                        m_ControlDeviceInfo.RemoveAt(j);
 
                         deviceinfo[i].IsTransmit = status;
                         deviceinfo[i].DeviceName = devname;
                         deviceinfo[i].IsDisconnectByMonaco = discstat;
 
                         deviceinfo[i].IsFound = true;
-                        m_ControlDeviceInfo.Add(deviceinfo[i]);
+                        m_ControlDeviceInfo[j] = deviceinfo[i];
                         hasfound = true;
                         break;
                     }

@@ -111,6 +111,15 @@ namespace Provences.Tests
 
             Assert.True(m_provences.GetLinkStatus(frame.Id.ToString()));
             Assert.Empty(frame.Calls("Provence_Disconnect"));
+
+            // A frame found again keeps its place while another known one is missing from the scan.
+            StandInFrame found = Frame(Pair_Status.MATCH);
+            StandInFrame missing = Frame(Pair_Status.MATCH);
+            Discover();
+            List<Guid> order = m_provences.GetDeviceInfoList().Select(d => d.DeviceID).ToList();
+            missing.Online = false;
+            Assert.Equal(order, Discover().Select(d => d.DeviceID));
+            Assert.False(Entry(missing).IsFound);
         }
 
         [Fact]
