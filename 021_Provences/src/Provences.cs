@@ -1276,7 +1276,8 @@ namespace Provences
             foreach (DeviceInfo device in controlDevices)
             {
                 // For each device, the first queue entry with its guid decides the outcome.
-                foreach (Hashtable hash in m_AutoConnectDevice)
+                // A snapshot, since a disconnect event or SetData may queue a frame meanwhile.
+                foreach (Hashtable hash in m_AutoConnectDevice.ToArray())
                 {
                     if (device.DeviceID.ToString() == (String)hash["GUID"])
                     {
@@ -1313,8 +1314,7 @@ namespace Provences
                 }
             }
 
-            // Entries are removed only after the loop because m_AutoConnectDevice is being
-            // enumerated above and cannot be changed during that foreach.
+            // Entries are removed from the live queue after the loop.
             foreach (Hashtable hash in deviceAutoconnect)
             {
                 m_AutoConnectDevice.Remove(hash);
