@@ -601,7 +601,8 @@ namespace DigitalFrame
 
                     // MODE4 in portrait uses a 480x503 area. Example: a width of 600 gives a
                     // height of 503 * 600 / 480 = 628.75, which is then checked against 503/800 of
-                    // the form height.
+                    // the form height. Above that cap the area is 503/800 of the form height, and
+                    // its width keeps the 480:503 proportion.
                     System.Windows.Size mode4size = new System.Windows.Size(480, 503);
                     if (general.Size.Width > 480 && general.Size.Height > 800)
                     {
@@ -610,8 +611,8 @@ namespace DigitalFrame
 
                         if (mode4size.Height > imagesize.Height * 503 / 800)
                         {
-                            mode4size.Height = imagesize.Height;
-                            mode4size.Width = 480 * (float)imagesize.Width / 800;
+                            mode4size.Height = imagesize.Height * 503 / 800;
+                            mode4size.Width = 480 * (float)imagesize.Height / 800;
                         }
                     }
 
